@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Telnolor.HiddenHeart
+{
+    // HHWarriorsHUD
+    public class HHWarriorsHUD : HHTeamHUD
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UnityAdsExample : MonoBehaviour
+{
+	void Start()
+	{
+		UnityAdsHelper.Initialize();
+	}
+}

@@ -1,0 +1,10 @@
+namespace VoxelBusters.NativePlugins.Demo
+{
+    /// <summary>
+    /// Adds nothing; everything here is inherited from NPDisabledFeatureDemo.
+    /// </summary>
+    public class CloudServicesDemo : NPDisabledFeatureDemo
+    {
+
+    }
+}
