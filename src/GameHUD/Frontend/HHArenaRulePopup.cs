@@ -21,8 +21,6 @@ using Telnolor.Helper.MiniJson;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend

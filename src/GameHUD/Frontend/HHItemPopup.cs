@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UnityEngine.Profiling;
 using UnityEngine;
 using CYRATIA.Unity.Client.HHProtocol;
 using Newtonsoft.Json;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using UnityEngine.Profiling;
 using UnityEngine;
 using CYRATIA.Unity.Client;
 using CYRATIA.Unity.Client.HHProtocol;

@@ -1,0 +1,140 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+namespace HiddenHeart.Start
+{
+	/// <summary>
+	/// Runs the player: loads a scene, runs frames, and carries out what a player does, one typed
+	/// command a line.
+	/// </summary>
+	public sealed class Host
+	{
+		readonly TextWriter m_out;
+
+		public Host(TextWriter output)
+		{
+			m_out = output;
+		}
+
+		public const string Help =
+			"commands:\n" +
+			"  click NAME       click the active object of that name (or path a/b/c) and run a frame\n" +
+			"  key KEYCODE      press a key (Escape, Space, A, Mouse0, ...) and run a frame\n" +
+			"  wait SECONDS     let that much game time pass\n" +
+			"  frames N         run N frames\n" +
+			"  show             print what the screen shows\n" +
+			"  scene            print the loaded level\n" +
+			"  load LEVEL       load a level by build index or name\n" +
+			"  pause on|off     the application is paused or resumed\n" +
+			"  quit             quit the game";
+
+		public static int SceneIndex(string scene)
+		{
+			if (string.IsNullOrEmpty(scene)) return Scenes.Boot;
+			if (int.TryParse(scene, NumberStyles.Integer, CultureInfo.InvariantCulture, out int index)) return index;
+			return PlayerLoop.SceneIndex(scene);
+		}
+
+		/// <summary>A new player with the game's scenes, the given scene loaded and one frame run.</summary>
+		public void Boot(string scene)
+		{
+			PlayerLoop.Reset();
+			Scenes.Register();
+			int index = SceneIndex(scene);
+			if (index < 0) throw new ArgumentException("no scene named " + scene);
+			PlayerLoop.LoadScene(index);
+			PlayerLoop.RunFrame();
+			m_out.WriteLine("scene " + PlayerLoop.loadedLevel + " " + PlayerLoop.loadedLevelName);
+		}
+
+		/// <summary>Carries out one command; false when the game has quit.</summary>
+		public bool Execute(string line)
+		{
+			string[] words = line.Trim().Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#")) return !PlayerLoop.QuitRequested;
+			string arg = words.Length > 1 ? words[1].Trim() : "";
+			switch (words[0].ToLowerInvariant())
+			{
+				case "click": Click(arg); break;
+				case "key":
+					Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+					PlayerLoop.RunFrame();
+					break;
+				case "wait": PlayerLoop.RunSeconds(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+				case "frames": PlayerLoop.RunFrames(int.Parse(arg, CultureInfo.InvariantCulture)); break;
+				case "show": m_out.Write(Show()); break;
+				case "scene": m_out.WriteLine("scene " + PlayerLoop.loadedLevel + " " + PlayerLoop.loadedLevelName); break;
+				case "load":
+					int index = SceneIndex(arg);
+					if (index < 0) m_out.WriteLine("no scene named " + arg);
+					else { Application.LoadLevel(index); PlayerLoop.RunFrame(); m_out.WriteLine("scene " + PlayerLoop.loadedLevel + " " + PlayerLoop.loadedLevelName); }
+					break;
+				case "pause": PlayerLoop.Pause(arg != "off"); break;
+				case "quit": Application.Quit(); break;
+				case "help": m_out.WriteLine(Help); break;
+				default: m_out.WriteLine("unknown command: " + words[0] + " (help lists them)"); break;
+			}
+			return !PlayerLoop.QuitRequested;
+		}
+
+		// A click reaches the object as the game's UI delivers it: the OnClick message.
+		void Click(string name)
+		{
+			GameObject target = GameObject.Find(name);
+			if (target == null)
+			{
+				m_out.WriteLine("nothing active is named " + name);
+				return;
+			}
+			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			PlayerLoop.RunFrame();
+		}
+
+		/// <summary>The active objects, indented by depth, each with the text it shows.</summary>
+		public static string Show()
+		{
+			var sb = new StringBuilder();
+			foreach (GameObject go in PlayerLoop.LiveObjects())
+				if (go.transform.parent == null && go.activeInHierarchy) Show(go.transform, 0, sb);
+			return sb.ToString();
+		}
+
+		static void Show(Transform t, int depth, StringBuilder sb)
+		{
+			sb.Append(' ', depth * 2).Append(t.name);
+			foreach (Component c in t.GetComponents<Component>())
+			{
+				if (c is Behaviour b && !b.enabled) continue;
+				PropertyInfo text = c.GetType().GetProperty("text", BindingFlags.Public | BindingFlags.Instance);
+				if (text != null && text.PropertyType == typeof(string) && text.GetValue(c) is string s && s.Length > 0)
+					sb.Append(" \"").Append(s.Replace("\n", "\\n")).Append('"');
+			}
+			sb.Append('\n');
+			foreach (Transform child in t)
+				if (child.gameObject.activeSelf) Show(child, depth + 1, sb);
+		}
+
+		/// <summary>Reads commands until they end or the game quits; then the game quits.</summary>
+		public void Run(TextReader commands)
+		{
+			string line;
+			while ((line = commands.ReadLine()) != null)
+			{
+				try
+				{
+					if (!Execute(line)) break;
+				}
+				catch (Exception e) when (e is FormatException || e is ArgumentException || e is OverflowException)
+				{
+					m_out.WriteLine("bad command: " + line.Trim() + " (" + e.Message + ")");
+				}
+			}
+			Application.Quit();
+			m_out.WriteLine("quit");
+		}
+	}
+}

@@ -1,0 +1,133 @@
+// Stand-ins for what the phone and the editor hold: Android's Java bridge (there is no Java VM here, so
+// each call throws, as it does off the device), crash reports, the legacy network view id, the
+// animator and asset bundles of the art that is not here, and the immediate-mode GUI (draws nothing).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class AndroidJavaException : Exception
+	{
+		public AndroidJavaException(string message) : base(message) { }
+	}
+
+	public class AndroidJavaObject : IDisposable
+	{
+		readonly string m_className;
+		public AndroidJavaObject(string className, params object[] args)
+		{
+			m_className = className;
+			throw NoVm();
+		}
+		protected AndroidJavaObject(string className, bool isClass) { m_className = className; }
+		protected Exception NoVm() { return new AndroidJavaException("no Java VM: " + m_className + " is only on the device"); }
+		public T Call<T>(string methodName, params object[] args) { throw NoVm(); }
+		public void Call(string methodName, params object[] args) { throw NoVm(); }
+		public T CallStatic<T>(string methodName, params object[] args) { throw NoVm(); }
+		public void CallStatic(string methodName, params object[] args) { throw NoVm(); }
+		public T Get<T>(string fieldName) { throw NoVm(); }
+		public T GetStatic<T>(string fieldName) { throw NoVm(); }
+		public void Dispose() { }
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className) : base(className, true) { throw NoVm(); }
+	}
+
+	public sealed class CrashReport
+	{
+		static readonly List<CrashReport> s_reports = new List<CrashReport>();
+		public readonly DateTime time;
+		public readonly string text;
+		CrashReport(DateTime time, string text) { this.time = time; this.text = text; }
+		public static CrashReport[] reports { get { return s_reports.ToArray(); } }
+		public static void RemoveAll() { s_reports.Clear(); }
+	}
+
+	public struct NetworkViewID
+	{
+		int m_id;
+		public static NetworkViewID unassigned { get { return new NetworkViewID(); } }
+		public static bool operator ==(NetworkViewID a, NetworkViewID b) { return a.m_id == b.m_id; }
+		public static bool operator !=(NetworkViewID a, NetworkViewID b) { return a.m_id != b.m_id; }
+		public override bool Equals(object other) { return other is NetworkViewID id && id.m_id == m_id; }
+		public override int GetHashCode() { return m_id; }
+		public override string ToString() { return "ViewID " + m_id; }
+	}
+
+	public struct AnimatorStateInfo
+	{
+		internal int m_hash;
+		internal float m_normalizedTime;
+		public float normalizedTime { get { return m_normalizedTime; } }
+		public float length { get { return Animator.StateLength; } }
+		public bool IsName(string name) { return name.GetHashCode() == m_hash; }
+	}
+
+	// No animation clips are here: a state that is played counts as finished after one second.
+	public class Animator : Behaviour
+	{
+		internal const float StateLength = 1f;
+		string m_state;
+		float m_startTime;
+		public float speed { get; set; } = 1f;
+		public void Play(string stateName) { Play(stateName, -1, 0f); }
+		public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
+		public void Play(string stateName, int layer, float normalizedTime)
+		{
+			m_state = stateName;
+			m_startTime = Time.time - normalizedTime * StateLength;
+		}
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo { m_hash = (m_state ?? "").GetHashCode(), m_normalizedTime = (Time.time - m_startTime) * speed / StateLength };
+		}
+	}
+
+	public class AssetBundle : Object
+	{
+		readonly byte[] m_data;
+		AssetBundle(byte[] data) { m_data = data; }
+		public static AssetBundle LoadFromMemory(byte[] binary) { return new AssetBundle(binary); }
+		public Object mainAsset { get { return null; } }
+		public Object LoadAsset(string name, Type type) { return Placeholder.IsArt(type) ? Placeholder.Make(type, name) : null; }
+		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
+		public Object Load(string name, Type type) { return LoadAsset(name, type); }
+		public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest { asset = LoadAsset(name, type), isDone = true }; }
+		public void Unload(bool unloadAllLoadedObjects) { }
+	}
+
+	public class AssetBundleRequest : AsyncOperation
+	{
+		public Object asset { get; internal set; }
+	}
+
+	public class GUIStyle
+	{
+		public GUIStyle() { }
+		public GUIStyle(GUIStyle other) { fontSize = other.fontSize; }
+		public int fontSize { get; set; }
+	}
+
+	public class GUISkin
+	{
+		public GUIStyle button { get; set; } = new GUIStyle();
+		public GUIStyle label { get; set; } = new GUIStyle();
+	}
+
+	public static class GUI
+	{
+		public static GUISkin skin { get; set; } = new GUISkin();
+		public static bool Button(Rect position, string text) { return false; }
+		public static bool Button(Rect position, string text, GUIStyle style) { return false; }
+	}
+}
+namespace UnityEngine.UI
+{
+	public class Text : Behaviour
+	{
+		public string text { get; set; } = "";
+		public Color color { get; set; } = Color.white;
+	}
+}

@@ -1,0 +1,81 @@
+// Stand-in for Unity's UnityEngine.WWW: fetches a file (file:// or a path) or an HTTP address in the
+// background; a coroutine that yields it waits until it is done.
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public class WWW : IDisposable
+	{
+		static readonly HttpClient s_http = new HttpClient();
+		readonly Task m_task;
+		byte[] m_bytes = new byte[0];
+		string m_error;
+
+		public WWW(string url) : this(url, null) { }
+		public WWW(string url, byte[] postData)
+		{
+			this.url = url;
+			m_task = Task.Run(() => Fetch(url, postData));
+		}
+
+		void Fetch(string address, byte[] postData)
+		{
+			try
+			{
+				if (address.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || address.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+				{
+					HttpResponseMessage response = postData == null
+						? s_http.GetAsync(address).Result
+						: s_http.PostAsync(address, new ByteArrayContent(postData)).Result;
+					m_bytes = response.Content.ReadAsByteArrayAsync().Result;
+					if (!response.IsSuccessStatusCode) m_error = (int)response.StatusCode + " " + response.ReasonPhrase;
+				}
+				else
+				{
+					string path = address.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? new Uri(address).LocalPath : address;
+					m_bytes = File.ReadAllBytes(path);
+				}
+			}
+			catch (Exception e)
+			{
+				m_error = (e.InnerException ?? e).Message;
+			}
+		}
+
+		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
+
+		public string url { get; private set; }
+		public bool isDone { get { return m_task.IsCompleted; } }
+		public float progress { get { return isDone ? 1f : 0f; } }
+		public ThreadPriority threadPriority { get; set; }
+		public string error { get { Wait(); return m_error; } }
+		public byte[] bytes { get { Wait(); return m_bytes; } }
+		public string text
+		{
+			get
+			{
+				string s = System.Text.Encoding.UTF8.GetString(bytes);
+				return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
+			}
+		}
+		public Texture2D texture
+		{
+			get
+			{
+				var t = new Texture2D(2, 2);
+				t.LoadImage(bytes);
+				return t;
+			}
+		}
+		public AssetBundle assetBundle { get { return m_error == null && bytes.Length > 0 ? AssetBundle.LoadFromMemory(m_bytes) : null; } }
+
+		void Wait() { m_task.Wait(); }
+		public void Dispose() { }
+
+		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? "").Replace("%20", "+"); }
+		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? "").Replace("+", " ")); }
+	}
+}
