@@ -15,7 +15,6 @@ using Telnolor.HiddenHeart.Level;
 using Telnolor.HiddenHeart.Core.Controller;
 
 using NxHelper = Telnolor.Helper.NxHelper;
-using NxArrayHelper = Telnolor.Helper.NxArrayHelper;
 using GenericExtensionHelper = Telnolor.Helper.GenericExtensionHelper;
 
 

@@ -1,0 +1,69 @@
+using UnityEngine;
+
+namespace Telnolor.Core
+{
+	/// <summary>
+	/// One component of type T for the whole game. The first use of <see cref="instance"/> finds the one
+	/// in the scene or makes a host object for it, kept across level loads; after the application has
+	/// begun to quit none is made again, so instance is null then.
+	/// </summary>
+	public class NxSingleton<T> : MonoBehaviour where T : MonoBehaviour
+	{
+		static T s_instance;
+		// The frame in which the application began to quit (-1: it has not). A player whose clock
+		// has started again from an earlier frame is a new one.
+		static int s_quitFrame = -1;
+
+		public static T instance
+		{
+			get
+			{
+				if (s_instance != null) return s_instance;
+				if (s_quitFrame >= 0 && Time.frameCount >= s_quitFrame) return null;
+				s_instance = FindObjectOfType<T>();
+				if (s_instance == null)
+				{
+					var host = new GameObject(typeof(T).Name);
+					DontDestroyOnLoad(host);
+					s_instance = host.AddComponent<T>();
+				}
+				return s_instance;
+			}
+		}
+
+		/// <summary>Set by the singleton once it can serve its callers.</summary>
+		public bool IsReady { get; protected set; }
+
+		/// <summary>The flags that the host object gets, to keep it out of the editor's views.</summary>
+		public virtual HideFlags HideInEditorFlags { get { return HideFlags.None; } }
+
+		void Awake()
+		{
+			if (s_instance != null && s_instance != this)
+			{
+				Destroy(gameObject);
+				return;
+			}
+			s_instance = this as T;
+			gameObject.hideFlags |= HideInEditorFlags;
+			OnAwake();
+		}
+
+		/// <summary>The singleton's own start-up, once, when it wakes.</summary>
+		protected virtual void OnAwake() { }
+
+		/// <summary>Drops what the singleton holds for the current game; it stays usable.</summary>
+		public virtual void Reset() { }
+
+		protected virtual void OnApplicationQuit()
+		{
+			s_quitFrame = Time.frameCount;
+		}
+	}
+
+	/// <summary>A singleton component that is hidden from the editor's views by default (see NxSingleton).</summary>
+	public class NxMonoSingleton<T> : NxSingleton<T> where T : MonoBehaviour
+	{
+		public override HideFlags HideInEditorFlags { get { return HideFlags.HideInHierarchy | HideFlags.HideInInspector; } }
+	}
+}
