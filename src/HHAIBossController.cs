@@ -1,11 +1,9 @@
-using TelnolorLog;
 using UnityEngine;
 using System;
 
 using Telnolor.Core;
 using Telnolor.Engine;
 using Telnolor.Engine.Controller;
-using Telnolor.Engine.Vehicle;
 using Telnolor.Helper;
 using Telnolor.Network;
 using Telnolor.HiddenHeart.Networks;

@@ -1,8 +1,5 @@
-using TelnolorLog;
 using UnityEngine;
 using System;
-using GameplayMessage;
-using Channels;
 using Telnolor.Core;
 using Telnolor.Engine;
 using Telnolor.Engine.Controller;
@@ -10,7 +7,6 @@ using Telnolor.Network;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.HiddenHeart.Level;
 #if UNITY_EDITOR
-using Telnolor.HiddenHeart.TestSuite;
 #endif
 
 namespace Telnolor.HiddenHeart

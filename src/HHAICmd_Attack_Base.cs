@@ -1,4 +1,5 @@
 using System.Collections;
+using Telnolor.QuariTra;
 
 namespace Telnolor.HiddenHeart
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Telnolor.Engine;
 using Telnolor.Engine.Controller;
-using Telnolor.Engine.PS.Group;
 using Telnolor.Helper;
 
 namespace Telnolor.HiddenHeart

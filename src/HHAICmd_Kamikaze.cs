@@ -3,9 +3,9 @@ using System.Collections;
 
 using Telnolor.Core;
 using Telnolor.Engine;
-using Telnolor.Engine.AI;
 using Telnolor.Engine.Controller;
 using Telnolor.Helper;
+using Telnolor.QuariTra;
 
 namespace Telnolor.HiddenHeart
 {

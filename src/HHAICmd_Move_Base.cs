@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Telnolor.Core;
 using Telnolor.Engine;
-using Telnolor.Engine.AI;
 using Telnolor.Engine.Controller;
 using Telnolor.Helper;
 

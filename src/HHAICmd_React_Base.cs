@@ -1,6 +1,5 @@
 using Telnolor.HiddenHeart;
 using Telnolor.Engine;
-using Telnolor.Engine.AI;
 using Telnolor.Engine.Controller;
 using Telnolor.Helper;
 

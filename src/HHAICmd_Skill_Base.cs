@@ -3,7 +3,6 @@ using System.Collections;
 
 using Telnolor.Core;
 using Telnolor.Engine;
-using Telnolor.Engine.AI;
 using Telnolor.Engine.Controller;
 using Telnolor.Helper;
 

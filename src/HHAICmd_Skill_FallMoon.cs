@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using Telnolor.QuariTra;
 
 namespace Telnolor.HiddenHeart
 {

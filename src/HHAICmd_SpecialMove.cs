@@ -1,5 +1,4 @@
 using UnityEngine;
-using Telnolor.Engine.AI;
 using Telnolor.Engine.Controller;
 using Telnolor.Helper;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using Telnolor.Core;
 using Telnolor.Engine;
 using Telnolor.Engine.Controller;
-using Telnolor.Engine.Components;
 using Telnolor.Helper;
 using Telnolor.Pool;
 using Telnolor.Network;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameplayMessage;
 using Telnolor.Core;
 using Telnolor.Engine;
 using Telnolor.Engine.Controller;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Telnolor.Core;
 using Telnolor.Engine;
-using Telnolor.Engine.Components;
 using Telnolor.Engine.Controller;
 using Telnolor.Helper;
 using Telnolor.Pool;

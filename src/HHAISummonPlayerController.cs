@@ -4,7 +4,6 @@ namespace Telnolor.HiddenHeart
     using Telnolor.Core;
     using Telnolor.Engine;
     using Telnolor.Engine.Controller;
-    using Telnolor.Engine.Pawn;
     using Telnolor.HiddenHeart.Networks;
 
     /// <summary>

@@ -3,10 +3,8 @@ namespace Telnolor.HiddenHeart
     using Telnolor.Core;
     using Telnolor.Engine;
     using Telnolor.Engine.Controller;
-    using Telnolor.Engine.Pawn;
     using Telnolor.Helper;
     using UnityEngine;
-    using Telnolor.HiddenHeart.Skill;
     
     /// <summary>
     /// Stationary turret: moving is disabled, and it burrows when it has no target and unburrows to

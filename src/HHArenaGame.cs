@@ -6,6 +6,7 @@ using Telnolor.Core;
 using UnityEngine;
 using Telnolor.Engine.Controller;
 using Telnolor.HiddenHeart.Level;
+using Telnolor.QuariTra;
 
 namespace Telnolor.HiddenHeart
 {

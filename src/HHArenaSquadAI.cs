@@ -4,6 +4,7 @@ using Telnolor.Engine;
 using Telnolor.Engine.Controller;
 using Telnolor.Network;
 using Telnolor.Helper;
+using Telnolor.QuariTra;
 
 namespace Telnolor.HiddenHeart
 {

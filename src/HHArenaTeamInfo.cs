@@ -1,5 +1,6 @@
 using Telnolor.Helper;
 using UnityEngine;
+using Telnolor.QuariTra;
 
 namespace Telnolor.HiddenHeart
 {

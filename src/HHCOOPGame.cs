@@ -5,14 +5,10 @@ using Telnolor.Core;
 using Telnolor.Network;
 using Telnolor.Engine;
 using Telnolor.Engine.Controller;
-using Telnolor.Sound;
-using Telnolor.HiddenHeart.Core;
-using Telnolor.HiddenHeart.Network;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.GameHUD;
 using Telnolor.HiddenHeart.Level;
-using Telnolor.HiddenHeart.Core.Controller;
 
 using NxHelper = Telnolor.Helper.NxHelper;
 using GenericExtensionHelper = Telnolor.Helper.GenericExtensionHelper;

@@ -9,18 +9,11 @@ using Telnolor.Network;
 using Telnolor.Helper;
 using Telnolor.Helper.MiniJson;
 using Telnolor.Managed;
-using Telnolor.Server;
-using Telnolor.Dungeon;
-using Telnolor.Engine.Camera;
 using Telnolor.Engine.Controller;
-using Telnolor.Engine.VisualNavigation;
 using Telnolor.Engine;
 
-using Telnolor.HiddenHeart.Engine.Sound;
-using Telnolor.HiddenHeart.IFacebooks;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.HiddenHeart.Archetype;
-using Telnolor.HiddenHeart.Phase;
 using Telnolor.HiddenHeart.PlayMaker;
 using Telnolor.HiddenHeart.Level;
 using Telnolor.HiddenHeart.CameraExtend;

@@ -13,7 +13,6 @@ using Telnolor.HiddenHeart.Networks;
 using Telnolor.HiddenHeart.Level;
 using Telnolor.HiddenHeart.HUD;
 using Telnolor.HiddenHeart.CameraExtend;
-using Telnolor.HiddenHeart.ChapterSelect;
 
 namespace Telnolor.HiddenHeart
 {

@@ -5,20 +5,12 @@ using Telnolor.Network;
 using Telnolor.Helper;
 using Telnolor.Helper.MiniJson;
 using Telnolor.Managed;
-using Telnolor.Server;
-using Telnolor.Dungeon;
 using Telnolor.Engine.Controller;
-using Telnolor.Engine.VisualNavigation;
 using Telnolor.Engine;
-using Telnolor.Engine.Camera;
 
-using Telnolor.HiddenHeart.IFacebooks;
 using Telnolor.HiddenHeart.Networks;
-using Telnolor.HiddenHeart.Resource;
 using Telnolor.HiddenHeart.Archetype;
-using Telnolor.HiddenHeart.Engine.Sound;
 
-using Telnolor.HiddenHeart.Phase;
 using Telnolor.HiddenHeart.GameHUD;
 using Telnolor.HiddenHeart.GameHUD.Frontend;
 using Telnolor.HiddenHeart.GameHUD.Backend;

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.Core;
 using Telnolor.HiddenHeart.Archetype;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Telnolor.Core;
 using Telnolor.Engine.Effects;
-using HiddenHeart.Core;
 using Telnolor.HiddenHeart;
 using Telnolor.Helper;
 using Telnolor.TelnolorCodeBlocks;

@@ -10,7 +10,6 @@ using UnityEngine;
 using Telnolor.Pool;
 using Telnolor.SmartLinkCodeBlocks;
 using Telnolor.Timer;
-using BehaviorDesigner.Runtime;
 
 namespace Telnolor.HiddenHeart
 {

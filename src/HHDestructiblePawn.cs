@@ -6,8 +6,6 @@ using Telnolor.Engine.Controller;
 using Telnolor.PolyNav2D;
 using Telnolor.Framework;
 using Telnolor.HiddenHeart.Archetype;
-using Telnolor.HiddenHeart.Game;
-using Telnolor.Futile;
 
 namespace Telnolor.HiddenHeart 
 {

@@ -5,7 +5,6 @@ using Telnolor.HiddenHeart;
 using Telnolor.HiddenHeart.HUD;
 using Telnolor.HiddenHeart.Level;
 using Telnolor.HiddenHeart.Networks;
-using Telnolor.HiddenHeart.Tables;
 using Telnolor.Pool;
 using System;
 using System.Collections;

@@ -13,7 +13,6 @@ using Telnolor.Helper.Music;
 
 using Telnolor.HiddenHeart.GameHUD;
 using Telnolor.HiddenHeart.GameHUD.Frontend;
-using Telnolor.Helper.Math;
 using Telnolor.HiddenHeart.Networks;
 
 using Telnolor.AssetBundleHelper;

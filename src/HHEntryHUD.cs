@@ -5,7 +5,6 @@ using Telnolor.Core;
 using Telnolor.HiddenHeart;
 using Telnolor.Helper;
 using Telnolor.HiddenHeart.GameHUD;
-using Telnolor.HiddenHeart.MessageStructure;
 
 namespace Telnolor.HiddenHeart
 {

@@ -7,7 +7,7 @@ using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.GameHUD.Frontend;
 using Telnolor.HiddenHeart.Networks;
 
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.PolyNav2D;
 using CYRATIA.Managed.Text;
 

@@ -3,8 +3,6 @@ using Telnolor;
 
 using Telnolor.Engine;
 using Telnolor.Core;
-using Telnolor.Audio;
-using Telnolor.Collision;
 using Telnolor.HiddenHeart;
 using Telnolor.Engine.Inventory;
 using Telnolor.Helper;

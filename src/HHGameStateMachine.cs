@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using CYRATIA;
 using CYRATIA.Unity.Client;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.Core;
 using Telnolor.Engine;
 using Telnolor.Engine.Controller;

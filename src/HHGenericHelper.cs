@@ -9,10 +9,8 @@ using Telnolor.Helper;
 
 using System.Text.RegularExpressions;       // for Regex
 using Telnolor.HiddenHeart.SpineExtends;
-using Telnolor.Audio;
 using Telnolor.HiddenHeart;
 
-using AnimationEvent = Spine.Events.NestAnimationEvent;
 
 namespace Telnolor.HiddenHeart
 {

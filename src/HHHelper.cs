@@ -3,7 +3,6 @@ using System;
 
 using Telnolor.Core;
 using Telnolor.Engine;
-using Telnolor.Engine.Particle;
 using Telnolor.Engine.Inventory;
 using Telnolor.Helper;
 
@@ -13,8 +12,7 @@ using Telnolor.HiddenHeart.SpineExtends;
 using System.Text;
 using System.Text.RegularExpressions;       // for Regex
 
-using BCUtil = Spine.BoneCurveUtil;
-using AnimationEvent = Spine.Events.NestAnimationEvent;
+using Telnolor.QuariTra;
 
 namespace Telnolor.HiddenHeart
 {

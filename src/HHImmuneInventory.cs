@@ -1,14 +1,10 @@
 using UnityEngine;
 using Newtonsoft.Json;
 using Telnolor.Core;
-using Telnolor.Engine.State;
 using Telnolor.Engine;
 using Telnolor.Engine.Effects;
-using Telnolor.Engine.Asset;
 using Telnolor.Pool;
 using Telnolor.Helper;
-using Telnolor.Core.Resource;
-using Telnolor.Engine.Skill.State;
 
 namespace Telnolor.HiddenHeart
 {

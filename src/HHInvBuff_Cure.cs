@@ -13,7 +13,6 @@ using Telnolor.Helper;
 
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.HiddenHeart.Archetype;
-using Telnolor.HiddenHeart.ResourceManager;
 
 namespace Telnolor.HiddenHeart
 {

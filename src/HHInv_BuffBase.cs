@@ -3,14 +3,11 @@ using System.Globalization;
 using UnityEngine;
 using Newtonsoft.Json;
 using Telnolor.Core;
-using Telnolor.Engine.State;
 using Telnolor.Engine;
 using Telnolor.Engine.Effects;
 using Telnolor.Pool;
 using Telnolor.Helper;
-using Telnolor.Core.Resource;
 using Telnolor.HiddenHeart.Level;
-using Telnolor.HiddenHeart.Skills;
 
 
 namespace Telnolor.HiddenHeart

@@ -13,7 +13,6 @@ using Telnolor.Engine.Effects;
 
 using Telnolor.HiddenHeart;
 using Telnolor.HiddenHeart.Networks;
-using Telnolor.HiddenHeart.ResourceManager;
 
 namespace Telnolor.HiddenHeart
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using Telnolor.Core;
 using Telnolor.Helper;
 using Telnolor.AssetBundleHelper;
-using Telnolor.HiddenHeart.Helper;
 using Telnolor.HiddenHeart.Networks;
 
 namespace Telnolor.HiddenHeart

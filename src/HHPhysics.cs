@@ -7,7 +7,6 @@ using Telnolor.Physics;
 using Telnolor.Helper;
 
 using Telnolor.HiddenHeart.Networks;
-using Telnolor.HiddenHeart.ResourceManager;
 
 namespace Telnolor.HiddenHeart
 {

@@ -3,15 +3,12 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using NotificationCenter;
-using NotificationCenter.Aspects;
 
 using Telnolor.Core;
 using Telnolor.Pool;
 using Telnolor.Engine;
 using Telnolor.Helper;
 
-using Telnolor.HiddenHeart.ResourceManager;
 
 namespace Telnolor.HiddenHeart
 {

@@ -6,14 +6,12 @@ using Telnolor.Engine;
 using Telnolor.Engine.Controller;
 using Telnolor.Engine.Game;
 using Telnolor.Helper;
-using Telnolor.HiddenHeart.Animation;
 using Telnolor.HiddenHeart.CameraExtend;
 using Telnolor.HiddenHeart.GameHUD;
 using Telnolor.HiddenHeart.Level;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.Input;
 using Telnolor.Network;
-using IFacebook;
 using UnityEngine;
 
 #endregion

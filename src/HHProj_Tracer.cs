@@ -3,10 +3,8 @@ using Telnolor;
 using Telnolor.Core;
 using Telnolor.Helper;
 using Telnolor.Engine.Effects;
-using Telnolor.Engine.Effects.Editor;
 using Telnolor.HiddenHeart;
 using Telnolor.HiddenHeart.Level;
-using Telnolor.HiddenHeart.UI;
 using Telnolor.HiddenHeart.SpineExtends;
 using Telnolor.HiddenHeart.CameraExtend;
 

@@ -3,7 +3,6 @@ using Telnolor;
 using Telnolor.Core;
 using Telnolor.Helper;
 using Telnolor.Engine.Effects;
-using Telnolor.Engine.Effects.Editor;
 using Telnolor.HiddenHeart;
 using Telnolor.HiddenHeart.Level;
 using Telnolor.HiddenHeart.SpineExtends;

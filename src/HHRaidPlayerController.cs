@@ -6,10 +6,7 @@ using Telnolor.Engine.Controller;
 using Telnolor.Network;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.Helper;
-using TelnolorCodeBlocks.Collections;
-using Channels;
 #if UNITY_EDITOR
-using Telnolor.HiddenHeart.TestSuite;
 #endif
 
 namespace Telnolor.HiddenHeart

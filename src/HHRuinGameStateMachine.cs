@@ -7,22 +7,18 @@ using CYRATIA.Unity.Client;
 using Telnolor.Core;
 
 using Telnolor.Engine.Controller;
-using Telnolor.Engine.Map;
 
 using Telnolor.Pool;
 
 using Telnolor.Network;
 
 using Telnolor.Pawn;
-using Telnolor.Pawn.PawnAnimation;
 
 using Telnolor.HiddenHeart;
 using Telnolor.HiddenHeart.CameraExtend;
 using Telnolor.HiddenHeart.GameHUD;
 using Telnolor.HiddenHeart.GameHUD.Backend;
-using Telnolor.HiddenHeart.GameHUD.Popup;
 using Telnolor.HiddenHeart.Level;
-using Telnolor.HiddenHeart.Map;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.HiddenHeart.PlayMaker;
 

@@ -3,26 +3,19 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Telnolor.Core;
-using Telnolor.Engine.Map;
 using Telnolor.Pool;
 using Telnolor.Engine.Controller;
-using Telnolor.Editor;
 using Telnolor.Network;
 
 using Telnolor.HiddenHeart.Level;
-using Telnolor.HiddenHeart.Props;
 
 using CYRATIA.Unity.Client;
 using Telnolor.HiddenHeart.PlayMaker;
 using Telnolor.HiddenHeart.GameHUD.Backend;
 using Telnolor.Helper.MiniJson;
 using Telnolor.Helper;
-using Telnolor.HiddenHeart.EffectAlloc;
-using Telnolor.Engine.EffectAlloc;
-using Telnolor.Helper.Extension;
 using Telnolor.Pawn;
 using Telnolor.HiddenHeart.Networks;
-using Telnolor.HiddenHeart.Map;
 
 namespace Telnolor.HiddenHeart
 {

@@ -10,10 +10,8 @@ using Telnolor.Pool;
 
 using Telnolor.HiddenHeart;
 using Telnolor.HiddenHeart.CameraExtend;
-using Telnolor.HiddenHeart.Effect;
 using Telnolor.HiddenHeart.GameHUD;
 using Telnolor.HiddenHeart.GameHUD.Backend;
-using Telnolor.HiddenHeart.GameHUD.Popup;
 using Telnolor.HiddenHeart.Level;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.HiddenHeart.PlayMaker;

@@ -1,15 +1,11 @@
 using System;
-using FC;
 using UnityEngine;
 using Telnolor.Core;
 using Telnolor.Engine;
 using Telnolor.Engine.Effects;
 using Telnolor.Helper;
 using Telnolor.Engine.Inventory;
-using Telnolor.HiddenHeart.Archetypes;
-using Telnolor.HiddenHeart.Skill;
 using Telnolor.HiddenHeart;
-using Telnolor.HiddenHeart.View;
 using Newtonsoft.Json;
 
 namespace Telnolor.HiddenHeart
@@ -599,7 +595,7 @@ namespace Telnolor.HiddenHeart
                 return;
             }
  
-            P_OverlayEffect = NxSingleton<Pool.NxEmitterPool>.instance.GetEmitter(SpineOverlayEmitterPackage);
+            P_OverlayEffect = NxSingleton<Telnolor.Pool.NxEmitterPool>.instance.GetEmitter(SpineOverlayEmitterPackage);
             if (P_OverlayEffect != null)
             {
                 // Scales the overlay to the pawn's size, taking the smaller of radius * 1.45 and
@@ -640,9 +636,9 @@ namespace Telnolor.HiddenHeart
 					Bypassed = false;
 				}
 				
-				if (Bypassed &&  NxSingleton<Pool.NxEmitterPool>.instance)
+				if (Bypassed &&  NxSingleton<Telnolor.Pool.NxEmitterPool>.instance)
 				{
-					NxSingleton<Pool.NxEmitterPool>.instance.ReleaseEmitter(P_OverlayEffect);
+					NxSingleton<Telnolor.Pool.NxEmitterPool>.instance.ReleaseEmitter(P_OverlayEffect);
 				}
 			}
 			// Cleared in either case, so a late finish callback cannot be reached through this

@@ -6,7 +6,6 @@ using Telnolor.Engine.Effects;
 
 using Telnolor.HiddenHeart.Archetype;
 
-using TelnolorCodeBlocks.Managed;
 using Telnolor.AssetBundleHelper;
 using Telnolor.Helper;
 using Telnolor.Pool;

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 
 using Telnolor.Core;
-using Telnolor.Core.Render;
 using Telnolor.Engine.Controller;
 using Telnolor.Helper;
 using Telnolor.HiddenHeart.CameraExtend;

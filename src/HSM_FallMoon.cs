@@ -2,8 +2,6 @@ using Telnolor.Core;
 using Telnolor.Engine;
 using Telnolor.Helper;
 using Telnolor.HiddenHeart.Archetype;
-using Telnolor.HiddenHeart.BasicData;
-using Telnolor.HiddenHeart.Helper;
 using Telnolor.HiddenHeart.Level;
 using Telnolor.HiddenHeart.Networks;
 using System;

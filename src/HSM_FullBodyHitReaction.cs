@@ -4,10 +4,7 @@ using Telnolor.Core;
 using Telnolor.Framework;
 using Telnolor.Helper;
 using Telnolor.HiddenHeart;
-using Telnolor.HiddenHeart.MultiPlayer;
 
-using PBGameFramework;
-using TelnolorCodeBlocks.Managed;
 
 namespace Telnolor.HiddenHeart
 {

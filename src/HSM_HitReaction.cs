@@ -6,9 +6,6 @@ using Telnolor.Framework;
 using Telnolor.Helper;
 using Telnolor.HiddenHeart;
 
-using PBGameFramework;
-using TelnolorCodeBlocks.Managed;
-using Telnolor.HiddenHeart.MultiPlayer;
 
 namespace Telnolor.HiddenHeart
 {

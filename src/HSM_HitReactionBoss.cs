@@ -5,8 +5,6 @@ using Telnolor.Framework;
 using Telnolor.Helper;
 using Telnolor.HiddenHeart;
 
-using PBGameFramework;
-using TelnolorCodeBlocks.Managed;
 
 namespace Telnolor.HiddenHeart
 {

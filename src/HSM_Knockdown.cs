@@ -6,8 +6,6 @@ using Telnolor.Helper;
 using Telnolor.HiddenHeart;
 using Telnolor.HiddenHeart.SpineExtends;
 
-using PBGameFramework;
-using TelnolorCodeBlocks.Managed;
 
 using Newtonsoft.Json;
 

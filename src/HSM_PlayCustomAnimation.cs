@@ -4,11 +4,8 @@ using Telnolor;
 using Telnolor.Pool;
 using Telnolor.Core;
 using Telnolor.Helper;
-using Telnolor.Networks;
 using Telnolor.Engine.Effects;
 using Telnolor.Engine.Controller;
-using Telnolor.Framework.Helper;
-using Telnolor.HiddenHeart.Projectiles;
 using Telnolor.HiddenHeart.SpineExtends;
 using Telnolor.HiddenHeart.CameraExtend;
 

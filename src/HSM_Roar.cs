@@ -3,7 +3,6 @@ using UnityEngine;
 using Telnolor.Pool;
 using Telnolor.Core;
 using Telnolor.Helper;
-using Telnolor.Networks;
 using Telnolor.Engine.Controller;
 using Telnolor.HiddenHeart.SpineExtends;
 using Telnolor.HiddenHeart.CameraExtend;

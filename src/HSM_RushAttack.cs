@@ -7,12 +7,9 @@ using Telnolor.Helper;
 using Telnolor.HiddenHeart;
 using Telnolor.HiddenHeart.Level;
 using Telnolor.HiddenHeart.SpineExtends;
-using Telnolor.ProjectileEffects;
 using Telnolor.Engine;
 using Telnolor.Engine.Effects;
 using Telnolor.Engine.Controller;
-using Telnolor.Sound;
-using Telnolor.CodeBlocks;
 using Telnolor.HiddenHeart.Networks;
 
 namespace Telnolor.HiddenHeart

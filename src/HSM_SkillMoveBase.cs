@@ -1,7 +1,6 @@
 namespace Telnolor.HiddenHeart
 {
     using Telnolor;
-    using Telnolor.Constants;
     using Telnolor.Core;
     using Telnolor.Engine;
     using Telnolor.Engine.Controller;

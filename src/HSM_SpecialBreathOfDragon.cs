@@ -3,8 +3,6 @@ using Telnolor.Core;
 using Telnolor.HiddenHeart.Level;
 using Telnolor.Helper;
 using Telnolor.HiddenHeart.Networks;
-using Telnolor.HiddenHeart.Sound;
-using Telnolor.HiddenHeart.DesignBlocks;
 using Telnolor.HiddenHeart.SpineExtends;
 using UnityEngine;
 using Spine;

@@ -6,7 +6,6 @@ namespace Telnolor.HiddenHeart
     using Telnolor.Core;
     using Telnolor.Engine;
     using Telnolor.Helper;
-    using Telnolor.HiddenHeart.Effects;
     using Telnolor.HiddenHeart.SpineExtends;
     using Telnolor.Pool;
     using Spine;

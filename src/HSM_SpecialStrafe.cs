@@ -1,7 +1,6 @@
 namespace Telnolor.HiddenHeart
 {
     using Telnolor.Core;
-    using Telnolor.HiddenHeart.Effects;
     using UnityEngine;
 
     /// <summary>

@@ -4,8 +4,6 @@ using System.ComponentModel;
 using Telnolor.Core;
 using Telnolor.Pool;
 using Telnolor.Helper;
-using Telnolor.Networks;
-using Telnolor.Framework.Helper;
 using Telnolor.Engine.Controller;
 using Telnolor.HiddenHeart.SpineExtends;
 

@@ -1,9 +1,9 @@
+using Telnolor.QuariTra;
 namespace Telnolor.HiddenHeart
 {
     using CYRATIA.Managed.Security;
     using Telnolor.Core;
     using Telnolor.Engine.Effects;
-    using Telnolor.HiddenHeart.AI;
     using Telnolor.HiddenHeart.GameHUD;
     using Telnolor.HiddenHeart.SpineExtends;
     using Telnolor.HiddenHeart.Level;

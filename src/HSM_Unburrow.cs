@@ -2,7 +2,6 @@ using UnityEngine;
 using Telnolor.Pool;
 using Telnolor.Core;
 using Telnolor.Helper;
-using Telnolor.Networks;
 using Telnolor.Engine.Controller;
 using Telnolor.HiddenHeart.SpineExtends;
 

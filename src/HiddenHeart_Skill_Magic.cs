@@ -4,7 +4,6 @@ using Telnolor.Core;
 using Telnolor.Engine;
 using Telnolor.Helper;
 using Telnolor.HiddenHeart.SpineExtends;
-using Telnolor.HiddenHeart.Server;
 
 namespace Telnolor.HiddenHeart
 {

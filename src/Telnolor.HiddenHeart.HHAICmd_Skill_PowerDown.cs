@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using Telnolor.QuariTra;
 
 namespace Telnolor.HiddenHeart
 {

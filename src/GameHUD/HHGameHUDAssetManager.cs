@@ -9,7 +9,6 @@ using Telnolor.Core;
 using Telnolor.Engine;
 using Telnolor.Engine.Configurations;
 using Telnolor.AssetBundleHelper;
-using Telnolor.HiddenHeart.Utils;
 
 namespace Telnolor.HiddenHeart.GameHUD
 {

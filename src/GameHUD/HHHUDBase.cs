@@ -2,16 +2,11 @@ using UnityEngine;
 using Telnolor.Core;
 using Telnolor.Helper;
 using Telnolor.Helper.MiniJson;
-using Telnolor.HiddenHeart.CommonData;
-using Telnolor.HiddenHeart.UICommon;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.HiddenHeart.Archetype;
-using Telnolor.HiddenHeart.Network;
 using Telnolor.Engine;
 using Telnolor.UnityCommon;
-using Telnolor.Helper.Common;
 using CYRATIA.Unity.Client;
-using Telnolor.HiddenHeart.Unit;
 using Telnolor.HiddenHeart.GameHUD.Frontend;
 
 namespace Telnolor.HiddenHeart.GameHUD

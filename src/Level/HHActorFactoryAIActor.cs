@@ -2,11 +2,8 @@ using System.Collections.Generic;
 using Telnolor.Core;
 using Telnolor.Helper;
 using Telnolor.Network;
-using Telnolor.HiddenHeart.AI;
 using Telnolor.HiddenHeart.Archetype;
-using Telnolor.HiddenHeart.Master;
 using Telnolor.HiddenHeart.Pool;
-using Telnolor.HiddenHeart.Data;
 using Telnolor.HiddenHeart.Networks;
 
 using UnityEngine;

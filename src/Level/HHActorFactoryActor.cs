@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Telnolor.Core;
 using Telnolor.Network;
 
-using Telnolor.HiddenHeart.Master;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.HiddenHeart.Pool;
 

@@ -2,14 +2,11 @@ using System;
 using UnityEngine;
 using Telnolor.Core;
 using Telnolor.Helper;
-using HidApiAdapter;
 using Telnolor.Engine.Controller;
-using Telnolor.HiddenHeart.Input;
 using Telnolor.HiddenHeart.Message;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.IK;
 using Telnolor.Network;
-using RootMotion.FinalIK;
 
 namespace Telnolor.HiddenHeart.Level
 {

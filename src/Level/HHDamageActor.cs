@@ -11,7 +11,6 @@ using UnityEngine;
 using Telnolor.Pool;
 using Telnolor.SmartLinkCodeBlocks;
 using Telnolor.Timer;
-using BehaviorDesigner.Runtime;
 
 namespace Telnolor.HiddenHeart.Level
 {

@@ -19,7 +19,6 @@ using Telnolor.Helper.Music;
 using Telnolor.Network;
 using Telnolor.PolyNav2D;
 using Telnolor.Pool;
-using TelnolorCodeBlocks.Managed;
 using CYRATIA.Unity.Client;
 using Telnolor.Helper.MiniJson;
 using System;

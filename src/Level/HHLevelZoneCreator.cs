@@ -10,8 +10,6 @@ using Telnolor.Core;
 using Telnolor.Engine.Controller;
 using Telnolor.PolyNav2D;
 using Telnolor.HiddenHeart;
-using Telnolor.HiddenHeart.Level.Tile;
-using Telnolor.HiddenHeart.Level.Trigger;
 
 namespace Telnolor.HiddenHeart.Level
 {

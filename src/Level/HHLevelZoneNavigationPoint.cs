@@ -2,18 +2,15 @@ using System;
 using UnityEngine;
 using Telnolor.Core;
 using Telnolor.Helper;
-using HidApiAdapter;
 using Telnolor.Engine.Controller;
-using Telnolor.HiddenHeart.Input;
 using Telnolor.HiddenHeart.Message;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.IK;
 using Telnolor.Network;
-using RootMotion.FinalIK;
 using Telnolor.HiddenHeart;
 using Telnolor.Level;
 using CYRATIA.Unity.Client;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 
 namespace Telnolor.HiddenHeart.Level
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 
 namespace Telnolor.HiddenHeart.Networks
 {

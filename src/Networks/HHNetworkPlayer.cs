@@ -3,20 +3,17 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using PlayMaker;
 
 using Telnolor.Core;
-using Telnolor.Pooling;
 using Telnolor.Helper;
 using Telnolor.Helper.MiniJson;
 using Telnolor.Social.Facebook;
 
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 
 using Telnolor.HiddenHeart.GameClient;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.GameHUD;
-using Telnolor.Service.GCP.BilldingMachine;
 using Newtonsoft.Json;
 
 namespace Telnolor.HiddenHeart.Networks

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using UnityEngine;
-using HH_ALL_GLOBAL_ENUM;
 
 namespace Telnolor.HiddenHeart.Networks
 {

@@ -10,7 +10,6 @@ namespace Telnolor.HiddenHeart.Pool
 	using Telnolor.Core;
 	using Telnolor.Helper;
 	using Telnolor.Engine.Controller;
-	using Telnolor.Engine.Pawn;
 	#endregion
 
 	/// <summary>

@@ -6,7 +6,6 @@ using UnityEngine;
 using Telnolor.Core;
 using Telnolor.Helper;
 using Telnolor.Network;
-using Telnolor.HiddenHeart.MiniMap;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.HiddenHeart.CustomUI;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using Telnolor.Core;
 using Telnolor.Helper;
 using Telnolor.Network;
-using Telnolor.HiddenHeart.MiniMap;
 using Telnolor.HiddenHeart.Networks;
 
 namespace Telnolor.HiddenHeart.GameHUD.Backend

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
-using DataBase;
 using Telnolor.Core;
-using Telnolor.FlexCollection.Algorithm;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.CustomUI;
-using Telnolor.HiddenHeart.effect;
 using Telnolor.Helper;
 using UnityEngine;
 

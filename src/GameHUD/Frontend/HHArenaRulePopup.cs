@@ -1,25 +1,12 @@
 using System;
-using cakeslice;
-using DataBase;
-using CYRATIA.Unity.Client.HHProtocol;
-using TelnolorCodeBlocks;
-using TelnolorCodeBlocks.Managed;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.Core;
-using Telnolor.CurtainShow;
-using Telnolor.FlexCollection.Algorithm;
-using Telnolor.GameUICore;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.CustomUI;
-using Telnolor.HiddenHeart.GameHUD.Command;
 using Telnolor.HiddenHeart.GameHUD.Frontend;
-using Telnolor.HiddenHeart.GameHUD.Port;
-using Telnolor.HiddenHeart.Mathematics;
 using Telnolor.HiddenHeart.Networks;
-using Telnolor.Tweening;
 using Telnolor.Helper;
 using Telnolor.Helper.MiniJson;
-using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -11,7 +11,7 @@ using Telnolor.UnityCommon;
 using System;
 using System.Text;
 using CYRATIA.Unity.Client;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.Helper.GameAnalytics;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend

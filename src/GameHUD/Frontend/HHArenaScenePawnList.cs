@@ -7,7 +7,7 @@ using Telnolor.Helper;
 using Telnolor.HiddenHeart.Archetype;
 
 using CYRATIA.Unity.Client;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend
 {

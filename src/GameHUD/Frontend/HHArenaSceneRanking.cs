@@ -1,13 +1,12 @@
 using UnityEngine;
 using System.Collections;
 using System.Text;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using Telnolor.HiddenHeart;
 using Telnolor.Core;
 using Telnolor.HiddenHeart.CustomUI;
-using Telnolor.HiddenHeart.GameHUD.Networking;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.UnityCommon;
 

@@ -4,11 +4,10 @@ using System.Collections.Generic;
 using System.Text;
 using Newtonsoft.Json;
 using Telnolor.Helper.MiniJson;
-using HHUnityCommon;
 using Telnolor.Helper.GameAnalytics;
 using Telnolor.HiddenHeart.Archetype;
 
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend
 {

@@ -3,12 +3,11 @@ using System.Collections.Generic;
 using Telnolor.HiddenHeart.Archetype;
 using CYRATIA.Unity.Client;
 using System.Text;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.Helper;
 using Telnolor.HiddenHeart.CustomUI;
 using Telnolor.Helper.MiniJson;
 using Telnolor.Core;
-using Telnolor.HiddenHeart.Popup.Standard;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.Core;
 using Telnolor.Framework;
 using Telnolor.Helper;

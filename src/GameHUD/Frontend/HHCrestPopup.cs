@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.Core;
 using Telnolor.Engine.Effects;
 using Telnolor.HiddenHeart.Archetype;

@@ -6,7 +6,7 @@ using Telnolor.Core;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.Helper;
 using Telnolor.Helper.GameAnalytics;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Newtonsoft.Json;
 using System.Text;
 

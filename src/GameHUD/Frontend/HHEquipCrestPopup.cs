@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 
 using Telnolor.Core;
-using Telnolor.Common;
 using Telnolor.Helper;   //StringBuilderExtensions
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.CustomUI;
@@ -12,9 +11,9 @@ using Telnolor.AssetBundleHelper;
 
 using Newtonsoft.Json;
 
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 
-using VoidDelegateVoid = Telnolor.HiddenHeart.GameHUD.Frontend.HHHUDBase.VoidDelegateVoid;
+using VoidDelegateVoid = Telnolor.HiddenHeart.GameHUD.HHHUDBase.VoidDelegateVoid;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend
 {

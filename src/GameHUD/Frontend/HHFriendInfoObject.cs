@@ -7,7 +7,7 @@ using Telnolor.HiddenHeart.Networks;
 using Telnolor.HiddenHeart.Archetype;
 
 using CYRATIA.Unity.Client;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.Core;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend

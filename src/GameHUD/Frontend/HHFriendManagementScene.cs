@@ -6,7 +6,7 @@ using System.Text;
 using UnityEngine;
 using Newtonsoft.Json;
 
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.Core;
 using Telnolor.Helper;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.HiddenHeart.CustomUI;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend

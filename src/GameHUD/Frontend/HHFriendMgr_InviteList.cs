@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.Core;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.HiddenHeart.CustomUI;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend

@@ -9,12 +9,9 @@ using Telnolor.Achievement;
 using Telnolor.Managed;
 using Telnolor.Social.Facebook;
 using CYRATIA.Managed.Extensions;
-using CYRATIA.Unity.Client.HHProtocol;
-using CYRATIA.Unity.Client.HHProtocol.FBConnect;
-using Telnolor.HiddenHeart.Item; // item
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.Networks;
-using Telnolor.HiddenHeart.Utility;
 
 using FrontendMsgBoxButtonPress = System.Single;
 

@@ -4,7 +4,6 @@ using System.Text;
 using System.Collections;
 using Telnolor.Helper.MiniJson;
 using Telnolor.UnityCommon;
-using TelnolorCodeBlocks.Database.TableInfo;
 using Telnolor.Core;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.HiddenHeart.Archetype;

@@ -3,7 +3,7 @@ using System.Text;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.Core;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.Networks;

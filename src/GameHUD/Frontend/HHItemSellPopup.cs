@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using CYRATIA.Unity.Client;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Newtonsoft.Json;
 using Telnolor.Core;
 using Telnolor.Helper;

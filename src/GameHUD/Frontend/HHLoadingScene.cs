@@ -4,7 +4,6 @@ using Telnolor.HiddenHeart.CustomUI;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.Core;
 using Telnolor.HiddenHeart.Networks;
-using Telnolor.Behavior;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend
 {

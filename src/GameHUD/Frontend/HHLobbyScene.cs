@@ -1,14 +1,12 @@
 namespace Telnolor.HiddenHeart.GameHUD.Frontend
 {
-    using Telnolor.Core.Extenstions;
     using Telnolor.Helper;
-    using Telnolor.Helper.Common;
     using Telnolor.Helper.GameAnalytics;
     using Telnolor.HiddenHeart.Archetype;
     using Telnolor.HiddenHeart.Common;
     using Telnolor.HiddenHeart.CustomUI;
     using Telnolor.HiddenHeart.Networks;
-    using CYRATIA.Unity.Client.HHProtocol;
+    using static CYRATIA.Unity.Client.HHProtocol;
     using Newtonsoft.Json;
     using System;
     using System.Collections;

@@ -11,14 +11,13 @@ using Telnolor.HiddenHeart.Networks;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.GameData;
 using Telnolor.HiddenHeart.CodeBlock;
-using Telnolor.Helper.Json;
 using Telnolor.Helper.MiniJson;
 using Telnolor.Social.Facebook;
 using Telnolor.Helper.GameAnalytics;
 using Telnolor.UnityCommon;
 
 using CYRATIA.Unity.Client;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Telnolor.Helper;
-using Telnolor.Magi.Protocols;
 
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend

@@ -3,19 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Telnolor;
 using Telnolor.Core;
-using Telnolor.Definition;
 using Telnolor.Framework;
 using Telnolor.Helper;
-using Telnolor.Resource;
-using Telnolor.Services;
-using Telnolor.HiddenHeart.Core;
-using Telnolor.HiddenHeart.UI;
-using HiddenHeart.Service.FMS.Info;
-using HiddenHeart.Service.Mail;
 using Newtonsoft.Json;
 using UnityEngine;
-using HiddenHeart.UI;
-using Network;
 using Telnolor.HiddenHeart.CustomUI;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend

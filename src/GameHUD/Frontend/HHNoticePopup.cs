@@ -7,12 +7,10 @@ using Telnolor.Helper.MiniJson;
 using CYRATIA.Unity.Client;
 using CYRATIA.Managed.Extensions;
 using Telnolor.UnityCommon;
-using CYRATIA.Unity.Gameplay;
 using Telnolor.Core;
 using Telnolor.HiddenHeart.CustomUI;
-using Telnolor.HiddenHeart.GameWorld;
 using Telnolor.Helper.GameAnalytics;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.HiddenHeart.Networks;
 
 

@@ -1,10 +1,8 @@
 using Telnolor.Helper.MiniJson;
-using TelnolorCodeBlocks.Managed;
-using HHUnityCommon;
 
 using System.Text;
 using System;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Newtonsoft.Json;
 using Telnolor.Helper;
 using UnityEngine;

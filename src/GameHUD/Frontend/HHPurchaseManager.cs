@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using OnePF;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.Core;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.Networks;

@@ -10,7 +10,7 @@ using Telnolor.UnityCommon;
 using Telnolor.Helper;
 using Telnolor.Helper.MiniJson;
 using CYRATIA.Unity.Client;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.HiddenHeart.CustomUI;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.HiddenHeart.Archetype;

@@ -5,13 +5,12 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
     using System.Collections.Generic;
     using System.Text;
     using UnityEngine;
-    using CYRATIA.Unity.Client.HHProtocol;
+    using static CYRATIA.Unity.Client.HHProtocol;
     using Telnolor.Core;
     using Telnolor.Helper;
     using Telnolor.HiddenHeart.Archetype;
     using Telnolor.HiddenHeart.Common;
     using Telnolor.HiddenHeart.CustomUI;
-    using Telnolor.HiddenHeart.Enums.Client;
     using Telnolor.HiddenHeart.Networks;
     using Newtonsoft.Json;
 

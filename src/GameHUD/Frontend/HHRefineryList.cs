@@ -9,7 +9,7 @@ using Telnolor.HiddenHeart.CustomUI;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.Helper;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Newtonsoft.Json;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend

@@ -5,7 +5,7 @@ using Telnolor.Helper;
 using Telnolor.Helper.GameAnalytics;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.CustomUI;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Newtonsoft.Json;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend

@@ -6,7 +6,6 @@ using Telnolor.HiddenHeart;
 using Telnolor.Core;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.Packet;
-using Telnolor.FlexAssetUpdateData;
 using Telnolor.HiddenHeart.GameSystem;
 using Telnolor.HiddenHeart.CustomUI;
 using Newtonsoft.Json;
@@ -14,8 +13,7 @@ using Newtonsoft.Json.Linq;
 using Telnolor.Helper;
 using Telnolor.Helper.MiniJson;
 using Telnolor.UnityCommon;
-using CYRATIA.Unity.Client.HHProtocol;
-using ItemInfoData = CYRATIA.Unity.Client.HHProtocol.ItemInfoData;
+using static CYRATIA.Unity.Client.HHProtocol;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend
 {

@@ -1,12 +1,9 @@
 using UnityEngine;
-using NxGame;
 using Telnolor;
 using Telnolor.Core;
-using CalmeNia.Core.CollectionHelper;
 using Telnolor.HiddenHeart;
-using CalmeNia.Tactical.Core;
 using System.Collections.Generic;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.AssetBundleHelper;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.CustomUI;

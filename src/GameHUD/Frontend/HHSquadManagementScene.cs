@@ -6,7 +6,7 @@ using Telnolor.Helper;
 using Telnolor.UnityCommon;
 using Telnolor.HiddenHeart.Protocol;
 using Telnolor.HiddenHeart.Archetype;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.HiddenHeart.Networks;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend

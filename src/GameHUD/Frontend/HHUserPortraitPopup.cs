@@ -1,4 +1,4 @@
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.Core;
 using Telnolor.Helper;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.HiddenHeart.CustomUI;
 using Telnolor.Core;
 using Telnolor.Helper;

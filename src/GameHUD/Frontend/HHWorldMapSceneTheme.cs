@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Telnolor.Core;
-using CYRATIA.Unity.Client.HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.HiddenHeart.CustomUI;
 using Telnolor.Helper;
 using Telnolor.HiddenHeart.Archetype;

@@ -4,7 +4,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
     using Telnolor.HiddenHeart.Archetype;
     using Telnolor.HiddenHeart.CustomUI;
     using CYRATIA.Unity.Client;
-    using CYRATIA.Unity.Client.HHProtocol;
+    using static CYRATIA.Unity.Client.HHProtocol;
     using Telnolor.Helper;
     using Telnolor.Helper.GameAnalytics;
     using Newtonsoft.Json;

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Telnolor.HiddenHeart.Networks;
-using DG.Tweening;
 using Telnolor.Core;
 
 using DateTime = System.DateTime;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using HutongGames.PlayMaker;
-using HutongGames.PlayMaker.Actions;
 
 using Telnolor.HiddenHeart.SpineExtends;
 

@@ -2,7 +2,6 @@ using System;
 using HutongGames.PlayMaker;
 using UnityEngine;
 using Telnolor.Engine.Effects;
-using Telnolor.Engine.EngineBase;
 using Telnolor.Core;
 
 namespace Telnolor.HiddenHeart.PlayMaker.Actions

@@ -1,7 +1,6 @@
 using HutongGames.PlayMaker;
 using UnityEngine;
 using Telnolor.Engine.Effects;
-using Telnolor.Engine.EngineBase;
 using Telnolor.Core;
 using Telnolor.Pool;
 

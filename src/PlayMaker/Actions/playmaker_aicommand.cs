@@ -2,7 +2,6 @@ using UnityEngine;
 
 
 using Telnolor.Core;
-using Telnolor.Engine.Asset;
 using Telnolor.HiddenHeart.Networks;
 
 

@@ -5,8 +5,7 @@ using Telnolor.Core;
 using Telnolor.Engine;
 using Telnolor.Engine.Controller;
 using Telnolor.Network;
-using Telnolor.QuariTra.Level;
-using Telnolor.QuariTra.Networks;
+using Telnolor.HiddenHeart;
 
 namespace Telnolor.QuariTra
 {

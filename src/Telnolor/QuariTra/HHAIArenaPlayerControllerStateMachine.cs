@@ -6,10 +6,10 @@ using Telnolor.PolyNav2D;
 using Telnolor.Core;
 using Telnolor.Helper;
 using Telnolor.Engine;
-using Telnolor.QuariTra.Level;
 using Telnolor.QuariTra;
 using Newtonsoft.Json;
 using Telnolor.Network;
+using Telnolor.HiddenHeart;
 
 namespace Telnolor.QuariTra
 {

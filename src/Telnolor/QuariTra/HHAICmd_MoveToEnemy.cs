@@ -10,6 +10,7 @@ using Telnolor.Engine.FxGame;
 using Telnolor.Framework;
 using Telnolor.Helper;
 using UnityEngine;
+using Telnolor.HiddenHeart;
 
 namespace Telnolor.QuariTra
 {

@@ -1,9 +1,9 @@
 using UnityEngine;
 using System.Collections;
 using Telnolor.Engine.Controller;
-using Telnolor.QuariTra.Level;
 using Telnolor.Helper;
 using Telnolor.Core;
+using Telnolor.HiddenHeart;
 
 namespace Telnolor.QuariTra
 {

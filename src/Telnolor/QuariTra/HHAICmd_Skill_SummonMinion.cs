@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using Telnolor.Engine.Controller;
+using Telnolor.HiddenHeart;
 
 namespace Telnolor.QuariTra
 {

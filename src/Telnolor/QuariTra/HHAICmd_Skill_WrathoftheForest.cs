@@ -3,6 +3,7 @@ using System.Collections;
 using Telnolor.Engine.Controller;
 using Telnolor.Helper;
 using Telnolor.Core;
+using Telnolor.HiddenHeart;
 
 namespace Telnolor.QuariTra
 {

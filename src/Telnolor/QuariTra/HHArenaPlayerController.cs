@@ -4,8 +4,7 @@ using Telnolor.Network;
 using Telnolor.Helper;
 using Telnolor.Engine;
 using Telnolor.Core;
-using Telnolor.QuariTra.Networks;
-using Telnolor.QuariTra.Level;
+using Telnolor.HiddenHeart;
 
 namespace Telnolor.QuariTra
 {

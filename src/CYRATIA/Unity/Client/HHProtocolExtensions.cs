@@ -1,22 +1,13 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Telnolor.Framework.Entry;
-using Telnolor.Framework.Object;
-using Telnolor.Framework.Networking;
-using HHPacket;
 using CYRATIA.Unity.Client;
 using CYRATIA.Shared.Protocol;
-using Telnolor.Framework.Daemon;
-using Telnolor.Framework.Attribute;
 using Telnolor.Framework;
 using Telnolor.Helper.MiniJson;
 using Telnolor.Helper;
-using Telnolor.Event;
-using HHProtocol;
+using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.HiddenHeart.Level;
-using Telnolor.GameLauncher;
-using Telnolor.GameData;
 
 
 namespace CYRATIA.Unity.Client

@@ -2,11 +2,9 @@ using UnityEngine;
 using System.Collections;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.Helper;
-using Telnolor.HiddenHeart.Battle.Input;
 using Telnolor.UnityCommon;
 using Telnolor.Core;
 using Telnolor.HiddenHeart.Archetype;
-using Telnolor.HiddenHeart.Sound;
 
 namespace Telnolor.GameHUD.Preload
 {

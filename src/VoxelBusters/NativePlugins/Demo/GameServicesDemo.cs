@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using fit.Logic;
 
 namespace VoxelBusters.NativePlugins.Demo
 {
