@@ -224,9 +224,9 @@ namespace Telnolor.HiddenHeart
 			return PlayerLocation;
 		}
 
-		public PolyNav2D polyNav
+		public PolyNav2D.PolyNav2D polyNav
 		{
-			get { return PolyNav2D.current; }
+			get { return PolyNav2D.PolyNav2D.current; }
 		}
 
 		protected IEnumerator LoadPlayMaker (){

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -94,7 +93,11 @@ namespace HiddenHeart.Start
 			PlayerLoop.RunFrame();
 		}
 
-		/// <summary>The active objects, indented by depth, each with the text it shows.</summary>
+		/// <summary>
+		/// What the screen shows: the active objects, indented by depth, each with what its widgets
+		/// show: a label's text, a button (and whether it can be clicked), a toggle's state, an
+		/// input's value.
+		/// </summary>
 		public static string Show()
 		{
 			var sb = new StringBuilder();
@@ -109,9 +112,11 @@ namespace HiddenHeart.Start
 			foreach (Component c in t.GetComponents<Component>())
 			{
 				if (c is Behaviour b && !b.enabled) continue;
-				PropertyInfo text = c.GetType().GetProperty("text", BindingFlags.Public | BindingFlags.Instance);
-				if (text != null && text.PropertyType == typeof(string) && text.GetValue(c) is string s && s.Length > 0)
-					sb.Append(" \"").Append(s.Replace("\n", "\\n")).Append('"');
+				if (c is UILabel label && label.text.Length > 0) sb.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+				else if (c is UIButton button) sb.Append(button.isEnabled ? " [button]" : " [button, disabled]");
+				else if (c is UIToggle toggle) sb.Append(toggle.value ? " [toggle on]" : " [toggle off]");
+				else if (c is UIInput input) sb.Append(" [input \"").Append(input.value).Append("\"]");
+				else if (c is UnityEngine.UI.Text text && text.text.Length > 0) sb.Append(" \"").Append(text.text).Append('"');
 			}
 			sb.Append('\n');
 			foreach (Transform child in t)

@@ -12,7 +12,6 @@ using Telnolor.HiddenHeart.GameHUD;
 using Telnolor.HiddenHeart.GameHUD.Frontend;
 //
 // NGUI
-using UILabel = global::UILabel;
 
 namespace Telnolor.HiddenHeart.Archetype
 {

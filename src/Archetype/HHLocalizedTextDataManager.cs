@@ -14,7 +14,6 @@ using Telnolor.HiddenHeart.GameHUD;
 using Telnolor.HiddenHeart.GameHUD.Frontend;
 //
 // NGUI
-using UILabel = global::UILabel;
 
 namespace Telnolor.HiddenHeart.Archetype
 {

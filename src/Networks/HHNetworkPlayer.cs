@@ -11,7 +11,7 @@ using Telnolor.Social.Facebook;
 
 using static CYRATIA.Unity.Client.HHProtocol;
 
-using Telnolor.HiddenHeart.GameClient;
+using CYRATIA.Unity.Client;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.GameHUD;
 using Newtonsoft.Json;

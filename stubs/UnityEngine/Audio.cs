@@ -9,16 +9,66 @@ namespace UnityEngine
 		public bool isReadyToPlay { get { return true; } }
 	}
 
-	// Particles: a system that keeps whether it plays; nothing is emitted or drawn.
+	// Particles: a system that keeps whether it plays and how far it has played (duration, speed,
+	// looping); nothing is emitted or drawn.
 	public class ParticleSystem : Component
 	{
+		float m_startTime;
+		float m_simulated;
 		public bool isPlaying { get; private set; }
+		public bool isPaused { get; private set; }
 		public bool playOnAwake { get; set; } = true;
 		public bool loop { get; set; } = true;
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
-		public void Clear() { }
+		public float duration { get; set; } = 5f;
+		public float playbackSpeed { get; set; } = 1f;
+		public float startRotation { get; set; }
+		public float time { get { return isPlaying ? m_simulated + (Time.time - m_startTime) * playbackSpeed : m_simulated; } }
+
+		public void Play() { Play(true); }
+		public void Play(bool withChildren)
+		{
+			if (!isPlaying) { m_startTime = Time.time; if (!isPaused) m_simulated = 0f; }
+			isPlaying = true;
+			isPaused = false;
+			if (withChildren) foreach (ParticleSystem child in Children()) child.Play(false);
+		}
+		public void Stop() { Stop(true); }
+		public void Stop(bool withChildren)
+		{
+			isPlaying = isPaused = false;
+			m_simulated = 0f;
+			if (withChildren) foreach (ParticleSystem child in Children()) child.Stop(false);
+		}
+		public void Pause() { Pause(true); }
+		public void Pause(bool withChildren)
+		{
+			if (isPlaying) m_simulated = time;
+			isPlaying = false;
+			isPaused = true;
+			if (withChildren) foreach (ParticleSystem child in Children()) child.Pause(false);
+		}
+		public void Clear() { Clear(true); }
+		public void Clear(bool withChildren) { }
+		public void Simulate(float t, bool withChildren, bool restart)
+		{
+			if (restart) m_simulated = 0f;
+			m_simulated += t;
+			m_startTime = Time.time;
+			if (withChildren) foreach (ParticleSystem child in Children()) child.Simulate(t, false, restart);
+		}
+		/// <summary>Playing (or paused), and for a system that does not loop, not yet past its duration.</summary>
+		public bool IsAlive() { return IsAlive(true); }
+		public bool IsAlive(bool withChildren)
+		{
+			bool alive = (isPlaying || isPaused) && (loop || time < duration);
+			if (!alive && withChildren) foreach (ParticleSystem child in Children()) if (child.IsAlive(false)) return true;
+			return alive;
+		}
+		System.Collections.Generic.IEnumerable<ParticleSystem> Children()
+		{
+			foreach (ParticleSystem ps in GetComponentsInChildren<ParticleSystem>(true))
+				if (ps != this) yield return ps;
+		}
 	}
 
 	public class AudioSource : Behaviour

@@ -61,6 +61,7 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
 		// --- components ---
 		public Component AddComponent(Type componentType)
@@ -209,6 +210,7 @@ namespace UnityEngine
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
+			if (!activeInHierarchy) return;
 			bool received = false;
 			foreach (Component c in m_components.ToArray())
 				if (c is MonoBehaviour mb && !c.m_destroyed)

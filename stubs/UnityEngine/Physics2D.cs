@@ -74,6 +74,7 @@ namespace UnityEngine
 	{
 		public const int DefaultRaycastLayers = -5;
 		public const int AllLayers = -1;
+		public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
 
 		static IEnumerable<Collider2D> Colliders(int layerMask, float minDepth, float maxDepth)
 		{

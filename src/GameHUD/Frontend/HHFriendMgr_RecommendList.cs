@@ -8,7 +8,6 @@ using Telnolor.Helper;
 using Telnolor.Achievement;
 using Telnolor.Managed;
 using Telnolor.Social.Facebook;
-using CYRATIA.Managed.Extensions;
 using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.Networks;

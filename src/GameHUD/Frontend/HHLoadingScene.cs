@@ -11,7 +11,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 	/// Base loading screen: holds the progress bar, step and tip labels, and a fade-out that
 	/// destroys the object.
 	/// </summary>
-	public class HHLoadingScene : MonoBehaviour
+	public class HHLoadingScene : HHHUDBase
 	{
 		/// <summary>
 		/// Each step maps to a localization key; None and StartupPackage share the same text.

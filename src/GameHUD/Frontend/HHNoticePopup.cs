@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Telnolor.Helper;
 using Telnolor.Helper.MiniJson;
 using CYRATIA.Unity.Client;
-using CYRATIA.Managed.Extensions;
 using Telnolor.UnityCommon;
 using Telnolor.Core;
 using Telnolor.HiddenHeart.CustomUI;

@@ -1,4 +1,6 @@
-using System.IO;
+using System;
+using Telnolor.Core;
+using Telnolor.Engine;
 using UnityEngine;
 
 namespace Telnolor.Helper
@@ -23,6 +25,35 @@ namespace Telnolor.Helper
 
 		/// <summary>This device decides what happens in the game (spawning, damage), as a server would.</summary>
 		public static bool isAuthourity() { return NetMode != ENetMode.Client; }
+
+		/// <summary>
+		/// Spawns an actor of type T on this device: a new object with the actor, put at location and
+		/// rotation with its owner (and the owner's instigator) set before it wakes, then begun.
+		/// </summary>
+		public static T SpawnLocal<T>(Vector3 location, Quaternion rotation, NxActor owner, NetworkViewID viewID = default(NetworkViewID)) where T : NxActor
+		{
+			return (T)SpawnLocal(typeof(T), location, rotation, owner, viewID);
+		}
+
+		/// <summary>As SpawnLocal&lt;T&gt;, with the actor's class given (a subclass of T).</summary>
+		public static T SpawnLocal<T>(Type actorClass, Vector3 location, Quaternion rotation, NxActor owner, NetworkViewID viewID = default(NetworkViewID)) where T : NxActor
+		{
+			return SpawnLocal(actorClass ?? typeof(T), location, rotation, owner, viewID) as T;
+		}
+
+		static NxActor SpawnLocal(Type actorClass, Vector3 location, Quaternion rotation, NxActor owner, NetworkViewID viewID)
+		{
+			var host = new GameObject(actorClass.Name);
+			host.SetActive(false);
+			var actor = (NxActor)host.AddComponent(actorClass);
+			host.transform.position = location;
+			host.transform.rotation = rotation;
+			actor.Owner = owner;
+			actor.Instigator = owner as NxGamePawn ?? (owner != null ? owner.Instigator : null);
+			host.SetActive(true);
+			actor.BeginPlay();
+			return actor;
+		}
 
 		/// <summary>
 		/// The package file of a full asset name, the dotted path of its package and the object's name:

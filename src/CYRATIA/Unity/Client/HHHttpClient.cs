@@ -8,7 +8,7 @@ using System.Threading;
 
 using CYRATIA;
 using CYRATIA.Managed.Network;
-using CYRATIA.Managed.Extensions;
+using CYRATIA.Managed;
 using CYRATIA.Managed.Security;
 
 using Telnolor.Core;
@@ -241,7 +241,7 @@ namespace CYRATIA.Unity.Client
 			}
 
 			{
-				HostAddress = "http://game-api.example/API";
+				HostAddress = CYRATIA.Managed.Network.ServiceRequestContext.ConfiguredHost;
 			}
 
 			gameObject.hideFlags = HideFlags.HideInHierarchy | HideFlags.HideInInspector | HideFlags.NotEditable;

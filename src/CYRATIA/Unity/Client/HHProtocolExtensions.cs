@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using CYRATIA.Unity.Client;
-using CYRATIA.Shared.Protocol;
-using Telnolor.Framework;
 using Telnolor.Helper.MiniJson;
 using Telnolor.Helper;
 using static CYRATIA.Unity.Client.HHProtocol;
