@@ -145,7 +145,7 @@ namespace Telnolor.HiddenHeart
     /// <summary>
     /// Reads the archetype without a null check; it throws if a valid inventory has no archetype.
     /// </summary>
-    protected SkillRangeType RangeType { get { return HHObject.IsValid(SkillInventory) ? SkillInventory.thisSkillInventoryArchetype.RangeType : SkillRangeType.SKRT_SingleTarget; } }
+    protected SkillRangeType RangeType { get { return HHObject.IsValid(SkillInventory) ? (SkillRangeType)SkillInventory.thisSkillInventoryArchetype.RangeType : SkillRangeType.SKRT_SingleTarget; } }
     protected bool bRequireTarget { get { return HHObject.IsValid(SkillInventory) ? SkillInventory.bRequireTarget : false; } }
     /// <summary>
     /// Field not used in this class.

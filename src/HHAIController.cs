@@ -1106,6 +1106,11 @@ namespace Telnolor.HiddenHeart
         /// the same three distances on the far side of the target. Returns NxHelper.outOfTheWay
         /// when nothing is reachable, including when spotActor is null.
         /// </summary>
+        public Vector3 FindBestSpotForAttack(NxGamePawn spotActor, float BestSpotDistance, float withinVerticalAttackRange)
+        {
+            return FindBestSpotForAttack(spotActor, BestSpotDistance, withinVerticalAttackRange, GetCollisionRadius());
+        }
+
         public Vector3 FindBestSpotForAttack(NxGamePawn spotActor, float BestSpotDistance, float withinVerticalAttackRange, float minSpotDistance)
         {
             //! 예외 처리

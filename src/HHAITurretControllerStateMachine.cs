@@ -1,5 +1,4 @@
 using Telnolor.Engine.Controller;
-using Telnolor.Engine.Command;
 using Telnolor.HiddenHeart;
 
 namespace Telnolor.HiddenHeart

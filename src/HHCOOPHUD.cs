@@ -4,7 +4,6 @@ using System;
 using Telnolor.Core;
 using Telnolor.Helper;
 using Telnolor.Engine;
-using Telnolor.Framework;
 
 
 

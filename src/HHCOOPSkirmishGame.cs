@@ -4,7 +4,6 @@ using Telnolor.Core;
 using Telnolor.Network;
 using Telnolor.Helper;
 using Telnolor.Helper.MiniJson;
-using Telnolor.Managed;
 using Telnolor.Engine.Controller;
 using Telnolor.Engine;
 

@@ -3,9 +3,7 @@ using Telnolor.Core;
 using Telnolor.Engine.Effects;
 using Telnolor.HiddenHeart;
 using Telnolor.Helper;
-using Telnolor.TelnolorCodeBlocks;
 using Telnolor.Network;
-using Telnolor.SmartLinkCodeBlocks;
 using Telnolor.Engine;
 using Telnolor.Engine.Controller;
 using Telnolor.Pool;
@@ -219,7 +217,7 @@ namespace Telnolor.HiddenHeart
 		/// Call before damage is applied. Any ally zone that overlaps the injured pawn's collision
 		/// circle zeroes the damage. Nothing happens before the match begins or after it ends.
 		/// </summary>
-		public static void ReduceDamage(ref int Damage, NxGamePawn injured, Controller.NxController instigatedBy, Vector3 HitLocation, ref Vector3 Momentum, string DamageType, NxActor DamageCauser)
+		public static void ReduceDamage(ref int Damage, NxGamePawn injured, Engine.Controller.NxController instigatedBy, Vector3 HitLocation, ref Vector3 Momentum, string DamageType, NxActor DamageCauser)
 		{
 			NxGameInfo GameInfo = NxSingleton<NxWorldInfo>.instance.GameInfo;
 			if (injured == null ||

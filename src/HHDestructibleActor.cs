@@ -4,11 +4,9 @@ using Telnolor.HiddenHeart;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.Engine.Effects;
 using Telnolor.Helper;
-using Telnolor.TelnolorCodeBlocks;
 using Telnolor.Network;
 using UnityEngine;
 using Telnolor.Pool;
-using Telnolor.SmartLinkCodeBlocks;
 using Telnolor.Timer;
 
 namespace Telnolor.HiddenHeart

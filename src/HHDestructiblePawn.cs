@@ -4,7 +4,6 @@ using Telnolor.Engine;
 using Telnolor.Engine.Game;
 using Telnolor.Engine.Controller;
 using Telnolor.PolyNav2D;
-using Telnolor.Framework;
 using Telnolor.HiddenHeart.Archetype;
 
 namespace Telnolor.HiddenHeart 

@@ -3,13 +3,6 @@ using Telnolor.Engine.Controller;
 using Telnolor.HiddenHeart;
 using Telnolor.Core;
 using UnityEngine;
-using Telnolor.Physics;
-using Telnolor.Pawn;
-using Telnolor.Widget;
-using Telnolor.Input;
-using Telnolor.Framework;
-using Telnolor.Asset;
-using Telnolor.Model;
 
 namespace Telnolor.HiddenHeart
 {

@@ -1,6 +1,5 @@
 using System.Text;
 using UnityEngine;
-using Telnolor.Framework;
 using Telnolor.Core;
 
 namespace Telnolor.HiddenHeart

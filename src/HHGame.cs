@@ -670,7 +670,7 @@ namespace Telnolor.HiddenHeart
 			return FindBestSpot(SpotLocation, new Vector3(collisionCylinder.CollisionRadius*2, collisionCylinder.CollisionHeight), sqrSearchTileCount);
 		}
 		
-		public Vector3 FindSpot(Vector3 SpotLocation, Vector3 BoxExtent, int searchTileCount)
+		public Vector3 FindSpot(Vector3 SpotLocation, Vector3 BoxExtent, int searchTileCount = DefaultFindSpotTileCount)
 		{
 			return FindBestSpot(SpotLocation, BoxExtent, searchTileCount);
 		}

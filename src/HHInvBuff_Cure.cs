@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 
 using Telnolor.Engine;
 using Telnolor.Engine.Effects;
-using Telnolor.Physics;
 
 using Telnolor.Pool;
 

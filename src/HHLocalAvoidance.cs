@@ -5,7 +5,6 @@ namespace Telnolor.HiddenHeart {
     using Telnolor.Helper;
     using Telnolor.Engine;
     using Telnolor.Engine.Controller;
-    using Telnolor.Engine.Controller.PathFinding;
 	
 	[ExecuteInEditMode()]
 	public class HHLocalAvoidance : NxLocalAvoidance {

@@ -3,12 +3,7 @@ using UnityEngine;
 using Telnolor.Core;
 using Telnolor.Helper;
 using Telnolor.Engine;
-using Telnolor.Share;
 using Telnolor.Pool;
-using Telnolor.Render;
-using Telnolor.Physics;
-using Telnolor.Framework;
-using Telnolor.FrameworkExtension;
 using Telnolor.Engine.Effects;
 
 using Telnolor.HiddenHeart;

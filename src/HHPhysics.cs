@@ -3,7 +3,6 @@ using UnityEngine;
 
 using Telnolor.Core;
 using Telnolor.Engine;
-using Telnolor.Physics;
 using Telnolor.Helper;
 
 using Telnolor.HiddenHeart.Networks;
@@ -103,7 +102,7 @@ namespace Telnolor.HiddenHeart
         /// Same as the corner-based query, but Owner itself is excluded so an attacker never hits
         /// itself.
         /// </summary>
-        public static int OverlapAreaNonAlloc(NxActor Owner, Vector3 pointA, Vector3 pointB, NxActor[] results, float minDepth, float maxDepth)
+        public static int OverlapAreaNonAlloc(NxActor Owner, Vector3 pointA, Vector3 pointB, NxActor[] results, float minDepth = float.MinValue, float maxDepth = float.MaxValue)
         {
             if (results == null)
             {

@@ -10,7 +10,6 @@ using Telnolor.HiddenHeart.CameraExtend;
 using Telnolor.HiddenHeart.GameHUD;
 using Telnolor.HiddenHeart.Level;
 using Telnolor.HiddenHeart.Networks;
-using Telnolor.Input;
 using Telnolor.Network;
 using UnityEngine;
 
@@ -365,7 +364,7 @@ namespace Telnolor.HiddenHeart
         public bool CanDoSpecialMove(HHGamePawn.ESpecialMove AMove, bool bForceCheck)
         {
             // NONE is always allowed, even without a controlled pawn.
-            return AMove == HHGamePawn.ESpecialMove.NONE || (myGamePawn != null && myGamePawn.CanDoSpecialMove(AMove, bForceCheck));
+            return AMove == HHGamePawn.ESpecialMove.SM_None || (myGamePawn != null && myGamePawn.CanDoSpecialMove(AMove, bForceCheck));
         }
 
         public void DoSpecialMove(HHGamePawn.ESpecialMove NewMove, bool bForceMove, HHGamePawn InInteractionPawn,

@@ -3,7 +3,6 @@ using System.Collections;
 using Telnolor.Engine;
 using Telnolor.Engine.Controller;
 using Telnolor.Core;
-using Telnolor.Input;
 using Telnolor.HiddenHeart.Level;
 
 

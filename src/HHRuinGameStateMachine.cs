@@ -12,7 +12,6 @@ using Telnolor.Pool;
 
 using Telnolor.Network;
 
-using Telnolor.Pawn;
 
 using Telnolor.HiddenHeart;
 using Telnolor.HiddenHeart.CameraExtend;

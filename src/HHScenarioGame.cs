@@ -14,7 +14,6 @@ using Telnolor.HiddenHeart.PlayMaker;
 using Telnolor.HiddenHeart.GameHUD.Backend;
 using Telnolor.Helper.MiniJson;
 using Telnolor.Helper;
-using Telnolor.Pawn;
 using Telnolor.HiddenHeart.Networks;
 
 namespace Telnolor.HiddenHeart

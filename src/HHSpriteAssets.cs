@@ -2,7 +2,6 @@ using UnityEngine;
 using Telnolor.Core;
 using Telnolor.Engine;
 using Telnolor.Helper;
-using Telnolor.Framework;
 
 /// <summary>
 /// Holds a plain sprite array for HUD widgets, such as grade and consumable icons.

@@ -8,7 +8,6 @@ namespace Telnolor.HiddenHeart {
 	using Telnolor.Engine;
 	using Telnolor.Engine.Game;
 	using Telnolor.Engine.Controller;
-	using Telnolor.Engine.AnimationState;
 	
 	/// <summary>
 	/// Squad logic for computer-controlled members: threat-based targeting, formation spots around

@@ -1306,7 +1306,7 @@ namespace Telnolor.HiddenHeart
         /// <summary>
         /// Broadcasts the Battle Zone message.
         /// </summary>
-        public void BroadcastBattleZoneMessage(int Switch, int currentBattleZoneIdx, int totalBattleZoneCount, string optionalObject)
+        public void BroadcastBattleZoneMessage(int Switch, int currentBattleZoneIdx = 0, int totalBattleZoneCount = 0, string optionalObject = "")
         {
             // Two values are packed into one string: the current zone index goes in the high 16
             // bits and the total count in the low 16 bits. Example: index 2 of 5 gives (2 << 16) |

@@ -14,7 +14,7 @@ using Telnolor.HiddenHeart.Networks;
 using Telnolor.Helper;
 using Telnolor.HiddenHeart.GameHUD.Backend;
 using Telnolor.HiddenHeart.GameHUD.Frontend;
-using Telnolor.HiddenHeart.Utilities;
+using Backend = Telnolor.HiddenHeart.GameHUD.Backend;
 
 namespace Telnolor.HiddenHeart
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Telnolor.Core;
-using Telnolor.Framework;
 using Telnolor.Helper;
 using Telnolor.HiddenHeart;
 using Telnolor.HiddenHeart.SpineExtends;

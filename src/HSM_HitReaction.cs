@@ -2,7 +2,6 @@ using UnityEngine;
 using System.ComponentModel;
 
 using Telnolor.Core;
-using Telnolor.Framework;
 using Telnolor.Helper;
 using Telnolor.HiddenHeart;
 

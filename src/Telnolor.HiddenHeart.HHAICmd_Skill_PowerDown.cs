@@ -27,12 +27,12 @@ public class HHAICmd_Skill_PowerDown : HHAICmd_Skill_Base
 	{
 		if( AIOwner!=null )
 		{
-			if( (SkillInventory.thisSkillInventoryArchetype.RangeType == SkillInventory.ERangeType.Melee) ||
-			   (SkillInventory.thisSkillInventoryArchetype.RangeType == SkillInventory.ERangeType.MeleeArc) 	)
+			if( (SkillInventory.thisSkillInventoryArchetype.RangeType == (int)SkillRangeType.Melee) ||
+			   (SkillInventory.thisSkillInventoryArchetype.RangeType == (int)SkillRangeType.MeleeArc) 	)
 			{
 				return AIOwner.FindBestSpotForAttack( AIOwner.Enemy ,SkillRange ,HHTeamGame.WithinVerticalMeleeAttackRange , AIOwner.defaultSpotDistance( Enemy ) );
 			}
-			else if( SkillInventory.thisSkillInventoryArchetype.RangeType == SkillInventory.ERangeType.Radial )
+			else if( SkillInventory.thisSkillInventoryArchetype.RangeType == (int)SkillRangeType.Radial )
 			{
 				return AIOwner.FindBestSpotForAttack( AIOwner.Enemy ,DamageRadius, DamageRadius , AIOwner.defaultSpotDistance( Enemy ) );
 			}
@@ -49,12 +49,12 @@ public class HHAICmd_Skill_PowerDown : HHAICmd_Skill_Base
 	{
 		if( AIOwner!=null && Other!=null )
 		{
-			if( (SkillInventory.thisSkillInventoryArchetype.RangeType == SkillInventory.ERangeType.Melee) ||
-			   (SkillInventory.thisSkillInventoryArchetype.RangeType == SkillInventory.ERangeType.MeleeArc) 	)
+			if( (SkillInventory.thisSkillInventoryArchetype.RangeType == (int)SkillRangeType.Melee) ||
+			   (SkillInventory.thisSkillInventoryArchetype.RangeType == (int)SkillRangeType.MeleeArc) 	)
 			{
 				return AIOwner.CanAttackEnoughClose( Other ,SkillRange,HHTeamGame.WithinVerticalMeleeAttackRange );
 			}
-			else if( SkillInventory.thisSkillInventoryArchetype.RangeType == SkillInventory.ERangeType.Radial )
+			else if( SkillInventory.thisSkillInventoryArchetype.RangeType == (int)SkillRangeType.Radial )
 			{
 				return AIOwner.CanAttackEnoughClose( Other, DamageRadius, DamageRadius);
 			}
@@ -71,12 +71,12 @@ public class HHAICmd_Skill_PowerDown : HHAICmd_Skill_Base
 	{
 		if( AIOwner!=null && Other!=null )
 		{
-			if( (SkillInventory.thisSkillInventoryArchetype.RangeType == SkillInventory.ERangeType.Melee) ||
-			   (SkillInventory.thisSkillInventoryArchetype.RangeType == SkillInventory.ERangeType.MeleeArc) 	)
+			if( (SkillInventory.thisSkillInventoryArchetype.RangeType == (int)SkillRangeType.Melee) ||
+			   (SkillInventory.thisSkillInventoryArchetype.RangeType == (int)SkillRangeType.MeleeArc) 	)
 			{
 				return AIOwner.CanAttackEnoughClose( GoalLocation, Other.GetCollisionRadius(), SkillRange,HHTeamGame.WithinVerticalMeleeAttackRange );
 			}
-			else if( SkillInventory.thisSkillInventoryArchetype.RangeType == SkillInventory.ERangeType.Radial )
+			else if( SkillInventory.thisSkillInventoryArchetype.RangeType == (int)SkillRangeType.Radial )
 			{
 				return AIOwner.CanAttackEnoughClose( GoalLocation, Other.GetCollisionRadius(), DamageRadius, DamageRadius);
 			}
@@ -99,7 +99,7 @@ public class HHAICmd_Skill_PowerDown : HHAICmd_Skill_Base
 		while ( AIOwner!=null && ++TryCount <= 2 )
 		{
 			// Global skills need no enemy or range check. A failed cast goes straight to Finished.
-			if( SkillInventory.thisSkillInventoryArchetype.RangeType == SkillInventory.ERangeType.Global )
+			if( SkillInventory.thisSkillInventoryArchetype.RangeType == (int)SkillRangeType.Global )
 			{
 				if( ExecuteSpecialMove() )
 				{

@@ -87,7 +87,7 @@ namespace Telnolor.HiddenHeart.GameHUD
             LoadPrefab(assetName, true);
         }
 
-        public void LoadGameHudAssetsStartup(string[] assetNames)
+        public void LoadGameHudAssetsStartup(params string[] assetNames)
         {
             LoadPrefabsAsync(assetNames);
         }

@@ -5,11 +5,9 @@ using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.Engine.Effects;
 using Telnolor.Helper;
-using Telnolor.TelnolorCodeBlocks;
 using Telnolor.Network;
 using UnityEngine;
 using Telnolor.Pool;
-using Telnolor.SmartLinkCodeBlocks;
 using Telnolor.Timer;
 
 namespace Telnolor.HiddenHeart.Level

@@ -7,7 +7,6 @@ using Telnolor.Helper;
 using Telnolor.Engine.Controller;
 using Telnolor.HiddenHeart.Message;
 using Telnolor.HiddenHeart.Networks;
-using Telnolor.IK;
 using Telnolor.Network;
 
 namespace Telnolor.HiddenHeart.Level

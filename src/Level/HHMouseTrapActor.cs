@@ -5,11 +5,9 @@ using Telnolor.HiddenHeart;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.Engine.Effects;
 using Telnolor.Helper;
-using Telnolor.TelnolorCodeBlocks;
 using Telnolor.Network;
 using UnityEngine;
 using Telnolor.Pool;
-using Telnolor.SmartLinkCodeBlocks;
 using Telnolor.Timer;
 
 namespace Telnolor.HiddenHeart.Level
@@ -299,7 +297,7 @@ namespace Telnolor.HiddenHeart.Level
 			{
 				return;
 			}
-			Controller.NxController eventInstigator = Instigator.Controller;
+			Engine.Controller.NxController eventInstigator = Instigator.Controller;
 
 			int Num = HHPhysics.OverlapCircleNonAlloc(GetLocation(), DamageRadius, HHHelper.preallocatedActors, float.MinValue, float.MaxValue);
 			for (int Index = 0; Index < Num; Index++)

@@ -6,7 +6,6 @@ using Telnolor.Helper;
 using Telnolor.Engine.Controller;
 using Telnolor.HiddenHeart.Message;
 using Telnolor.HiddenHeart.Networks;
-using Telnolor.IK;
 using Telnolor.Network;
 using Telnolor.PolyNav2D;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Spine;
-using Spine.Unity;
 
 using Telnolor.Core;
 using Telnolor.Helper;

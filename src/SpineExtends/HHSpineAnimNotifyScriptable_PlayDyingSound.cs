@@ -1,17 +1,12 @@
 using Telnolor;
 using Telnolor.Core;
 using Telnolor.Engine;
-using Telnolor.Engine.Command;
 using Telnolor.Engine.Controller;
 using Telnolor.Engine.Effects;
-using Telnolor.Game;
 using Telnolor.HiddenHeart;
 using Telnolor.HiddenHeart.CameraExtend;
 using Telnolor.Helper;
-using Telnolor.IPhysics;
 using Telnolor.Pool;
-using Telnolor.Pool.FrameUpdate;
-using Telnolor.Sequence;
 using Newtonsoft.Json;
 using Spine;
 using UnityEngine;

@@ -9,7 +9,7 @@ public static class NGUITools
 	public static Vector2 screenSize { get { return new Vector2(Screen.width, Screen.height); } }
 
 	/// <summary>A new empty child of parent, on the parent's layer.</summary>
-	public static GameObject AddChild(GameObject parent)
+	public static GameObject AddChild(this GameObject parent)
 	{
 		var go = new GameObject();
 		if (parent != null) Attach(go, parent);
@@ -17,7 +17,7 @@ public static class NGUITools
 	}
 
 	/// <summary>A copy of prefab (made as Instantiate makes it, so it wakes before it is moved) placed under parent at its origin, unrotated, unscaled, on the parent's layer.</summary>
-	public static GameObject AddChild(GameObject parent, GameObject prefab)
+	public static GameObject AddChild(this GameObject parent, GameObject prefab)
 	{
 		var go = Object.Instantiate(prefab) as GameObject;
 		if (go != null && parent != null) Attach(go, parent);

@@ -161,6 +161,7 @@ namespace UnityEngine
 				if (c is Behaviour b) ((Behaviour)copy).m_enabled = b.m_enabled;
 				map[c] = copy;
 				pairs.Add(new KeyValuePair<Component, Component>(c, copy));
+				PlayerLoop.Awaken(copy);
 			}
 			foreach (Transform child in source.transform.m_children.ToArray())
 				CloneHierarchy(child.gameObject, t, map, pairs);

@@ -199,10 +199,11 @@ namespace UnityEngine
 		{
 			string key = type.AssemblyQualifiedName + ":" + name;
 			if (s_methods.TryGetValue(key, out MethodInfo found)) return found;
+			// The most derived declaration; of its overloads, the one without parameters first.
 			for (Type t = type; t != null && found == null; t = t.BaseType)
 			{
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (m.Name == name && m.GetParameters().Length <= 1 && !m.IsAbstract) { found = m; break; }
+					if (m.Name == name && m.GetParameters().Length <= 1 && !m.IsAbstract && (found == null || m.GetParameters().Length == 0)) found = m;
 			}
 			s_methods[key] = found;
 			return found;

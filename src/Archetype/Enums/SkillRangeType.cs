@@ -23,14 +23,17 @@ namespace Telnolor.HiddenHeart
 		SRT_Area = RADIUS,
 		Area = RADIUS,
 		SR_AROUND = RADIUS,
+		Radial = RADIUS,
 		SkillMoveTarget = RADIUS,
 
 		WHOIE_RANGE = 3,
 		SRT_All = WHOIE_RANGE,
 		Whole = WHOIE_RANGE,
+		Global = WHOIE_RANGE,
 
 		LocalArea = 4,
 		AreaOfFront = LocalArea,
+		MeleeArc = LocalArea,
 		SR_SPREAD = LocalArea,
 		SkillMoveRandomPosition = LocalArea,
 

@@ -17,7 +17,7 @@ namespace Telnolor.HiddenHeart
 		public int MinOwnerLev { get; set; }
 		public int MaxOwnerLev { get; set; }
 		public int AutoSkillPriority { get; set; }
-		public float Damage { get; set; }
+		public int Damage { get; set; }
 		public float SkillCoefficient { get; set; }
 		public float FixedDamage { get; set; }
 		public float CoolTime { get; set; }

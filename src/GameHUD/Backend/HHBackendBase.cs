@@ -2,7 +2,6 @@ using UnityEngine;
 using Telnolor.Core;
 using Telnolor.Helper;
 using Telnolor.HiddenHeart.GameHUD.Backend;
-using Telnolor.HiddenHeart.Localization;
 using Telnolor.HiddenHeart.Networks;
 
 namespace Telnolor.HiddenHeart.GameHUD.Backend

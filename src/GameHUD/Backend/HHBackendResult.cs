@@ -5,7 +5,6 @@ using Telnolor.Helper;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.CustomUI;
 using Telnolor.HiddenHeart.Common;
-using Telnolor.HiddenHeart.Layout;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.HiddenHeart.Level;
 using Telnolor.Network;

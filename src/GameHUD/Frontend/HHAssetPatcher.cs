@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Telnolor.Core;
 using Telnolor.AssetBundleHelper;
-using Telnolor.HiddenHeart.Localization;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Telnolor.Core;
-using Telnolor.HiddenHeart.Protocol;
 using Telnolor.HiddenHeart.Networks;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend

@@ -3,7 +3,6 @@ using System.Text;
 using UnityEngine;
 using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.Core;
-using Telnolor.Framework;
 using Telnolor.Helper;
 using Telnolor.Helper.MiniJson;
 using Telnolor.HiddenHeart.Archetype;

@@ -8,7 +8,6 @@ using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor;
 using Telnolor.AssetBundleHelper;
 using Telnolor.Core;
-using Telnolor.Framework;
 using Telnolor.UnityCommon;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.Networks;

@@ -373,7 +373,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
             ReqRecommendFriends(null, null);
         }
 
-        public void ReqRecommendFriends(EventDelegate successEvent, EventDelegate failedEvent)
+        public void ReqRecommendFriends(EventDelegate successEvent, EventDelegate failedEvent = null)
         {
             RequestSuccess = successEvent;
             RequestFailed = failedEvent;
@@ -498,7 +498,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
         {
             ReqAcceptFriend(InviteFriendInfoIdx, null, null);
         }
-        public void ReqAcceptFriend(long InviteFriendInfoIdx, EventDelegate successEvent, EventDelegate failedEvent)
+        public void ReqAcceptFriend(long InviteFriendInfoIdx, EventDelegate successEvent, EventDelegate failedEvent = null)
         {
             RequestSuccess = successEvent;
             RequestFailed = failedEvent;
@@ -573,7 +573,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
             ReqRejectFriend(InviteFriendInfoIdx, null, null);
         }
 
-        public void ReqRejectFriend(long InviteFriendInfoIdx, EventDelegate successEvent, EventDelegate failedEvent)
+        public void ReqRejectFriend(long InviteFriendInfoIdx, EventDelegate successEvent, EventDelegate failedEvent = null)
         {
             RequestSuccess = successEvent;
             RequestFailed = failedEvent;
@@ -643,7 +643,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
             ReqGameFriends(null, null);
         }
 
-        public void ReqGameFriends(EventDelegate successEvent, EventDelegate failedEvent)
+        public void ReqGameFriends(EventDelegate successEvent, EventDelegate failedEvent = null)
         {
             RequestSuccess = successEvent;
             RequestFailed = failedEvent;

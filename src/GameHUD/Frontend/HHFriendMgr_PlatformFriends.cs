@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 using Newtonsoft.Json;
 using Telnolor.Helper;
-using Telnolor.Achievement;
-using Telnolor.Managed;
 using Telnolor.Social.Facebook;
 using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.HiddenHeart.Networks;

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Telnolor.Core;
 using Telnolor.Helper;
-using Telnolor.Achievement;
-using Telnolor.Managed;
 using Telnolor.Social.Facebook;
 using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.HiddenHeart.Archetype;

@@ -12,9 +12,7 @@ using Telnolor.Helper;
 using Telnolor.Helper.GameAnalytics;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.CustomUI;
-using Telnolor.HiddenHeart.GameHUD.Common;
 using Telnolor.HiddenHeart.Networks;
-using Telnolor.HiddenHeart.OpenApi;
 using Telnolor.HiddenHeart.SpineExtends;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend

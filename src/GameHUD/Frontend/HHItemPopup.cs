@@ -10,9 +10,7 @@ using Telnolor.Helper;
 using Telnolor.Helper.GameAnalytics;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.CustomUI;
-using Telnolor.HiddenHeart.GameHUD.Common;
 using Telnolor.HiddenHeart.Networks;
-using Telnolor.HiddenHeart.OpenApi;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend
 {

@@ -9,8 +9,6 @@ using Telnolor.Core;
 using Telnolor.Helper;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.HiddenHeart.Archetype;
-using Telnolor.HiddenHeart.GameData;
-using Telnolor.HiddenHeart.CodeBlock;
 using Telnolor.Helper.MiniJson;
 using Telnolor.Social.Facebook;
 using Telnolor.Helper.GameAnalytics;

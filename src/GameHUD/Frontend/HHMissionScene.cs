@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Telnolor;
 using Telnolor.Core;
-using Telnolor.Framework;
 using Telnolor.Helper;
 using Newtonsoft.Json;
 using UnityEngine;

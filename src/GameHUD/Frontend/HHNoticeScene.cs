@@ -4,7 +4,7 @@ using Telnolor.UnityCommon;
 using Telnolor.Helper;
 using Telnolor.HiddenHeart.Networks;
 using Telnolor.HiddenHeart.Archetype;
-using Telnolor.HiddenHeart.GameData;
+using Telnolor.Core;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend
 {

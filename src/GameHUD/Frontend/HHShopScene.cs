@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using Telnolor.HiddenHeart;
 using Telnolor.Core;
 using Telnolor.HiddenHeart.Archetype;
-using Telnolor.HiddenHeart.Packet;
-using Telnolor.HiddenHeart.GameSystem;
 using Telnolor.HiddenHeart.CustomUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Telnolor.Core;
 using Telnolor.Helper;
 using Telnolor.UnityCommon;
-using Telnolor.HiddenHeart.Protocol;
 using Telnolor.HiddenHeart.Archetype;
 using static CYRATIA.Unity.Client.HHProtocol;
 using Telnolor.HiddenHeart.Networks;

@@ -9,7 +9,6 @@ using DateTime = System.DateTime;
 using Newtonsoft.Json;
 using Telnolor.HiddenHeart.Archetype;
 
-using Telnolor.Framework;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend
 {

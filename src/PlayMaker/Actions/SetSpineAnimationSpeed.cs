@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using HutongGames.PlayMaker;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 using Telnolor.HiddenHeart.SpineExtends;
 

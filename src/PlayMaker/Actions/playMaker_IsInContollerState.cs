@@ -1,5 +1,6 @@
 using System;
 using HutongGames.PlayMaker;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 using Telnolor.Engine.Controller;
 using UnityEngine;
 using Telnolor.Helper;

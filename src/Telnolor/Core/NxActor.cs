@@ -15,7 +15,7 @@ namespace Telnolor.Core
 	/// The Unity messages call the engine's hooks: Awake OnAwake, Start OnPostBeginPlay (once) and
 	/// OnStart, Update OnUpdate and FixedUpdate OnFixedUpdate with the actor's own time step.
 	/// </summary>
-	public class NxActor : NxActorBase, IActor
+	public class NxActor : NxActorBase, IActor, ICollider
 	{
 		/// <summary>What a hit struck: the collider, the point, the push direction and the game's own data.</summary>
 		public struct NxHitInfo
@@ -70,7 +70,17 @@ namespace Telnolor.Core
 		/// <summary>The pawn that caused this actor (a projectile's or a weapon's shooter).</summary>
 		public NxGamePawn Instigator { get; set; }
 
-		public NxWorldInfo WorldInfo { get { return NxWorldInfo.instance; } }
+		NxWorldInfo m_WorldInfo;
+		/// <summary>The level's world info (found on first use; an actor may be handed one).</summary>
+		public NxWorldInfo WorldInfo
+		{
+			get
+			{
+				if (m_WorldInfo == null) m_WorldInfo = NxWorldInfo.instance;
+				return m_WorldInfo;
+			}
+			set { m_WorldInfo = value; }
+		}
 
 		public Transform cachedTransform
 		{
@@ -82,7 +92,6 @@ namespace Telnolor.Core
 		}
 
 		// --- where it is ---
-		public Vector3 Location { get { return cachedTransform.position; } set { cachedTransform.position = value; } }
 		public Quaternion Rotation { get { return cachedTransform.rotation; } set { cachedTransform.rotation = value; } }
 		public Vector3 Scale3D { get { return cachedTransform.localScale; } set { cachedTransform.localScale = value; } }
 		protected Vector3 _Velocity;

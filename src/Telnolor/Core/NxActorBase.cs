@@ -8,6 +8,9 @@ namespace Telnolor.Core
 	/// </summary>
 	public class NxActorBase : MonoBehaviour
 	{
+		/// <summary>Where the object is in the world.</summary>
+		public Vector3 Location { get { return transform.position; } set { transform.position = value; } }
+
 		public static Transform FindObjectByNameBFS(Transform root, string name) { return root.FindObjectByNameBFS(name); }
 		public static Transform FindObjectByName(Transform root, string name) { return root.FindObjectByName(name); }
 		public static Transform GetRootTransform(Transform transform) { return transform.GetRootTransform(); }

@@ -264,7 +264,7 @@ namespace Telnolor.Core
 			return FindOption(Options, InKey, Separator, out value) ? value : string.Empty;
 		}
 
-		public static int GetIntOption(string Options, string ParseString, int CurrentValue, char Separator = '?')
+		public static int GetIntOption(string Options, string ParseString, int CurrentValue = 0, char Separator = '?')
 		{
 			string value = ParseOption(Options, ParseString, Separator);
 			if (string.IsNullOrEmpty(value))
@@ -278,7 +278,7 @@ namespace Telnolor.Core
 			return CurrentValue;
 		}
 
-		public static float GetFloatOption(string Options, string ParseString, float CurrentValue, char Separator = '?')
+		public static float GetFloatOption(string Options, string ParseString, float CurrentValue = 0f, char Separator = '?')
 		{
 			string value = ParseOption(Options, ParseString, Separator);
 			float result;

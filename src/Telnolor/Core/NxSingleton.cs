@@ -31,6 +31,9 @@ namespace Telnolor.Core
 			}
 		}
 
+		/// <summary>The level's world info.</summary>
+		protected NxWorldInfo WorldInfo { get { return NxWorldInfo.instance; } }
+
 		/// <summary>Set by the singleton once it can serve its callers.</summary>
 		public bool IsReady { get; protected set; }
 
@@ -47,6 +50,12 @@ namespace Telnolor.Core
 			s_instance = this as T;
 			gameObject.hideFlags |= HideInEditorFlags;
 			OnAwake();
+		}
+
+		/// <summary>Puts the singleton's object at location (out of the way, or where the game is).</summary>
+		public void SetLocation(Vector3 location)
+		{
+			transform.position = location;
 		}
 
 		/// <summary>The singleton's own start-up, once, when it wakes.</summary>

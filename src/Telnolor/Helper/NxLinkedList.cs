@@ -15,18 +15,7 @@ namespace Telnolor.Helper
 		public NxLinkedList<T> Next;
 
 		/// <summary>Number of links from this one to the end of the list.</summary>
-		public int Count
-		{
-			get
-			{
-				int count = 0;
-				for (NxLinkedList<T> it = this; it != null; it = it.Next)
-				{
-					++count;
-				}
-				return count;
-			}
-		}
+		public int Count { get { return NxLinkedListExtensions.Count(this); } }
 
 		public NxLinkedList()
 		{

@@ -30,6 +30,14 @@ namespace Telnolor.Helper
 			return Contains(list, item) ? list : new NxLinkedList<T>(item, list);
 		}
 
+		/// <summary>How many links the list has (0 for an empty list).</summary>
+		public static int Count<T>(this NxLinkedList<T> list)
+		{
+			int count = 0;
+			for (NxLinkedList<T> it = list; it != null; it = it.Next) count++;
+			return count;
+		}
+
 		/// <summary>True when a link of the list holds the element (false for an empty list).</summary>
 		public static bool Contains<T>(this NxLinkedList<T> list, T item)
 		{

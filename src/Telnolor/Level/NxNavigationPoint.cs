@@ -15,7 +15,6 @@ namespace Telnolor.Level
 		/// <summary>The navigation points that exist.</summary>
 		public static IList<NxNavigationPoint> NavigationPoints { get { return s_NavigationPoints; } }
 
-		public Vector3 Location { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion Rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
 		void Awake()

@@ -13,6 +13,12 @@ namespace Telnolor.Network
 	/// </summary>
 	public class NxPlayerReplicationInfo : ScriptableObject
 	{
+		/// <summary>This replication info's method of that name as a T delegate (e.g. a HUD's value source), or null.</summary>
+		public T FindFunction<T>(string name) where T : class
+		{
+			return StateMachineBehaviourEx.BindFunction<T>(this, name);
+		}
+
 		static NxPlayerReplicationInfo s_Active;
 		static NxPlayerReplicationInfo s_Inactive;
 

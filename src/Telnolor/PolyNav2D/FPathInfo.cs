@@ -14,6 +14,6 @@ namespace Telnolor.PolyNav2D
 		public bool bInterrupt;
 		public Vector3 startLocation;
 		public Vector3 endLocation;
-		public List<Vector3> PathResult = new List<Vector3>();
+		public List<Vector2> PathResult = new List<Vector2>();
 	}
 }

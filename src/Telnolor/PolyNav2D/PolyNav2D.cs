@@ -314,12 +314,8 @@ namespace Telnolor.PolyNav2D
 				for (int i = cameFrom[endIndex]; i >= 0 && i != startIndex; i = cameFrom[i])
 					reversed.Add(i);
 				info.PathResult.Add(start);
-				float depthOffset = start.z - start.y;
 				for (int i = reversed.Count - 1; i >= 0; --i)
-				{
-					Vector2 corner = points[reversed[i]];
-					info.PathResult.Add(new Vector3(corner.x, corner.y, corner.y + depthOffset));
-				}
+					info.PathResult.Add(points[reversed[i]]);
 				info.PathResult.Add(end);
 			}
 			info.bFoundPath = true;

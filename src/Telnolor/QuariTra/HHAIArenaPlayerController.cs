@@ -6,6 +6,8 @@ using Telnolor.Engine;
 using Telnolor.Engine.Controller;
 using Telnolor.Network;
 using Telnolor.HiddenHeart;
+using Telnolor.HiddenHeart.Level;
+using Telnolor.HiddenHeart.Networks;
 
 namespace Telnolor.QuariTra
 {

@@ -1531,7 +1531,7 @@ namespace CYRATIA.Unity.Client
 		/// <param name="PlayTime">Play time.</param>
 		/// <param name="HoldTime">Hold time.</param>
 		/// <param name="MatchResultType">Match result type.</param>
-		public void ReqLeaveArenaGame( int PlayTime, int HoldTime, int MatchResultType, List<long> TreasureBoxUIDData )
+		public void ReqLeaveArenaGame( int PlayTime, int HoldTime, int MatchResultType, List<long> TreasureBoxUIDData = null )
 		{
 			if( EnterGameToken == 0 )	// RetryArena가 없이 One Shot이면 없을때 차루 나므로 이때 Leave를 하지 말아야 한다.
 				return;

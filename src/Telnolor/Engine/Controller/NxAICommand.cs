@@ -182,8 +182,13 @@ namespace Telnolor.Engine.Controller
 		/// <summary>Gives this command up: it and its children are aborted.</summary>
 		public void AbortCommand()
 		{
-			if (Owner != null)
-				Owner.AbortCommand(this, null);
+			AbortCommand(this, null);
+		}
+
+		/// <summary>Aborts a command of the owner's (and its children), or the commands of AbortClass.</summary>
+		public bool AbortCommand(NxAICommand AbortCmd, Type AbortClass)
+		{
+			return Owner != null && Owner.AbortCommand(AbortCmd, AbortClass);
 		}
 
 		/// <summary>Puts the command back as new (for a pooled command).</summary>

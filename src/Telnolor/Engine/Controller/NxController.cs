@@ -29,7 +29,7 @@ namespace Telnolor.Engine.Controller
 		/// <summary>Where the controller was when its pawn went (used to respawn and to place the camera).</summary>
 		public Vector3 SavedLocation;
 		/// <summary>Where the controller's pawn last started.</summary>
-		public NxActor StartSpot;
+		public NxActorBase StartSpot;
 		/// <summary>The actor the controller looks at (the camera follows it before the view target).</summary>
 		public NxActor Focus;
 		/// <summary>The actor a move goes to, and the point.</summary>
@@ -236,13 +236,18 @@ namespace Telnolor.Engine.Controller
 			return IsInState(NxControllerStateMachine.EControllerState.RoundEnded) || IsInState(NxControllerStateMachine.EControllerState.GameEnded);
 		}
 
-		/// <summary>The game ended: the controller looks at the winner (when it is an actor) and ends its round.</summary>
-		public virtual void GameHasEnded(UnityEngine.Object EndGameFocus, bool bIsWinner)
+		/// <summary>The game ended: the controller looks at the winner and ends its round.</summary>
+		public virtual void GameHasEnded(NxActor EndGameFocus, bool bIsWinner)
 		{
-			NxActor focusActor = EndGameFocus as NxActor;
-			if (focusActor != null)
-				Focus = focusActor;
+			if (EndGameFocus != null)
+				Focus = EndGameFocus;
 			GotoState(NxControllerStateMachine.EControllerState.RoundEnded);
+		}
+
+		/// <summary>The game ended with a winning player: the controller looks at that player's controller.</summary>
+		public void GameHasEnded(NxPlayerReplicationInfo Winner, bool bIsWinner)
+		{
+			GameHasEnded(Winner != null ? Winner.Controller : null, bIsWinner);
 		}
 
 		public virtual bool CanRestartPlayer()

@@ -50,7 +50,6 @@ namespace Telnolor.Engine.Effects
 		/// <summary>The effect is playing (activated and not yet ended).</summary>
 		public bool IsActive { get { return bActivated; } }
 
-		public Vector3 Location { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion Rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
 		public void SetLocation(Vector3 newLocation) { transform.position = newLocation; }

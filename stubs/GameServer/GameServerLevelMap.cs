@@ -1,0 +1,123 @@
+// Stands in for the game server's level maps: the GridMapData of the Enter replies (battle zones with their pawns), made plainly from the stage row.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace HiddenHeartServer
+{
+	public partial class GameServer
+	{
+		/// <summary>HHGamePawnActor.EPawnType value of an ordinary pawn (the enum's first member, Default).</summary>
+		public const int PawnTypeDefault = 0;
+		/// <summary>The enemy team's number.</summary>
+		public const int EnemyTeam = 1;
+
+		/// <summary>
+		/// The level map of a match, as DeserializeGridMapData reads it: BattleZoneInfos, each with
+		/// ZonePrefabName "BattleZone_{StageType}_{n}", its GamePawns (GUID, Location, Scale2D, CID,
+		/// PawnType, bZoneBoss, TeamNumber, treasure box, stats of CharacterInfo) and empty
+		/// playMakerObjects, WaveGamePawns and AreaInfo. Scenario and ruin stages have two zones of
+		/// monsters (the stage's BossCID in the last); co-op one zone with the boss; arena one zone
+		/// with the opponents' squads; the tutorial one zone of two monsters. Every second monster and
+		/// every boss carries a treasure box, whose UID the match keeps.
+		/// </summary>
+		JObject BuildLevelMap(GameServerState.Match match, JObject stage, List<GameServerState.OwnedChar> opponents)
+		{
+			int stageType = GameServerData.Int(stage, "StageType");
+			int seq = Math.Max(1, GameServerData.Int(stage, "StageSeq", 1));
+			int difficulty = Math.Max(1, GameServerData.Int(stage, "GameDifficulty", 1));
+			int boss = GameServerData.Int(stage, "BossCID");
+			int pawnLevel = seq + (difficulty - 1) * 5;
+			List<int> monsters = Data.Rows("CharacterInfo").Where(r => GameServerData.Int(r, "Type") == 1 && GameServerData.Int(r, "CID") != boss && GameServerData.Int(r, "Grade") < 3)
+				.Select(r => GameServerData.Int(r, "CID")).ToList();
+			if (monsters.Count == 0)
+			{
+				monsters.Add(boss != 0 ? boss : 0);
+			}
+
+			List<List<JObject>> zones = new List<List<JObject>>();
+			int guid = 0;
+			Func<int, bool, int, bool, JObject> pawn = (cid, isBoss, level, withBox) =>
+			{
+				++guid;
+				int index = guid;
+				long uid = withBox ? match.Token * 100 + index : 0;
+				if (withBox)
+				{
+					match.TreasureBoxes.Add(uid);
+				}
+				return PawnJson(match.Token * 100 + index, cid, isBoss, level, withBox ? 1 : 0, uid, index);
+			};
+
+			switch (match.Mode)
+			{
+				case "Arena":
+					zones.Add(opponents.Select(c => pawn(c.CID, false, c.Level, false)).ToList());
+					break;
+				case "COOPSkirmish":
+					zones.Add(new List<JObject>() { pawn(boss != 0 ? boss : monsters[0], true, pawnLevel + 5, true) });
+					break;
+				case "Tutorial":
+					zones.Add(new List<JObject>() { pawn(monsters[0], false, 1, false), pawn(monsters[monsters.Count - 1], false, 1, true) });
+					break;
+				default:
+					zones.Add(new List<JObject>() { pawn(monsters[0], false, pawnLevel, false), pawn(monsters[monsters.Count - 1], false, pawnLevel, true), pawn(monsters[0], false, pawnLevel, false) });
+					List<JObject> last = new List<JObject>() { pawn(monsters[monsters.Count - 1], false, pawnLevel, false), pawn(monsters[0], false, pawnLevel, true) };
+					if (boss != 0)
+					{
+						last.Add(pawn(boss, true, pawnLevel + 2, true));
+					}
+					zones.Add(last);
+					break;
+			}
+
+			JArray zoneArray = new JArray();
+			for (int i = 0; i < zones.Count; i++)
+			{
+				zoneArray.Add(new JObject(
+					new JProperty("ZonePrefabName", string.Format("BattleZone_{0}_{1}", stageType, i + 1)),
+					new JProperty("AmbientSoundPackge", string.Empty),
+					new JProperty("AmbientSoundVolume", 1.0),
+					new JProperty("GamePawns", new JArray(zones[i])),
+					new JProperty("playMakerObjects", new JArray()),
+					new JProperty("WaveGamePawns", new JArray()),
+					new JProperty("AreaInfo", new JArray())));
+			}
+			return new JObject(new JProperty("BattleZoneInfos", zoneArray));
+		}
+
+		JObject PawnJson(long guid, int cid, bool isBoss, int level, int boxType, long boxUid, int index)
+		{
+			JObject info = Data.Character(cid);
+			int levels = Math.Max(0, level - 1);
+			int immune = isBoss ? 50 : 0;
+			return new JObject(
+				new JProperty("GUID", guid),
+				new JProperty("Location", new JObject(new JProperty("x", 4.0 + 2.0 * ((index - 1) % 3)), new JProperty("y", -1.0 + 1.0 * ((index - 1) % 2)))),
+				new JProperty("Scale2D", new JObject(new JProperty("x", 1.0), new JProperty("y", 1.0))),
+				new JProperty("CID", cid),
+				new JProperty("PawnType", PawnTypeDefault),
+				new JProperty("bZoneBoss", isBoss),
+				new JProperty("PawnAppearanceType", 0),
+				new JProperty("PlayerLevel", level),
+				new JProperty("TeamNumber", EnemyTeam),
+				new JProperty("CanHasTreasureBox", boxType != 0),
+				new JProperty("HasTreasureBoxType", boxType),
+				new JProperty("TreasureBoxUID", boxUid),
+				new JProperty("AdditionalHP", 0),
+				new JProperty("AdditionalATK", 0),
+				new JProperty("OptionObject", string.Empty),
+				new JProperty("HP", GameServerData.Int(info, "HP", 500) + GameServerData.Int(info, "AddHP") * levels),
+				new JProperty("ATK", GameServerData.Float(info, "ATK", 50f) + GameServerData.Float(info, "AddATK") * levels),
+				new JProperty("PDEF", GameServerData.Float(info, "PDEF")),
+				new JProperty("MDEF", GameServerData.Float(info, "MDEF")),
+				new JProperty("RESI", GameServerData.Float(info, "RESI")),
+				new JProperty("ImmuneKnockdownRate", immune),
+				new JProperty("ImmuneKnockbackRate", immune),
+				new JProperty("ImmuneStunRate", immune),
+				new JProperty("ImmunePowerdownRate", immune),
+				new JProperty("TrappedPawnGUID", new JArray()));
+		}
+	}
+}

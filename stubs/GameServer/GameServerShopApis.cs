@@ -1,0 +1,235 @@
+// Stands in for the game server's shop APIs (item shop, in-app purchases that are never valid, selling, inventory slots, limited shop, ads rewards).
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace HiddenHeartServer
+{
+	public partial class GameServer
+	{
+		void RegisterShopApis()
+		{
+			m_apis["ShopItemPurchase"] = ShopItemPurchase;
+			m_apis["ShopIAPItemPurchase"] = ShopIAPItemPurchase;
+			m_apis["ShopIAPItemVerify"] = ShopIAPItemVerify;
+			m_apis["SellOwnedItem"] = SellOwnedItem;
+			m_apis["ShopInventoryPurchase"] = ShopInventoryPurchase;
+			m_apis["LimitedShopItemInfo"] = LimitedShopItemInfo;
+			m_apis["PreviewAds"] = PreviewAds;
+			m_apis["ReceiptAdsItem"] = ReceiptAdsItem;
+		}
+
+		JObject ShopRow(JObject request)
+		{
+			JObject row = Data.ShopItem(I(request, "ItemIdx"));
+			string code = S(request, "ItemCode");
+			if (row == null && !string.IsNullOrEmpty(code))
+			{
+				row = Data.Find("ShopItemInfo", "ItemCode", code);
+			}
+			if (row == null || (!string.IsNullOrEmpty(code) && GameServerData.Str(row, "ItemCode") != code))
+			{
+				throw new ApiFault(FaultCode.UnknownData, "This item is not on sale.");
+			}
+			return row;
+		}
+
+		/// <summary>The grant of a shop row: the item its RefCode names, else its reward type.</summary>
+		Granted GrantShopRow(JObject row)
+		{
+			string refCode = GameServerData.Str(row, "RefCode");
+			int amount = GameServerData.Int(row, "RewardAmount", 1);
+			int rewardType = GameServerData.Int(row, "PurchaseRewardItemType");
+			bool namesItem = Data.Crest(refCode) != null || Data.PersistentItem(refCode) != null || Data.ConsumableItem(refCode) != null;
+			if (refCode == Data.FixedString("Inventory_CrestSlotItemCode", "\u0000"))
+			{
+				AddCrestSlots(amount);
+				return new Granted() { ItemType = rewardType, ItemCode = refCode, Amount = amount };
+			}
+			return Grant(namesItem ? 0 : rewardType, namesItem ? refCode : GameServerData.Str(row, "ItemCode"), amount);
+		}
+
+		int AddCrestSlots(int count)
+		{
+			int before = State.CrestSlots;
+			State.CrestSlots = Math.Min(before + count, Data.Fixed("Inventory_CrestSlotMaxCount", 100));
+			State.CrestSlotPacks++;
+			return before;
+		}
+
+		/// <summary>The item reply shape of ShopItemPurchase, ShopIAPItemVerify and ReceiptAdsItem.</summary>
+		JObject GrantReply(Granted granted)
+		{
+			JObject reply = Ok();
+			reply["ItemType"] = granted.ItemType;
+			reply["ItemCode"] = granted.ItemCode ?? string.Empty;
+			reply["Amount"] = granted.Amount;
+			reply["OwnedInfoIdx"] = granted.OwnedIdx;
+			reply["OwnedCrestItemInfo"] = granted.Crest != null ? (JToken)CrestJson(granted.Crest) : JValue.CreateNull();
+			reply["PlayerInfo"] = PlayerInfoJson(false);
+			return reply;
+		}
+
+		JObject ShopItemPurchase(JObject request)
+		{
+			RequireSession(request);
+			JObject row = ShopRow(request);
+			int currency = GameServerData.Int(row, "CurrencyType");
+			if (currency == 5)
+			{
+				throw new ApiFault(FaultCode.NotAllowed, "This item is bought with real money.");
+			}
+			Pay(currency, (long)Math.Ceiling(GameServerData.Float(row, "Price")));
+			return GrantReply(GrantShopRow(row));
+		}
+
+		JObject ShopIAPItemPurchase(JObject request)
+		{
+			RequireSession(request);
+			JObject row = Data.Find("ShopItemInfo", "ItemCode", S(request, "ItemCode"));
+			if (row == null || GameServerData.Int(row, "CurrencyType") != 5)
+			{
+				throw new ApiFault(FaultCode.UnknownData, "This item is not sold for real money.");
+			}
+			long token = State.NextIdx() * 7919;
+			State.PendingPurchases[token] = GameServerData.Int(row, "ItemIdx");
+			JObject reply = Ok();
+			reply["RequestPurchaseToken"] = token;
+			return reply;
+		}
+
+		/// <summary>Billing receipts are never valid here: the purchase ends with InvalidReceipt and grants nothing.</summary>
+		JObject ShopIAPItemVerify(JObject request)
+		{
+			RequireSession(request);
+			long token = L(request, "RequestPurchaseToken");
+			if (!State.PendingPurchases.Remove(token))
+			{
+				throw new ApiFault(FaultCode.NotOwned, "No purchase was started with this token.");
+			}
+			throw new ApiFault(FaultCode.InvalidReceipt, "The purchase receipt is not valid.");
+		}
+
+		JObject SellOwnedItem(JObject request)
+		{
+			RequireSession(request);
+			int itemType = I(request, "SellItemType");
+			int count = Math.Max(1, I(request, "SellItemCount"));
+			int reward = 0;
+			foreach (long idx in Longs(request, "SellOwnedItemInfo"))
+			{
+				GameServerState.OwnedCrest crest = State.Crest(idx);
+				if (crest != null)
+				{
+					reward += SellCrest(crest);
+					continue;
+				}
+				GameServerState.OwnedItem item = State.Item(idx);
+				if (item == null || item.Left < count)
+				{
+					throw new ApiFault(FaultCode.NotOwned, "You do not have that many of this item.");
+				}
+				JObject info = item.Consumable ? Data.ConsumableItem(item.ItemCode) : Data.PersistentItem(item.ItemCode);
+				item.Used += count;
+				reward += GameServerData.Int(info, "Sell", 1) * count;
+			}
+			State.GameMoney += reward;
+			JObject reply = Ok();
+			reply["ItemType"] = itemType;
+			reply["RewardAmount"] = reward;
+			reply["PlayerInfo"] = PlayerInfoJson(false);
+			return reply;
+		}
+
+		/// <summary>Removes a crest that is not worn and returns its price in gold (100 per grade and enchant level).</summary>
+		int SellCrest(GameServerState.OwnedCrest crest)
+		{
+			if (crest.EquippedOn != 0 || crest.InFormChange)
+			{
+				throw new ApiFault(FaultCode.NotAllowed, "A crest in use cannot be sold.");
+			}
+			State.Crests.Remove(crest);
+			int grade = GameServerData.Int(Data.Crest(crest.ItemCode), "ItemGrade", 1);
+			return 100 * grade * (1 + crest.EnchantLv);
+		}
+
+		JObject ShopInventoryPurchase(JObject request)
+		{
+			RequireSession(request);
+			JObject row = ShopRow(request);
+			if (State.CrestSlots >= Data.Fixed("Inventory_CrestSlotMaxCount", 100))
+			{
+				throw new ApiFault(FaultCode.NotAllowed, "The inventory cannot grow any more.");
+			}
+			Pay(GameServerData.Int(row, "CurrencyType"), (long)Math.Ceiling(GameServerData.Float(row, "Price")));
+			int before = AddCrestSlots(GameServerData.Int(row, "RewardAmount", 10));
+			JObject reply = Ok();
+			reply["BeforeSlots"] = before;
+			reply["AfterSlots"] = State.CrestSlots;
+			reply["CurrentSlotPack"] = State.CrestSlotPacks;
+			reply["PlayerInfo"] = PlayerInfoJson(false);
+			return reply;
+		}
+
+		JObject LimitedShopItemInfo(JObject request)
+		{
+			RequireSession(request);
+			JArray items = new JArray();
+			foreach (JObject row in Data.Rows("ShopItemInfo"))
+			{
+				items.Add(new JObject(
+					new JProperty("ItemIdx", GameServerData.Int(row, "ItemIdx")),
+					new JProperty("ViewCategory", GameServerData.Int(row, "ViewCategory")),
+					new JProperty("ViewState", GameServerData.Int(row, "ViewState")),
+					new JProperty("ViewOrder", GameServerData.Int(row, "ViewOrder")),
+					new JProperty("ItemCode", GameServerData.Str(row, "ItemCode")),
+					new JProperty("RefCode", GameServerData.Str(row, "RefCode")),
+					new JProperty("ItemName", GameServerData.Str(row, "ItemName")),
+					new JProperty("CurrencyType", GameServerData.Int(row, "CurrencyType")),
+					new JProperty("Price", GameServerData.Int(row, "Price")),
+					new JProperty("PurchasingLimit", JValue.CreateNull()),
+					new JProperty("PurchaseRewardItemType", GameServerData.Int(row, "PurchaseRewardItemType")),
+					new JProperty("RewardAmount", GameServerData.Int(row, "RewardAmount")),
+					new JProperty("ThumbImg", GameServerData.Str(row, "ThumbImg")),
+					new JProperty("Descriptions", GameServerData.Str(row, "Descriptions")),
+					new JProperty("IsPurchasable", true)));
+			}
+			DateTime start = DateTime.UtcNow.Date;
+			JObject reply = Ok();
+			reply["LimitedShopItemInfo"] = items;
+			reply["PeriodStartDate"] = Unix(start);
+			reply["PeriodEndDate"] = Unix(start.AddMinutes(Math.Max(1, Data.Fixed("ItemShop_RefreshTerm", 360))));
+			return reply;
+		}
+
+		JObject PreviewAds(JObject request)
+		{
+			RequireSession(request);
+			GameServerState s = State;
+			if (s.RemainingDailyAD <= 0)
+			{
+				throw new ApiFault(FaultCode.NotAllowed, "No more ads today.");
+			}
+			long token = s.NextIdx() * 104729;
+			s.PendingAds.Add(token);
+			JObject reply = Ok();
+			reply["PreviewAdsToken"] = token;
+			reply["NextPlaybackTime"] = Iso(DateTime.UtcNow);
+			reply["RemainingCount"] = s.RemainingDailyAD;
+			return reply;
+		}
+
+		JObject ReceiptAdsItem(JObject request)
+		{
+			RequireSession(request);
+			GameServerState s = State;
+			if (!s.PendingAds.Remove(L(request, "PreviewAdsToken")))
+			{
+				throw new ApiFault(FaultCode.NotOwned, "No ad was shown with this token.");
+			}
+			s.RemainingDailyAD = Math.Max(0, s.RemainingDailyAD - 1);
+			s.NextAdTime = DateTime.UtcNow.AddMinutes(1);
+			return GrantReply(Grant(2, "CRYSTAL", Data.Fixed("ADPurchaseCrystalItemCount", 5)));
+		}
+	}
+}

@@ -1,0 +1,121 @@
+// Stands in for Spine.Animation (spine-csharp): a named animation of a skeleton, its duration and its timelines (bone keys, events).
+using System;
+using System.Collections.Generic;
+
+namespace Spine
+{
+	public class Animation
+	{
+		public string name;
+		private float duration;
+		private readonly List<Timeline> timelines;
+		private EventTimeline m_eventTimeline;
+
+		/// <summary>The skeleton data this animation was added to (where its event kinds are looked up), if any.</summary>
+		public SkeletonData SkeletonData { get; internal set; }
+
+		public Animation(string name, List<Timeline> timelines, float duration)
+		{
+			if (name == null)
+				throw new ArgumentNullException("name");
+			this.name = name;
+			this.timelines = timelines ?? new List<Timeline>();
+			this.duration = duration;
+			for (int i = 0; i < this.timelines.Count; i++)
+			{
+				if (this.timelines[i] is EventTimeline)
+				{
+					m_eventTimeline = (EventTimeline)this.timelines[i];
+					break;
+				}
+			}
+		}
+
+		/// <summary>An animation made in code: a name and a length in seconds; events and keys are added after.</summary>
+		public Animation(string name, float duration)
+			: this(name, new List<Timeline>(), duration)
+		{
+		}
+
+		public string Name { get { return name; } }
+		public float Duration { get { return duration; } set { duration = value; } }
+		public List<Timeline> Timelines { get { return timelines; } }
+
+		/// <summary>The events of this animation, by time (empty when it has none).</summary>
+		public List<Event> Events { get { return m_eventTimeline != null ? m_eventTimeline.Events : new List<Event>(); } }
+
+		/// <summary>
+		/// Adds an event that fires when the animation's time passes the given time. The event kind is
+		/// the skeleton data's of that name (added to it when missing), or a new one when this animation
+		/// belongs to no skeleton data. Returns this animation, so events can be chained.
+		/// </summary>
+		public Animation AddEvent(float time, string eventName)
+		{
+			EventData data = SkeletonData != null ? SkeletonData.FindOrAddEvent(eventName) : new EventData(eventName);
+			return AddEvent(time, data);
+		}
+
+		public Animation AddEvent(float time, EventData data)
+		{
+			if (m_eventTimeline == null)
+			{
+				m_eventTimeline = new EventTimeline();
+				timelines.Add(m_eventTimeline);
+			}
+			m_eventTimeline.AddEvent(new Event(time, data));
+			return this;
+		}
+
+		/// <summary>Poses the skeleton at time (lastTime is the previous time; events in between go to events).</summary>
+		public void Apply(Skeleton skeleton, float lastTime, float time, bool loop, List<Event> events)
+		{
+			Mix(skeleton, lastTime, time, loop, events, 1f);
+		}
+
+		/// <summary>As Apply, mixing the pose in by alpha (0..1).</summary>
+		public void Mix(Skeleton skeleton, float lastTime, float time, bool loop, List<Event> events, float alpha)
+		{
+			if (skeleton == null)
+				throw new ArgumentNullException("skeleton");
+			if (loop && duration != 0)
+			{
+				time %= duration;
+				lastTime %= duration;
+			}
+			for (int i = 0; i < timelines.Count; i++)
+				timelines[i].Apply(skeleton, lastTime, time, events, alpha);
+		}
+
+		/// <summary>
+		/// For keys of step entries each (the first entry of a key is its time, keys by ascending
+		/// time): the index of the first key whose time is greater than target, kept between the
+		/// second key and the last one.
+		/// </summary>
+		public static int binarySearch(float[] values, float target, int step)
+		{
+			int keys = values.Length / step;
+			if (keys < 2)
+				return step;
+			int low = 1, high = keys - 1;
+			while (low < high)
+			{
+				int mid = (low + high) >> 1;
+				if (values[mid * step] <= target)
+					low = mid + 1;
+				else
+					high = mid;
+			}
+			return low * step;
+		}
+
+		public static int binarySearch(float[] values, float target)
+		{
+			return binarySearch(values, target, 1);
+		}
+
+		public override string ToString()
+		{
+			return name;
+		}
+	}
+}

@@ -1,0 +1,144 @@
+// Stands in for Spine.SkeletonData (spine-csharp): a character's bones, slots, skins, event kinds and animations, shared by its skeletons. Made in code (no JSON here).
+using System;
+using System.Collections.Generic;
+
+namespace Spine
+{
+	public class SkeletonData
+	{
+		public string name;
+		public List<BoneData> bones = new List<BoneData>();	// parents come before their children
+		public List<SlotData> slots = new List<SlotData>();
+		public List<Skin> skins = new List<Skin>();
+		public Skin defaultSkin;
+		public List<EventData> events = new List<EventData>();
+		public List<Animation> animations = new List<Animation>();
+
+		/// <summary>A skeleton made in code: a name and a root bone "root" (more bones, slots and animations are added after).</summary>
+		public SkeletonData(string name)
+		{
+			this.name = name;
+			AddBone("root", null, 0f, 0f);
+			defaultSkin = new Skin("default");
+			skins.Add(defaultSkin);
+		}
+
+		public string Name { get { return name; } }
+		public Skin DefaultSkin { get { return defaultSkin; } set { defaultSkin = value; } }
+		public List<Animation> Animations { get { return animations; } }
+
+		// --- building ---
+		/// <summary>Adds a bone at (x, y) from its parent (null or empty: the root bone).</summary>
+		public BoneData AddBone(string boneName, string parentName, float x, float y)
+		{
+			BoneData parent = string.IsNullOrEmpty(parentName) ? (bones.Count > 0 ? bones[0] : null) : FindBone(parentName);
+			if (!string.IsNullOrEmpty(parentName) && parent == null)
+				throw new ArgumentException("Parent bone not found: " + parentName);
+			BoneData bone = new BoneData(boneName, parent);
+			bone.x = x;
+			bone.y = y;
+			bones.Add(bone);
+			return bone;
+		}
+
+		/// <summary>Adds a slot on a bone, showing the named attachment of the skin in the setup pose (null: nothing).</summary>
+		public SlotData AddSlot(string slotName, string boneName, string attachmentName)
+		{
+			BoneData bone = FindBone(boneName);
+			if (bone == null)
+				throw new ArgumentException("Bone not found: " + boneName);
+			SlotData slot = new SlotData(slotName, bone);
+			slot.attachmentName = attachmentName;
+			slots.Add(slot);
+			return slot;
+		}
+
+		public void AddSkin(Skin skin)
+		{
+			if (skin == null)
+				throw new ArgumentNullException("skin");
+			skins.Add(skin);
+		}
+
+		/// <summary>Adds an animation of that name and length (seconds); events are added on the animation it returns.</summary>
+		public Animation AddAnimation(string animationName, float duration)
+		{
+			return AddAnimation(new Animation(animationName, duration));
+		}
+
+		public Animation AddAnimation(Animation animation)
+		{
+			if (animation == null)
+				throw new ArgumentNullException("animation");
+			animation.SkeletonData = this;
+			animations.Add(animation);
+			return animation;
+		}
+
+		/// <summary>The event kind of that name, added when there is none yet.</summary>
+		public EventData FindOrAddEvent(string eventName)
+		{
+			EventData data = FindEvent(eventName);
+			if (data == null)
+			{
+				data = new EventData(eventName);
+				events.Add(data);
+			}
+			return data;
+		}
+
+		// --- finding ---
+		public BoneData FindBone(string boneName)
+		{
+			int index = FindBoneIndex(boneName);
+			return index >= 0 ? bones[index] : null;
+		}
+
+		public int FindBoneIndex(string boneName)
+		{
+			for (int i = 0; i < bones.Count; i++)
+			{
+				if (bones[i].name == boneName)
+					return i;
+			}
+			return -1;
+		}
+
+		public Skin FindSkin(string skinName)
+		{
+			for (int i = 0; i < skins.Count; i++)
+			{
+				if (skins[i].Name == skinName)
+					return skins[i];
+			}
+			return null;
+		}
+
+		public EventData FindEvent(string eventName)
+		{
+			for (int i = 0; i < events.Count; i++)
+			{
+				if (events[i].Name == eventName)
+					return events[i];
+			}
+			return null;
+		}
+
+		public Animation FindAnimation(string animationName)
+		{
+			if (animationName == null)
+				throw new ArgumentNullException("animationName");
+			for (int i = 0; i < animations.Count; i++)
+			{
+				if (animations[i].name == animationName)
+					return animations[i];
+			}
+			return null;
+		}
+
+		public override string ToString()
+		{
+			return name ?? base.ToString();
+		}
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for VoxelBusters NativePlugins NPSettings: the plug-in's settings asset, of which the game reads the application's store identifier.
+namespace VoxelBusters.NativePlugins
+{
+	public static class NPSettings
+	{
+		public static ApplicationSettings Application { get; } = new ApplicationSettings();
+
+		public class ApplicationSettings
+		{
+			/// <summary>The app's identifier in the store; the stand-in's settings leave it empty.</summary>
+			public string StoreIdentifier { get; set; } = string.Empty;
+		}
+	}
+}
