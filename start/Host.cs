@@ -13,6 +13,24 @@ namespace HiddenHeart.Start
 	public sealed class Host
 	{
 		readonly TextWriter m_out;
+		static HiddenHeartServer.GameServer s_server;
+
+		/// <summary>
+		/// The game's server stand-in on 127.0.0.1, started once a process, with the client pointed at it
+		/// (CYRATIA_API_HOST) before the game makes its first request.
+		/// </summary>
+		public static string ServerUrl
+		{
+			get
+			{
+				if (s_server == null)
+				{
+					s_server = new HiddenHeartServer.GameServer(Path.Combine(Application.dataPath, "Resources", "GameData"));
+					Environment.SetEnvironmentVariable("CYRATIA_API_HOST", s_server.Start(0));
+				}
+				return s_server.BaseUrl;
+			}
+		}
 
 		public Host(TextWriter output)
 		{
@@ -28,6 +46,7 @@ namespace HiddenHeart.Start
 			"  show             print what the screen shows\n" +
 			"  scene            print the loaded level\n" +
 			"  load LEVEL       load a level by build index or name\n" +
+			"  spawn NAME       put a copy of a registered prefab (a level script) in the scene\n" +
 			"  pause on|off     the application is paused or resumed\n" +
 			"  quit             quit the game";
 
@@ -41,8 +60,10 @@ namespace HiddenHeart.Start
 		/// <summary>A new player with the game's scenes, the given scene loaded and one frame run.</summary>
 		public void Boot(string scene)
 		{
+			m_out.WriteLine("server " + ServerUrl);
 			PlayerLoop.Reset();
 			Scenes.Register();
+			m_out.WriteLine("level scripts: " + string.Join(", ", FsmLoader.RegisterLevelScripts()));
 			int index = SceneIndex(scene);
 			if (index < 0) throw new ArgumentException("no scene named " + scene);
 			PlayerLoop.LoadScene(index);
@@ -71,6 +92,11 @@ namespace HiddenHeart.Start
 					int index = SceneIndex(arg);
 					if (index < 0) m_out.WriteLine("no scene named " + arg);
 					else { Application.LoadLevel(index); PlayerLoop.RunFrame(); m_out.WriteLine("scene " + PlayerLoop.loadedLevel + " " + PlayerLoop.loadedLevelName); }
+					break;
+				case "spawn":
+					var prefab = Resources.Load<GameObject>(arg);
+					if (prefab == null) m_out.WriteLine("no prefab named " + arg);
+					else { UnityEngine.Object.Instantiate(prefab).name = arg; PlayerLoop.RunFrame(); }
 					break;
 				case "pause": PlayerLoop.Pause(arg != "off"); break;
 				case "quit": Application.Quit(); break;
@@ -117,6 +143,7 @@ namespace HiddenHeart.Start
 				else if (c is UIToggle toggle) sb.Append(toggle.value ? " [toggle on]" : " [toggle off]");
 				else if (c is UIInput input) sb.Append(" [input \"").Append(input.value).Append("\"]");
 				else if (c is UnityEngine.UI.Text text && text.text.Length > 0) sb.Append(" \"").Append(text.text).Append('"');
+				else if (c is PlayMakerFSM fsm && fsm.Fsm.ActiveState != null) sb.Append(" [fsm ").Append(fsm.Fsm.ActiveState.Name).Append(']');
 			}
 			sb.Append('\n');
 			foreach (Transform child in t)

@@ -1,3 +1,4 @@
+using Telnolor.GameHUD.Preload;
 using UnityEngine;
 
 namespace HiddenHeart.Start
@@ -15,12 +16,18 @@ namespace HiddenHeart.Start
 			PlayerLoop.RegisterScene(Boot, "Boot", BuildBoot);
 		}
 
-		// Level 0: the boot scene. For now it holds its main camera.
+		// Level 0: the boot scene: its camera, and the expansion-file check, which goes on to level 1.
 		static void BuildBoot()
 		{
 			var camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";
 			camera.AddComponent<Camera>();
+
+			var downloader = new GameObject("HHGooglePlayObbDownloader").AddComponent<HHGooglePlayObbDownloader>();
+			downloader.goDownloadingRoot = new GameObject("DownloadingRoot");
+			downloader.goDownloadingRoot.transform.SetParent(downloader.transform, false);
+			downloader.DownloadingText = new GameObject("DownloadingText").AddComponent<UnityEngine.UI.Text>();
+			downloader.DownloadingText.transform.SetParent(downloader.goDownloadingRoot.transform, false);
 		}
 	}
 }

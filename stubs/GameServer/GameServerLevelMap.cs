@@ -16,8 +16,9 @@ namespace HiddenHeartServer
 		/// <summary>
 		/// The level map of a match, as DeserializeGridMapData reads it: BattleZoneInfos, each with
 		/// ZonePrefabName "BattleZone_{StageType}_{n}", its GamePawns (GUID, Location, Scale2D, CID,
-		/// PawnType, bZoneBoss, TeamNumber, treasure box, stats of CharacterInfo) and empty
-		/// playMakerObjects, WaveGamePawns and AreaInfo. Scenario and ruin stages have two zones of
+		/// PawnType, bZoneBoss, TeamNumber, treasure box, stats of CharacterInfo), the level script of
+		/// the zone in playMakerObjects ("LevelScript.Stage{Idx}.Zone{n}": the client has it when its
+		/// data holds one), and empty WaveGamePawns and AreaInfo. Scenario and ruin stages have two zones of
 		/// monsters (the stage's BossCID in the last); co-op one zone with the boss; arena one zone
 		/// with the opponents' squads; the tutorial one zone of two monsters. Every second monster and
 		/// every boss carries a treasure box, whose UID the match keeps.
@@ -80,7 +81,7 @@ namespace HiddenHeartServer
 					new JProperty("AmbientSoundPackge", string.Empty),
 					new JProperty("AmbientSoundVolume", 1.0),
 					new JProperty("GamePawns", new JArray(zones[i])),
-					new JProperty("playMakerObjects", new JArray()),
+					new JProperty("playMakerObjects", new JArray(string.Format("LevelScript.Stage{0}.Zone{1}", GameServerData.Int(stage, "Idx"), i + 1))),
 					new JProperty("WaveGamePawns", new JArray()),
 					new JProperty("AreaInfo", new JArray())));
 			}

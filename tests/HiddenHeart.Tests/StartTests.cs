@@ -15,7 +15,7 @@ namespace HiddenHeart.Tests
 			host.Run(new StringReader("wait 2\nshow\nclick Nowhere\nquit\nshow\n"));
 
 			string printed = output.ToString();
-			Assert.StartsWith("scene 0 Boot\n", printed);
+			Assert.Contains("scene 0 Boot\n", printed);
 			Assert.Contains("Main Camera\n", printed);
 			Assert.Contains("nothing active is named Nowhere", printed);
 			Assert.EndsWith("quit\n", printed);
