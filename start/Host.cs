@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
 using System.Globalization;
+using System.Reflection;
+using System.Threading;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -40,6 +43,7 @@ namespace HiddenHeart.Start
 		public const string Help =
 			"commands:\n" +
 			"  click NAME       click the active object of that name (or path a/b/c) and run a frame\n" +
+			"  type NAME TEXT   type TEXT into the input of that name, press Return and run a frame\n" +
 			"  key KEYCODE      press a key (Escape, Space, A, Mouse0, ...) and run a frame\n" +
 			"  wait SECONDS     let that much game time pass\n" +
 			"  frames N         run N frames\n" +
@@ -57,17 +61,52 @@ namespace HiddenHeart.Start
 			return PlayerLoop.SceneIndex(scene);
 		}
 
+		/// <summary>
+		/// Before a frame: the requests that the game's HTTP client has queued for its request thread
+		/// are sent and answered (on the device the frames go on while they are; here the frame waits,
+		/// so that a run repeats).
+		/// </summary>
+		static void WaitForRequests()
+		{
+			var client = UnityEngine.Object.FindObjectOfType<CYRATIA.Unity.Client.HHHttpClient>();
+			var lockField = typeof(CYRATIA.Unity.Client.HHHttpClient).GetField("lockRequest", BindingFlags.NonPublic | BindingFlags.Instance);
+			var poolField = typeof(CYRATIA.Unity.Client.HHHttpClient).GetField("requestPool", BindingFlags.NonPublic | BindingFlags.Instance);
+			var watch = System.Diagnostics.Stopwatch.StartNew();
+			int idle = 0;
+			// Idle twice a little apart: the request thread takes a job off the queue just before it sends it.
+			while (idle < 2 && watch.ElapsedMilliseconds < 15000)
+			{
+				int queued = 0;
+				if (client != null && lockField != null && poolField != null)
+					lock (lockField.GetValue(client)) queued = ((ICollection)poolField.GetValue(client)).Count;
+				idle = queued == 0 && CYRATIA.Managed.Network.NetHttpClient.InFlight == 0 ? idle + 1 : 0;
+				if (idle < 2) Thread.Sleep(1);
+			}
+		}
+
 		/// <summary>A new player with the game's scenes, the given scene loaded and one frame run.</summary>
 		public void Boot(string scene)
 		{
 			m_out.WriteLine("server " + ServerUrl);
 			PlayerLoop.Reset();
+			PlayerLoop.BeforeFrame = WaitForRequests;
 			Scenes.Register();
 			m_out.WriteLine("level scripts: " + string.Join(", ", FsmLoader.RegisterLevelScripts()));
 			int index = SceneIndex(scene);
 			if (index < 0) throw new ArgumentException("no scene named " + scene);
 			PlayerLoop.LoadScene(index);
+			ShowSceneChange();
 			PlayerLoop.RunFrame();
+			ShowSceneChange();
+		}
+
+		int m_shownLevel = -1;
+
+		// The game moved to another level: its number and name.
+		void ShowSceneChange()
+		{
+			if (PlayerLoop.loadedLevel == m_shownLevel) return;
+			m_shownLevel = PlayerLoop.loadedLevel;
 			m_out.WriteLine("scene " + PlayerLoop.loadedLevel + " " + PlayerLoop.loadedLevelName);
 		}
 
@@ -80,6 +119,7 @@ namespace HiddenHeart.Start
 			switch (words[0].ToLowerInvariant())
 			{
 				case "click": Click(arg); break;
+				case "type": Type(arg); break;
 				case "key":
 					Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
 					PlayerLoop.RunFrame();
@@ -91,7 +131,7 @@ namespace HiddenHeart.Start
 				case "load":
 					int index = SceneIndex(arg);
 					if (index < 0) m_out.WriteLine("no scene named " + arg);
-					else { Application.LoadLevel(index); PlayerLoop.RunFrame(); m_out.WriteLine("scene " + PlayerLoop.loadedLevel + " " + PlayerLoop.loadedLevelName); }
+					else { Application.LoadLevel(index); PlayerLoop.RunFrame(); m_shownLevel = -1; }
 					break;
 				case "spawn":
 					var prefab = Resources.Load<GameObject>(arg);
@@ -103,6 +143,7 @@ namespace HiddenHeart.Start
 				case "help": m_out.WriteLine(Help); break;
 				default: m_out.WriteLine("unknown command: " + words[0] + " (help lists them)"); break;
 			}
+			ShowSceneChange();
 			return !PlayerLoop.QuitRequested;
 		}
 
@@ -112,10 +153,26 @@ namespace HiddenHeart.Start
 			GameObject target = GameObject.Find(name);
 			if (target == null)
 			{
-				m_out.WriteLine("nothing active is named " + name);
+				if (!m_quiet) m_out.WriteLine("nothing active is named " + name);
 				return;
 			}
 			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			PlayerLoop.RunFrame();
+		}
+
+		// Typing: the input takes the text and Return submits it.
+		void Type(string arg)
+		{
+			string[] parts = arg.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+			GameObject target = parts.Length > 0 ? GameObject.Find(parts[0]) : null;
+			UIInput input = target != null ? target.GetComponent<UIInput>() : null;
+			if (input == null)
+			{
+				if (!m_quiet) m_out.WriteLine("no active input is named " + (parts.Length > 0 ? parts[0] : ""));
+				return;
+			}
+			input.value = parts.Length > 1 ? parts[1] : "";
+			input.Submit();
 			PlayerLoop.RunFrame();
 		}
 
@@ -150,11 +207,29 @@ namespace HiddenHeart.Start
 				if (child.gameObject.activeSelf) Show(child, depth + 1, sb);
 		}
 
-		/// <summary>Reads commands until they end or the game quits; then the game quits.</summary>
+		/// <summary>
+		/// What a player does to reach the lobby, when no command is given: agree to the terms of a
+		/// first start, log in as a guest (again, as a new guest, when the server does not know the
+		/// saved one), give a nickname when asked, close the notice, and look at the lobby. A step
+		/// whose object is not on the screen is left out.
+		/// </summary>
+		public const string ToLobby =
+			"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
+			"type NicknameInput Player\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\nshow\n";
+
+		bool m_quiet;
+
+		/// <summary>Reads commands until they end or the game quits (with none, goes to the lobby: ToLobby); then the game quits.</summary>
 		public void Run(TextReader commands)
 		{
-			string line;
-			while ((line = commands.ReadLine()) != null)
+			string line = commands.ReadLine();
+			if (line == null)
+			{
+				m_quiet = true;
+				commands = new StringReader(ToLobby);
+				line = commands.ReadLine();
+			}
+			for (; line != null; line = commands.ReadLine())
 			{
 				try
 				{

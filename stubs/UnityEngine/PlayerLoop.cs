@@ -341,8 +341,16 @@ namespace UnityEngine
 					Message(mb, message, null, false);
 		}
 
+		/// <summary>
+		/// Runs before each frame: what the frame waits for (the start waits there for the game's
+		/// requests to the server), so that a run repeats whatever the machine's speed.
+		/// </summary>
+		public static Action BeforeFrame;
+
 		public static void RunFrame()
 		{
+			WWW.WaitForPending();
+			BeforeFrame?.Invoke();
 			Time.frameCount++;
 			Time.unscaledDeltaTime = FrameStep;
 			Time.unscaledTime += FrameStep;

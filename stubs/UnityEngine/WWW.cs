@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.WWW: fetches a file (file:// or a path) or an HTTP address in the
-// background; a coroutine that yields it waits until it is done.
+// background (only this machine's hosts answer); a coroutine that yields it waits until it is done.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -10,6 +10,7 @@ namespace UnityEngine
 	public class WWW : IDisposable
 	{
 		static readonly HttpClient s_http = new HttpClient();
+		static readonly System.Collections.Generic.List<Task> s_pending = new System.Collections.Generic.List<Task>();
 		readonly Task m_task;
 		byte[] m_bytes = new byte[0];
 		string m_error;
@@ -19,6 +20,19 @@ namespace UnityEngine
 		{
 			this.url = url;
 			m_task = Task.Run(() => Fetch(url, postData));
+			lock (s_pending) s_pending.Add(m_task);
+		}
+
+		/// <summary>Waits for the fetches begun (a frame does: files and this machine answer within it).</summary>
+		internal static void WaitForPending()
+		{
+			Task[] pending;
+			lock (s_pending)
+			{
+				pending = s_pending.ToArray();
+				s_pending.Clear();
+			}
+			Task.WaitAll(pending, 10000);
 		}
 
 		void Fetch(string address, byte[] postData)
@@ -27,6 +41,12 @@ namespace UnityEngine
 			{
 				if (address.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || address.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
 				{
+					// Off the device there is no network but this machine's: another host is not found.
+					if (!new Uri(address).IsLoopback)
+					{
+						m_error = "Couldn't resolve host name";
+						return;
+					}
 					HttpResponseMessage response = postData == null
 						? s_http.GetAsync(address).Result
 						: s_http.PostAsync(address, new ByteArrayContent(postData)).Result;

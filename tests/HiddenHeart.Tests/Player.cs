@@ -1,5 +1,8 @@
+using System;
+using System.Diagnostics;
 using System.IO;
 using HiddenHeart.Start;
+using UnityEngine;
 using Xunit;
 
 // The player's state (objects, clock, scenes) is one per process, as in Unity: tests run one at a time.
@@ -9,12 +12,46 @@ namespace HiddenHeart.Tests
 {
 	static class Player
 	{
-		/// <summary>A new player booted into the scene, as the start does it; what it prints goes to the writer.</summary>
+		static string NewSaveFolder()
+		{
+			return Path.Combine(Path.GetTempPath(), "HiddenHeart.Tests", Guid.NewGuid().ToString("N"));
+		}
+
+		/// <summary>
+		/// A new player booted into the scene in this process, as the start does it, with saves of its
+		/// own (a new install); what it prints goes to the writer.
+		/// </summary>
 		public static Host Boot(string scene, StringWriter output)
 		{
+			Application.persistentDataPath = NewSaveFolder();
 			var host = new Host(output);
 			host.Boot(scene);
 			return host;
+		}
+
+		/// <summary>
+		/// The start program run as a player runs it, in a process of its own (the game keeps state in
+		/// statics, as on a device), on a new install, with the commands typed on its input; what it printed.
+		/// </summary>
+		public static string RunStart(string commands)
+		{
+			var info = new ProcessStartInfo("dotnet", "\"" + typeof(Host).Assembly.Location + "\"")
+			{
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+				UseShellExecute = false,
+			};
+			info.Environment["HH_PERSISTENT_DATA_PATH"] = NewSaveFolder();
+			using (Process start = Process.Start(info))
+			{
+				start.StandardInput.Write(commands);
+				start.StandardInput.Close();
+				var error = start.StandardError.ReadToEndAsync();
+				string printed = start.StandardOutput.ReadToEnd();
+				Assert.True(start.WaitForExit(120000), "the start did not quit");
+				return printed + error.Result;
+			}
 		}
 	}
 }

@@ -34,11 +34,20 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 			sceneChange(returnScene != GAMEHUD_SCENE.NONE ? returnScene : GAMEHUD_SCENE.LOBBY);
 		}
 
-		/// <summary>Records the screen left as BeforeScene when the change is taken.</summary>
+		/// <summary>
+		/// Records the screen left as BeforeScene when the change is taken. A pre-frontend screen
+		/// (the login after a logout) is opened by the entry level, which this loads.
+		/// </summary>
 		public override void sceneChange(GAMEHUD_SCENE nextScene)
 		{
 			if (NextScene != GAMEHUD_SCENE.NONE || nextScene == GAMEHUD_SCENE.NONE)
 			{
+				return;
+			}
+			if (nextScene < GAMEHUD_SCENE.FRONTEND)
+			{
+				NxSingleton<HHNetworkPlayer>.instance.FrontendReturnScene = nextScene;
+				NxWorldInfo.instance.LoadLevel((int)LEVEL.ENTRY);
 				return;
 			}
 			if (CUR_SCENE != GAMEHUD_SCENE.NONE && CUR_SCENE != nextScene)

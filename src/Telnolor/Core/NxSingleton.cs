@@ -13,12 +13,15 @@ namespace Telnolor.Core
 		// The frame in which the application began to quit (-1: it has not). A player whose clock
 		// has started again from an earlier frame is a new one.
 		static int s_quitFrame = -1;
+		static int s_lastFrame;
 
 		public static T instance
 		{
 			get
 			{
 				if (s_instance != null) return s_instance;
+				if (Time.frameCount < s_lastFrame) s_quitFrame = -1;
+				s_lastFrame = Time.frameCount;
 				if (s_quitFrame >= 0 && Time.frameCount >= s_quitFrame) return null;
 				s_instance = FindObjectOfType<T>();
 				if (s_instance == null)

@@ -19,12 +19,13 @@ namespace Telnolor.Core
 	/// </summary>
 	public class NxWorldInfo : NxActor
 	{
-		/// <summary>The game's levels by build index.</summary>
+		/// <summary>The game's levels by build index (the arena's game is EScene.LoadAIScreen).</summary>
 		public enum GameLevel
 		{
 			ELVL_BOOT = 0,
-			ELVL_FRONTEND = 1,
-			ELVL_HHRUMBLEGAME = 2,
+			ELVL_ENTRY = 1,
+			ELVL_FRONTEND = 2,
+			ELVL_HHRUMBLEGAME = 7,
 		}
 
 		static NxWorldInfo s_current;

@@ -95,12 +95,27 @@ namespace CYRATIA.Managed.Network
 		/// </summary>
 		public void ProcessIO(string api, string data)
 		{
-			string body = Send(api, data ?? string.Empty);
-			Action<string> handler = DispatchHandler;
-			if (handler != null)
+			Interlocked.Increment(ref s_inFlight);
+			try
 			{
-				handler(body);
+				string body = Send(api, data ?? string.Empty);
+				Action<string> handler = DispatchHandler;
+				if (handler != null)
+				{
+					handler(body);
+				}
 			}
+			finally
+			{
+				Interlocked.Decrement(ref s_inFlight);
+			}
+		}
+
+		static int s_inFlight;
+		/// <summary>The requests being sent or answered now (on any thread).</summary>
+		public static int InFlight
+		{
+			get { return Volatile.Read(ref s_inFlight); }
 		}
 
 		string Send(string api, string data)
