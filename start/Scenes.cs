@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Telnolor.Core;
 using Telnolor.GameHUD.Preload;
 using Telnolor.HiddenHeart;
@@ -62,6 +63,7 @@ namespace HiddenHeart.Start
 			Camera();
 			WorldInfo();
 			var hud = HudRoot<HHFrontendController>();
+			hud.QuickMenuIconInfos = QuickMenuIcons();
 			GameObject wealth = Prefab("WealthInfo", WealthInfo);
 			GameObject quickMenu = Prefab("QuickMenu", QuickMenu);
 			var screens = new List<GameHudSceneInfo>
@@ -69,9 +71,16 @@ namespace HiddenHeart.Start
 				Screen(GAMEHUD_SCENE.LOBBY, Prefab("LobbyScene", LobbyScene), wealth, quickMenu),
 			};
 			foreach (var screen in MainScreens)
-				screens.Add(Screen(screen.Key, Prefab(screen.Value.Name, go => go.AddComponent(screen.Value)), wealth, quickMenu));
+				screens.Add(Screen(screen.Key, Prefab(screen.Value.Name, go => MainScreen(go, screen.Value)), wealth, quickMenu));
 			hud._scenePrefabs = screens.ToArray();
 		}
+
+		// The screens that need more than their fields: what their code looks up by name.
+		static readonly Dictionary<Type, Action<GameObject>> ScreenObjects = new Dictionary<Type, Action<GameObject>>
+		{
+			{ typeof(HHShopScene), ShopScene },
+			{ typeof(HHInventoryScene), InventoryScene },
+		};
 
 		// The lobby's screens and the class of each.
 		static readonly Dictionary<GAMEHUD_SCENE, Type> MainScreens = new Dictionary<GAMEHUD_SCENE, Type>
@@ -186,6 +195,57 @@ namespace HiddenHeart.Start
 				Button(go, scene.ToString(), scene.ToString());
 		}
 
+		// A main screen: its class with its fields filled, and the objects its code looks up.
+		static void MainScreen(GameObject go, Type type)
+		{
+			Fill((MonoBehaviour)go.AddComponent(type));
+			if (ScreenObjects.TryGetValue(type, out Action<GameObject> objects)) objects(go);
+		}
+
+		// The shop: the tabs (item, arena and gacha shop, each with its Active mark), the info panel
+		// of each, and the item slots of the two lists (icon, name, price, currency icons, buy).
+		static void ShopScene(GameObject go)
+		{
+			foreach (string tab in new[] { "btnItemShop", "btnArenaShop", "btnGachaShop" })
+				Child(Button(go, tab, tab.Substring(3)).gameObject, "Active");
+			GameObject info = Child(go, "ShopInfo");
+			Label(Child(info, "ArenaShop"), "lblArenaPoint", "");
+			Label(Child(info, "GachaShop"), "lblFriendshipPoint", "");
+			GameObject itemShop = Child(info, "ItemShop");
+			Button(itemShop, "btnRefresh", "REFRESH");
+			Label(itemShop, "lblRefreshTime", "");
+			Child(itemShop, "RefreshIcon");
+			foreach (string list in new[] { "ItemList", "ItemList_Gacha" })
+			{
+				GameObject items = Child(go, list);
+				for (int i = 0; i < 6; ++i)
+				{
+					GameObject item = Child(items, "Item" + i);
+					Child(item, "ItemIcon").AddComponent<UITexture>();
+					Label(item, "lblName", "");
+					Label(item, "lblDescription", "");
+					Label(item, "lblPrice", "");
+					Child(item, "SoldOut");
+					Label<HHUILabel>(Button(item, "btnBuy", "").gameObject, "Label", "BUY");
+					foreach (string currency in new[] { "Friendship", "Cash", "Crystal", "Gold", "Ad", "ArenaPoint" })
+						Child(item, currency).AddComponent<UISprite>();
+				}
+			}
+		}
+
+		// The inventory: the tabs (one group, all first) and the item list.
+		static void InventoryScene(GameObject go)
+		{
+			GameObject tabs = Child(go, "Tap");
+			foreach (string tab in new[] { "All", "Crest", "SoulStone", "Etc" })
+			{
+				UIToggle toggle = Toggle(tabs, "Tab" + tab);
+				toggle.group = 20;
+				toggle.startsActive = tab == "All";
+			}
+			ScrollList(Child(go, "ItemList"), "ScrollList");
+		}
+
 		// The header over the frontend's screens: the player's name, level, tickets, gold, crystal.
 		static void WealthInfo(GameObject go)
 		{
@@ -198,11 +258,81 @@ namespace HiddenHeart.Start
 			wealth._GoldLabel = Label(go, "lblGold", "");
 			wealth._CrystalLabel = Label(go, "lblCrystal", "");
 			wealth._FriendshipLabel = Label(go, "lblFriendship", "");
+			Button(go, "btnBack", "BACK");
 		}
 
+		// The quick menu: the button that slides out the side menu, the curtain behind it, and five
+		// icons (a sprite each, with its button and label) that open a screen or a popup.
 		static void QuickMenu(GameObject go)
 		{
-			go.AddComponent<HHQuickMenu>();
+			var menu = go.AddComponent<HHQuickMenu>();
+			menu.btnOnQuickMenu = Button(go, "btnQuickMenu", "MENU");
+			menu.btnOnQuickMenu.onClick.Add(new EventDelegate(menu, "onClicked_OnSideMenu"));
+			Child(go, "Curtain").AddComponent<BoxCollider>().gameObject.AddComponent<UIButton>();
+			GameObject side = Child(go, "SideMenu");
+			side.AddComponent<UIWidget>();
+			var icons = new UISprite[5];
+			for (int i = 0; i < icons.Length; ++i)
+			{
+				icons[i] = Child(side, "QuickMenuIcon" + i).AddComponent<UISprite>();
+				icons[i].gameObject.AddComponent<BoxCollider>();
+				icons[i].gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(menu, "OnClicked_QuickMenu" + i));
+				Label<HHUILabel>(icons[i].gameObject, "Label", "");
+			}
+			menu.QuickMenuIcon0 = icons[0];
+			menu.QuickMenuIcon1 = icons[1];
+			menu.QuickMenuIcon2 = icons[2];
+			menu.QuickMenuIcon3 = icons[3];
+			menu.QuickMenuIcon4 = icons[4];
+			menu.NoticePopup = Prefab("NoticePopup", NoticePopup);
+			menu.GameOptionPopup = Prefab("GameOptionPopup", OptionPopup);
+		}
+
+		// The quick menu's icons: the popups in the lobby, the main screens elsewhere.
+		static List<HHQuickMenu.QuickMenuIconInfo> QuickMenuIcons()
+		{
+			return new List<HHQuickMenu.QuickMenuIconInfo>
+			{
+				new HHQuickMenu.QuickMenuIconInfo { ExposeScene = GAMEHUD_SCENE.NONE, IconList = new List<HHQuickMenu.eQuickMenuIcon>
+					{ HHQuickMenu.eQuickMenuIcon.Lobby, HHQuickMenu.eQuickMenuIcon.Worldmap, HHQuickMenu.eQuickMenuIcon.Inn, HHQuickMenu.eQuickMenuIcon.Shop, HHQuickMenu.eQuickMenuIcon.Setting } },
+				new HHQuickMenu.QuickMenuIconInfo { ExposeScene = GAMEHUD_SCENE.LOBBY, IconList = new List<HHQuickMenu.eQuickMenuIcon>
+					{ HHQuickMenu.eQuickMenuIcon.Notice, HHQuickMenu.eQuickMenuIcon.Event, HHQuickMenu.eQuickMenuIcon.Post, HHQuickMenu.eQuickMenuIcon.Mission, HHQuickMenu.eQuickMenuIcon.Setting } },
+			};
+		}
+
+		// The option popup: three tabs (settings, game info, language). A setting is a parent named
+		// after it with an On and an Off toggle (one group), or with one toggle; the game info has
+		// the version, the player, and the account buttons (link to Facebook, logout, withdrawal).
+		static void OptionPopup(GameObject go)
+		{
+			var popup = go.AddComponent<HHOptionPopup>();
+			GameObject tabs = Child(go, "Tabs");
+			foreach (string tab in new[] { "GameSetting", "GameInfo", "Language" })
+			{
+				UIToggle toggle = Toggle(tabs, "Tab" + tab, popup, "onChangedTab");
+				toggle.group = 1;
+				toggle.startsActive = tab == "GameSetting";
+			}
+			popup.GameSetting = Child(go, "GameSetting");
+			int group = 2;
+			foreach (string setting in new[] { "BGM", "SFX", "Bloom", "ManualSkillEffect" })
+			{
+				GameObject parent = Child(popup.GameSetting, setting);
+				Toggle(parent, "On", popup, "onChanged" + setting).group = group;
+				Toggle(parent, "Off", popup, "onChanged" + setting).group = group++;
+			}
+			Toggle(Child(popup.GameSetting, "SleepTimeout"), "Toggle", popup, "onChangedSleepTimeout");
+			Toggle(Child(popup.GameSetting, "SinglePlayTicket"), "Toggle", popup, "onChangedAlert_SinglePlayTicket");
+			Toggle(Child(popup.GameSetting, "RefreshShop"), "Toggle", popup, "onChangedAlert_RefreshShop");
+			Toggle(Child(popup.GameSetting, "CrestFormChange"), "Toggle", popup, "onChangedAlert_CrestFormChange");
+			popup.GameInfo = Child(go, "GameInfo");
+			popup.lblVersion = (HHUILabel)Label<HHUILabel>(popup.GameInfo, "lblVersion", "");
+			popup.lblUserInfo = (HHUILabel)Label<HHUILabel>(popup.GameInfo, "lblUserInfo", "");
+			popup.btnLinkageAccount = Button(popup.GameInfo, "btnLinkageAccount", "LINK", popup, "onClickedLinkageAccount");
+			popup.btnLogout = Button(popup.GameInfo, "btnLogout", "LOGOUT", popup, "onClickedLogout");
+			popup.btnWithdrawal = Button(popup.GameInfo, "btnWithdrawal", "WITHDRAWAL", popup, "onClickedWithdrawal");
+			popup.LanguageSetting = Child(go, "LanguageSetting");
+			Button(go, "btnExit", "CLOSE", popup, "onClickedExit");
 		}
 
 		// --- prefabs that the game loads by name ---
@@ -239,6 +369,88 @@ namespace HiddenHeart.Start
 			popup.lblDoNotShow = Label(popup.toggle.gameObject, "Label", "");
 			popup.lblClose = Label(Button(popup.EventUIRoot, "btnClose", "").gameObject, "Label", "");
 			popup.EventUIRoot.SetActive(false);
+		}
+
+		/// <summary>
+		/// A screen's own fields that a scene sets, filled plainly: an object, or a widget of the
+		/// field's class, under the field's name (a button with its collider); a prefab field gets an
+		/// empty prefab; lists, arrays and serializable classes are empty, strings blank (as Unity
+		/// leaves a serialized field that the scene did not fill); a part of the HUD is filled alike.
+		/// </summary>
+		static void Fill(MonoBehaviour screen)
+		{
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			foreach (FieldInfo field in screen.GetType().GetFields(flags))
+			{
+				if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)) || field.IsNotSerialized || field.GetValue(screen) != null) continue;
+				Type type = field.FieldType;
+				if (type.IsArray)
+					field.SetValue(screen, Array.CreateInstance(type.GetElementType(), 0));
+				else if (type == typeof(string))
+					field.SetValue(screen, "");
+				else if ((type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) || (type.IsSerializable && type.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null))
+					field.SetValue(screen, Activator.CreateInstance(type));
+				else if (type == typeof(GameObject) && (field.Name.Contains("Prefab") || field.Name.Contains("Popup")))
+					field.SetValue(screen, Prefab(field.Name, go => { }));
+				else if ((type == typeof(GameObject) || type == typeof(Transform)) && field.Name.Contains("ScrollRoot"))
+					field.SetValue(screen, type == typeof(Transform) ? (object)ScrollList(screen.gameObject, field.Name).transform : ScrollList(screen.gameObject, field.Name));
+				else if (type == typeof(GameObject))
+					field.SetValue(screen, Child(screen.gameObject, field.Name));
+				else if (type == typeof(Transform))
+					field.SetValue(screen, Child(screen.gameObject, field.Name).transform);
+				else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+				{
+					GameObject go = Child(screen.gameObject, field.Name);
+					if (type == typeof(UIButton) || type == typeof(UIToggle)) go.AddComponent<BoxCollider>();
+					Component part = go.AddComponent(type);
+					field.SetValue(screen, part);
+					if (part is HHHUDBase) Fill((MonoBehaviour)part);
+				}
+			}
+		}
+
+		/// <summary>
+		/// A scroll list as the screens page through it: a clipped panel whose first child (a widget
+		/// as high as a line) holds the lines, each of cells that show a character, an item, a rank or
+		/// a message (portrait or icon, texts, grade, count, progress, buttons, marks).
+		/// </summary>
+		static GameObject ScrollList(GameObject parent, string name)
+		{
+			GameObject root = Child(parent, name);
+			root.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 400f);
+			root.AddComponent<UIScrollView>();
+			GameObject grid = Child(root, "Grid");
+			grid.AddComponent<UIWidget>().height = 100;
+			for (int i = 0; i < 5; ++i)
+			{
+				GameObject line = Child(grid, "Line" + i);
+				for (int j = 0; j < 4; ++j)
+				{
+					GameObject cell = Child(line, "Cell" + j);
+					cell.AddComponent<UISprite>();
+					cell.AddComponent<BoxCollider>();
+					cell.AddComponent<UIButton>();
+					Child(cell, "Portrait").AddComponent<UITexture>();
+					Child(cell, "texIcon").AddComponent<UITexture>();
+					Child(cell, "Attribute").AddComponent<UISprite>();
+					Child(cell, "Class").AddComponent<UISprite>();
+					Child(cell, "Rank").AddComponent<UISprite>();
+					foreach (string text in new[] { "Name", "Description", "RetainPeriod", "Ranking", "UserInfo", "lblBattlePower", "ArenaScore" })
+						Label<HHUILabel>(cell, text, "");
+					Label(cell, "Level", "");
+					Label(cell, "lblCount", "");
+					Child(cell, "RankRoot");
+					Child(cell, "Squad");
+					Child(cell, "Select");
+					Child(cell, "System");
+					Button(cell, "btnPickup", "PICK UP");
+					Button(cell, "btnDelete", "DELETE");
+					var progress = Child(cell, "Progress").AddComponent<UIProgressBar>();
+					progress.foregroundWidget = Child(progress.gameObject, "Foreground").AddComponent<UISprite>();
+					Label(progress.gameObject, "lblProgress", "");
+				}
+			}
+			return root;
 		}
 
 		// --- building blocks ---
@@ -287,6 +499,24 @@ namespace HiddenHeart.Start
 			GameObject go = Child(parent, name);
 			go.AddComponent<BoxCollider>();
 			return go.AddComponent<UIToggle>();
+		}
+
+		// A button whose click calls the method of the target.
+		static UIButton Button(GameObject parent, string name, string text, MonoBehaviour target, string method)
+		{
+			UIButton button = Button(parent, name, text);
+			button.onClick.Add(new EventDelegate(target, method));
+			return button;
+		}
+
+		// A toggle whose change calls the method of the target with the toggle.
+		static UIToggle Toggle(GameObject parent, string name, MonoBehaviour target, string method)
+		{
+			UIToggle toggle = Toggle(parent, name);
+			var change = new EventDelegate(target, method);
+			change.parameters[0].obj = toggle;
+			toggle.onChange.Add(change);
+			return toggle;
 		}
 	}
 }

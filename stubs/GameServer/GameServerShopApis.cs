@@ -194,11 +194,14 @@ namespace HiddenHeartServer
 					new JProperty("Descriptions", GameServerData.Str(row, "Descriptions")),
 					new JProperty("IsPurchasable", true)));
 			}
-			DateTime start = DateTime.UtcNow.Date;
+			// The period of the refresh term that holds now (terms from midnight UTC).
+			int term = Math.Max(1, Data.Fixed("ItemShop_RefreshTerm", 360));
+			DateTime now = DateTime.UtcNow;
+			DateTime start = now.Date.AddMinutes((int)(now.TimeOfDay.TotalMinutes / term) * term);
 			JObject reply = Ok();
 			reply["LimitedShopItemInfo"] = items;
 			reply["PeriodStartDate"] = Unix(start);
-			reply["PeriodEndDate"] = Unix(start.AddMinutes(Math.Max(1, Data.Fixed("ItemShop_RefreshTerm", 360))));
+			reply["PeriodEndDate"] = Unix(start.AddMinutes(term));
 			return reply;
 		}
 

@@ -12,7 +12,7 @@ namespace HiddenHeart.Tests
 {
 	static class Player
 	{
-		static string NewSaveFolder()
+		public static string NewSaveFolder()
 		{
 			return Path.Combine(Path.GetTempPath(), "HiddenHeart.Tests", Guid.NewGuid().ToString("N"));
 		}
@@ -31,9 +31,10 @@ namespace HiddenHeart.Tests
 
 		/// <summary>
 		/// The start program run as a player runs it, in a process of its own (the game keeps state in
-		/// statics, as on a device), on a new install, with the commands typed on its input; what it printed.
+		/// statics, as on a device), with the commands typed on its input, on the install whose saves are
+		/// in saveFolder (a new install when none); what it printed.
 		/// </summary>
-		public static string RunStart(string commands)
+		public static string RunStart(string commands, string saveFolder = null)
 		{
 			var info = new ProcessStartInfo("dotnet", "\"" + typeof(Host).Assembly.Location + "\"")
 			{
@@ -42,7 +43,7 @@ namespace HiddenHeart.Tests
 				RedirectStandardError = true,
 				UseShellExecute = false,
 			};
-			info.Environment["HH_PERSISTENT_DATA_PATH"] = NewSaveFolder();
+			info.Environment["HH_PERSISTENT_DATA_PATH"] = saveFolder ?? NewSaveFolder();
 			using (Process start = Process.Start(info))
 			{
 				start.StandardInput.Write(commands);
