@@ -6,6 +6,7 @@ using Telnolor.GameHUD.Preload;
 using Telnolor.HiddenHeart;
 using Telnolor.HiddenHeart.CustomUI;
 using Telnolor.HiddenHeart.GameHUD;
+using Telnolor.HiddenHeart.GameHUD.Backend;
 using Telnolor.HiddenHeart.GameHUD.Frontend;
 using Telnolor.UnityCommon;
 using UnityEngine;
@@ -27,6 +28,7 @@ namespace HiddenHeart.Start
 			PlayerLoop.RegisterScene(Boot, "Boot", BuildBoot);
 			PlayerLoop.RegisterScene((int)LEVEL.ENTRY, "Entry", BuildEntry);
 			PlayerLoop.RegisterScene((int)LEVEL.FRONTEND, "Frontend", BuildFrontend);
+			PlayerLoop.RegisterScene((int)EScene.LoadCloth, "Scenario", () => BuildMatch(typeof(HHScenarioGame), "ScenarioLoading", ScenarioLoading));
 			RegisterCommonPrefabs();
 		}
 
@@ -63,6 +65,7 @@ namespace HiddenHeart.Start
 			Camera();
 			WorldInfo();
 			var hud = HudRoot<HHFrontendController>();
+			hud.gameObject.AddComponent<HHPlayerInfoMgr>();
 			hud.QuickMenuIconInfos = QuickMenuIcons();
 			GameObject wealth = Prefab("WealthInfo", WealthInfo);
 			GameObject quickMenu = Prefab("QuickMenu", QuickMenu);
@@ -75,11 +78,61 @@ namespace HiddenHeart.Start
 			hud._scenePrefabs = screens.ToArray();
 		}
 
+		// A match level (the scenario's: EScene.LoadCloth): the world info playing the game class that
+		// the GameClass option names, its loading screen, and the in-game HUD root with the mode's
+		// HUD, the result screen and the pause and revival popups.
+		static void BuildMatch(Type gameClass, string loadingName, Action<GameObject> loading)
+		{
+			Camera();
+			new GameObject("WorldInfo").AddComponent<NxWorldInfo>().GameInfoClassName = gameClass.FullName;
+			loading(new GameObject(loadingName));
+			var hud = HudRoot<HHBackendController>();
+			var camera = GameObject.Find("Main Camera").AddComponent<Telnolor.HiddenHeart.CameraExtend.HHCamera>();
+			typeof(Telnolor.HiddenHeart.CameraExtend.HHCamera).GetField("_UICamera", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(camera, hud.GetComponentInChildren<Camera>());
+			hud._scenePrefabs = new[]
+			{
+				Screen(GAMEHUD_SCENE.SCENARIO_HUD, Prefab("ScenarioHUD", go => Fill(go.AddComponent<HHScenarioHUD>(), typeof(HHBackendHudBase)))),
+				Screen(GAMEHUD_SCENE.INGAME_RESULT, Prefab("BackendResult", go => Fill(go.AddComponent<HHBackendResult>()))),
+			};
+			hud._InGamePausePrefab = Prefab("GamePausePopup", go => Fill(go.AddComponent<HHGamePausePopup>()));
+			hud._InGameRevivalPrefab = Prefab("RevivalPopup", go => Fill(go.AddComponent<HHRevivalPopup>()));
+			foreach (var part in TeamHudParts)
+				Resources.Register(part.Key, Prefab(part.Key, go =>
+				{
+					Fill((MonoBehaviour)go.AddComponent(part.Value));
+					foreach (var gauge in go.GetComponentsInChildren<Telnolor.HiddenHeart.HUD.HHGaugeHelper>(true))
+						gauge.trForeground = Child(gauge.gameObject, "Foreground").transform;
+				}));
+		}
+
+		// The parts of the team HUD that the game loads from its GameHUD.TeamHUD package, by name.
+		static readonly Dictionary<string, Type> TeamHudParts = new Dictionary<string, Type>
+		{
+			{ "MiniMap_ZonePrefab", typeof(Telnolor.HiddenHeart.HUD.HHMinimapHelper) },
+			{ "MiniMap_DotPrefab", typeof(Telnolor.HiddenHeart.HUD.HHMinimapHelper) },
+			{ "MiniMap_BossPrefab", typeof(Telnolor.HiddenHeart.HUD.HHMinimapHelper) },
+			{ "MiniMap_BkgndPrefab", typeof(Telnolor.HiddenHeart.HUD.HHMinimapHelper) },
+			{ "PortraitPrefab", typeof(Telnolor.HiddenHeart.HUD.HHPortraitHelper) },
+			{ "PauseButtonPrefab", typeof(HHSpriteButtonHelper) },
+			{ "AutoSkillButtonPrefab", typeof(HHSpriteButtonHelper) },
+			{ "BossHPGaugePrefab", typeof(Telnolor.HiddenHeart.HUD.HHBossHPGaugeHelper) },
+		};
+
+		// The scenario's loading screen: its progress bar, step and tip, the featured character.
+		static void ScenarioLoading(GameObject go)
+		{
+			go.AddComponent<UIPanel>();
+			var loading = go.AddComponent<HHScenarioLoadingScene>();
+			Fill(loading);
+			Fill(loading, typeof(HHLoadingScene));
+		}
+
 		// The screens that need more than their fields: what their code looks up by name.
 		static readonly Dictionary<Type, Action<GameObject>> ScreenObjects = new Dictionary<Type, Action<GameObject>>
 		{
 			{ typeof(HHShopScene), ShopScene },
 			{ typeof(HHInventoryScene), InventoryScene },
+			{ typeof(HHWorldMapScene), WorldMapScene },
 		};
 
 		// The lobby's screens and the class of each.
@@ -233,6 +286,64 @@ namespace HiddenHeart.Start
 			}
 		}
 
+		// The world map: one theme (the first, Normal) whose stage slots are named by their number,
+		// each a button with its label and its Deactive mark, and the scenario ready popup.
+		static void WorldMapScene(GameObject go)
+		{
+			var map = go.GetComponent<HHWorldMapScene>();
+			var theme = Child(map.trMapObjRoot.gameObject, "Theme1").AddComponent<HHWorldMapSceneTheme>();
+			theme.type = StageType.Normal;
+			theme.ActiveTweeners = new UITweener[0];
+			for (int i = 1; i <= 3; ++i)
+			{
+				UIButton stage = Button(theme.gameObject, i.ToString(), "");
+				Label(stage.gameObject, "Label", "");
+				Child(stage.gameObject, "Deactive");
+				var click = new EventDelegate(theme, "OnClickedStage");
+				click.parameters[0].obj = stage.gameObject;
+				stage.onClick.Add(click);
+			}
+			map.ThemeObjects.Add(new HHWorldMapScene.ThemeObject { root = theme.transform, theme = theme });
+			map.ReadyPopupPrefab = Prefab("ScenarioReadyPopup", ScenarioReadyPopup);
+		}
+
+		// The scenario ready popup: its fields, the squad's three slots, the reward strip (Exp and
+		// Gold first), the difficulty toggles with their locks, the clear grade marks, the enter
+		// and close buttons.
+		static void ScenarioReadyPopup(GameObject go)
+		{
+			var popup = go.AddComponent<HHScenarioReadyPopup>();
+			Fill(popup);
+			Fill(popup, typeof(HHReadyPopup));
+			popup.ReadyPawnObjs = new HHReadyPopup.ReadyPawnObject[3];
+			for (int i = 0; i < popup.ReadyPawnObjs.Length; ++i)
+			{
+				GameObject slot = Child(popup.StageInfoRoot, "ReadyPawn" + i);
+				popup.ReadyPawnObjs[i] = new HHReadyPopup.ReadyPawnObject { Portrait = Child(slot, "Portrait").AddComponent<UITexture>(), GradeRoot = Child(slot, "Grade").transform };
+			}
+			foreach (string reward in new[] { "Exp", "Gold" })
+			{
+				GameObject item = Child(popup.RewardScrollView.gameObject, reward);
+				item.AddComponent<UITexture>().width = 80;
+				item.AddComponent<UIEventTrigger>();
+			}
+			GameObject difficulty = Child(popup.StageInfoRoot, "Difficulty");
+			popup.DifficultyObjs = new HHScenarioReadyPopup.DifficultyObject[3];
+			string[] names = { "Normal", "Hard", "Hell" };
+			for (int i = 0; i < names.Length; ++i)
+			{
+				UIToggle toggle = Toggle(difficulty, names[i]);
+				toggle.onChange.Add(new EventDelegate(popup, "OnChanged_Difficulty"));
+				toggle.group = 30;
+				popup.DifficultyObjs[i] = new HHScenarioReadyPopup.DifficultyObject { toggle = toggle, locked = Child(toggle.gameObject, "Locked") };
+			}
+			GameObject grade = Child(popup.StageInfoRoot, "ClearGrade");
+			popup.ClearGrade = new[] { Child(grade, "Grade1"), Child(grade, "Grade2"), Child(grade, "Grade3") };
+			popup.btnEnter.onClick.Add(new EventDelegate(popup, "OnClicked_EnterGame"));
+			Label(popup.btnEnter.gameObject, "Label", "START");
+			Button(go, "btnExit", "CLOSE", popup, "OnClicked_Exit");
+		}
+
 		// The inventory: the tabs (one group, all first) and the item list.
 		static void InventoryScene(GameObject go)
 		{
@@ -379,8 +490,14 @@ namespace HiddenHeart.Start
 		/// </summary>
 		static void Fill(MonoBehaviour screen)
 		{
+			Fill(screen, screen.GetType());
+		}
+
+		// The fields that the class declares (a base class of the screen's own).
+		static void Fill(MonoBehaviour screen, Type declaring)
+		{
 			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-			foreach (FieldInfo field in screen.GetType().GetFields(flags))
+			foreach (FieldInfo field in declaring.GetFields(flags))
 			{
 				if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)) || field.IsNotSerialized || field.GetValue(screen) != null) continue;
 				Type type = field.FieldType;

@@ -91,7 +91,8 @@ namespace UnityEngine
 		AssetBundle(byte[] data) { m_data = data; }
 		public static AssetBundle LoadFromMemory(byte[] binary) { return new AssetBundle(binary); }
 		public Object mainAsset { get { return null; } }
-		public Object LoadAsset(string name, Type type) { return Placeholder.IsArt(type) ? Placeholder.Make(type, name) : null; }
+		// Art is blank; a prefab is the one registered under its name (Resources), if any.
+		public Object LoadAsset(string name, Type type) { return Placeholder.IsArt(type) ? Placeholder.Make(type, name) : Resources.Load(name, type); }
 		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
 		public Object Load(string name, Type type) { return LoadAsset(name, type); }
 		public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest { asset = LoadAsset(name, type), isDone = true }; }

@@ -21,6 +21,7 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<string, object> m_properties = new Dictionary<string, object>();
+		internal Material() { }
 		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source)
 		{

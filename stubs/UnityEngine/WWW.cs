@@ -56,7 +56,8 @@ namespace UnityEngine
 				else
 				{
 					string path = address.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? new Uri(address).LocalPath : address;
-					m_bytes = File.ReadAllBytes(path);
+					// A content package (asset bundle) that is not shipped is a blank one: missing art is blank.
+					m_bytes = !File.Exists(path) && path.EndsWith(".unity3d", StringComparison.OrdinalIgnoreCase) ? new byte[1] : File.ReadAllBytes(path);
 				}
 			}
 			catch (Exception e)

@@ -161,6 +161,9 @@ namespace Telnolor.Core
 			}
 		}
 
+		/// <summary>A match begins waiting for its level to be ready.</summary>
+		public override object InitialState { get { return NxGameInfoStateMachine.EGameInfoState.WaitForReady; } }
+
 		/// <summary>The match begins with its first state (InitialState).</summary>
 		protected override void OnStart()
 		{
