@@ -2397,7 +2397,7 @@ namespace Telnolor.HiddenHeart
 
             RouteList = Route;
 
-            PushState(NxControllerStateMachine.EControllerState.ScriptedMove);
+            PushState(NxControllerStateMachine.EControllerState.ScriptedRouteMove);
         }
 
         public void ScriptedMove(Vector3 ScriptedMoveTarget, float duration)
@@ -2413,7 +2413,7 @@ namespace Telnolor.HiddenHeart
             cachedRoute.Spot = ScriptedMoveTarget;
             RouteList = cachedRoute;
 
-            PushState(NxControllerStateMachine.EControllerState.ScriptedMove);
+            PushState(NxControllerStateMachine.EControllerState.ScriptedRouteMove);
         }
         //! 장애물들의 종류/ 구현 같은게 다들 달라 중구난방 처리하기 힘들어 해당 함수를 실행하게 하여
         // 개별로 로직을 처리하도록 합니다.

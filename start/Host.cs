@@ -179,7 +179,7 @@ namespace HiddenHeart.Start
 		/// <summary>
 		/// What the screen shows: the active objects, indented by depth, each with what its widgets
 		/// show: a label's text, a button (and whether it can be clicked), a toggle's state, an
-		/// input's value.
+		/// input's value, a pawn's health, the match's state.
 		/// </summary>
 		public static string Show()
 		{
@@ -201,6 +201,8 @@ namespace HiddenHeart.Start
 				else if (c is UIInput input) sb.Append(" [input \"").Append(input.value).Append("\"]");
 				else if (c is UnityEngine.UI.Text text && text.text.Length > 0) sb.Append(" \"").Append(text.text).Append('"');
 				else if (c is PlayMakerFSM fsm && fsm.Fsm.ActiveState != null) sb.Append(" [fsm ").Append(fsm.Fsm.ActiveState.Name).Append(']');
+				else if (c is Telnolor.Core.NxGameInfo game && game.currentState != null && game.currentState.currentState != null) sb.Append(" [state ").Append(game.currentState.currentState).Append(']');
+				else if (c is Telnolor.Engine.NxGamePawn pawn) sb.Append(" [hp ").Append(pawn.Health).Append('/').Append(pawn.HealthMax).Append(']');
 			}
 			sb.Append('\n');
 			foreach (Transform child in t)

@@ -30,6 +30,7 @@ namespace HiddenHeart.Start
 			PlayerLoop.RegisterScene((int)LEVEL.FRONTEND, "Frontend", BuildFrontend);
 			PlayerLoop.RegisterScene((int)EScene.LoadCloth, "Scenario", () => BuildMatch(typeof(HHScenarioGame), "ScenarioLoading", ScenarioLoading));
 			RegisterCommonPrefabs();
+			LevelAssets.Register();
 		}
 
 		// Level 0: the boot scene: its camera, and the expansion-file check, which goes on to level 1.
@@ -86,13 +87,14 @@ namespace HiddenHeart.Start
 			Camera();
 			new GameObject("WorldInfo").AddComponent<NxWorldInfo>().GameInfoClassName = gameClass.FullName;
 			loading(new GameObject(loadingName));
+			LevelAssets.Navigation();
 			var hud = HudRoot<HHBackendController>();
 			var camera = GameObject.Find("Main Camera").AddComponent<Telnolor.HiddenHeart.CameraExtend.HHCamera>();
 			typeof(Telnolor.HiddenHeart.CameraExtend.HHCamera).GetField("_UICamera", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(camera, hud.GetComponentInChildren<Camera>());
 			hud._scenePrefabs = new[]
 			{
 				Screen(GAMEHUD_SCENE.SCENARIO_HUD, Prefab("ScenarioHUD", go => Fill(go.AddComponent<HHScenarioHUD>(), typeof(HHBackendHudBase)))),
-				Screen(GAMEHUD_SCENE.INGAME_RESULT, Prefab("BackendResult", go => Fill(go.AddComponent<HHBackendResult>()))),
+				Screen(GAMEHUD_SCENE.INGAME_RESULT, Prefab("BackendResult", BackendResult)),
 			};
 			hud._InGamePausePrefab = Prefab("GamePausePopup", go => Fill(go.AddComponent<HHGamePausePopup>()));
 			hud._InGameRevivalPrefab = Prefab("RevivalPopup", go => Fill(go.AddComponent<HHRevivalPopup>()));
@@ -101,8 +103,33 @@ namespace HiddenHeart.Start
 				{
 					Fill((MonoBehaviour)go.AddComponent(part.Value));
 					foreach (var gauge in go.GetComponentsInChildren<Telnolor.HiddenHeart.HUD.HHGaugeHelper>(true))
+					{
 						gauge.trForeground = Child(gauge.gameObject, "Foreground").transform;
+						typeof(Telnolor.HiddenHeart.HUD.HHGaugeHelper).GetField("rForeground", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gauge, gauge.trForeground.gameObject.AddComponent<SpriteRenderer>());
+					}
+					// The auto-battle button's lock, which the HUD takes off when auto battle is open.
+					if (part.Key == "AutoSkillButtonPrefab")
+						Child(go, "Lock");
 				}));
+			// The sprites the team HUD pools (hit digits, selection circles) and the hit digits' art:
+			// 0 to 9, the miss and the critical marks (blank).
+			foreach (string name in new[] { "SpriteRendererPrefab", "SelectionCirclePrefab" })
+				Resources.Register(name, Prefab(name, go => go.AddComponent<SpriteRenderer>()));
+			var digits = ScriptableObject.CreateInstance<HHSpriteAssets>();
+			digits.SpriteCollection = new Sprite[13];
+			for (int i = 0; i < digits.SpriteCollection.Length; ++i)
+				digits.SpriteCollection[i] = Sprite.Create(new Texture2D(16, 16), new Rect(0f, 0f, 16f, 16f), new Vector2(0.5f, 0.5f));
+			Resources.Register("DamageSpriteAssets", digits);
+		}
+
+		// The result screen: its fields, the player's info (level, exp and gold gained) and the exit
+		// button, which goes back to the frontend.
+		static void BackendResult(GameObject go)
+		{
+			var result = go.AddComponent<HHBackendResult>();
+			Fill(result);
+			Child(go, "UserInfo");
+			result.btnExit.onClick.Add(new EventDelegate(result, "OnClicked_Exit"));
 		}
 
 		// The parts of the team HUD that the game loads from its GameHUD.TeamHUD package, by name.
@@ -116,6 +143,9 @@ namespace HiddenHeart.Start
 			{ "PauseButtonPrefab", typeof(HHSpriteButtonHelper) },
 			{ "AutoSkillButtonPrefab", typeof(HHSpriteButtonHelper) },
 			{ "BossHPGaugePrefab", typeof(Telnolor.HiddenHeart.HUD.HHBossHPGaugeHelper) },
+			{ "DisplayDamagePrefab", typeof(HHDisplayHitHelper) },
+			{ "HealthBar", typeof(Telnolor.HiddenHeart.GameHUD.Backend.HHHPGauge) },
+			{ "PawnIndicatorPrefab", typeof(Telnolor.HiddenHeart.HUD.HHPawnIndicatorHelper) },
 		};
 
 		// The scenario's loading screen: its progress bar, step and tip, the featured character.

@@ -10,8 +10,10 @@ namespace HiddenHeartServer
 	{
 		/// <summary>HHGamePawnActor.EPawnType value of an ordinary pawn (the enum's first member, Default).</summary>
 		public const int PawnTypeDefault = 0;
-		/// <summary>The enemy team's number.</summary>
-		public const int EnemyTeam = 1;
+		/// <summary>The enemy team's number (NxTeamInfo.ETeamGroup_Enemy: teams from 10 up are the other side of the player's).</summary>
+		public const int EnemyTeam = 10;
+		/// <summary>The arena's opponents' team (HHArenaGame's red team).</summary>
+		public const int ArenaEnemyTeam = 1;
 
 		/// <summary>
 		/// The level map of a match, as DeserializeGridMapData reads it: BattleZoneInfos, each with
@@ -48,7 +50,7 @@ namespace HiddenHeartServer
 				{
 					match.TreasureBoxes.Add(uid);
 				}
-				return PawnJson(match.Token * 100 + index, cid, isBoss, level, withBox ? 1 : 0, uid, index);
+				return PawnJson(match.Token * 100 + index, cid, isBoss, level, withBox ? 1 : 0, uid, index, match.Mode == "Arena" ? ArenaEnemyTeam : EnemyTeam);
 			};
 
 			switch (match.Mode)
@@ -88,7 +90,7 @@ namespace HiddenHeartServer
 			return new JObject(new JProperty("BattleZoneInfos", zoneArray));
 		}
 
-		JObject PawnJson(long guid, int cid, bool isBoss, int level, int boxType, long boxUid, int index)
+		JObject PawnJson(long guid, int cid, bool isBoss, int level, int boxType, long boxUid, int index, int team)
 		{
 			JObject info = Data.Character(cid);
 			int levels = Math.Max(0, level - 1);
@@ -102,7 +104,7 @@ namespace HiddenHeartServer
 				new JProperty("bZoneBoss", isBoss),
 				new JProperty("PawnAppearanceType", 0),
 				new JProperty("PlayerLevel", level),
-				new JProperty("TeamNumber", EnemyTeam),
+				new JProperty("TeamNumber", team),
 				new JProperty("CanHasTreasureBox", boxType != 0),
 				new JProperty("HasTreasureBoxType", boxType),
 				new JProperty("TreasureBoxUID", boxUid),

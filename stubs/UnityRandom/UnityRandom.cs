@@ -1,12 +1,15 @@
-// Stand-in for the UnityRandom plug-in: a random source of its own, seeded or fresh; Range over ints
-// includes both ends (the game picks indices with Range(0, count - 1)).
+// Stand-in for the UnityRandom plug-in: a random source of its own, seeded (a fresh one takes a fixed
+// seed, as the stand-in's Random does, so that runs repeat); Range over ints includes both ends (the
+// game picks indices with Range(0, count - 1)).
 using UnityEngine;
 
 public class UnityRandom
 {
 	readonly System.Random m_random;
 
-	public UnityRandom() { m_random = new System.Random(); }
+	public const int DefaultSeed = 1;
+
+	public UnityRandom() { m_random = new System.Random(DefaultSeed); }
 	public UnityRandom(int seed) { m_random = new System.Random(seed); }
 
 	/// <summary>A number from 0 to 1.</summary>

@@ -6,14 +6,18 @@ namespace HiddenHeart.Tests
 	{
 		// From the lobby: the world map shows stage 1-1 open, its ready popup shows the squad and the
 		// ticket cost, and Start enters the game: the server answers with the level map, the scenario
-		// level (EScene.LoadCloth) loads, its match starts and the map's enemies stand in the level.
+		// level (EScene.LoadCloth) loads, its match starts with the map's enemies and the squad walks
+		// in. With auto battle on, the squad clears the first zone, moves on, kills the boss of the
+		// last one and wins: End/LeaveScenarioGame go to the server, the result screen shows the gold
+		// and exp it granted, and Exit goes back to the world map with the gold added.
 		[Fact]
-		public void AScenarioStageLoadsAndItsMatchStarts()
+		public void AScenarioStageIsPlayedToItsResult()
 		{
 			string printed = Player.RunStart(
 				"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
 				"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\n" +
-				"click WORLD_MAP\nwait 1\nclick 1\nwait 1\nshow\nclick btnEnter\nwait 15\nshow\nquit\n");
+				"click WORLD_MAP\nwait 1\nclick 1\nwait 1\nshow\nclick btnEnter\nwait 15\nshow\n" +
+				"click AutoSkillButtonPrefab(Clone)\nwait 90\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
 
 			Assert.Contains("        1 [button]\n          Label \"1-1\"\n", printed);
 			Assert.Contains("      lblUsePlayTicketCount \"x 1\"\n", printed);
@@ -21,10 +25,26 @@ namespace HiddenHeart.Tests
 			Assert.Contains("scene 4 Scenario\n", printed);
 			Assert.Contains("API/StartScenarioMatch", printed);
 			string level = printed.Substring(printed.IndexOf("scene 4 Scenario"));
-			Assert.Contains("\nHHScenarioGameHUD\n", level);
-			Assert.Contains("\nHHAIPawn\n", level);
-			Assert.Contains("\nHHAIPlayerController\n", level);
+			string started = level.Substring(0, level.IndexOf("\nHHScenarioGame [state ", level.IndexOf("HHAIPlayerPawn")));
+			Assert.Contains("\nHHScenarioGameHUD\n", started);
+			Assert.Contains("\nHHScenarioGame [state MatchInProgress]\n", started);
+			Assert.Contains("\nHHAIPawn [hp ", started);
+			Assert.Contains("\nHHAIPlayerController\n", started);
+			Assert.Contains("\nHHAIPlayerPawn [hp 800/800]\n", started);
+			Assert.Contains("\nBattleZone_1_2\n", started);
+
+			string over = level.Substring(level.IndexOf("API/EndScenarioMatch"));
+			Assert.Contains("API/LeaveScenarioGame", over);
+			Assert.Contains("\nHHScenarioGame [state MatchOver]\n", over);
+			Assert.Contains("\nHHAIBossPawn [hp 0/", over);
+			Assert.Contains("\n  BackendResult\n", over);
+			Assert.Contains("    lblAddGold \"+100\"\n", over);
+			Assert.Contains("    lblAddExp \"+20\"\n", over);
 			Assert.DoesNotContain("Exception", level);
+
+			string back = over.Substring(over.IndexOf("scene 2 Frontend"));
+			Assert.Contains("        1 [button]\n", back);
+			Assert.Contains("lblGold \"5,100\"\n", back);
 		}
 	}
 }

@@ -50,6 +50,10 @@ namespace Telnolor.Helper
 			host.transform.rotation = rotation;
 			actor.Owner = owner;
 			actor.Instigator = owner as NxGamePawn ?? (owner != null ? owner.Instigator : null);
+			// A pawn spawned by a controller is that controller's from its first moment (it possesses
+			// the pawn as the pawn begins play).
+			if (actor is NxGamePawn && owner is Telnolor.Engine.Controller.NxController)
+				((NxGamePawn)actor).Controller = (Telnolor.Engine.Controller.NxController)owner;
 			host.SetActive(true);
 			actor.BeginPlay();
 			return actor;

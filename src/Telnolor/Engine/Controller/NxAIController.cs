@@ -261,10 +261,10 @@ namespace Telnolor.Engine.Controller
 			return best;
 		}
 
-		/// <summary>Fires at the enemy when the pawn can; true when it fired.</summary>
+		/// <summary>Fires at the enemy (the commands that call it have checked the reach); true when it fired.</summary>
 		public virtual bool BotFire(bool bFinished)
 		{
-			if (Pawn == null || !HasValidEnemy() || !CanAttack(Enemy))
+			if (Pawn == null || !HasValidEnemy())
 				return false;
 			return Pawn.BotFire(bFinished);
 		}

@@ -274,11 +274,14 @@ namespace Telnolor.Engine.Controller
 		public virtual void SetTeam(NxTeamInfo newTeam)
 		{
 			m_Team = newTeam;
+			if (PlayerReplicationInfo != null)
+				PlayerReplicationInfo.SetTeam(newTeam);
 		}
 
+		/// <summary>The team of its replication info (where the game puts a player's team), else the one set here.</summary>
 		public override NxTeamInfo GetTeam()
 		{
-			return m_Team;
+			return PlayerReplicationInfo != null && PlayerReplicationInfo.Team != null ? PlayerReplicationInfo.Team : m_Team;
 		}
 
 		// --- pawn ---
@@ -344,6 +347,17 @@ namespace Telnolor.Engine.Controller
 		public virtual bool CanAttack(NxActor Other)
 		{
 			return Pawn != null && Pawn.CanAttack(Other);
+		}
+
+		/// <summary>A controller's body is its pawn's (its own, without one).</summary>
+		public override float GetCollisionRadius()
+		{
+			return Pawn != null ? Pawn.GetCollisionRadius() : base.GetCollisionRadius();
+		}
+
+		public override float GetCollisionHeight()
+		{
+			return Pawn != null ? Pawn.GetCollisionHeight() : base.GetCollisionHeight();
 		}
 
 		/// <summary>The pawn (or, without one, the controller) is out of the local player's view.</summary>

@@ -1,0 +1,131 @@
+using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
+using Telnolor.HiddenHeart.Level;
+using Telnolor.HiddenHeart.SpineExtends;
+using UnityEngine;
+
+namespace HiddenHeart.Start
+{
+	/// <summary>
+	/// The packages that a match level loads by name, which Unity's asset bundles hold: the battle
+	/// zones ("BattleZone_{StageType}_{n}": the zone creator with its actor-scale height and the squad's
+	/// player starts, one a slot) and the characters (the SpineModelName of each FamilyInfo row: the
+	/// character asset with a skeleton made in code, its sockets and body box). Art is blank.
+	/// </summary>
+	public static class LevelAssets
+	{
+		// Zones a stage type may have (the server's maps have two, the tutorial's one).
+		const int ZonesPerStage = 3;
+
+		// Where the squad's slots start in a zone (the enemies of the server's map stand at x 4 to 8).
+		static readonly Vector3[] SquadStarts = { new Vector3(1f, -0.5f, 0f), new Vector3(0f, 0f, 0f), new Vector3(0f, -1f, 0f) };
+
+		// The animations that the game plays by name (the weapon's Attack, the special moves' and the
+		// skills'), with their lengths in seconds; the looping ones are played with loop by the game.
+		static readonly KeyValuePair<string, float>[] Animations =
+		{
+			new KeyValuePair<string, float>("Stand", 1f), new KeyValuePair<string, float>("Idle", 1f),
+			new KeyValuePair<string, float>("Move", 0.8f), new KeyValuePair<string, float>("Attack", 0.6f),
+			new KeyValuePair<string, float>("Down", 1f), new KeyValuePair<string, float>("Stun", 1f),
+			new KeyValuePair<string, float>("Rise", 0.5f), new KeyValuePair<string, float>("Win", 1.5f),
+			new KeyValuePair<string, float>("Skill_Buff", 1f), new KeyValuePair<string, float>("Skill_ChargeIn", 1f),
+			new KeyValuePair<string, float>("Skill_Heal", 1f), new KeyValuePair<string, float>("Skill_Meteor", 1.2f),
+			new KeyValuePair<string, float>("Skill_MultiShot", 1f), new KeyValuePair<string, float>("Skill_Roar", 1f),
+		};
+
+		public static void Register()
+		{
+			var stageTypes = new HashSet<int>();
+			foreach (JToken row in Table("StageInfo"))
+				stageTypes.Add((int)row["StageType"]);
+			foreach (int stageType in stageTypes)
+				for (int i = 1; i <= ZonesPerStage; ++i)
+				{
+					string name = "BattleZone_" + stageType + "_" + i;
+					Resources.Register(name, Prefab(name, BattleZone));
+				}
+			foreach (JToken row in Table("FamilyInfo"))
+			{
+				string model = (string)row["SpineModelName"];
+				if (!string.IsNullOrEmpty(model))
+					Resources.Register(model, Prefab(model, Character));
+			}
+		}
+
+		/// <summary>
+		/// The match level's navigation (PolyNav2D.current): the walkable ground of a zone, which the
+		/// level manager moves to the zone that starts (x -8 to 16 and y -2.5 to 1.5 from the zone).
+		/// </summary>
+		public static void Navigation()
+		{
+			var nav = new GameObject("PolyNav2D").AddComponent<Telnolor.PolyNav2D.PolyNav2D>();
+			nav.masterCollider.SetPath(0, new[] { new Vector2(-8f, -2.5f), new Vector2(16f, -2.5f), new Vector2(16f, 1.5f), new Vector2(-8f, 1.5f) });
+			nav.masterCollider.isTrigger = true;
+		}
+
+		static JArray Table(string name)
+		{
+			return JArray.Parse(Resources.Load<TextAsset>("GameData/" + name).text);
+		}
+
+		static GameObject Prefab(string name, System.Action<GameObject> fill)
+		{
+			using (PlayerLoop.BuildAssets())
+			{
+				var go = new GameObject(name);
+				fill(go);
+				return go;
+			}
+		}
+
+		// A zone: its creator (the height that actors are scaled against, 6 units over the zone) and
+		// a player start of team 0 for each squad slot.
+		static void BattleZone(GameObject go)
+		{
+			var zone = go.AddComponent<HHLevelZoneCreator>();
+			zone.HeightOfActorScale = 6f;
+			for (int i = 0; i < SquadStarts.Length; ++i)
+			{
+				var start = new GameObject("PlayerStart" + i).AddComponent<HHLevelZonePlayerStart>();
+				start.transform.SetParent(zone.RootZonePlayerStarts, false);
+				start.transform.localPosition = SquadStarts[i];
+				start.TeamNumber = 0;
+				start.SlotIndex = (byte)i;
+			}
+		}
+
+		// A character: the asset at the root, the skeleton on a child, the pelvis, hit and firing
+		// sockets, and the body's box (0.8 wide, 1.6 high, standing on the pawn's location).
+		static void Character(GameObject go)
+		{
+			var asset = go.AddComponent<HHCharacterAsset>();
+			var data = new Spine.SkeletonData(go.name);
+			data.AddBone("pelvis", "root", 0f, 0.8f);
+			foreach (KeyValuePair<string, float> anim in Animations)
+				data.AddAnimation(anim.Key, anim.Value);
+			var dataAsset = ScriptableObject.CreateInstance<HHSkeletonDataAsset>();
+			dataAsset.name = go.name + "_SkeletonData";
+			dataAsset.SetSkeletonData(data);
+
+			var skeleton = new GameObject("Skeleton");
+			skeleton.transform.SetParent(go.transform, false);
+			skeleton.AddComponent<HHSkeletonAnimation>().skeletonDataAsset = dataAsset;
+			asset.PelvisSocket = Socket(go, "Pelvis", 0.8f);
+			asset.HitEffectSockets = new[] { Socket(go, "Hit", 1f) };
+			asset.WeaponFiringSockets = new[] { Socket(go, "Firing", 0.9f) };
+			asset.PawnCollider = go.AddComponent<BoxCollider2D>();
+			asset.PawnCollider.size = new Vector2(0.8f, 1.6f);
+			asset.PawnCollider.center = new Vector2(0f, 0.8f);
+			asset.PawnCollider.enabled = false;
+			asset.PawnAnim_WonTheMatch = "Win";
+		}
+
+		static Transform Socket(GameObject parent, string name, float height)
+		{
+			var socket = new GameObject(name).transform;
+			socket.SetParent(parent.transform, false);
+			socket.localPosition = new Vector3(0f, height, 0f);
+			return socket;
+		}
+	}
+}
