@@ -6,6 +6,7 @@ using System.Threading;
 using System.IO;
 using System.Text;
 using UnityEngine;
+using Telnolor.Engine.Controller;
 
 namespace HiddenHeart.Start
 {
@@ -52,6 +53,7 @@ namespace HiddenHeart.Start
 			"  load LEVEL       load a level by build index or name\n" +
 			"  spawn NAME       put a copy of a registered prefab (a level script) in the scene\n" +
 			"  pause on|off     the application is paused or resumed\n" +
+			"  console TEXT     run TEXT as a console command of the local player controller and run a frame\n" +
 			"  quit             quit the game";
 
 		public static int SceneIndex(string scene)
@@ -139,6 +141,7 @@ namespace HiddenHeart.Start
 					else { UnityEngine.Object.Instantiate(prefab).name = arg; PlayerLoop.RunFrame(); }
 					break;
 				case "pause": PlayerLoop.Pause(arg != "off"); break;
+				case "console": Console(arg); break;
 				case "quit": Application.Quit(); break;
 				case "help": m_out.WriteLine(Help); break;
 				default: m_out.WriteLine("unknown command: " + words[0] + " (help lists them)"); break;
@@ -157,6 +160,17 @@ namespace HiddenHeart.Start
 				return;
 			}
 			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			PlayerLoop.RunFrame();
+		}
+
+		// A console command, as typed into the game's console: the local player controller runs it
+		// (on itself, its pawn or the game).
+		void Console(string text)
+		{
+			var pc = NxPlayerController.AllPlayerControllers;
+			while (pc != null && !pc.isLocalPlayerController()) pc = pc.NextPC;
+			if (pc == null) m_out.WriteLine("no local player controller");
+			else if (!pc.ConsoleCommand(text)) m_out.WriteLine("console: nothing runs " + text);
 			PlayerLoop.RunFrame();
 		}
 

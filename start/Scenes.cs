@@ -96,7 +96,7 @@ namespace HiddenHeart.Start
 				Screen(GAMEHUD_SCENE.SCENARIO_HUD, Prefab("ScenarioHUD", go => Fill(go.AddComponent<HHScenarioHUD>(), typeof(HHBackendHudBase)))),
 				Screen(GAMEHUD_SCENE.INGAME_RESULT, Prefab("BackendResult", BackendResult)),
 			};
-			hud._InGamePausePrefab = Prefab("GamePausePopup", go => Fill(go.AddComponent<HHGamePausePopup>()));
+			hud._InGamePausePrefab = Prefab("GamePausePopup", GamePausePopup);
 			hud._InGameRevivalPrefab = Prefab("RevivalPopup", go => Fill(go.AddComponent<HHRevivalPopup>()));
 			foreach (var part in TeamHudParts)
 				Resources.Register(part.Key, Prefab(part.Key, go =>
@@ -127,9 +127,24 @@ namespace HiddenHeart.Start
 		static void BackendResult(GameObject go)
 		{
 			var result = go.AddComponent<HHBackendResult>();
+			// The success banners under one root, which a loss hides; the failed banner with its text.
+			GameObject success = Child(go, "Result_Success");
+			result.Result_Success_Stronghold = Child(success, "Result_Success_Stronghold");
+			result.Result_Success_Common = Child(success, "Result_Success_Common");
+			result.Result_Fail = Child(go, "Result_Fail");
+			Label<HHUILabel>(result.Result_Fail, "Label", "FAILED");
 			Fill(result);
 			Child(go, "UserInfo");
 			result.btnExit.onClick.Add(new EventDelegate(result, "OnClicked_Exit"));
+		}
+
+		// The pause popup: its title and the buttons that it wires by name when it starts.
+		static void GamePausePopup(GameObject go)
+		{
+			go.AddComponent<HHGamePausePopup>();
+			Label(go, "Title", "PAUSE");
+			foreach (string name in new[] { "btnPlay", "btnSetting", "btnSurrender" })
+				Button(go, name, name.Substring(3).ToUpperInvariant());
 		}
 
 		// The parts of the team HUD that the game loads from its GameHUD.TeamHUD package, by name.

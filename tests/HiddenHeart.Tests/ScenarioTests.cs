@@ -46,5 +46,53 @@ namespace HiddenHeart.Tests
 			Assert.Contains("        1 [button]\n", back);
 			Assert.Contains("lblGold \"5,100\"\n", back);
 		}
+
+		const string ToWorldMap =
+			"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
+			"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\nclick WORLD_MAP\nwait 1\n";
+
+		// The pause button opens the pause popup and its Surrender ends the match: the failed result,
+		// and Exit goes back to the world map. Thirty such plays spend the thirty play tickets, and the
+		// ready popup then refuses the next play with its ticket warning, without asking the server.
+		[Fact]
+		public void SurrenderEndsAMatchAndAPlayWithoutTicketsIsRefused()
+		{
+			const string surrender = "click 1\nwait 1\nclick btnEnter\nwait 8\nclick PauseButtonPrefab(Clone)\nshow\nclick btnSurrender\nwait 3\nshow\nclick btnExit\nwait 3\n";
+			var commands = new System.Text.StringBuilder(ToWorldMap);
+			for (int i = 0; i < 30; ++i)
+				commands.Append(surrender);
+			string printed = Player.RunStart(commands + "show\nclick 1\nwait 1\nclick btnEnter\nwait 1\nshow\nquit\n");
+
+			string level = printed.Substring(printed.IndexOf("scene 4 Scenario"));
+			Assert.Contains("\n  GamePausePopup(Clone)\n    Title \"PAUSE\"\n", level);
+			string over = level.Substring(level.IndexOf("API/EndScenarioMatch"));
+			Assert.Contains("MRT_Surrender", over);
+			Assert.Contains("\nHHScenarioGame [state MatchOver]\n", over);
+			Assert.Contains("\n  BackendResult\n    Result_Fail\n      Label \"FAILED\"\n", over);
+			Assert.Contains("scene 2 Frontend", over);
+			Assert.DoesNotContain("Exception", printed);
+
+			Assert.Equal(30, printed.Split("MRT_Surrender").Length - 1);
+			string refused = printed.Substring(printed.LastIndexOf("API/LeaveScenarioGame"));
+			Assert.Contains("lblPlayTicketScenario \"0/30\"", refused);
+			Assert.Contains("lblMessage \"GAMESTART_PLAYTICKET_WARNING\"", refused);
+			Assert.DoesNotContain("API/EnterScenarioGame", refused);
+			Assert.Equal(30, printed.Split("API/EnterScenarioGame").Length - 1);
+		}
+
+		// A console command typed at the start acts on the running match: KillEnemy kills the enemies
+		// of the zone, which ends.
+		[Fact]
+		public void AConsoleCommandActsOnTheMatch()
+		{
+			string printed = Player.RunStart(ToWorldMap + "click 1\nwait 1\nclick btnEnter\nwait 6\nshow\nconsole KillEnemy\nwait 1\nshow\nquit\n");
+
+			string level = printed.Substring(printed.IndexOf("scene 4 Scenario"));
+			Assert.Contains("\nHHScenarioGame [state MatchInProgress]\n", level);
+			Assert.Contains("\nHHAIPawn [hp 300/300]\n", level);
+			string after = level.Substring(level.IndexOf("\nHHScenarioGame [state BattlezoneEnd]\n"));
+			Assert.DoesNotContain("\nHHAIPawn [hp 300/300]\n", after);
+			Assert.DoesNotContain("Exception", level);
+		}
 	}
 }
