@@ -97,7 +97,9 @@ namespace HiddenHeart.Start
 				Screen(GAMEHUD_SCENE.INGAME_RESULT, Prefab("BackendResult", BackendResult)),
 			};
 			hud._InGamePausePrefab = Prefab("GamePausePopup", GamePausePopup);
-			hud._InGameRevivalPrefab = Prefab("RevivalPopup", go => Fill(go.AddComponent<HHRevivalPopup>()));
+			// Without the revival item the popup ends the match in its Awake and is gone in that frame,
+			// so the start says where it was held.
+			hud._InGameRevivalPrefab = Prefab("RevivalPopup", go => { go.AddComponent<Shown>(); Fill(go.AddComponent<HHRevivalPopup>()); });
 			foreach (var part in TeamHudParts)
 				Resources.Register(part.Key, Prefab(part.Key, go =>
 				{
@@ -680,5 +682,11 @@ namespace HiddenHeart.Start
 			toggle.onChange.Add(change);
 			return toggle;
 		}
+	}
+
+	/// <summary>Prints "NAME under PARENT" when a copy of its prefab, placed in the HUD, is gone.</summary>
+	public class Shown : MonoBehaviour
+	{
+		void OnDestroy() { if (transform.parent != null) System.Console.WriteLine(name + " under " + transform.parent.name); }
 	}
 }

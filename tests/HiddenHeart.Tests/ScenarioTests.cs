@@ -94,5 +94,21 @@ namespace HiddenHeart.Tests
 			Assert.DoesNotContain("\nHHAIPawn [hp 300/300]\n", after);
 			Assert.DoesNotContain("Exception", level);
 		}
+
+		// KillSquad typed at the start fells the squad: the revival popup is made under the backend
+		// HUD root and, without the revival item, ends the match: the failed result.
+		[Fact]
+		public void TheSquadFallsAndTheRevivalPopupEndsTheMatch()
+		{
+			string printed = Player.RunStart(ToWorldMap + "click 1\nwait 1\nclick btnEnter\nwait 6\nconsole KillSquad\nwait 5\nshow\nquit\n");
+
+			string level = printed.Substring(printed.IndexOf("scene 4 Scenario"));
+			string over = level.Substring(level.IndexOf("RevivalPopup(Clone) under HHUIRoot\n"));
+			Assert.Contains("API/EndScenarioMatch", over);
+			Assert.Contains("MRT_KilledBySquadKill", over);
+			Assert.Contains("\n  BackendResult\n    Result_Fail\n      Label \"FAILED\"\n", over);
+			Assert.Contains("\nHHScenarioGame [state MatchOver]\n", over);
+			Assert.DoesNotContain("Exception", level);
+		}
 	}
 }
