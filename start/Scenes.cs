@@ -28,6 +28,7 @@ namespace HiddenHeart.Start
 			PlayerLoop.RegisterScene(Boot, "Boot", BuildBoot);
 			PlayerLoop.RegisterScene((int)LEVEL.ENTRY, "Entry", BuildEntry);
 			PlayerLoop.RegisterScene((int)LEVEL.FRONTEND, "Frontend", BuildFrontend);
+			PlayerLoop.RegisterScene((int)EScene.LoadMaterial, "Tutorial", () => BuildMatch(typeof(HHTutorialGame), "ScenarioLoading", ScenarioLoading));
 			PlayerLoop.RegisterScene((int)EScene.LoadCloth, "Scenario", () => BuildMatch(typeof(HHScenarioGame), "ScenarioLoading", ScenarioLoading));
 			RegisterCommonPrefabs();
 			LevelAssets.Register();
