@@ -1,73 +1,11 @@
 // Stand-in for ACTk (Anti-Cheat Toolkit) CodeStage.AntiCheat.Detectors.SpeedHackDetector: a detector that runs and never fires by itself.
-using System;
-using UnityEngine;
-
 namespace CodeStage.AntiCheat.Detectors
 {
 	/// <summary>
-	/// The speed hack detector: one component on its own object. It watches while running; the
-	/// stand-in's clock is the player loop's fixed step, which nothing outside can speed up, so it
-	/// never finds a speed hack by itself. OnCheatingDetected is what a detection does.
+	/// The speed hack detector. The stand-in's clock is the player loop's fixed step, which nothing
+	/// outside can speed up, so it never finds a speed hack by itself.
 	/// </summary>
-	public class SpeedHackDetector : MonoBehaviour
+	public class SpeedHackDetector : ActDetectorBase<SpeedHackDetector>
 	{
-		static SpeedHackDetector s_instance;
-
-		Action m_onDetected;
-		bool m_running;
-
-		/// <summary>The detector, made on an object of its own when there is none.</summary>
-		public static SpeedHackDetector Instance
-		{
-			get
-			{
-				if (s_instance == null)
-				{
-					s_instance = FindObjectOfType<SpeedHackDetector>();
-					if (s_instance == null)
-						s_instance = new GameObject("SpeedHackDetector").AddComponent<SpeedHackDetector>();
-				}
-				return s_instance;
-			}
-		}
-
-		public static bool isRunning
-		{
-			get { return s_instance != null && s_instance.m_running; }
-		}
-
-		/// <summary>Starts watching; callback is called once, on a detection.</summary>
-		public static void StartDetection(Action callback)
-		{
-			SpeedHackDetector detector = Instance;
-			detector.m_onDetected = callback;
-			detector.m_running = true;
-		}
-
-		public static void StopDetection()
-		{
-			if (s_instance == null)
-				return;
-			s_instance.m_running = false;
-			s_instance.m_onDetected = null;
-		}
-
-		/// <summary>A detection: while running, it stops watching and calls the callback.</summary>
-		public void OnCheatingDetected()
-		{
-			if (!m_running)
-				return;
-			Action onDetected = m_onDetected;
-			m_running = false;
-			m_onDetected = null;
-			if (onDetected != null)
-				onDetected();
-		}
-
-		void OnDestroy()
-		{
-			if (s_instance == this)
-				s_instance = null;
-		}
 	}
 }

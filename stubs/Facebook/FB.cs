@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Facebook;
+using UnityEngine;
 
 /// <summary>
 /// The Facebook SDK's entry points. Init and Login always succeed, as a test user; the graph answers
@@ -42,7 +43,7 @@ public static class FB
 	/// <summary>Initializes the SDK. onHideUnity is never called: no native Facebook screen covers the game here.</summary>
 	public static void Init(Action onInitComplete, Action<bool> onHideUnity, string authResponse = null)
 	{
-		FBCallbackQueue.Post(() =>
+		PlayerLoop.NextFrame(() =>
 		{
 			IsInitialized = true;
 			if (onInitComplete != null)
@@ -53,7 +54,7 @@ public static class FB
 	/// <summary>Signs in as the test user with the asked permissions.</summary>
 	public static void Login(string scope, Action<FBResult> callback)
 	{
-		FBCallbackQueue.Post(() =>
+		PlayerLoop.NextFrame(() =>
 		{
 			FBResult result;
 			if (!IsInitialized)
@@ -85,7 +86,7 @@ public static class FB
 	/// <summary>A graph call: "/me" and the two friend lists are answered; any other path is an error.</summary>
 	public static void API(string query, HttpMethod method, Action<FBResult> callback)
 	{
-		FBCallbackQueue.Post(() =>
+		PlayerLoop.NextFrame(() =>
 		{
 			FBResult result;
 			string path = (query ?? string.Empty).Split('?')[0].Trim('/');
@@ -112,7 +113,7 @@ public static class FB
 	/// </summary>
 	public static void AppRequest(string message, string[] to, List<object> filters, string[] excludeIds, int? maxRecipients, string data, string title, Action<FBResult> callback)
 	{
-		FBCallbackQueue.Post(() =>
+		PlayerLoop.NextFrame(() =>
 		{
 			FBResult result;
 			if (!IsLoggedIn)

@@ -21,6 +21,7 @@ namespace UnityEngine
 		static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
 		static readonly List<DestroyEntry> s_destroys = new List<DestroyEntry>();
 		static readonly List<Component> s_pendingAwake = new List<Component>();
+		static readonly List<Action> s_nextFrame = new List<Action>();
 		static readonly Dictionary<int, SceneEntry> s_scenes = new Dictionary<int, SceneEntry>();
 		static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
 		static int s_deferDepth;
@@ -333,6 +334,15 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>
+		/// Runs an answer of a plug-in's native side on the next frame, before the Updates (a native
+		/// answer never arrives inside the call that asked for it).
+		/// </summary>
+		internal static void NextFrame(Action answer)
+		{
+			if (answer != null) s_nextFrame.Add(answer);
+		}
+
 		// --- the frame ---
 		static void Broadcast(string message, Func<MonoBehaviour, bool> when)
 		{
@@ -372,6 +382,11 @@ namespace UnityEngine
 				Broadcast("FixedUpdate", mb => mb.m_started);
 				RunCoroutines(Phase.Fixed);
 			}
+
+			// Answers posted while these run wait for the next frame.
+			Action[] due = s_nextFrame.ToArray();
+			s_nextFrame.Clear();
+			foreach (Action answer in due) answer();
 
 			Broadcast("Update", mb => mb.m_started);
 			RunCoroutines(Phase.Update);
@@ -433,6 +448,7 @@ namespace UnityEngine
 			s_invokes.Clear();
 			s_destroys.Clear();
 			s_pendingAwake.Clear();
+			s_nextFrame.Clear();
 			s_pendingOps.Clear();
 			s_scenes.Clear();
 			s_deferDepth = s_assetDepth = 0;
