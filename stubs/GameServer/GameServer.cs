@@ -24,7 +24,8 @@
 //     GetExpeditionInfo, MatchExpedition (the made-up users' squads), NotifyEnterGame,
 //     StandbyArenaGame (ranks), and Enter/Start/End/Leave of Scenario (also WaveDefense),
 //     COOPSkirmish, Ruin, Arena and Tutorial, plus RetryEnterScenarioGame: Enter checks the stage and
-//     takes its tickets, uses the entry items, and returns an EnterGameToken, the level map
+//     takes its tickets (EnterScenarioGame of a player whose TutorialStatus is below 2 enters the
+//     tutorial instead, ticket-free; leaving it sets 2), uses the entry items, and returns an EnterGameToken, the level map
 //     (GridMapData, see GameServerLevelMap.cs), "?GameClass=..." in OpenendedVariable and the squad;
 //     Start and End must follow with that token; Leave pays gold, experience (players and
 //     characters level up), the opened treasure boxes' rewards, records clears and arena points.

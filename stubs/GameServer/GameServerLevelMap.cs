@@ -20,9 +20,9 @@ namespace HiddenHeartServer
 		/// ZonePrefabName "BattleZone_{StageType}_{n}", its GamePawns (GUID, Location, Scale2D, CID,
 		/// PawnType, bZoneBoss, TeamNumber, treasure box, stats of CharacterInfo), the level script of
 		/// the zone in playMakerObjects ("LevelScript.Stage{Idx}.Zone{n}": the client has it when its
-		/// data holds one), and empty WaveGamePawns and AreaInfo. Scenario and ruin stages have two zones of
+		/// data holds one), and empty WaveGamePawns and AreaInfo. Scenario, tutorial and ruin stages have two zones of
 		/// monsters (the stage's BossCID in the last); co-op one zone with the boss; arena one zone
-		/// with the opponents' squads; the tutorial one zone of two monsters. Every second monster and
+		/// with the opponents' squads. Every second monster and
 		/// every boss carries a treasure box, whose UID the match keeps.
 		/// </summary>
 		JObject BuildLevelMap(GameServerState.Match match, JObject stage, List<GameServerState.OwnedChar> opponents)
@@ -60,9 +60,6 @@ namespace HiddenHeartServer
 					break;
 				case "COOPSkirmish":
 					zones.Add(new List<JObject>() { pawn(boss != 0 ? boss : monsters[0], true, pawnLevel + 5, true) });
-					break;
-				case "Tutorial":
-					zones.Add(new List<JObject>() { pawn(monsters[0], false, 1, false), pawn(monsters[monsters.Count - 1], false, 1, true) });
 					break;
 				default:
 					zones.Add(new List<JObject>() { pawn(monsters[0], false, pawnLevel, false), pawn(monsters[monsters.Count - 1], false, pawnLevel, true), pawn(monsters[0], false, pawnLevel, false) });

@@ -229,6 +229,12 @@ namespace HiddenHeartServer
 		{
 			RequireSession(request);
 			JObject stage = Data.Stage(I(request, "StageInfoIdx"), I(request, "StageType"), I(request, "StageSeq"), I(request, "GameDifficulty"));
+			// A player who has not been through the tutorial plays it in place of the first stage entered.
+			if (mode == "Scenario" && State.TutorialStatus < 2)
+			{
+				mode = "Tutorial";
+				gameClass = "TutorialGame";
+			}
 			if (stage == null)
 			{
 				if (mode != "Tutorial")
@@ -505,10 +511,7 @@ namespace HiddenHeartServer
 					RecordRuin(match, win, S(request, "GamePlayStateJson"));
 					break;
 				case "Tutorial":
-					if (win)
-					{
-						s.TutorialStatus = 2;
-					}
+					s.TutorialStatus = 2;
 					break;
 				case "Arena":
 					int rankPoint = win ? 10 + 2 * s.WinningStreak : -5;

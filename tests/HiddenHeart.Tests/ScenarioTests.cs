@@ -4,19 +4,46 @@ namespace HiddenHeart.Tests
 {
 	public class ScenarioTests
 	{
+		const string ToWorldMap =
+			"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
+			"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\nclick WORLD_MAP\nwait 1\n";
+
+		// A new player's first stage is the tutorial (the server's Enter answers GameClass=TutorialGame):
+		// Surrender ends it, and the server counts it done.
+		const string PastTheTutorial = ToWorldMap +
+			"click 1\nwait 1\nclick btnEnter\nwait 8\nclick PauseButtonPrefab(Clone)\nclick btnSurrender\nwait 3\nclick btnExit\nwait 3\n";
+
+		// The first Enter of a new player loads the tutorial's level (EScene.LoadMaterial) with
+		// HHTutorialGame; with auto battle it is won: Start/End/LeaveTutorialGame go to the server, the
+		// result screen shows the reward, and the next Enter is the scenario stage itself.
+		[Fact]
+		public void TheTutorialRunsToItsEnd()
+		{
+			string printed = Player.RunStart(ToWorldMap +
+				"click 1\nwait 1\nclick btnEnter\nwait 15\nclick AutoSkillButtonPrefab(Clone)\nwait 90\nshow\nclick btnExit\nwait 5\n" +
+				"click 1\nwait 1\nclick btnEnter\nwait 6\nquit\n");
+
+			string level = printed.Substring(printed.IndexOf("API/StartTutorialMatch"));
+			Assert.Contains("scene 3 Tutorial\n", level);
+			Assert.Contains("API/EndTutorialMatch", level);
+			Assert.Contains("API/LeaveTutorialGame", level);
+			Assert.Contains("\nHHTutorialGame [state MatchOver]\n", level);
+			Assert.Contains("\n  BackendResult\n    Result_Success\n", level);
+			Assert.Contains("API/StartScenarioMatch", level.Substring(level.IndexOf("scene 2 Frontend")));
+			Assert.DoesNotContain("Exception", printed);
+		}
+
 		// From the lobby: the world map shows stage 1-1 open, its ready popup shows the squad and the
 		// ticket cost, and Start enters the game: the server answers with the level map, the scenario
 		// level (EScene.LoadCloth) loads, its match starts with the map's enemies and the squad walks
-		// in. With auto battle on, the squad clears the first zone, moves on, kills the boss of the
+		// in (past the tutorial). With auto battle on, the squad clears the first zone, moves on, kills the boss of the
 		// last one and wins: End/LeaveScenarioGame go to the server, the result screen shows the gold
 		// and exp it granted, and Exit goes back to the world map with the gold added.
 		[Fact]
 		public void AScenarioStageIsPlayedToItsResult()
 		{
-			string printed = Player.RunStart(
-				"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
-				"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\n" +
-				"click WORLD_MAP\nwait 1\nclick 1\nwait 1\nshow\nclick btnEnter\nwait 15\nshow\n" +
+			string printed = Player.RunStart(PastTheTutorial +
+				"click 1\nwait 1\nshow\nclick btnEnter\nwait 6\nshow\n" +
 				"click AutoSkillButtonPrefab(Clone)\nwait 90\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
 
 			Assert.Contains("        1 [button]\n          Label \"1-1\"\n", printed);
@@ -47,10 +74,6 @@ namespace HiddenHeart.Tests
 			Assert.Contains("lblGold \"5,100\"\n", back);
 		}
 
-		const string ToWorldMap =
-			"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
-			"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\nclick WORLD_MAP\nwait 1\n";
-
 		// The pause button opens the pause popup and its Surrender ends the match: the failed result,
 		// and Exit goes back to the world map. Thirty such plays spend the thirty play tickets, and the
 		// ready popup then refuses the next play with its ticket warning, without asking the server.
@@ -58,7 +81,7 @@ namespace HiddenHeart.Tests
 		public void SurrenderEndsAMatchAndAPlayWithoutTicketsIsRefused()
 		{
 			const string surrender = "click 1\nwait 1\nclick btnEnter\nwait 8\nclick PauseButtonPrefab(Clone)\nshow\nclick btnSurrender\nwait 3\nshow\nclick btnExit\nwait 3\n";
-			var commands = new System.Text.StringBuilder(ToWorldMap);
+			var commands = new System.Text.StringBuilder(PastTheTutorial);
 			for (int i = 0; i < 30; ++i)
 				commands.Append(surrender);
 			string printed = Player.RunStart(commands + "show\nclick 1\nwait 1\nclick btnEnter\nwait 1\nshow\nquit\n");
@@ -77,7 +100,8 @@ namespace HiddenHeart.Tests
 			Assert.Contains("lblPlayTicketScenario \"0/30\"", refused);
 			Assert.Contains("lblMessage \"GAMESTART_PLAYTICKET_WARNING\"", refused);
 			Assert.DoesNotContain("API/EnterScenarioGame", refused);
-			Assert.Equal(30, printed.Split("API/EnterScenarioGame").Length - 1);
+			// The tutorial's Enter and thirty plays of the stage.
+			Assert.Equal(31, printed.Split("API/EnterScenarioGame").Length - 1);
 		}
 
 		// A console command typed at the start acts on the running match: KillEnemy kills the enemies
@@ -85,7 +109,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void AConsoleCommandActsOnTheMatch()
 		{
-			string printed = Player.RunStart(ToWorldMap + "click 1\nwait 1\nclick btnEnter\nwait 6\nshow\nconsole KillEnemy\nwait 1\nshow\nquit\n");
+			string printed = Player.RunStart(PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 6\nshow\nconsole KillEnemy\nwait 1\nshow\nquit\n");
 
 			string level = printed.Substring(printed.IndexOf("scene 4 Scenario"));
 			Assert.Contains("\nHHScenarioGame [state MatchInProgress]\n", level);
@@ -100,7 +124,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void TheSquadFallsAndTheRevivalPopupEndsTheMatch()
 		{
-			string printed = Player.RunStart(ToWorldMap + "click 1\nwait 1\nclick btnEnter\nwait 6\nconsole KillSquad\nwait 5\nshow\nquit\n");
+			string printed = Player.RunStart(PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 6\nconsole KillSquad\nwait 5\nshow\nquit\n");
 
 			string level = printed.Substring(printed.IndexOf("scene 4 Scenario"));
 			string over = level.Substring(level.IndexOf("RevivalPopup(Clone) under HHUIRoot\n"));

@@ -14,7 +14,8 @@ namespace Telnolor.HiddenHeart
 		NONE = 0,
 		None = NONE,
 
-		// Single-player stages (world map, ruin and wave stages go through the scenario ready popup).
+		// Single-player stages (world map, ruin and wave stages go through the scenario ready popup;
+		// the tutorial plays with the scenario squad).
 		SCENARIO = 1,
 		MT_Scenario = SCENARIO,
 		SCENARIO_PLAY = SCENARIO,
@@ -28,6 +29,7 @@ namespace Telnolor.HiddenHeart
 		Array = SCENARIO,
 		HarmonyOfManyMmo = SCENARIO,
 		Wave = SCENARIO,
+		Tutorial = SCENARIO,
 
 		// Co-operative skirmish against a raid boss.
 		COOP = 2,
@@ -54,7 +56,6 @@ namespace Telnolor.HiddenHeart
 		Raid = 9,
 		IntroduceRaid = 10,
 		Adventure = 11,
-		Tutorial = 12,
 		Tournament = 13,
 		ResultCheck = 14,
 		Ranking = 15,
