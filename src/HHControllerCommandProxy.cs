@@ -26,6 +26,8 @@ namespace Telnolor.HiddenHeart
 		{
 			/// <summary>The zone's boss makes its entrance while the match is in progress.</summary>
 			MatchInProgress_BossEnterance = 1,
+			/// <summary>The match has started (HHTeamGame.StartMatch sends it as 10).</summary>
+			MatchStarted = 10,
 		}
 	}
 }

@@ -164,6 +164,9 @@ namespace HiddenHeart.Start
 			{ "DisplayDamagePrefab", typeof(HHDisplayHitHelper) },
 			{ "HealthBar", typeof(Telnolor.HiddenHeart.GameHUD.Backend.HHHPGauge) },
 			{ "PawnIndicatorPrefab", typeof(Telnolor.HiddenHeart.HUD.HHPawnIndicatorHelper) },
+			{ "StartMatchPrefab", typeof(Telnolor.HiddenHeart.HUD.HHAnimatorHelper) },
+			{ "BossApearPrefab", typeof(Telnolor.HiddenHeart.HUD.HHAnimatorHelper) },
+			{ "GoSignPrefab", typeof(Telnolor.HiddenHeart.HUD.HHAnimatorHelper) },
 		};
 
 		// The scenario's loading screen: its progress bar, step and tip, the featured character.

@@ -75,14 +75,14 @@ namespace Telnolor.HiddenHeart.GameHUD.Backend
 			}
 		}
 
-		/// <summary>Shows the wave in progress as "n/total" (currentWaveIdx counts from 0).</summary>
+		/// <summary>Shows the wave in progress as "n/total" (currentWaveIdx counts from 1, as HHLevelManager sends it).</summary>
 		public virtual void UpdateWave(int currentWaveIdx, int totalWaveCount)
 		{
 			Transform part = FindObjectByName(transform, "Wave");
 			UILabel label = part != null ? part.GetComponentInChildren<UILabel>() : null;
 			if (label != null)
 			{
-				label.text = string.Format("{0}/{1}", Mathf.Min(currentWaveIdx + 1, totalWaveCount), totalWaveCount);
+				label.text = string.Format("{0}/{1}", Mathf.Min(currentWaveIdx, totalWaveCount), totalWaveCount);
 			}
 		}
 
