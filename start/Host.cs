@@ -96,6 +96,16 @@ namespace HiddenHeart.Start
 			m_out.WriteLine("level scripts: " + string.Join(", ", FsmLoader.RegisterLevelScripts()));
 			int index = SceneIndex(scene);
 			if (index < 0) throw new ArgumentException("no scene named " + scene);
+			// A match level is reached through the game: the player boots, and the server answers the
+			// world map's Enter with that level's game (its GameClass), as a server that sends the player
+			// into that mode would.
+			Type game;
+			if (Scenes.MatchGames.TryGetValue(index, out game))
+			{
+				s_server.ScenarioGameClass = game.Name.Substring("HH".Length);
+				m_out.WriteLine("the world map's Enter plays " + s_server.ScenarioGameClass);
+				index = Scenes.Boot;
+			}
 			PlayerLoop.LoadScene(index);
 			ShowSceneChange();
 			PlayerLoop.RunFrame();

@@ -28,10 +28,20 @@ namespace HiddenHeart.Start
 			PlayerLoop.RegisterScene(Boot, "Boot", BuildBoot);
 			PlayerLoop.RegisterScene((int)LEVEL.ENTRY, "Entry", BuildEntry);
 			PlayerLoop.RegisterScene((int)LEVEL.FRONTEND, "Frontend", BuildFrontend);
-			PlayerLoop.RegisterScene((int)EScene.LoadMaterial, "Tutorial", () => BuildMatch(typeof(HHTutorialGame), "ScenarioLoading", ScenarioLoading));
-			PlayerLoop.RegisterScene((int)EScene.LoadCloth, "Scenario", () => BuildMatch(typeof(HHScenarioGame), "ScenarioLoading", ScenarioLoading));
+			Match(EScene.LoadMaterial, "Tutorial", typeof(HHTutorialGame), "ScenarioLoading", Loading<HHScenarioLoadingScene>);
+			Match(EScene.LoadCloth, "Scenario", typeof(HHScenarioGame), "ScenarioLoading", Loading<HHScenarioLoadingScene>);
+			Match(EScene.LoadLightProbe, "Ruin", typeof(HHRuinGame), "RuinLoading", Loading<HHRuinLoadingScene>);
 			RegisterCommonPrefabs();
 			LevelAssets.Register();
+		}
+
+		/// <summary>The match levels and the game class that each plays (the GameClass option that loads it).</summary>
+		public static readonly Dictionary<int, Type> MatchGames = new Dictionary<int, Type>();
+
+		static void Match(EScene level, string name, Type gameClass, string loadingName, Action<GameObject> loading)
+		{
+			MatchGames[(int)level] = gameClass;
+			PlayerLoop.RegisterScene((int)level, name, () => BuildMatch(gameClass, loadingName, loading));
 		}
 
 		// Level 0: the boot scene: its camera, and the expansion-file check, which goes on to level 1.
@@ -169,13 +179,20 @@ namespace HiddenHeart.Start
 			{ "GoSignPrefab", typeof(Telnolor.HiddenHeart.HUD.HHAnimatorHelper) },
 		};
 
-		// The scenario's loading screen: its progress bar, step and tip, the featured character.
-		static void ScenarioLoading(GameObject go)
+		// A mode's loading screen: its progress bar, step and tip, the featured character.
+		static void Loading<T>(GameObject go) where T : HHLoadingScene
 		{
 			go.AddComponent<UIPanel>();
-			var loading = go.AddComponent<HHScenarioLoadingScene>();
+			var loading = go.AddComponent<T>();
+			// The grade stars of the featured character: an icon with its widget, laid out in the box of RankIcons.
+			FieldInfo icon = typeof(T).GetField("GradeIconPrefab");
+			if (icon != null)
+				icon.SetValue(loading, Prefab("GradeIconPrefab", star => star.AddComponent<UISprite>()));
 			Fill(loading);
 			Fill(loading, typeof(HHLoadingScene));
+			FieldInfo ranks = typeof(T).GetField("RankIcons");
+			if (ranks != null)
+				((Transform)ranks.GetValue(loading)).gameObject.AddComponent<BoxCollider>();
 		}
 
 		// The screens that need more than their fields: what their code looks up by name.

@@ -33,6 +33,12 @@ namespace HiddenHeartServer
 			m_apis["RetryEnterScenarioGame"] = RetryEnterScenarioGame;
 		}
 
+		/// <summary>
+		/// The game that the world map's stages are played in (the GameClass of the EnterScenarioGame
+		/// replies: RuinGame, WaveGame ...); null or empty: ScenarioGame.
+		/// </summary>
+		public string ScenarioGameClass { get; set; }
+
 		/// <summary>The squad kept for a match type; a new one takes the first three characters.</summary>
 		List<KeyValuePair<int, GameServerState.OwnedChar>> Squad(int matchType)
 		{
@@ -229,11 +235,17 @@ namespace HiddenHeartServer
 		{
 			RequireSession(request);
 			JObject stage = Data.Stage(I(request, "StageInfoIdx"), I(request, "StageType"), I(request, "StageSeq"), I(request, "GameDifficulty"));
-			// A player who has not been through the tutorial plays it in place of the first stage entered.
+			// A player who has not been through the tutorial plays it in place of the first stage entered;
+			// else the stage is played in the game that ScenarioGameClass names (the ruin has APIs of its own).
 			if (mode == "Scenario" && State.TutorialStatus < 2)
 			{
 				mode = "Tutorial";
 				gameClass = "TutorialGame";
+			}
+			else if (mode == "Scenario" && !string.IsNullOrEmpty(ScenarioGameClass))
+			{
+				gameClass = ScenarioGameClass;
+				mode = gameClass == "RuinGame" ? "Ruin" : mode;
 			}
 			if (stage == null)
 			{
