@@ -9,8 +9,9 @@ namespace HiddenHeart.Start
 	/// <summary>
 	/// The packages that a match level loads by name, which Unity's asset bundles hold: the battle
 	/// zones ("BattleZone_{StageType}_{n}": the zone creator with its actor-scale height and the squad's
-	/// player starts, one a slot) and the characters (the SpineModelName of each FamilyInfo row: the
-	/// character asset with a skeleton made in code, its sockets and body box). Art is blank.
+	/// player starts, one a slot, a co-op zone's also the partners' squads' and the raid boss's) and the
+	/// characters (the SpineModelName of each FamilyInfo row: the character asset with a skeleton made in
+	/// code, its sockets and body box). Art is blank.
 	/// </summary>
 	public static class LevelAssets
 	{
@@ -19,6 +20,11 @@ namespace HiddenHeart.Start
 
 		// Where the squad's slots start in a zone (the enemies of the server's map stand at x 4 to 8).
 		static readonly Vector3[] SquadStarts = { new Vector3(1f, -0.5f, 0f), new Vector3(0f, 0f, 0f), new Vector3(0f, -1f, 0f) };
+
+		// A co-op zone's partner squads (teams 1 and 2) stand behind the player's, the raid boss
+		// (the boss team, slot 1) where the enemies stand.
+		static readonly Vector3 PartnerOffset = new Vector3(-1.5f, 0f, 0f);
+		static readonly Vector3 BossStart = new Vector3(6f, -0.5f, 0f);
 
 		// The animations that the game plays by name (the weapon's Attack, the special moves' and the
 		// skills'), with their lengths in seconds; the looping ones are played with loop by the game.
@@ -35,14 +41,15 @@ namespace HiddenHeart.Start
 
 		public static void Register()
 		{
-			var stageTypes = new HashSet<int>();
+			var stageTypes = new Dictionary<int, bool>();
 			foreach (JToken row in Table("StageInfo"))
-				stageTypes.Add((int)row["StageType"]);
-			foreach (int stageType in stageTypes)
+				stageTypes[(int)row["StageType"]] = (int)row["MatchType"] == (int)Telnolor.HiddenHeart.MatchType.COOP;
+			foreach (KeyValuePair<int, bool> stageType in stageTypes)
 				for (int i = 1; i <= ZonesPerStage; ++i)
 				{
-					string name = "BattleZone_" + stageType + "_" + i;
-					Resources.Register(name, Prefab(name, BattleZone));
+					string name = "BattleZone_" + stageType.Key + "_" + i;
+					bool coop = stageType.Value;
+					Resources.Register(name, Prefab(name, go => BattleZone(go, coop)));
 				}
 			foreach (JToken row in Table("FamilyInfo"))
 			{
@@ -79,19 +86,25 @@ namespace HiddenHeart.Start
 		}
 
 		// A zone: its creator (the height that actors are scaled against, 6 units over the zone) and
-		// a player start of team 0 for each squad slot.
-		static void BattleZone(GameObject go)
+		// a player start of team 0 for each squad slot; a co-op zone's for teams 1 and 2 and the boss too.
+		static void BattleZone(GameObject go, bool coop)
 		{
 			var zone = go.AddComponent<HHLevelZoneCreator>();
 			zone.HeightOfActorScale = 6f;
-			for (int i = 0; i < SquadStarts.Length; ++i)
-			{
-				var start = new GameObject("PlayerStart" + i).AddComponent<HHLevelZonePlayerStart>();
-				start.transform.SetParent(zone.RootZonePlayerStarts, false);
-				start.transform.localPosition = SquadStarts[i];
-				start.TeamNumber = 0;
-				start.SlotIndex = (byte)i;
-			}
+			for (int team = 0; team < (coop ? 3 : 1); ++team)
+				for (int i = 0; i < SquadStarts.Length; ++i)
+					PlayerStart(zone, "PlayerStart" + (team == 0 ? "" : team + "_") + i, SquadStarts[i] + PartnerOffset * team, (byte)team, (byte)i);
+			if (coop)
+				PlayerStart(zone, "BossStart", BossStart, (byte)Telnolor.Core.NxTeamInfo.ETeamGroup.ETeamGroup_Boss, 0);
+		}
+
+		static void PlayerStart(HHLevelZoneCreator zone, string name, Vector3 location, byte team, byte slot)
+		{
+			var start = new GameObject(name).AddComponent<HHLevelZonePlayerStart>();
+			start.transform.SetParent(zone.RootZonePlayerStarts, false);
+			start.transform.localPosition = location;
+			start.TeamNumber = team;
+			start.SlotIndex = slot;
 		}
 
 		// A character: the asset at the root, the skeleton on a child, the pelvis, hit and firing

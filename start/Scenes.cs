@@ -30,6 +30,7 @@ namespace HiddenHeart.Start
 			PlayerLoop.RegisterScene((int)LEVEL.FRONTEND, "Frontend", BuildFrontend);
 			PlayerLoop.RegisterScene((int)EScene.LoadMaterial, "Tutorial", () => BuildMatch(typeof(HHTutorialGame), "ScenarioLoading", ScenarioLoading));
 			PlayerLoop.RegisterScene((int)EScene.LoadCloth, "Scenario", () => BuildMatch(typeof(HHScenarioGame), "ScenarioLoading", ScenarioLoading));
+			PlayerLoop.RegisterScene((int)EScene.LoadParticle, "COOP", () => BuildMatch(typeof(HHCOOPSkirmishGame), "COOPLoading", COOPLoading));
 			RegisterCommonPrefabs();
 			LevelAssets.Register();
 		}
@@ -95,6 +96,7 @@ namespace HiddenHeart.Start
 			hud._scenePrefabs = new[]
 			{
 				Screen(GAMEHUD_SCENE.SCENARIO_HUD, Prefab("ScenarioHUD", go => Fill(go.AddComponent<HHScenarioHUD>(), typeof(HHBackendHudBase)))),
+				Screen(GAMEHUD_SCENE.COOP_HUD, Prefab("COOPHUD", go => Fill(go.AddComponent<Telnolor.HiddenHeart.GameHUD.Backend.HHCOOPHUD>(), typeof(HHBackendHudBase)))),
 				Screen(GAMEHUD_SCENE.INGAME_RESULT, Prefab("BackendResult", BackendResult)),
 			};
 			hud._InGamePausePrefab = Prefab("GamePausePopup", GamePausePopup);
@@ -105,6 +107,14 @@ namespace HiddenHeart.Start
 				Resources.Register(part.Key, Prefab(part.Key, go =>
 				{
 					Fill((MonoBehaviour)go.AddComponent(part.Value));
+					// A partner's portrait box: three portraits, one a squad slot.
+					if (part.Value == typeof(Telnolor.HiddenHeart.HUD.HHPortraitBoxHelper))
+					{
+						var portraits = new Telnolor.HiddenHeart.HUD.HHPortraitHelper[3];
+						for (int i = 0; i < portraits.Length; ++i)
+							Fill(portraits[i] = Child(go, "Portrait" + i).AddComponent<Telnolor.HiddenHeart.HUD.HHPortraitHelper>());
+						typeof(Telnolor.HiddenHeart.HUD.HHPortraitBoxHelper).GetField("Portraits", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(go.GetComponent(part.Value), portraits);
+					}
 					foreach (var gauge in go.GetComponentsInChildren<Telnolor.HiddenHeart.HUD.HHGaugeHelper>(true))
 					{
 						gauge.trForeground = Child(gauge.gameObject, "Foreground").transform;
@@ -158,6 +168,8 @@ namespace HiddenHeart.Start
 			{ "MiniMap_BossPrefab", typeof(Telnolor.HiddenHeart.HUD.HHMinimapHelper) },
 			{ "MiniMap_BkgndPrefab", typeof(Telnolor.HiddenHeart.HUD.HHMinimapHelper) },
 			{ "PortraitPrefab", typeof(Telnolor.HiddenHeart.HUD.HHPortraitHelper) },
+			{ "Portrait2P_BoxPrefab", typeof(Telnolor.HiddenHeart.HUD.HHPortraitBoxHelper) },
+			{ "Portrait3P_BoxPrefab", typeof(Telnolor.HiddenHeart.HUD.HHPortraitBoxHelper) },
 			{ "PauseButtonPrefab", typeof(HHSpriteButtonHelper) },
 			{ "AutoSkillButtonPrefab", typeof(HHSpriteButtonHelper) },
 			{ "BossHPGaugePrefab", typeof(Telnolor.HiddenHeart.HUD.HHBossHPGaugeHelper) },
@@ -178,12 +190,30 @@ namespace HiddenHeart.Start
 			Fill(loading, typeof(HHLoadingScene));
 		}
 
+		// The co-op loading screen: the player's and the two partners' names and battle powers.
+		static void COOPLoading(GameObject go)
+		{
+			go.AddComponent<UIPanel>();
+			var loading = go.AddComponent<HHCOOPLoadingScene>();
+			loading.UserInfoRoot = new GameObject[3];
+			for (int i = 0; i < loading.UserInfoRoot.Length; ++i)
+			{
+				loading.UserInfoRoot[i] = Child(go, "UserInfo" + i);
+				Label(loading.UserInfoRoot[i], "labelUserID", "");
+				Child(loading.UserInfoRoot[i], "sprBattlePower").AddComponent<UISprite>();
+				Label(loading.UserInfoRoot[i], "lblBattlePower", "");
+			}
+			Fill(loading);
+			Fill(loading, typeof(HHLoadingScene));
+		}
+
 		// The screens that need more than their fields: what their code looks up by name.
 		static readonly Dictionary<Type, Action<GameObject>> ScreenObjects = new Dictionary<Type, Action<GameObject>>
 		{
 			{ typeof(HHShopScene), ShopScene },
 			{ typeof(HHInventoryScene), InventoryScene },
 			{ typeof(HHWorldMapScene), WorldMapScene },
+			{ typeof(HHCOOPListScene), COOPListScene },
 		};
 
 		// The lobby's screens and the class of each.
@@ -392,6 +422,89 @@ namespace HiddenHeart.Start
 			popup.ClearGrade = new[] { Child(grade, "Grade1"), Child(grade, "Grade2"), Child(grade, "Grade3") };
 			popup.btnEnter.onClick.Add(new EventDelegate(popup, "OnClicked_EnterGame"));
 			Label(popup.btnEnter.gameObject, "Label", "START");
+			Button(go, "btnExit", "CLOSE", popup, "OnClicked_Exit");
+		}
+
+		// The co-op list: the stage slot that the screen copies for each stage (its enter button,
+		// title, lock and door image; the copies are named by their index) and the co-op ready popup.
+		static void COOPListScene(GameObject go)
+		{
+			var list = go.GetComponent<HHCOOPListScene>();
+			list.ItemObjRoot.AddComponent<BoxCollider>();
+			list.ItemObjRoot.AddComponent<UIButton>();
+			Label<HHUILabel>(list.ItemObjRoot, "Title", "");
+			Label<HHUILabel>(Child(list.ItemObjRoot, "Lock"), "Label", "");
+			Child(list.ItemObjRoot, "StageImage").AddComponent<UISprite>();
+			list.COOPReadyPopupPrefab = Prefab("COOPReadyPopup", COOPReadyPopup);
+		}
+
+		// The co-op ready popup: its fields, the squad's three slots, the reward strip, the two
+		// chosen friends (three portraits each), the tabs of the squad and the friends, the friends'
+		// list (a row a friend: three pawns, name, level, battle power, select and clear), the enter
+		// and close buttons.
+		static void COOPReadyPopup(GameObject go)
+		{
+			var popup = go.AddComponent<HHCOOPReadyPopup>();
+			popup.TapGroupIndex = 31;
+			GameObject friends = Child(go, "FriendScrollRoot");
+			friends.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 400f);
+			friends.AddComponent<UIScrollView>();
+			GameObject rows = Child(friends, "Grid");
+			rows.AddComponent<UIWidget>().height = 100;
+			for (int i = 0; i < 5; ++i)
+			{
+				GameObject row = Child(rows, "Friend" + i);
+				for (int j = 0; j < 3; ++j)
+				{
+					GameObject pawn = Child(row, "Pawn" + j);
+					Child(pawn, "Portrait").AddComponent<UITexture>();
+					Label(pawn, "Level", "");
+					Child(pawn, "GradeRoot");
+				}
+				Label(row, "lblName", "");
+				Label(row, "lblLevel", "");
+				Label(row, "lblBattlePower", "");
+				Button(row, "btnSelect", "SELECT");
+				Button(row, "btnClear", "CLEAR");
+			}
+			popup.FriendScrollRoot = friends.transform;
+			Fill(popup);
+			Fill(popup, typeof(HHReadyPopup));
+			popup.ReadyPawnObjs = new HHReadyPopup.ReadyPawnObject[3];
+			for (int i = 0; i < popup.ReadyPawnObjs.Length; ++i)
+			{
+				GameObject slot = Child(popup.StageInfoRoot, "ReadyPawn" + i);
+				popup.ReadyPawnObjs[i] = new HHReadyPopup.ReadyPawnObject { Portrait = Child(slot, "Portrait").AddComponent<UITexture>(), GradeRoot = Child(slot, "Grade").transform };
+			}
+			foreach (string reward in new[] { "Exp", "Gold" })
+			{
+				GameObject item = Child(popup.RewardScrollView.gameObject, reward);
+				item.AddComponent<UITexture>().width = 80;
+				item.AddComponent<UIEventTrigger>();
+			}
+			popup.SelectFirendsObjs = new HHCOOPReadyPopup.SelectFirendsObject[2];
+			for (int i = 0; i < popup.SelectFirendsObjs.Length; ++i)
+			{
+				GameObject slot = Child(popup.StageInfoRoot, "SelectFriend" + i);
+				var chosen = new HHCOOPReadyPopup.SelectFirendsObject { Portraits = new UITexture[3], GradeRoots = new Transform[3] };
+				for (int j = 0; j < 3; ++j)
+				{
+					chosen.Portraits[j] = Child(slot, "Portrait" + j).AddComponent<UITexture>();
+					chosen.GradeRoots[j] = Child(slot, "Grade" + j).transform;
+				}
+				chosen.lblName = Label(slot, "lblName", "");
+				chosen.lblLevel = Label(slot, "lblLevel", "");
+				chosen.lblBattlePower = Label(slot, "lblBattlePower", "");
+				popup.SelectFirendsObjs[i] = chosen;
+			}
+			GameObject tabs = Child(go, "Tabs");
+			foreach (string tab in new[] { "PawnList", "FriendsList" })
+			{
+				UIToggle toggle = Toggle(tabs, tab);
+				toggle.group = popup.TapGroupIndex;
+				toggle.onChange.Add(new EventDelegate(popup, "OnChanged_Tap"));
+			}
+			Button(go, "btnEnter", "START", popup, "OnClicked_EnterGame");
 			Button(go, "btnExit", "CLOSE", popup, "OnClicked_Exit");
 		}
 

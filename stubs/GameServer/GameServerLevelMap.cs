@@ -21,7 +21,7 @@ namespace HiddenHeartServer
 		/// PawnType, bZoneBoss, TeamNumber, treasure box, stats of CharacterInfo), the level script of
 		/// the zone in playMakerObjects ("LevelScript.Stage{Idx}.Zone{n}": the client has it when its
 		/// data holds one), and empty WaveGamePawns and AreaInfo. Scenario, tutorial and ruin stages have two zones of
-		/// monsters (the stage's BossCID in the last); co-op one zone with the boss; arena one zone
+		/// monsters (the stage's BossCID in the last); co-op one empty zone (its boss is the reply's stageBossInfo); arena one zone
 		/// with the opponents' squads. Every second monster and
 		/// every boss carries a treasure box, whose UID the match keeps.
 		/// </summary>
@@ -59,7 +59,8 @@ namespace HiddenHeartServer
 					zones.Add(opponents.Select(c => pawn(c.CID, false, c.Level, false)).ToList());
 					break;
 				case "COOPSkirmish":
-					zones.Add(new List<JObject>() { pawn(boss != 0 ? boss : monsters[0], true, pawnLevel + 5, true) });
+					// The raid boss is not a pawn of the map: the game makes it from the reply's stageBossInfo.
+					zones.Add(new List<JObject>());
 					break;
 				default:
 					zones.Add(new List<JObject>() { pawn(monsters[0], false, pawnLevel, false), pawn(monsters[monsters.Count - 1], false, pawnLevel, true), pawn(monsters[0], false, pawnLevel, false) });

@@ -308,6 +308,11 @@ namespace HiddenHeartServer
 			reply["EnterGameToken"] = match.Token;
 			reply["GridMapData"] = map;
 			reply["OpenendedVariable"] = "?GameClass=" + gameClass;
+			// A stage with a time limit (the co-op raids) ends on it: the game reads TimeLimit from the options.
+			if (GameServerData.Int(stage, "TimeLimit") > 0)
+			{
+				reply["OpenendedVariable"] += "?TimeLimit=" + GameServerData.Int(stage, "TimeLimit");
+			}
 			reply["ExpeditionCharData"] = new JArray(squad.Select(p => ExpeditionCharJson(p.Value, p.Key)));
 			reply["EnterPurchaseItem"] = used;
 			if (mode == "COOPSkirmish" || mode == "Arena" || mode == "Tutorial" || mode == "Ruin")
