@@ -19,12 +19,15 @@ namespace HiddenHeart.Start
 		const int ZonesPerStage = 3;
 
 		// Where the squad's slots start in a zone (the enemies of the server's map stand at x 4 to 8).
-		static readonly Vector3[] SquadStarts = { new Vector3(1f, -0.5f, 0f), new Vector3(0f, 0f, 0f), new Vector3(0f, -1f, 0f) };
+		// The ground lies above the zone's base, within the height that actors are scaled against, so
+		// that actors are drawn at most 1.25 times their size (a melee attacker's reach, which the
+		// game sizes by the drawn target, then still meets the target's body).
+		static readonly Vector3[] SquadStarts = { new Vector3(1f, 2.5f, 0f), new Vector3(0f, 3f, 0f), new Vector3(0f, 2f, 0f) };
 
 		// A co-op zone's partner squads (teams 1 and 2) stand behind the player's, the raid boss
 		// (the boss team, slot 1) where the enemies stand.
 		static readonly Vector3 PartnerOffset = new Vector3(-1.5f, 0f, 0f);
-		static readonly Vector3 BossStart = new Vector3(6f, -0.5f, 0f);
+		static readonly Vector3 BossStart = new Vector3(6f, 2.5f, 0f);
 
 		// The animations that the game plays by name (the weapon's Attack, the special moves' and the
 		// skills'), with their lengths in seconds; the looping ones are played with loop by the game.
@@ -61,12 +64,12 @@ namespace HiddenHeart.Start
 
 		/// <summary>
 		/// The match level's navigation (PolyNav2D.current): the walkable ground of a zone, which the
-		/// level manager moves to the zone that starts (x -8 to 16 and y -2.5 to 1.5 from the zone).
+		/// level manager moves to the zone that starts (x -8 to 16 and y 0.5 to 4.5 from the zone).
 		/// </summary>
 		public static void Navigation()
 		{
 			var nav = new GameObject("PolyNav2D").AddComponent<Telnolor.PolyNav2D.PolyNav2D>();
-			nav.masterCollider.SetPath(0, new[] { new Vector2(-8f, -2.5f), new Vector2(16f, -2.5f), new Vector2(16f, 1.5f), new Vector2(-8f, 1.5f) });
+			nav.masterCollider.SetPath(0, new[] { new Vector2(-8f, 0.5f), new Vector2(16f, 0.5f), new Vector2(16f, 4.5f), new Vector2(-8f, 4.5f) });
 			nav.masterCollider.isTrigger = true;
 		}
 

@@ -95,7 +95,7 @@ namespace HiddenHeartServer
 			int immune = isBoss ? 50 : 0;
 			return new JObject(
 				new JProperty("GUID", guid),
-				new JProperty("Location", new JObject(new JProperty("x", 4.0 + 2.0 * ((index - 1) % 3)), new JProperty("y", -1.0 + 1.0 * ((index - 1) % 2)))),
+				new JProperty("Location", new JObject(new JProperty("x", 4.0 + 2.0 * ((index - 1) % 3)), new JProperty("y", 2.0 + 1.0 * ((index - 1) % 2)))),
 				new JProperty("Scale2D", new JObject(new JProperty("x", 1.0), new JProperty("y", 1.0))),
 				new JProperty("CID", cid),
 				new JProperty("PawnType", PawnTypeDefault),

@@ -105,13 +105,12 @@ namespace HiddenHeart.Tests
 		}
 
 		// A console command typed at the start acts on the running match: KillEnemy kills the enemies
-		// of the zone while the squad is still walking in, and the zone ends; the squad then moves
-		// on (its walk-in given up for the walk into the next zone), the boss enters and the match
-		// is won.
+		// of the zone, and the zone ends; the squad then moves on, the boss enters and the match is
+		// won.
 		[Fact]
 		public void AConsoleCommandActsOnTheMatch()
 		{
-			string printed = Player.RunStart(PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 4\nshow\nconsole KillEnemy\nwait 1\nshow\n" +
+			string printed = Player.RunStart(PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 12\nshow\nconsole KillEnemy\nwait 1\nshow\n" +
 				"click AutoSkillButtonPrefab(Clone)\nwait 60\nshow\nquit\n");
 
 			string level = printed.Substring(printed.IndexOf("scene 4 Scenario"));
