@@ -32,11 +32,12 @@ namespace HiddenHeart.Tests
 		/// <summary>
 		/// The start program run as a player runs it, in a process of its own (the game keeps state in
 		/// statics, as on a device), with the commands typed on its input, on the install whose saves are
-		/// in saveFolder (a new install when none); what it printed.
+		/// in saveFolder (a new install when none), given the scene argument when there is one; what it
+		/// printed.
 		/// </summary>
-		public static string RunStart(string commands, string saveFolder = null)
+		public static string RunStart(string commands, string saveFolder = null, string scene = null)
 		{
-			var info = new ProcessStartInfo("dotnet", "\"" + typeof(Host).Assembly.Location + "\"")
+			var info = new ProcessStartInfo("dotnet", "\"" + typeof(Host).Assembly.Location + "\"" + (scene != null ? " " + scene : ""))
 			{
 				RedirectStandardInput = true,
 				RedirectStandardOutput = true,
