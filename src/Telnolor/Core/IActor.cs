@@ -4,9 +4,10 @@ namespace Telnolor.Core
 {
 	/// <summary>
 	/// What every actor of the engine answers, in the scene (NxActor) or not (KActor): where it is,
-	/// its team, and its place in the list of all actors (NxActor.AllActors / NextActor).
+	/// its team (an actor is taken for its team's number, ITeamInfo), and its place in the list of
+	/// all actors (NxActor.AllActors / NextActor).
 	/// </summary>
-	public interface IActor
+	public interface IActor : ITeamInfo
 	{
 		Transform GetTransform();
 		Vector3 GetLocation();
@@ -17,7 +18,6 @@ namespace Telnolor.Core
 		void SetScale(Vector3 newScale);
 
 		NxTeamInfo GetTeam();
-		byte GetTeamNum();
 		bool IsSameTeam(IActor Other);
 		bool IsSameTeam(ITeamInfo Other);
 

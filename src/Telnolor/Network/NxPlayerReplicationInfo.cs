@@ -9,9 +9,10 @@ namespace Telnolor.Network
 	/// What the game knows of one player or bot: name, id, team, score, lives, health and the
 	/// named statistics of the match. Every record is in one of two lists: the active one (its
 	/// owner is in play) or the inactive one (kept for later, e.g. the pawns of a level zone that
-	/// has not started yet); AddActivePRI and AddInactivePRI move a record between them.
+	/// has not started yet); AddActivePRI and AddInactivePRI move a record between them. The game
+	/// may take a record for its player as an actor (IActor): it is where its owner is, on its team.
 	/// </summary>
-	public class NxPlayerReplicationInfo : ScriptableObject
+	public class NxPlayerReplicationInfo : ScriptableObject, IActor
 	{
 		/// <summary>This replication info's method of that name as a T delegate (e.g. a HUD's value source), or null.</summary>
 		public T FindFunction<T>(string name) where T : class
@@ -83,6 +84,23 @@ namespace Telnolor.Network
 		{
 			return Team != null ? Team.GetTeamNum() : (byte)255;
 		}
+
+		// --- the record as an actor: its owner's place, its team ---
+
+		public Transform GetTransform() { return Owner != null ? Owner.GetTransform() : null; }
+		public Vector3 GetLocation() { return Owner != null ? Owner.GetLocation() : Vector3.zero; }
+		public void SetLocation(Vector3 newLocation) { if (Owner != null) Owner.SetLocation(newLocation); }
+		public Quaternion GetRotation() { return Owner != null ? Owner.GetRotation() : Quaternion.identity; }
+		public void SetRotation(Vector3 newRotation) { if (Owner != null) Owner.SetRotation(newRotation); }
+		public Vector3 GetScale() { return Owner != null ? Owner.GetScale() : Vector3.one; }
+		public void SetScale(Vector3 newScale) { if (Owner != null) Owner.SetScale(newScale); }
+		public bool IsSameTeam(IActor Other) { return Other != null && GetTeamNum() != 255 && GetTeamNum() == Other.GetTeamNum(); }
+		public bool IsSameTeam(ITeamInfo Other) { return Other != null && GetTeamNum() != 255 && GetTeamNum() == Other.GetTeamNum(); }
+		/// <summary>Destroyed (a record is in no list of actors, so it is never hit and has no next actor of its own).</summary>
+		public bool bDeleteMe { get; private set; }
+		public bool bProjTarget { get { return false; } }
+		public IActor NextActor { get; set; }
+		public float CustomTimeDilation { get; set; } = 1f;
 
 		// --- the match's statistics by name ---
 
@@ -220,6 +238,7 @@ namespace Telnolor.Network
 
 		protected virtual void OnDestroy()
 		{
+			bDeleteMe = true;
 			Unlink(this);
 		}
 	}
