@@ -32,7 +32,8 @@ namespace Telnolor.HiddenHeart.GameHUD
 		#endregion
 
 		#region Character slot
-		/// <summary>The widgets of a character slot, found by name under its root.</summary>
+		/// <summary>The widgets of a character slot, found by name under its root (a screen may hold its slots as a field).</summary>
+		[System.Serializable]
 		public class CharacterObject
 		{
 			public GameObject root;
