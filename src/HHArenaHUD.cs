@@ -12,11 +12,11 @@ namespace Telnolor.HiddenHeart
 	/// <summary>
 	/// The arena (rumble) HUD: instead of the three squad portraits it shows the rumble panel
 	/// (HHPortraitArenaHelper) with the player's fighters on the left and the opponent's on the
-	/// right, slot 1 to 5. Once the match has begun it follows the game by itself: each time the
-	/// squads' participant index moves on, the fighters of that slot slide in (each slot once); the
-	/// backend arena HUD (HHArenaHUD_UI) gets the seconds left until the next fighter enters (0,
-	/// the "start" sprite, when one enters; hidden when nobody is left to enter) and the two team
-	/// scores whenever they change.
+	/// right, slot 1 to 5. The game's messages drive it: the rumble bell (HHRumbleBellMessage) slides
+	/// in the fighters of a participant index (each index once) and gives the backend arena HUD
+	/// (HHArenaHUD_UI) the seconds left until the next fighters enter (0, the "start" sprite, when
+	/// they enter; hidden when nobody is left to enter); the arena's game message
+	/// (HHArenaGameMessage) gives it the two team scores after each kill.
 	/// </summary>
 	public class HHArenaHUD : HHTeamHUD
 	{
@@ -27,12 +27,10 @@ namespace Telnolor.HiddenHeart
 		protected HHPortraitArenaHelper _PortraitArenaPrefab;
 		public HHPortraitArenaHelper PortraitArenaPrefab { get { return _PortraitArenaPrefab; } }
 
-		bool bPortraitCreated;
 		byte lastEnteredParticipantIndex;
-		int lastEnterTimer = -1;
-		bool bEnterTimerShown;
-		int lastBlueScore = -1;
-		int lastRedScore = -1;
+		/// <summary>A participant index that entered before the fighters had their slots (the match's first bell).</summary>
+		byte pendingParticipantIndex;
+		bool bPortraitCreated;
 
 		protected override string[] GameHudAssets()
 		{
@@ -58,7 +56,7 @@ namespace Telnolor.HiddenHeart
 
 		/// <summary>
 		/// Gives every fighter of both teams its slot of the panel; they stay out of view until
-		/// their slot enters.
+		/// their slot enters; an index that entered before this enters now.
 		/// </summary>
 		public override void CreatePlayerPortrait()
 		{
@@ -91,6 +89,8 @@ namespace Telnolor.HiddenHeart
 
 			lastEnteredParticipantIndex = 0;
 			bPortraitCreated = true;
+			if (pendingParticipantIndex > 0)
+				EnterRumblePawn(pendingParticipantIndex);
 		}
 
 		/// <summary>
@@ -101,106 +101,43 @@ namespace Telnolor.HiddenHeart
 		{
 			if (_PortraitArenaPrefab == null || ParticipantIndex < 1 || ParticipantIndex > MaxParticipantIndex || ParticipantIndex <= lastEnteredParticipantIndex)
 				return;
+			if (!bPortraitCreated)
+			{
+				pendingParticipantIndex = ParticipantIndex;
+				return;
+			}
 
 			lastEnteredParticipantIndex = ParticipantIndex;
 			_PortraitArenaPrefab.EnterRumblePawn(ParticipantIndex);
 		}
 
-		protected override void OnUpdate(float deltaTime)
-		{
-			base.OnUpdate(deltaTime);
-
-			HHArenaGame game = WorldInfo != null ? WorldInfo.GameInfo as HHArenaGame : null;
-			if (game == null || GRI == null || !GRI.bMatchHasBegun || GRI.bMatchIsOver)
-				return;
-
-			UpdateParticipants(game);
-			UpdateEnterTimer(game);
-			UpdateTeamScore(game);
-		}
-
-		void UpdateParticipants(HHArenaGame game)
-		{
-			if (!bPortraitCreated)
-				return;
-
-			byte index = System.Math.Max(CurrentParticipantIndexOf(game.teamBlue), CurrentParticipantIndexOf(game.teamRed));
-			if (index > lastEnteredParticipantIndex)
-			{
-				bool bFirst = lastEnteredParticipantIndex == 0;
-				EnterRumblePawn(index);
-				// A fighter who comes in after the first shows the "start" sprite of the countdown.
-				if (!bFirst)
-				{
-					HHArenaHUD_UI ui = HudController as HHArenaHUD_UI;
-					if (ui != null)
-					{
-						ui.EnterTimer(0);
-						lastEnterTimer = 0;
-						bEnterTimerShown = true;
-					}
-				}
-			}
-		}
-
-		void UpdateEnterTimer(HHArenaGame game)
+		/// <summary>The backend arena HUD shows the seconds left until the next fighters enter (0: the "start" sprite).</summary>
+		public void EnterTimer(int remainedTime)
 		{
 			HHArenaHUD_UI ui = HudController as HHArenaHUD_UI;
-			HHArenaGameStateMachine stateMachine = game.GetComponent<HHArenaGameStateMachine>();
-			if (ui == null || stateMachine == null)
-				return;
+			if (ui != null)
+				ui.EnterTimer(remainedTime);
+		}
 
-			int maxCount = Mathf.Max(ParticipateMemberCountOf(game.teamBlue), ParticipateMemberCountOf(game.teamRed));
-			bool bPending = lastEnteredParticipantIndex > 0 && lastEnteredParticipantIndex < maxCount;
-			if (bPending)
-			{
-				int remained = Mathf.Clamp((int)Mathf.Ceil(stateMachine.participateCoolTimer), 0, 99);
-				// The zero of an entry stays up until the next second is counted.
-				if (remained > 0 && remained != lastEnterTimer)
-				{
-					ui.EnterTimer(remained);
-					lastEnterTimer = remained;
-					bEnterTimerShown = true;
-				}
-			}
-			else if (bEnterTimerShown && lastEnterTimer != 0)
-			{
+		/// <summary>The entry countdown is hidden: nobody is left to enter, or the match is over.</summary>
+		public void HideEnterTimer()
+		{
+			HHArenaHUD_UI ui = HudController as HHArenaHUD_UI;
+			if (ui != null)
 				ui.HideEnterTimer();
-				bEnterTimerShown = false;
-				lastEnterTimer = -1;
-			}
 		}
 
-		void UpdateTeamScore(HHArenaGame game)
+		/// <summary>The score board shows the two teams' scores (blue: the player's team).</summary>
+		public void UpdateTeamScore(int BlueTeamScore, int RedTeamScore)
 		{
 			HHArenaHUD_UI ui = HudController as HHArenaHUD_UI;
-			if (ui == null || game.teamBlue == null || game.teamRed == null)
-				return;
-
-			int blue = (int)game.teamBlue.Score;
-			int red = (int)game.teamRed.Score;
-			if (blue != lastBlueScore || red != lastRedScore)
-			{
-				lastBlueScore = blue;
-				lastRedScore = red;
-				ui.UpdateTeamScore(blue, red);
-			}
+			if (ui != null)
+				ui.UpdateTeamScore(BlueTeamScore, RedTeamScore);
 		}
 
 		static NxAIController SquadMembersOf(HHArenaTeamInfo team)
 		{
 			return (team != null && team.Squads != null) ? team.Squads.SquadMembers : null;
-		}
-
-		static byte CurrentParticipantIndexOf(HHArenaTeamInfo team)
-		{
-			HHArenaSquadAI squad = (team != null) ? team.Squads as HHArenaSquadAI : null;
-			return (squad != null) ? squad.currentParticipantIndex : (byte)0;
-		}
-
-		static int ParticipateMemberCountOf(HHArenaTeamInfo team)
-		{
-			return (team != null) ? team.ParticipateMemberCount() : 0;
 		}
 	}
 }
