@@ -192,8 +192,8 @@ namespace HiddenHeart.Start
 
 		/// <summary>
 		/// What the screen shows: the active objects, indented by depth, each with what its widgets
-		/// show: a label's text, a button (and whether it can be clicked), a toggle's state, an
-		/// input's value, a pawn's health, the match's state.
+		/// show: a label's text, a button (and whether it can be clicked), a toggle's state, a sprite's
+		/// name, an input's value, a pawn's health, the match's state, the HUD's messages.
 		/// </summary>
 		public static string Show()
 		{
@@ -212,11 +212,15 @@ namespace HiddenHeart.Start
 				if (c is UILabel label && label.text.Length > 0) sb.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
 				else if (c is UIButton button) sb.Append(button.isEnabled ? " [button]" : " [button, disabled]");
 				else if (c is UIToggle toggle) sb.Append(toggle.value ? " [toggle on]" : " [toggle off]");
+				else if (c is UISprite sprite && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append(" [sprite ").Append(sprite.spriteName).Append(']');
 				else if (c is UIInput input) sb.Append(" [input \"").Append(input.value).Append("\"]");
 				else if (c is UnityEngine.UI.Text text && text.text.Length > 0) sb.Append(" \"").Append(text.text).Append('"');
 				else if (c is PlayMakerFSM fsm && fsm.Fsm.ActiveState != null) sb.Append(" [fsm ").Append(fsm.Fsm.ActiveState.Name).Append(']');
 				else if (c is Telnolor.Core.NxGameInfo game && game.currentState != null && game.currentState.currentState != null) sb.Append(" [state ").Append(game.currentState.currentState).Append(']');
 				else if (c is Telnolor.Engine.NxGamePawn pawn) sb.Append(" [hp ").Append(pawn.Health).Append('/').Append(pawn.HealthMax).Append(']');
+				else if (c is Telnolor.Core.NxHUD hud)
+					foreach (var message in hud.LocalMessages)
+						if (message != null && message.IsShown) sb.Append(" [message \"").Append(message.StringMessage).Append("\"]");
 			}
 			sb.Append('\n');
 			foreach (Transform child in t)

@@ -79,19 +79,25 @@ namespace HiddenHeart.Start
 		}
 
 		// A zone: its creator (the height that actors are scaled against, 6 units over the zone) and
-		// a player start of team 0 for each squad slot.
+		// a player start of team 0 for each squad slot, and one of team 1 (the arena's opponent) facing it.
 		static void BattleZone(GameObject go)
 		{
 			var zone = go.AddComponent<HHLevelZoneCreator>();
 			zone.HeightOfActorScale = 6f;
 			for (int i = 0; i < SquadStarts.Length; ++i)
 			{
-				var start = new GameObject("PlayerStart" + i).AddComponent<HHLevelZonePlayerStart>();
-				start.transform.SetParent(zone.RootZonePlayerStarts, false);
-				start.transform.localPosition = SquadStarts[i];
-				start.TeamNumber = 0;
-				start.SlotIndex = (byte)i;
+				PlayerStart(zone, "PlayerStart" + i, SquadStarts[i], 0, i);
+				PlayerStart(zone, "OpponentStart" + i, new Vector3(8f - SquadStarts[i].x, SquadStarts[i].y, 0f), 1, i);
 			}
+		}
+
+		static void PlayerStart(HHLevelZoneCreator zone, string name, Vector3 location, byte team, int slot)
+		{
+			var start = new GameObject(name).AddComponent<HHLevelZonePlayerStart>();
+			start.transform.SetParent(zone.RootZonePlayerStarts, false);
+			start.transform.localPosition = location;
+			start.TeamNumber = team;
+			start.SlotIndex = (byte)slot;
 		}
 
 		// A character: the asset at the root, the skeleton on a child, the pelvis, hit and firing

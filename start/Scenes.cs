@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 using Telnolor.Core;
 using Telnolor.GameHUD.Preload;
 using Telnolor.HiddenHeart;
@@ -30,6 +31,7 @@ namespace HiddenHeart.Start
 			PlayerLoop.RegisterScene((int)LEVEL.FRONTEND, "Frontend", BuildFrontend);
 			PlayerLoop.RegisterScene((int)EScene.LoadMaterial, "Tutorial", () => BuildMatch(typeof(HHTutorialGame), "ScenarioLoading", ScenarioLoading));
 			PlayerLoop.RegisterScene((int)EScene.LoadCloth, "Scenario", () => BuildMatch(typeof(HHScenarioGame), "ScenarioLoading", ScenarioLoading));
+			PlayerLoop.RegisterScene((int)NxWorldInfo.GameLevel.ELVL_HHRUMBLEGAME, "Arena", () => BuildMatch(typeof(HHArenaGame), "ArenaLoading", ArenaLoading));
 			RegisterCommonPrefabs();
 			LevelAssets.Register();
 		}
@@ -95,6 +97,7 @@ namespace HiddenHeart.Start
 			hud._scenePrefabs = new[]
 			{
 				Screen(GAMEHUD_SCENE.SCENARIO_HUD, Prefab("ScenarioHUD", go => Fill(go.AddComponent<HHScenarioHUD>(), typeof(HHBackendHudBase)))),
+				Screen(GAMEHUD_SCENE.ARENA_HUD, Prefab("ArenaHUD", ArenaHUD)),
 				Screen(GAMEHUD_SCENE.INGAME_RESULT, Prefab("BackendResult", BackendResult)),
 			};
 			hud._InGamePausePrefab = Prefab("GamePausePopup", GamePausePopup);
@@ -104,16 +107,12 @@ namespace HiddenHeart.Start
 			foreach (var part in TeamHudParts)
 				Resources.Register(part.Key, Prefab(part.Key, go =>
 				{
-					Fill((MonoBehaviour)go.AddComponent(part.Value));
-					foreach (var gauge in go.GetComponentsInChildren<Telnolor.HiddenHeart.HUD.HHGaugeHelper>(true))
-					{
-						gauge.trForeground = Child(gauge.gameObject, "Foreground").transform;
-						typeof(Telnolor.HiddenHeart.HUD.HHGaugeHelper).GetField("rForeground", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gauge, gauge.trForeground.gameObject.AddComponent<SpriteRenderer>());
-					}
+					TeamHudPart(go, part.Value);
 					// The auto-battle button's lock, which the HUD takes off when auto battle is open.
 					if (part.Key == "AutoSkillButtonPrefab")
 						Child(go, "Lock");
 				}));
+			Resources.Register("PortraitArenaPrefab", Prefab("PortraitArenaPrefab", PortraitArena));
 			// The sprites the team HUD pools (hit digits, selection circles) and the hit digits' art:
 			// 0 to 9, the miss and the critical marks (blank).
 			foreach (string name in new[] { "SpriteRendererPrefab", "SelectionCirclePrefab" })
@@ -123,6 +122,76 @@ namespace HiddenHeart.Start
 			for (int i = 0; i < digits.SpriteCollection.Length; ++i)
 				digits.SpriteCollection[i] = Sprite.Create(new Texture2D(16, 16), new Rect(0f, 0f, 16f, 16f), new Vector2(0.5f, 0.5f));
 			Resources.Register("DamageSpriteAssets", digits);
+		}
+
+		// A part of the team HUD: its class with its fields filled, and the foreground of each gauge.
+		static void TeamHudPart(GameObject go, Type type)
+		{
+			Fill((MonoBehaviour)go.AddComponent(type));
+			foreach (var gauge in go.GetComponentsInChildren<Telnolor.HiddenHeart.HUD.HHGaugeHelper>(true))
+			{
+				gauge.trForeground = Child(gauge.gameObject, "Foreground").transform;
+				typeof(Telnolor.HiddenHeart.HUD.HHGaugeHelper).GetField("rForeground", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gauge, gauge.trForeground.gameObject.AddComponent<SpriteRenderer>());
+			}
+		}
+
+		// The arena's rumble panel: five portraits a side (the player's fighters, the opponent's).
+		static void PortraitArena(GameObject go)
+		{
+			var panel = go.AddComponent<Telnolor.HiddenHeart.HUD.HHPortraitArenaHelper>();
+			foreach (string side in new[] { "Portraits", "OpponentPortraits" })
+			{
+				var portraits = new Telnolor.HiddenHeart.HUD.HHPortraitHelper[5];
+				for (int i = 0; i < portraits.Length; ++i)
+				{
+					GameObject portrait = Child(go, side.Replace("Portraits", "Portrait") + i);
+					TeamHudPart(portrait, typeof(Telnolor.HiddenHeart.HUD.HHPortraitHelper));
+					portraits[i] = portrait.GetComponent<Telnolor.HiddenHeart.HUD.HHPortraitHelper>();
+				}
+				typeof(Telnolor.HiddenHeart.HUD.HHPortraitArenaHelper).GetField(side, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel, portraits);
+			}
+		}
+
+		// The arena's HUD: the two players' names, the entry countdown (tens, units and the "start"
+		// sprite with its tween) and the two team scores, each in its frame.
+		static void ArenaHUD(GameObject go)
+		{
+			var hud = go.AddComponent<HHArenaHUD_UI>();
+			Fill(hud);
+			Fill(hud, typeof(HHBackendHudBase));
+			GameObject timer = Child(go, "EnterTimerRoot");
+			for (int i = 0; i < 3; ++i)
+				Child(timer, "EnterTimer" + i).AddComponent<UISprite>();
+			timer.transform.Find("EnterTimer2").gameObject.AddComponent<TweenScale>();
+			foreach (string team in new[] { "BlueTeamScore", "RedTeamScore" })
+				Child(Child(go, team + "Frame"), team).AddComponent<UISprite>();
+		}
+
+		// The arena's loading screen: the player (left) and the opponent (right), each with name,
+		// rank, score, battle power and three pawns.
+		static void ArenaLoading(GameObject go)
+		{
+			go.AddComponent<UIPanel>();
+			var loading = go.AddComponent<HHArenaLoadingScene>();
+			Fill(loading);
+			Fill(loading, typeof(HHLoadingScene));
+			loading.UserInfoRoot = new Transform[2];
+			string[] sides = { "Player", "Opponent" };
+			for (int i = 0; i < sides.Length; ++i)
+			{
+				GameObject side = Child(go, sides[i]);
+				foreach (string text in new[] { "UserName", "lblRank", "lblArenaScore", "lblBattlePower" })
+					Label(side, text, "");
+				Child(side, "sprBattlePower").AddComponent<UISprite>();
+				for (int j = 0; j < 3; ++j)
+				{
+					GameObject pawn = Child(side, "Pawn" + j);
+					Child(pawn, "Portrait").AddComponent<UITexture>();
+					Label(pawn, "Level", "");
+					Child(pawn, "RankRoot");
+				}
+				loading.UserInfoRoot[i] = side.transform;
+			}
 		}
 
 		// The result screen: its fields, the player's info (level, exp and gold gained) and the exit
@@ -184,6 +253,7 @@ namespace HiddenHeart.Start
 			{ typeof(HHShopScene), ShopScene },
 			{ typeof(HHInventoryScene), InventoryScene },
 			{ typeof(HHWorldMapScene), WorldMapScene },
+			{ typeof(HHArenaScene), ArenaScene },
 		};
 
 		// The lobby's screens and the class of each.
@@ -356,6 +426,65 @@ namespace HiddenHeart.Start
 			}
 			map.ThemeObjects.Add(new HHWorldMapScene.ThemeObject { root = theme.transform, theme = theme });
 			map.ReadyPopupPrefab = Prefab("ScenarioReadyPopup", ScenarioReadyPopup);
+		}
+
+		// The arena: the ranking (its League and Total tabs and a list of ranks) in the default view and
+		// the pawn list in the squad view; the squad's three slots (a click shows the pawn's tooltip, or
+		// takes the pawn out of the squad while the squad is set), the squad, start, reward and rule
+		// buttons, and the reward popup (a label a league's rank, named after its first rank).
+		static void ArenaScene(GameObject go)
+		{
+			var arena = go.GetComponent<HHArenaScene>();
+			HHArenaSceneRanking ranking = arena.ArenaRanking;
+			ranking.transform.SetParent(arena.DefaultRoot.transform, false);
+			arena.PawnList.transform.SetParent(arena.PawnListRoot.transform, false);
+			foreach (string tab in new[] { "League", "Total" })
+			{
+				UIToggle toggle = Toggle(ranking.gameObject, "Tab" + tab, ranking, "OnClickedTap");
+				toggle.group = 40;
+				toggle.startsActive = tab == "League";
+			}
+			UnityEngine.Object.DestroyImmediate(ranking.ScrollRoot.gameObject);
+			GameObject ranks = Child(ranking.gameObject, "RankList");
+			ranks.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 400f);
+			ranks.AddComponent<UIScrollView>();
+			GameObject grid = Child(ranks, "Grid");
+			grid.AddComponent<UIWidget>().height = 100;
+			for (int i = 0; i < 5; ++i)
+			{
+				GameObject rank = Child(grid, "Rank" + i);
+				Child(rank, "texIcon").AddComponent<UITexture>();
+				foreach (string text in new[] { "Ranking", "UserInfo", "lblBattlePower", "ArenaScore" })
+					Label<HHUILabel>(rank, text, "");
+			}
+			ranking.ScrollRoot = ranks.transform;
+
+			GameObject squad = Child(go, "MyPawns");
+			arena.MyPawns = new HHGameHUDHelper.CharacterObject[3];
+			for (int i = 0; i < arena.MyPawns.Length; ++i)
+			{
+				UIButton slot = Button(squad, "Pawn0" + i, "");
+				Child(slot.gameObject, "Portrait").AddComponent<UITexture>();
+				Child(slot.gameObject, "RankRoot");
+				var click = new EventDelegate(arena, "OnClicked_MyPawn");
+				click.parameters[0].obj = slot.transform;
+				slot.onClick.Add(click);
+				arena.MyPawns[i] = HHGameHUDHelper.GetCharacterObject(slot.gameObject);
+			}
+			arena.btnSetSquad.onClick.Add(new EventDelegate(arena, "OnClicked_SetSquad"));
+			arena.btnCompleteSetSquad.onClick.Add(new EventDelegate(arena, "OnClicked_CompleteSquad"));
+			Button(go, "btnGameStart", "START", arena, "OnClicked_GameStart");
+			Button(go, "btnArenaReward", "REWARD", arena, "OnClicked_ArenaReward");
+			Button(go, "btnArenaRule", "RULE", arena, "OnClicked_ArenaRule");
+
+			var reward = arena.AremaRewardRoot.AddComponent<HHArenaRewardPopup>();
+			Fill(reward);
+			var leagues = new[] { reward.trBronzeRoot, reward.trSilverRoot, reward.trGoldRoot, reward.trDiamondRoot, reward.trMasterRoot };
+			foreach (JToken row in JArray.Parse(Resources.Load<TextAsset>("GameData/ArenaRewardInfo").text))
+				if ((int)row["League"] >= 1 && (int)row["League"] <= leagues.Length)
+					Label(leagues[(int)row["League"] - 1].gameObject, ((int)row["Rank_Min"]).ToString(), "");
+			Button(arena.AremaRewardRoot, "btnClose", "CLOSE", reward, "OnClicked_Close");
+			arena.AremaRewardRoot.SetActive(false);
 		}
 
 		// The scenario ready popup: its fields, the squad's three slots, the reward strip (Exp and

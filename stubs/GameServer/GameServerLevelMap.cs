@@ -21,8 +21,8 @@ namespace HiddenHeartServer
 		/// PawnType, bZoneBoss, TeamNumber, treasure box, stats of CharacterInfo), the level script of
 		/// the zone in playMakerObjects ("LevelScript.Stage{Idx}.Zone{n}": the client has it when its
 		/// data holds one), and empty WaveGamePawns and AreaInfo. Scenario, tutorial and ruin stages have two zones of
-		/// monsters (the stage's BossCID in the last); co-op one zone with the boss; arena one zone
-		/// with the opponents' squads. Every second monster and
+		/// monsters (the stage's BossCID in the last); co-op one zone with the boss; arena one empty zone
+		/// (the opponents' squads are sent apart). Every second monster and
 		/// every boss carries a treasure box, whose UID the match keeps.
 		/// </summary>
 		JObject BuildLevelMap(GameServerState.Match match, JObject stage, List<GameServerState.OwnedChar> opponents)
@@ -56,7 +56,9 @@ namespace HiddenHeartServer
 			switch (match.Mode)
 			{
 				case "Arena":
-					zones.Add(opponents.Select(c => pawn(c.CID, false, c.Level, false)).ToList());
+					// The opponents' squads come with the reply's FriendExpeditionUserData (HHArenaGame makes
+					// their fighters); the zone itself holds no pawn.
+					zones.Add(new List<JObject>());
 					break;
 				case "COOPSkirmish":
 					zones.Add(new List<JObject>() { pawn(boss != 0 ? boss : monsters[0], true, pawnLevel + 5, true) });

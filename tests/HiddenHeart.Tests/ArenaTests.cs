@@ -1,0 +1,51 @@
+using Xunit;
+
+namespace HiddenHeart.Tests
+{
+	public class ArenaTests
+	{
+		const string ToLobby =
+			"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
+			"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\n";
+
+		// The arena screen: a squad emptied in the squad view is refused at Start (SELECT_SQUADMEMBER).
+		// Slots 1 and 2 set again (OrganizePunitiveExpedition) and the short squad confirmed, the match
+		// is entered (NotifyEnterGame, EnterArenaGame, the rumble level with the loading screen of both
+		// players), the fighters enter by the bell, the score board counts the kills, and the goal score
+		// wins it: End/LeaveArenaGame, the result with the rank and arena points that the server granted,
+		// and Exit goes back to the arena screen with the points added.
+		[Fact]
+		public void AnArenaMatchIsPlayedToItsResult()
+		{
+			string printed = Player.RunStart(ToLobby +
+				"click ARENA_READY\nwait 2\nclick btnSetSquad\nclick MyPawns/1001\nclick MyPawns/1002\nclick MyPawns/1003\n" +
+				"click btnCompleteSetSquad\nclick btnGameStart\nwait 1\nshow\nclick btnOK\n" +
+				"click CharInfo_1001\nclick CharInfo_1001\nclick CharInfo_1003\nclick CharInfo_1003\nclick btnCompleteSetSquad\nwait 1\n" +
+				"click btnGameStart\nwait 1\nclick btnOK\nwait 1\nshow\nwait 4\nshow\nwait 29\nshow\nwait 20\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
+
+			string refused = printed.Substring(0, printed.IndexOf("API/OrganizePunitiveExpedition"));
+			Assert.Contains("lblMessage \"SELECT_SQUADMEMBER\"", refused);
+			Assert.DoesNotContain("API/NotifyEnterGame", refused);
+
+			string level = printed.Substring(printed.IndexOf("API/EnterArenaGame"));
+			Assert.Contains("scene 7 Arena\n", level);
+			Assert.Contains("\n  Opponent\n    UserName \"Ari\"\n", level);
+			Assert.Contains("\nHHArenaGame [state MatchInProgress]\n", level);
+			Assert.Contains("\n    EnterTimerRoot\n      EnterTimer1 [sprite Num_Type0_", level);
+			Assert.Contains("\n      OpponentPortrait2\n", level);
+			Assert.Contains("\n      BlueTeamScore [sprite ", level);
+
+			string over = level.Substring(level.IndexOf("API/EndArenaMatch"));
+			Assert.Contains("MRT_Killed_All_Enemy", over);
+			Assert.Contains("API/LeaveArenaGame", over);
+			Assert.Contains("\n    Result_Success\n", over);
+			Assert.Contains("    lblArenaScore \"+10\"\n", over);
+			Assert.Contains("    lblArenaPoint \"+5\"\n", over);
+			Assert.DoesNotContain("Exception", printed);
+
+			string back = over.Substring(over.IndexOf("scene 2 Frontend"));
+			Assert.Contains("\n  HHArenaScene\n", back);
+			Assert.Contains("lblArenaPoint \"5\"\n", back);
+		}
+	}
+}
