@@ -89,7 +89,8 @@ namespace HiddenHeart.Start
 		}
 
 		// A zone: its creator (the height that actors are scaled against, 6 units over the zone) and
-		// a player start of team 0 for each squad slot; a co-op zone's for teams 1 and 2 and the boss too.
+		// a player start of team 0 for each squad slot; a co-op zone's for teams 1 and 2 and the boss
+		// too, any other's one of team 1 (the arena's opponent) facing each slot.
 		static void BattleZone(GameObject go, bool coop)
 		{
 			var zone = go.AddComponent<HHLevelZoneCreator>();
@@ -99,6 +100,9 @@ namespace HiddenHeart.Start
 					PlayerStart(zone, "PlayerStart" + (team == 0 ? "" : team + "_") + i, SquadStarts[i] + PartnerOffset * team, (byte)team, (byte)i);
 			if (coop)
 				PlayerStart(zone, "BossStart", BossStart, (byte)Telnolor.Core.NxTeamInfo.ETeamGroup.ETeamGroup_Boss, 0);
+			else
+				for (int i = 0; i < SquadStarts.Length; ++i)
+					PlayerStart(zone, "OpponentStart" + i, new Vector3(8f - SquadStarts[i].x, SquadStarts[i].y, 0f), 1, (byte)i);
 		}
 
 		static void PlayerStart(HHLevelZoneCreator zone, string name, Vector3 location, byte team, byte slot)
