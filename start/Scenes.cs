@@ -234,6 +234,8 @@ namespace HiddenHeart.Start
 			{ typeof(HHInventoryScene), InventoryScene },
 			{ typeof(HHWorldMapScene), WorldMapScene },
 			{ typeof(HHCOOPListScene), COOPListScene },
+			{ typeof(HHSquadManagementScene), SquadManagementScene },
+			{ typeof(HHAdventureScene), AdventureScene },
 		};
 
 		// The lobby's screens and the class of each.
@@ -340,13 +342,20 @@ namespace HiddenHeart.Start
 			root.SetActive(false);
 		}
 
-		// The lobby: a button a screen, named after it (the lobby opens the screen its name says).
+		// The lobby: a button a screen, named after it (the lobby opens the screen its name says); the
+		// world map's button is a mode with its lock (open from the level of its constraint); the daily
+		// ad's button with its tooltip, which a first tap shows and a tap while it shows plays the ad.
 		static void LobbyScene(GameObject go)
 		{
 			var lobby = go.AddComponent<HHLobbyScene>();
-			lobby.ModeObjects = new HHLobbyScene.ModeObject[0];
 			foreach (GAMEHUD_SCENE scene in MainScreens.Keys)
 				Button(go, scene.ToString(), scene.ToString());
+			GameObject map = go.transform.Find(GAMEHUD_SCENE.WORLD_MAP.ToString()).gameObject;
+			lobby.ModeObjects = new[] { new HHLobbyScene.ModeObject { Type = MatchType.SCENARIO, Root = map, LockObj = Child(map, "Lock") } };
+			Button(go, "btnUnityAds", "AD", lobby, "OnClicked_UnityAds");
+			lobby.tpAdTooltip = Child(go, "AdTooltip").AddComponent<TweenPosition>();
+			lobby.tpAdTooltip.enabled = false;
+			lobby.lblAdTooltip = (HHUILabel)Label<HHUILabel>(lobby.tpAdTooltip.gameObject, "lblAdTooltip", "");
 		}
 
 		// A main screen: its class with its fields filled, and the objects its code looks up.
@@ -528,6 +537,114 @@ namespace HiddenHeart.Start
 			Button(go, "btnExit", "CLOSE", popup, "OnClicked_Exit");
 		}
 
+		// The adventure: a mode a button (the world map's stages, the co-op list), each with its
+		// image, its lock and the lock's text.
+		static void AdventureScene(GameObject go)
+		{
+			var adventure = go.GetComponent<HHAdventureScene>();
+			var modes = new[] { new { Type = MatchType.SCENARIO, Scene = GAMEHUD_SCENE.WORLD_MAP, Name = "ModeScenario" }, new { Type = MatchType.COOP, Scene = GAMEHUD_SCENE.COOP_LIST, Name = "ModeCOOP" } };
+			adventure.ModeObjects = new HHAdventureScene.ModeObject[modes.Length];
+			for (int i = 0; i < modes.Length; ++i)
+			{
+				UIButton button = Button(go, modes[i].Name, modes[i].Scene.ToString());
+				var click = new EventDelegate(adventure, "OnClicked");
+				click.parameters[0].obj = button;
+				button.onClick.Add(click);
+				GameObject locked = Child(button.gameObject, "Lock");
+				adventure.ModeObjects[i] = new HHAdventureScene.ModeObject { type = modes[i].Type, targetScene = modes[i].Scene, btn = button, ModeImgObj = Child(button.gameObject, "Image"), LockObj = locked, lblLockDescription = (HHUILabel)Label<HHUILabel>(locked, "lblLockDescription", "") };
+			}
+		}
+
+		// The squad: the character info popup of an owned hero and the soul stone popup of one not
+		// owned yet.
+		static void SquadManagementScene(GameObject go)
+		{
+			var squad = go.GetComponent<HHSquadManagementScene>();
+			squad._CharInfoPopupPrefab = Prefab("CharacterInfoPopup", CharacterInfoPopup);
+			squad.SoulStonePopupPrefab = Prefab("SoulStonePopup", SoulStonePopup);
+		}
+
+		// The character info popup: its fields (name, grade, stats, the soul stone gauge under the
+		// promotion root with its button), the crest root in which the character's crest frame is
+		// made (a tap on a slot opens the crest popup), and the close button.
+		static void CharacterInfoPopup(GameObject go)
+		{
+			var popup = go.AddComponent<HHCharacterInfoPopup>();
+			Child(go, "Crest");
+			popup.PopupRoot = Child(go, "PopupRoot");
+			popup.PromotionRoot = Child(go, "Promotion");
+			Button(popup.PromotionRoot, "btnSoulStone", "SOUL STONE");
+			Fill(popup);
+			popup._viewCamera = null;
+			popup.CrestPopupPrefab = Prefab("EquipCrestPopup", EquipCrestPopup);
+			popup.SoulStonePopupPrefab = Prefab("SoulStonePopup", SoulStonePopup);
+			Label(popup._exp.gameObject, "lblExp", "");
+			Button(go, "btnExit", "CLOSE");
+		}
+
+		// The crest popup: the crest root (the character's frame is moved in; the worn crest's name
+		// and text), the character's stats before and after with the sell and withdraw buttons of a
+		// worn crest and the save and withdraw buttons of a chosen one, the sort buttons, the list
+		// of owned crests (icon, name, text, grade, equip, clear, sell), the count and the close button.
+		static void EquipCrestPopup(GameObject go)
+		{
+			var popup = go.AddComponent<HHEquipCrestPopup>();
+			GameObject info = Child(Child(go, "Crest"), "ItemInfo");
+			Label<HHUILabel>(info, "lblName", "");
+			Label<HHUILabel>(info, "lblDescription", "");
+			GameObject charInfo = Child(go, "CharInfo");
+			GameObject stats = Child(charInfo, "Info");
+			Child(stats, "Portrait").AddComponent<UITexture>();
+			foreach (string stat in new[] { "Name", "Class", "HP", "ATK", "PDEF", "MDEF", "AfterHP", "AfterATK", "AfterPDEF", "AfterMDEF" })
+				Label(stats, "lbl" + stat, "");
+			GameObject manage = Child(charInfo, "MgrButton");
+			Button(manage, "btnSell", "SELL");
+			Button(manage, "btnWithdraw", "WITHDRAW");
+			GameObject equip = Child(charInfo, "EquipButton");
+			Button(equip, "btnSave", "SAVE");
+			Button(equip, "btnWithdraw", "WITHDRAW");
+			popup.CrestSortRoot = Child(go, "Sort");
+			Button(popup.CrestSortRoot, "btnSortGrade", "GRADE");
+			Button(popup.CrestSortRoot, "btnSortStat", "STAT");
+			GameObject list = Child(go, "ScrollList");
+			list.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 400f);
+			list.AddComponent<UIScrollView>();
+			GameObject grid = Child(list, "Grid");
+			grid.AddComponent<UIWidget>();
+			for (int i = 0; i < 5; ++i)
+			{
+				GameObject item = Child(grid, "Item" + i);
+				item.AddComponent<UIWidget>().height = 100;
+				Child(Child(item, "ItemIcon").AddComponent<UITexture>().gameObject, "Frame").AddComponent<UISprite>();
+				Label<HHUILabel>(item, "Name", "");
+				Label<HHUILabel>(item, "Description", "");
+				Child(item, "GradeRoot");
+				Button(item, "btnEquip", "EQUIP");
+				Button(item, "btnClear", "CLEAR");
+				Button(item, "btnSell", "SELL");
+			}
+			Label<HHUILabel>(go, "lblCount", "");
+			Label<HHUILabel>(go, "lblMaxCount", "");
+			Button(go, "btnExit", "CLOSE");
+		}
+
+		// The soul stone popup: the stone's icon, name and count, the promotion button with its
+		// price, the places where the stone is found (a row a place: its text, frame and Move
+		// button; the first row is the template the others copy) and the close button.
+		static void SoulStonePopup(GameObject go)
+		{
+			var popup = go.AddComponent<HHSoulStonePopup>();
+			GameObject price = Child(go, "Price");
+			popup.lblPrice = Label(price, "lblPrice", "");
+			popup.NaviObject = Child(Child(go, "Navigation"), "Place");
+			Label(popup.NaviObject, "Desc", "");
+			Child(popup.NaviObject, "Frame").AddComponent<UISprite>();
+			Button(popup.NaviObject, "btnMove", "MOVE");
+			Fill(popup);
+			popup.btnPromotion.onClick.Add(new EventDelegate(popup, "OnClicked_Promotion"));
+			Button(go, "btnExit", "CLOSE", popup, "OnClicked_Close");
+		}
+
 		// The inventory: the tabs (one group, all first) and the item list.
 		static void InventoryScene(GameObject go)
 		{
@@ -637,6 +754,8 @@ namespace HiddenHeart.Start
 			Resources.Register("FBLoadingIndicator", Prefab("FBLoadingIndicator", go => Label(go, "Label", "LOADING").gameObject.AddComponent<UISpriteAnimation>().transform.parent.gameObject.AddComponent<FBLoadingIndicator>()));
 			Resources.Register("FBAppQuitPopup", Prefab("FBAppQuitPopup", AppQuitPopup));
 			Resources.Register("FBEventPopup", Prefab("FBEventPopup", EventPopup));
+			// The crest form that the crest popup copies for a chosen crest (its cells are made by its shape).
+			Resources.Register(HHGameHUDHelper.CrestFormFilePath, Prefab("CrestForm", go => go.AddComponent<HHCrestFormObject>()));
 		}
 
 		// The quit popup: its message, the quit button and the close button.

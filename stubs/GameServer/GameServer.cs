@@ -475,7 +475,8 @@ namespace HiddenHeartServer
 				new JProperty("Level", c.Level),
 				new JProperty("EXP", c.Exp));
 			json.Merge(CharStats(c));
-			json["CrestFrameType"] = 0;
+			// The crest frame grows with the grade (Frame01 to Frame05).
+			json["CrestFrameType"] = Math.Max(1, Math.Min(5, c.Grade));
 			json["CrestItemSlotIdxDicJson"] = CrestSlotJson(c.Idx);
 			json["ExceptOwnedItemState"] = 0;
 			return json;

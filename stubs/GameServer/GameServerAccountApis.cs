@@ -65,7 +65,7 @@ namespace HiddenHeartServer
 			JObject soulStone = Data.Rows("PlayPersistentItemInfo").FirstOrDefault();
 			if (soulStone != null)
 			{
-				AddItem(s, 17, GameServerData.Str(soulStone, "ItemCode"), 5, false);
+				AddItem(s, 17, GameServerData.Str(soulStone, "ItemCode"), 20, false);
 			}
 
 			s.Mails.Add(new GameServerState.Mail() { Idx = s.NextIdx(), Sender = "CYRATIA", Category = 1, Title = "Welcome", Message = "A gift for your first steps.", ItemType = 2, ItemCode = "CRYSTAL", ItemCount = 100, ExpDate = DateTime.UtcNow.AddDays(30) });

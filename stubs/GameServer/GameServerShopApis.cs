@@ -218,7 +218,8 @@ namespace HiddenHeartServer
 			JObject reply = Ok();
 			reply["PreviewAdsToken"] = token;
 			reply["NextPlaybackTime"] = Iso(DateTime.UtcNow);
-			reply["RemainingCount"] = s.RemainingDailyAD;
+			// The ads left once this one is watched.
+			reply["RemainingCount"] = s.RemainingDailyAD - 1;
 			return reply;
 		}
 
