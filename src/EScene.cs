@@ -6,7 +6,8 @@ namespace Telnolor.HiddenHeart
 	/// (ELVL_FRONTEND, LEVEL.FRONTEND); the Load* scenes follow in order and hold the game of each mode, which the
 	/// GameClass option chooses: LoadMaterial the tutorial (TutorialGame), LoadCloth the scenario
 	/// (ScenarioGame), LoadParticle co-op (COOPGame, COOPSkirmishGame), LoadLightProbe the ruin
-	/// (RuinGame), LoadAIScreen the arena (ArenaGame), LoadWhite WarriorsGame.
+	/// (RuinGame), LoadAIScreen the arena (ArenaGame), LoadWhite WarriorsGame, LoadWaveDefense the wave
+	/// defense (WaveGame).
 	/// </summary>
 	public enum EScene
 	{
@@ -18,5 +19,6 @@ namespace Telnolor.HiddenHeart
 		LoadLightProbe = 6,
 		LoadAIScreen = 7,
 		LoadWhite = 8,
+		LoadWaveDefense = 9,
 	}
 }

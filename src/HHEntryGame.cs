@@ -230,6 +230,8 @@ namespace Telnolor.HiddenHeart
 					Index = (int)EScene.LoadAIScreen;
 				}else if (string.Equals(gameClass, "WarriorsGame", StringComparison.OrdinalIgnoreCase)) {
 					Index = (int)EScene.LoadWhite;
+				}else if (string.Equals(gameClass, "WaveGame", StringComparison.OrdinalIgnoreCase)) {
+					Index = (int)EScene.LoadWaveDefense;
 				}
 			}
 

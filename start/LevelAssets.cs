@@ -9,7 +9,8 @@ namespace HiddenHeart.Start
 	/// <summary>
 	/// The packages that a match level loads by name, which Unity's asset bundles hold: the battle
 	/// zones ("BattleZone_{StageType}_{n}": the zone creator with its actor-scale height and the squad's
-	/// player starts, one a slot, a co-op zone's also the partners' squads' and the raid boss's) and the
+	/// player starts, one a slot, a co-op zone's also the partners' squads' and the raid boss's, and the spawn
+	/// points of its waves) and the
 	/// characters (the SpineModelName of each FamilyInfo row: the character asset with a skeleton made in
 	/// code, its sockets and body box). Art is blank.
 	/// </summary>
@@ -28,6 +29,10 @@ namespace HiddenHeart.Start
 		// (the boss team, slot 1) where the enemies stand.
 		static readonly Vector3 PartnerOffset = new Vector3(-1.5f, 0f, 0f);
 		static readonly Vector3 BossStart = new Vector3(6f, 2.5f, 0f);
+
+		// The spawn points where a wave of the zone comes in (HHAISpawner finds them by the ids of the
+		// server map's SpawnLocations), behind the enemies.
+		static readonly Vector3[] SpawnPoints = { new Vector3(9f, 2.5f, 0f), new Vector3(9f, 3.5f, 0f) };
 
 		// The animations that the game plays by name (the weapon's Attack, the special moves' and the
 		// skills'), with their lengths in seconds; the looping ones are played with loop by the game.
@@ -88,8 +93,9 @@ namespace HiddenHeart.Start
 			}
 		}
 
-		// A zone: its creator (the height that actors are scaled against, 6 units over the zone) and
-		// a player start of team 0 for each squad slot; a co-op zone's for teams 1 and 2 and the boss too.
+		// A zone: its creator (the height that actors are scaled against, 6 units over the zone), a
+		// player start of team 0 for each squad slot (a co-op zone's for teams 1 and 2 and the boss too)
+		// and the spawn points of its waves (ids 1, 2 ...).
 		static void BattleZone(GameObject go, bool coop)
 		{
 			var zone = go.AddComponent<HHLevelZoneCreator>();
@@ -99,6 +105,13 @@ namespace HiddenHeart.Start
 					PlayerStart(zone, "PlayerStart" + (team == 0 ? "" : team + "_") + i, SquadStarts[i] + PartnerOffset * team, (byte)team, (byte)i);
 			if (coop)
 				PlayerStart(zone, "BossStart", BossStart, (byte)Telnolor.Core.NxTeamInfo.ETeamGroup.ETeamGroup_Boss, 0);
+			for (int i = 0; i < SpawnPoints.Length; ++i)
+			{
+				var point = new GameObject("SpawnPoint" + (i + 1)).AddComponent<HHLevelZoneNavigationPoint>();
+				point.transform.SetParent(zone.RootZoneNavigationPoints, false);
+				point.transform.localPosition = SpawnPoints[i];
+				point.GUID = (i + 1).ToString();
+			}
 		}
 
 		static void PlayerStart(HHLevelZoneCreator zone, string name, Vector3 location, byte team, byte slot)

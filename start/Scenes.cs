@@ -32,6 +32,7 @@ namespace HiddenHeart.Start
 			PlayerLoop.RegisterScene((int)EScene.LoadParticle, "COOP", () => BuildMatch(typeof(HHCOOPSkirmishGame), "COOPLoading", COOPLoading));
 			Match(EScene.LoadCloth, "Scenario", typeof(HHScenarioGame), "ScenarioLoading", Loading<HHScenarioLoadingScene>);
 			Match(EScene.LoadLightProbe, "Ruin", typeof(HHRuinGame), "RuinLoading", Loading<HHRuinLoadingScene>);
+			Match(EScene.LoadWaveDefense, "WaveDefense", typeof(HHWaveGame), "WaveDefenseLoading", Loading<HHWaveDefenseLoadingScene>);
 			RegisterCommonPrefabs();
 			LevelAssets.Register();
 		}

@@ -381,7 +381,8 @@ namespace Telnolor.HiddenHeart.Level
 				return false;
 			}
 
-			HHActorFactoryAIActor aInfo		= new HHActorFactoryAIActor(WorldInfo, LevelManager);
+			// The spawner outlives its level (DontDestroyOnLoad): the factory takes the world info of the level that plays now.
+			HHActorFactoryAIActor aInfo		= new HHActorFactoryAIActor(NxWorldInfo.instance, LevelManager);
 
 			aInfo.ZonePrefab				= CurrentBattleZoneInfo.ZonePrefab;
 			aInfo.GamePawnGUID				= WaveGamePawns.GamePawnGUID;

@@ -19,7 +19,7 @@ namespace Telnolor.HiddenHeart.Level
 			EPawnType_Default = 0,
 			/// <summary>The zone's boss, driven by the boss controller.</summary>
 			EPawnType_Boss = 1,
-			/// <summary>A minion that the zone's boss summons (HHLevelManager.SummonMinions), not spawned with the zone.</summary>
+			/// <summary>A pawn not spawned with the zone: a minion that its boss summons (HHLevelManager.SummonMinions), or one that a wave brings in (HHAISpawner).</summary>
 			EPawnType_Squad = 2,
 			/// <summary>A turret: it does not move and has a controller of its own kind.</summary>
 			EPawnType_Turret = 3,

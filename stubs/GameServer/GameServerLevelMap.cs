@@ -10,6 +10,12 @@ namespace HiddenHeartServer
 	{
 		/// <summary>HHGamePawnActor.EPawnType value of an ordinary pawn (the enum's first member, Default).</summary>
 		public const int PawnTypeDefault = 0;
+		/// <summary>The PawnType of a wave's pawns (Squad): a pawn that its zone does not spawn when it starts.</summary>
+		public const int PawnTypeWave = 2;
+		/// <summary>The ids of the zones' spawn points (the zone prefab's navigation points) where a wave comes in.</summary>
+		public static readonly int[] WaveSpawnPoints = { 1, 2 };
+		/// <summary>The waves of a zone of the wave defense, two monsters each.</summary>
+		public const int WavesPerZone = 2;
 		/// <summary>The enemy team's number (NxTeamInfo.ETeamGroup_Enemy: teams from 10 up are the other side of the player's).</summary>
 		public const int EnemyTeam = 10;
 		/// <summary>The arena's opponents' team (HHArenaGame's red team).</summary>
@@ -20,10 +26,11 @@ namespace HiddenHeartServer
 		/// ZonePrefabName "BattleZone_{StageType}_{n}", its GamePawns (GUID, Location, Scale2D, CID,
 		/// PawnType, bZoneBoss, TeamNumber, treasure box, stats of CharacterInfo), the level script of
 		/// the zone in playMakerObjects ("LevelScript.Stage{Idx}.Zone{n}": the client has it when its
-		/// data holds one), and empty WaveGamePawns and AreaInfo. Scenario, tutorial and ruin stages have two zones of
+		/// data holds one), WaveGamePawns and an empty AreaInfo. Scenario, tutorial and ruin stages have two zones of
 		/// monsters (the stage's BossCID in the last); co-op one empty zone (its boss is the reply's stageBossInfo); arena one zone
-		/// with the opponents' squads. Every second monster and
-		/// every boss carries a treasure box, whose UID the match keeps.
+		/// with the opponents' squads. Played as the wave defense (ScenarioGameClass WaveGame), each zone has
+		/// no boss and two waves of two more monsters, each of which comes at the zone's spawn points when the
+		/// monsters before it are beaten. Every second monster and every boss carries a treasure box, whose UID the match keeps.
 		/// </summary>
 		JObject BuildLevelMap(GameServerState.Match match, JObject stage, List<GameServerState.OwnedChar> opponents)
 		{
@@ -39,7 +46,9 @@ namespace HiddenHeartServer
 				monsters.Add(boss != 0 ? boss : 0);
 			}
 
+			bool wave = match.Mode == "Scenario" && ScenarioGameClass == "WaveGame";
 			List<List<JObject>> zones = new List<List<JObject>>();
+			List<JArray> waves = new List<JArray>();
 			int guid = 0;
 			Func<int, bool, int, bool, JObject> pawn = (cid, isBoss, level, withBox) =>
 			{
@@ -65,11 +74,25 @@ namespace HiddenHeartServer
 				default:
 					zones.Add(new List<JObject>() { pawn(monsters[0], false, pawnLevel, false), pawn(monsters[monsters.Count - 1], false, pawnLevel, true), pawn(monsters[0], false, pawnLevel, false) });
 					List<JObject> last = new List<JObject>() { pawn(monsters[monsters.Count - 1], false, pawnLevel, false), pawn(monsters[0], false, pawnLevel, true) };
-					if (boss != 0)
+					if (boss != 0 && !wave)
 					{
 						last.Add(pawn(boss, true, pawnLevel + 2, true));
 					}
 					zones.Add(last);
+					for (int i = 0; wave && i < zones.Count; i++)
+					{
+						waves.Add(new JArray());
+						for (int w = 0; w < WavesPerZone; w++)
+						{
+							List<JObject> comers = new List<JObject>() { pawn(monsters[0], false, pawnLevel, false), pawn(monsters[monsters.Count - 1], false, pawnLevel, false) };
+							comers.ForEach(c => c["PawnType"] = PawnTypeWave);
+							zones[i].AddRange(comers);
+							waves[i].Add(new JObject(
+								new JProperty("WaveMethod", 0), new JProperty("SpawnCount", 1), new JProperty("DelayedStart", 0.5), new JProperty("SpawnDelay", 1.0),
+								new JProperty("ActorSelection", 0), new JProperty("PointSelection", 0),
+								new JProperty("GamePawnGUID", new JArray(comers.Select(c => c["GUID"]))), new JProperty("SpawnLocations", new JArray(WaveSpawnPoints))));
+						}
+					}
 					break;
 			}
 
@@ -82,7 +105,7 @@ namespace HiddenHeartServer
 					new JProperty("AmbientSoundVolume", 1.0),
 					new JProperty("GamePawns", new JArray(zones[i])),
 					new JProperty("playMakerObjects", new JArray(string.Format("LevelScript.Stage{0}.Zone{1}", GameServerData.Int(stage, "Idx"), i + 1))),
-					new JProperty("WaveGamePawns", new JArray()),
+					new JProperty("WaveGamePawns", i < waves.Count ? waves[i] : new JArray()),
 					new JProperty("AreaInfo", new JArray())));
 			}
 			return new JObject(new JProperty("BattleZoneInfos", zoneArray));
