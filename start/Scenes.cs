@@ -34,6 +34,7 @@ namespace HiddenHeart.Start
 			PlayerLoop.RegisterScene((int)NxWorldInfo.GameLevel.ELVL_HHRUMBLEGAME, "Arena", () => BuildMatch(typeof(HHArenaGame), "ArenaLoading", ArenaLoading));
 			Match(EScene.LoadCloth, "Scenario", typeof(HHScenarioGame), "ScenarioLoading", Loading<HHScenarioLoadingScene>);
 			Match(EScene.LoadLightProbe, "Ruin", typeof(HHRuinGame), "RuinLoading", Loading<HHRuinLoadingScene>);
+			Match(EScene.LoadWaveDefense, "WaveDefense", typeof(HHWaveGame), "WaveDefenseLoading", Loading<HHWaveDefenseLoadingScene>);
 			RegisterCommonPrefabs();
 			LevelAssets.Register();
 		}
