@@ -9,6 +9,7 @@ using Telnolor.HiddenHeart.CustomUI;
 using Telnolor.HiddenHeart.GameHUD;
 using Telnolor.HiddenHeart.GameHUD.Backend;
 using Telnolor.HiddenHeart.GameHUD.Frontend;
+using Telnolor.HiddenHeart.SpineExtends;
 using Telnolor.UnityCommon;
 using UnityEngine;
 
@@ -94,6 +95,10 @@ namespace HiddenHeart.Start
 			};
 			foreach (var screen in MainScreens)
 				screens.Add(Screen(screen.Key, Prefab(screen.Value.Name, go => MainScreen(go, screen.Value)), wealth, quickMenu));
+			// The shop's arena and gacha tabs are screens of their own on the same shop (the one shown is kept).
+			GameObject shop = screens.Find(s => s._scene == GAMEHUD_SCENE.SHOP)._prefabs[0]._prefabObject;
+			foreach (GAMEHUD_SCENE tab in new[] { GAMEHUD_SCENE.ARENA_SHOP, GAMEHUD_SCENE.GACHA_SHOP })
+				screens.Add(Screen(tab, shop, wealth, quickMenu));
 			hud._scenePrefabs = screens.ToArray();
 		}
 
@@ -441,9 +446,11 @@ namespace HiddenHeart.Start
 		}
 
 		// The shop: the tabs (item, arena and gacha shop, each with its Active mark), the info panel
-		// of each, and the item slots of the two lists (icon, name, price, currency icons, buy).
+		// of each, the item slots of the two lists (icon, name, price, currency icons, buy) and the
+		// gacha popup that shows what a purchase gave.
 		static void ShopScene(GameObject go)
 		{
+			go.GetComponent<HHShopScene>().GachaPopupPrefab = Prefab("GachaPopup", GachaPopup);
 			foreach (string tab in new[] { "btnItemShop", "btnArenaShop", "btnGachaShop" })
 				Child(Button(go, tab, tab.Substring(3)).gameObject, "Active");
 			GameObject info = Child(go, "ShopInfo");
@@ -454,21 +461,67 @@ namespace HiddenHeart.Start
 			Label(itemShop, "lblRefreshTime", "");
 			Child(itemShop, "RefreshIcon");
 			foreach (string list in new[] { "ItemList", "ItemList_Gacha" })
+				ShopItems(Child(go, list), 6);
+		}
+
+		// The item slots of a shop (named by the item they show): icon, name, text, price, the
+		// sold-out mark, the buy button and the currency icons.
+		static void ShopItems(GameObject items, int count)
+		{
+			for (int i = 0; i < count; ++i)
 			{
-				GameObject items = Child(go, list);
-				for (int i = 0; i < 6; ++i)
-				{
-					GameObject item = Child(items, "Item" + i);
-					Child(item, "ItemIcon").AddComponent<UITexture>();
-					Label(item, "lblName", "");
-					Label(item, "lblDescription", "");
-					Label(item, "lblPrice", "");
-					Child(item, "SoldOut");
-					Label<HHUILabel>(Button(item, "btnBuy", "").gameObject, "Label", "BUY");
-					foreach (string currency in new[] { "Friendship", "Cash", "Crystal", "Gold", "Ad", "ArenaPoint" })
-						Child(item, currency).AddComponent<UISprite>();
-				}
+				GameObject item = Child(items, "Item" + i);
+				Child(item, "ItemIcon").AddComponent<UITexture>();
+				Label(item, "lblName", "");
+				Label(item, "lblDescription", "");
+				Label(item, "lblPrice", "");
+				Child(item, "SoldOut");
+				Label<HHUILabel>(Button(item, "btnBuy", "").gameObject, "Label", "BUY");
+				foreach (string currency in new[] { "Friendship", "Cash", "Crystal", "Gold", "Ad", "ArenaPoint" })
+					Child(item, currency).AddComponent<UISprite>();
 			}
+		}
+
+		// The shop popup that the header's crystal button opens: its crystal tab, the item slots,
+		// the title and the close button.
+		static void PopupShop(GameObject go)
+		{
+			var shop = go.AddComponent<HHPopupShop>();
+			UIToggle tab = Toggle(Child(go, "Tabs"), "TabCrystal");
+			tab.group = 50;
+			shop.tapLists = new[] { new HHPopupShop.PopupShopTap { toggle = tab, category = ViewCategory.CRYSTAL, lblName = (HHUILabel)Label<HHUILabel>(tab.gameObject, "Label", "CRYSTAL") } };
+			ShopItems(Child(go, "ItemList"), 4);
+			Label<HHUILabel>(go, "lblTitle", "");
+			Button(go, "btnExit", "CLOSE");
+		}
+
+		// The gacha popup: the item's icon, frame, grade, name and text, the box and glow effects
+		// with their animations, the OK and buy-again buttons and the price with its currency icons.
+		static void GachaPopup(GameObject go)
+		{
+			var popup = go.AddComponent<HHGachaPopup>();
+			Fill(popup);
+			Skeleton(popup.sfxGachaBox, "Item_Box_01", "Item_Box_02", "Item_Box_03");
+			Skeleton(popup.sfxGachaGlow, "Glow");
+			foreach (GameObject icon in new[] { popup.PriceIcon_Gold, popup.PriceIcon_Crystal, popup.PriceIcon_Friendship, popup.PriceIcon_Cash, popup.PriceIcon_AD, popup.PriceIcon_ArenaPoint })
+				icon.AddComponent<UISprite>();
+			Label(popup.btnOK.gameObject, "Label", "OK");
+			popup.btnOK.onClick.Add(new EventDelegate(popup, "OnClicked_OK"));
+			Label(popup.btnRePurchase.gameObject, "Label", "AGAIN");
+			popup.btnRePurchase.onClick.Add(new EventDelegate(popup, "OnClicked_RePurchase"));
+			popup.root.SetActive(false);
+		}
+
+		// The skeleton of a UI effect: its animations by name, a second each.
+		static void Skeleton(Component effect, params string[] animations)
+		{
+			var data = new Spine.SkeletonData(effect.name);
+			foreach (string animation in animations)
+				data.AddAnimation(animation, 1f);
+			var asset = ScriptableObject.CreateInstance<HHSkeletonDataAsset>();
+			asset.name = effect.name + "_SkeletonData";
+			asset.SetSkeletonData(data);
+			Child(effect.gameObject, "Skeleton").AddComponent<HHSkeletonAnimation>().skeletonDataAsset = asset;
 		}
 
 		// The world map: one theme (the first, Normal) whose stage slots are named by their number,
@@ -790,6 +843,50 @@ namespace HiddenHeart.Start
 				toggle.startsActive = tab == "All";
 			}
 			ScrollList(Child(go, "ItemList"), "ScrollList");
+			// The crests' sort buttons, the chosen item's use (a crest's: the sale by bulk), sell and
+			// the crest slots' purchase, the sell and bulk sale popups.
+			var inventory = go.GetComponent<HHInventoryScene>();
+			Button(inventory.CrestSortRoot, "btnSortGrade", "GRADE");
+			Button(inventory.CrestSortRoot, "btnSortStat", "STAT");
+			Label<HHUILabel>(inventory.btnUse.gameObject, "Label", "USE");
+			Label(inventory.btnSell.gameObject, "Label", "SELL");
+			Label(inventory.btnSlotPurchase.gameObject, "Label", "+SLOTS");
+			inventory.btnUse.onClick.Add(new EventDelegate(inventory, "OnClicked_Use"));
+			inventory.btnSell.onClick.Add(new EventDelegate(inventory, "OnClicked_Sell"));
+			inventory.btnSlotPurchase.onClick.Add(new EventDelegate(inventory, "OnClicked_CrestSlotPurchase"));
+			inventory.SellItemPrefab = Prefab("ItemSellPopup", ItemSellPopup);
+			inventory.CrestSaleByBulkPrefab = Prefab("CrestSaleByBulkPopup", CrestSaleByBulkPopup);
+		}
+
+		// The sell popup: the item's icon, name, count and price, the count to sell with its minus,
+		// plus and maximum buttons, the sell and close buttons.
+		static void ItemSellPopup(GameObject go)
+		{
+			var popup = go.AddComponent<HHItemSellPopup>();
+			Fill(popup);
+			foreach (string name in new[] { "Minus", "Plus", "Maximum" })
+				((UIButton)typeof(HHItemSellPopup).GetField("btn" + name).GetValue(popup)).onClick.Add(new EventDelegate(popup, "OnClicked_" + name));
+			Button(go, "btnSell", "SELL", popup, "OnClicked_Sell");
+			Button(go, "btnClose", "CLOSE", popup, "OnClicked_Close");
+		}
+
+		// The crests' sale by bulk: the stat, grade and enchant toggles (all crests chosen), the count
+		// and price of the chosen, the sell and close buttons.
+		static void CrestSaleByBulkPopup(GameObject go)
+		{
+			var popup = go.AddComponent<HHCrestSaleByBulkPopup>();
+			Fill(popup);
+			foreach (FieldInfo field in typeof(HHCrestSaleByBulkPopup).GetFields())
+				if (field.Name.StartsWith("tgl_"))
+				{
+					var toggle = (UIToggle)field.GetValue(popup);
+					Label<HHUILabel>(toggle.gameObject, "Label", field.Name.Substring(4));
+					toggle.startsActive = field.Name != "tgl_ReinforceOff";
+					toggle.onChange.Add(new EventDelegate(popup, "OnChangedToggle"));
+				}
+			popup.tgl_ReinforceOn.group = popup.tgl_ReinforceOff.group = 51;
+			popup.btnSell.onClick.Add(new EventDelegate(popup, "OnClickedSell"));
+			popup.btnClosePopup.onClick.Add(new EventDelegate(popup, "OnClickedClosePopup"));
 		}
 
 		// The header over the frontend's screens: the player's name, level, tickets, gold, crystal.
@@ -804,6 +901,8 @@ namespace HiddenHeart.Start
 			wealth._GoldLabel = Label(go, "lblGold", "");
 			wealth._CrystalLabel = Label(go, "lblCrystal", "");
 			wealth._FriendshipLabel = Label(go, "lblFriendship", "");
+			Button(go, "btnCrystalCharge", "+");
+			wealth.goShopPrefab = Prefab("PopupShop", PopupShop);
 			Button(go, "btnBack", "BACK");
 		}
 

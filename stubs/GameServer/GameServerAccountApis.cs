@@ -115,7 +115,9 @@ namespace HiddenHeartServer
 			JObject info = Data.Crest(itemCode);
 			if (info == null)
 			{
-				info = Data.Rows("CrestItemInfo").FirstOrDefault();
+				// A crest box: the server draws one of the crests.
+				var crests = Data.Rows("CrestItemInfo");
+				info = crests[m_random.Next(crests.Count)];
 				itemCode = GameServerData.Str(info, "ItemCode");
 			}
 			int grade = Math.Max(1, GameServerData.Int(info, "ItemGrade", 1));
@@ -155,7 +157,7 @@ namespace HiddenHeartServer
 
 		/// <summary>
 		/// Gives the account amount of an item: Gold (1), Crystal (2), scenario (3) or arena (4)
-		/// tickets, crests (8-11; the code's crest, or the first crest), or else the item of that
+		/// tickets, crests (8-11; the code's crest, or one the server draws), or else the item of that
 		/// code (a consumable when PlayConsumableItemInfo has it, a persistent item otherwise).
 		/// </summary>
 		Granted Grant(int itemType, string itemCode, int amount)

@@ -46,7 +46,13 @@ namespace HiddenHeartServer
 				AddCrestSlots(amount);
 				return new Granted() { ItemType = rewardType, ItemCode = refCode, Amount = amount };
 			}
-			return Grant(namesItem ? 0 : rewardType, namesItem ? refCode : GameServerData.Str(row, "ItemCode"), amount);
+			Granted granted = Grant(namesItem ? 0 : rewardType, namesItem ? refCode : GameServerData.Str(row, "ItemCode"), amount);
+			// An item that the row names is answered as the row's reward type (a scroll, ...), as the shop shows it.
+			if (namesItem && rewardType > 4 && granted.Crest == null)
+			{
+				granted.ItemType = rewardType;
+			}
+			return granted;
 		}
 
 		int AddCrestSlots(int count)

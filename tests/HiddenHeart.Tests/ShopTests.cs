@@ -1,0 +1,91 @@
+using Xunit;
+
+namespace HiddenHeart.Tests
+{
+	public class ShopTests
+	{
+		const string ToLobby =
+			"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
+			"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\n";
+
+		// The item shop: a gold item is bought (ShopItemPurchase) and the gacha popup shows it, the header
+		// the gold left, and the inventory's Etc tab has the item.
+		[Fact]
+		public void AGoldPurchaseLowersTheGoldAndAddsTheItem()
+		{
+			string printed = Player.RunStart(ToLobby + "click SHOP\nwait 2\nclick IID0030/btnBuy\nwait 1\nshow\nclick btnOK\nwait 4\nshow\n" +
+				"click GachaPopup(Clone)/btnOK\nclick btnBack\nwait 1\nclick INVENTORY\nwait 1\nclick TabEtc\nwait 1\nclick Line0/2\nshow\nquit\n");
+
+			Assert.Contains("lblMessage \"Buy Speed Scroll for 500 gold?\"", printed);
+			string bought = printed.Substring(printed.IndexOf("API/ShopItemPurchase"));
+			Assert.Contains("    GachaPopup(Clone)\n", bought);
+			Assert.Contains("      lblName \"신속의 주문서\"\n", bought);
+			Assert.Contains("lblGold \"4,500\"", bought);
+			string inventory = printed.Substring(printed.LastIndexOf("  HHInventoryScene\n"));
+			Assert.Contains("    lblName \"신속의 주문서\"\n    lblCount \"1\"\n", inventory);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The balance check: an item dearer than the gold is refused before anything goes to the server.
+		[Fact]
+		public void APurchaseWithTooLittleGoldIsRefused()
+		{
+			string printed = Player.RunStart(ToLobby + "click SHOP\nwait 2\nclick IID0031/btnBuy\nwait 1\nshow\nclick btnOK\nwait 1\nshow\nquit\n");
+
+			Assert.Contains("lblPrice \"10,000\"", printed);
+			Assert.Contains("lblMessage \"Not enough gold\"", printed);
+			Assert.DoesNotContain("API/ShopItemPurchase", printed);
+			Assert.Contains("lblGold \"5,000\"", printed.Substring(printed.LastIndexOf("WealthInfo")));
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// A real-money item (the header's crystal button opens the shop popup): the server starts the
+		// purchase (ShopIAPItemPurchase), the store stand-in answers unpaid, the purchase fails as a failed
+		// store purchase does, nothing is verified and the crystals stay.
+		[Fact]
+		public void ARealMoneyPurchaseEndsUnpaid()
+		{
+			string printed = Player.RunStart(ToLobby + "click btnCrystalCharge\nwait 1\nclick IID0010/btnBuy\nwait 1\nshow\nclick btnOK\nwait 3\nshow\nclick btnOK\nwait 1\nshow\nquit\n");
+
+			Assert.Contains("lblMessage \"Buy 크리스탈 100개 for $0.99?\"", printed);
+			string started = printed.Substring(printed.IndexOf("API/ShopIAPItemPurchase"));
+			Assert.Contains("lblMessage \"The purchase failed\"", started);
+			Assert.DoesNotContain("API/ShopIAPItemVerify", printed);
+			Assert.Contains("lblCrystal \"100\"", printed.Substring(printed.LastIndexOf("WealthInfo")));
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The gacha tab: a crest box bought with friendship points; the server draws the crest and the
+		// gacha popup shows it (its frame, name and stats) after the box's animations.
+		[Fact]
+		public void AGachaDrawShowsTheCrestTheServerDrew()
+		{
+			string printed = Player.RunStart(ToLobby + "click SHOP\nwait 2\nclick btnGachaShop\nwait 1\nshow\nclick IID0050/btnBuy\nwait 1\nclick btnOK\nframes 2\nshow\nwait 4\nshow\nquit\n");
+
+			Assert.Contains("    ItemList_Gacha\n      IID0050\n", printed);
+			string drawn = printed.Substring(printed.IndexOf("API/ShopItemPurchase"));
+			Assert.Contains("      btnOK [button, disabled]\n", drawn);
+			string shown = drawn.Substring(drawn.LastIndexOf("GachaPopup(Clone)"));
+			Assert.Contains("      sprIconBack [sprite CrestFrame01]\n", shown);
+			Assert.Contains("      lblName \"문장 보석\"\n      lblDescription \"강화할 때 문장에 쓰인다.\\n힘 +14\\nLv. 1 이상 장착 가능\"\n      btnOK [button]\n", shown);
+			Assert.Contains("lblFriendship \"50/9,999\"", drawn);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The inventory: a stack of potions chosen in the Etc tab is sold two at a time through the sell
+		// popup (SellOwnedItem), the message says for how much and the header has the gold.
+		[Fact]
+		public void AnItemIsSoldFromTheInventory()
+		{
+			string printed = Player.RunStart(ToLobby + "click INVENTORY\nwait 1\nclick TabEtc\nwait 1\nclick Line0/1\nclick HHInventoryScene/btnSell\nwait 1\nclick btnPlus\nshow\n" +
+				"click ItemSellPopup(Clone)/btnSell\nwait 1\nshow\nclick btnPopupClose\nwait 1\nshow\nquit\n");
+
+			Assert.Contains("lblSelectCount \"2\"\n      lblMaxCount \"/5\"\n      lblSellPrice \"10\"\n", printed);
+			string sold = printed.Substring(printed.IndexOf("API/SellOwnedItem"));
+			Assert.Contains("lblMessage \"물약 sold for 10 gold\"", sold);
+			Assert.Contains("lblGold \"5,010\"", sold);
+			Assert.Contains("    lblCount \"3\"\n", sold.Substring(sold.LastIndexOf("HHInventoryScene")));
+			Assert.DoesNotContain("Exception", printed);
+		}
+	}
+}
