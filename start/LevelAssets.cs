@@ -44,15 +44,15 @@ namespace HiddenHeart.Start
 
 		public static void Register()
 		{
-			var stageTypes = new Dictionary<int, bool>();
+			var stageTypes = new Dictionary<int, int>();
 			foreach (JToken row in Table("StageInfo"))
-				stageTypes[(int)row["StageType"]] = (int)row["MatchType"] == (int)Telnolor.HiddenHeart.MatchType.COOP;
-			foreach (KeyValuePair<int, bool> stageType in stageTypes)
+				stageTypes[(int)row["StageType"]] = (int)row["MatchType"];
+			foreach (KeyValuePair<int, int> stageType in stageTypes)
 				for (int i = 1; i <= ZonesPerStage; ++i)
 				{
 					string name = "BattleZone_" + stageType.Key + "_" + i;
-					bool coop = stageType.Value;
-					Resources.Register(name, Prefab(name, go => BattleZone(go, coop)));
+					var matchType = (Telnolor.HiddenHeart.MatchType)stageType.Value;
+					Resources.Register(name, Prefab(name, go => BattleZone(go, matchType)));
 				}
 			foreach (JToken row in Table("FamilyInfo"))
 			{
@@ -90,11 +90,17 @@ namespace HiddenHeart.Start
 
 		// A zone: its creator (the height that actors are scaled against, 6 units over the zone) and
 		// a player start of team 0 for each squad slot; a co-op zone's for teams 1 and 2 and the boss
-		// too, any other's one of team 1 (the arena's opponent) facing each slot.
-		static void BattleZone(GameObject go, bool coop)
+		// too, any other's one of team 1 (the arena's opponent) facing each slot. The arena's two
+		// sides stand mirrored about x 4, the middle of its ground, and its camera's range (18.4 units
+		// wide, as every zone's) is centred there too, so that both sides walk into view (and an arena
+		// fighter sees only while it is in view) alike.
+		static void BattleZone(GameObject go, Telnolor.HiddenHeart.MatchType matchType)
 		{
+			bool coop = matchType == Telnolor.HiddenHeart.MatchType.COOP;
 			var zone = go.AddComponent<HHLevelZoneCreator>();
 			zone.HeightOfActorScale = 6f;
+			if (matchType == Telnolor.HiddenHeart.MatchType.Arena)
+				zone.CameraBoundary = new Rect(4f - 9.2f, -0.5f, 18.4f, 12f);
 			for (int team = 0; team < (coop ? 3 : 1); ++team)
 				for (int i = 0; i < SquadStarts.Length; ++i)
 					PlayerStart(zone, "PlayerStart" + (team == 0 ? "" : team + "_") + i, SquadStarts[i] + PartnerOffset * team, (byte)team, (byte)i);

@@ -75,11 +75,15 @@ namespace HiddenHeartServer
 				s.Mails.Add(new GameServerState.Mail() { Idx = s.NextIdx(), Sender = "CYRATIA", Category = 3, Title = "A crest", Message = "A crest to wear.", ItemType = 8, ItemCode = GameServerData.Str(crests[crests.Count > 2 ? 2 : 0], "ItemCode"), ItemCount = 1, ExpDate = DateTime.UtcNow.AddDays(30) });
 			}
 
+			// Ari (the arena's opponent) plays an archer, a gunner and a mage at level 1; Bora and Chan
+			// (the co-op partners) three heroes each at levels 5 and 7.
 			string[] names = { "Ari", "Bora", "Chan" };
+			int[] levels = { 1, 5, 7 };
+			int[] firstHeroes = { 2, 1, 2 };
 			for (int i = 0; i < names.Length; i++)
 			{
-				GameServerState.OtherUser other = new GameServerState.OtherUser() { UserInfoIdx = 200001 + i, NickName = names[i], Level = 3 + i * 2, RankPoint = 950 + i * 60 };
-				foreach (JObject hero in heroes.Skip(i).Take(3))
+				GameServerState.OtherUser other = new GameServerState.OtherUser() { UserInfoIdx = 200001 + i, NickName = names[i], Level = levels[i], RankPoint = 950 + i * 60 };
+				foreach (JObject hero in heroes.Skip(firstHeroes[i]).Take(3))
 				{
 					other.Squad.Add(new GameServerState.OwnedChar() { Idx = 900000 + i * 10 + other.Squad.Count, CID = GameServerData.Int(hero, "CID"), Class = GameServerData.Int(hero, "Class"), Grade = GameServerData.Int(hero, "Grade"), Level = other.Level });
 				}

@@ -21,7 +21,7 @@ namespace HiddenHeart.Tests
 				"click ARENA_READY\nwait 2\nclick btnSetSquad\nclick MyPawns/1001\nclick MyPawns/1002\nclick MyPawns/1003\n" +
 				"click btnCompleteSetSquad\nclick btnGameStart\nwait 1\nshow\nclick btnOK\n" +
 				"click CharInfo_1001\nclick CharInfo_1001\nclick CharInfo_1003\nclick CharInfo_1003\nclick btnCompleteSetSquad\nwait 1\n" +
-				"click btnGameStart\nwait 1\nclick btnOK\nwait 1\nshow\nwait 4\nshow\nwait 29\nshow\nwait 20\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
+				"click btnGameStart\nwait 1\nclick btnOK\nwait 1\nshow\nwait 5\nshow\nwait 15\nshow\nwait 15\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
 
 			string refused = printed.Substring(0, printed.IndexOf("API/OrganizePunitiveExpedition"));
 			Assert.Contains("lblMessage \"SELECT_SQUADMEMBER\"", refused);
@@ -32,8 +32,8 @@ namespace HiddenHeart.Tests
 			Assert.Contains("\n  Opponent\n    UserName \"Ari\"\n", level);
 			Assert.Contains("\nHHArenaGame [state MatchInProgress]\n", level);
 			Assert.Contains("\n    EnterTimerRoot\n      EnterTimer1 [sprite Num_Type0_", level);
-			Assert.Contains("\n      OpponentPortrait2\n", level);
-			Assert.Contains("\n      BlueTeamScore [sprite ", level);
+			Assert.Contains("\n      OpponentPortrait1\n", level);
+			Assert.Contains("\n      BlueTeamScore [sprite Num_Type5_1]\n", level);
 
 			string over = level.Substring(level.IndexOf("API/EndArenaMatch"));
 			Assert.Contains("MRT_Killed_All_Enemy", over);
