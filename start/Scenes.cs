@@ -316,6 +316,8 @@ namespace HiddenHeart.Start
 			{ typeof(HHArenaScene), ArenaScene },
 			{ typeof(HHSquadManagementScene), SquadManagementScene },
 			{ typeof(HHAdventureScene), AdventureScene },
+			{ typeof(HHFriendManagementScene), FriendManagementScene },
+			{ typeof(HHMessageBoxScene), MessageBoxScene },
 		};
 
 		// The lobby's screens and the class of each.
@@ -742,6 +744,94 @@ namespace HiddenHeart.Start
 			}
 		}
 
+		// The friends: a tab (toggle group 1) a list, each list's panel with four rows. The game's and
+		// the Facebook app's friends (name, level, the send buttons), the Facebook friends to invite,
+		// and the follow tab: the invitations to accept or reject and the players to invite.
+		static void FriendManagementScene(GameObject go)
+		{
+			GameObject tabs = Child(go, "Tabs");
+			foreach (string tab in new[] { "PlatformAppFriends", "PlatformFriends", "GameFriends", "FollowFriends" })
+				Toggle(tabs, "Tab" + tab).group = 1;
+			FriendRows(Child(go, "PlatformAppFriends").AddComponent<HHFriendMgr_PlatformAppFriends>().gameObject, "ScrollList", "btnSendPlayTicket", "btnSendCrystal");
+			FriendRows(Child(go, "PlatformFriends").AddComponent<HHFriendMgr_PlatformFriends>().gameObject, "ScrollList", "btnInvite");
+			FriendRows(Child(go, "GameFriends").AddComponent<HHFriendMgr_GameFriends>().gameObject, "ScrollList", "btnSendPlayTicket", "btnSendCrystal", "btnDeleteFriend");
+			GameObject follow = Child(go, "FollowFriends");
+			follow.AddComponent<HHFriendMgr_InviteList>();
+			follow.AddComponent<HHFriendMgr_RecommendList>();
+			((HHUILabel)Label<HHUILabel>(follow, "lblAcceptCount", "")).LocalizedTextKey = "FRIEND_ACCEPT_WAIT_COUNT";
+			FriendRows(follow, "InviteFriendsList", "btnAccept", "btnReject");
+			FriendRows(follow, "RecommendFriendsList", "btnInvite");
+		}
+
+		// A friend list's panel and its rows (a collider as high as a row, the buttons, the name,
+		// level and last-play labels, the portrait with its empty frame, six grade stars).
+		static void FriendRows(GameObject parent, string panel, params string[] buttons)
+		{
+			GameObject list = Child(parent, panel);
+			list.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 400f);
+			GameObject grid = Child(list, "Grid");
+			grid.AddComponent<UIWidget>();
+			for (int i = 0; i < 4; ++i)
+			{
+				GameObject row = Child(grid, "Row" + i);
+				row.AddComponent<BoxCollider>().size = new Vector3(600f, 100f, 0f);
+				Child(Child(row, "Portrait").AddComponent<UITexture>().gameObject, "Empty");
+				foreach (string text in new[] { "lblName", "lblLevel", "lblLastTime", "lblDescription" })
+					Label(row, text, "");
+				for (int grade = 0; grade < 6; ++grade)
+					Child(row, "Grade" + grade).AddComponent<UISprite>();
+				foreach (string button in buttons)
+					Button(row, button, button.Substring(3).ToUpperInvariant());
+			}
+		}
+
+		// The mailbox: the category tabs (named after their category), the mail rows (named by their
+		// index; a tap opens the mail, Pickup receives it, Delete deletes it), the receive-all button
+		// and the mail's popup with its own Pickup, Delete and close buttons.
+		static void MessageBoxScene(GameObject go)
+		{
+			var box = go.GetComponent<HHMessageBoxScene>();
+			var tabs = new[] { new { Tab = box.TapAll, Category = MailCategory.MAIL_CATEGORY_ALL }, new { Tab = box.TapWealth, Category = MailCategory.MAIL_CATEGORY_WEALTH },
+				new { Tab = box.TapPlayTicket, Category = MailCategory.MAIL_CATEGORY_PLAY_TICKET }, new { Tab = box.TapItem, Category = MailCategory.MAIL_CATEGORY_ITEM } };
+			foreach (var tab in tabs)
+			{
+				tab.Tab.name = "Tap_" + tab.Category;
+				tab.Tab.group = 3;
+				tab.Tab.startsActive = tab.Category == MailCategory.MAIL_CATEGORY_ALL;
+				var change = new EventDelegate(box, "OnChanged_Tap");
+				change.parameters[0].obj = tab.Tab;
+				tab.Tab.onChange.Add(change);
+			}
+			UnityEngine.Object.DestroyImmediate(box.ScrollRoot.gameObject);
+			GameObject list = Child(go, "ScrollRoot");
+			list.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 400f);
+			GameObject grid = Child(list, "Grid");
+			grid.AddComponent<UIWidget>().height = 100;
+			for (int i = 0; i < 5; ++i)
+			{
+				GameObject row = Child(grid, "Row" + i);
+				row.AddComponent<BoxCollider>();
+				row.AddComponent<UIButton>().onClick.AddDelegate(box, "OnClicked_MsgItem", row.transform, typeof(string), "name");
+				Child(row, "texIcon").AddComponent<UITexture>();
+				Label(row, "lblCount", "");
+				Child(row, "Rank").AddComponent<UISprite>();
+				Child(row, "System");
+				foreach (string text in new[] { "lblName", "lblDescription", "lblRetainPeriod" })
+					Label<HHUILabel>(row, text, "");
+				Button(row, "btnPickup", "RECEIVE").onClick.AddDelegate(box, "OnClicked_Pickup", row.transform, typeof(string), "name");
+				Button(row, "btnDelete", "DELETE").onClick.AddDelegate(box, "OnClicked_Delete", row.transform, typeof(string), "name");
+			}
+			box.ScrollRoot = list.transform;
+			Button(go, "btnPickupAll", "RECEIVE ALL", box, "OnClicked_PickupAll");
+			box.MessagePopupRoot = Child(go, "MessagePopup");
+			foreach (Component part in new Component[] { box.texIcon, box.sprFrame, box.Rank, box.lblSenderName, box.lblTitle, box.lblDescription, box.ScrollView, box.btnPopup_Delete, box.btnPopup_Pickup })
+				part.transform.SetParent(box.MessagePopupRoot.transform, false);
+			box.btnPopup_Pickup.onClick.AddDelegate(box, "OnClicked_Pickup", box.MessagePopupRoot.transform, typeof(string), "name");
+			box.btnPopup_Delete.onClick.AddDelegate(box, "OnClicked_Delete", box.MessagePopupRoot.transform, typeof(string), "name");
+			Button(box.MessagePopupRoot, "btnClose", "CLOSE", box, "OnClicked_ClosePopup");
+			box.MessagePopupRoot.SetActive(false);
+		}
+
 		// The squad: the character info popup of an owned hero and the soul stone popup of one not
 		// owned yet.
 		static void SquadManagementScene(GameObject go)
@@ -931,9 +1021,36 @@ namespace HiddenHeart.Start
 			menu.QuickMenuIcon4 = icons[4];
 			menu.NoticePopup = Prefab("NoticePopup", NoticePopup);
 			menu.GameOptionPopup = Prefab("GameOptionPopup", OptionPopup);
+			menu.AttendanceBook = Prefab("AttendanceBook", AttendanceBook);
 		}
 
-		// The quick menu's icons: the popups in the lobby, the main screens elsewhere.
+		// The attendance book: the receive button (its first button), the title, the count of days
+		// left, the background whose tap closes it, and four weeks of seven days (Day1 .. Day7), each
+		// with its check mark, reward icon and amount.
+		static void AttendanceBook(GameObject go)
+		{
+			go.AddComponent<UIPanel>();
+			go.AddComponent<HHAttendanceBook>();
+			Button(go, "btnReceive", "RECEIVE");
+			Label(go, "lblTitle", "");
+			Label(Child(go, "AttendCount"), "ARLabel", "");
+			Child(go, "Background").AddComponent<BoxCollider>().gameObject.AddComponent<UIEventTrigger>();
+			for (int week = 0; week < 4; ++week)
+			{
+				GameObject days = Child(go, "Week" + week);
+				days.AddComponent<UIWidget>();
+				for (int day = 1; day <= 7; ++day)
+				{
+					GameObject slot = Child(days, "Day" + day);
+					Child(slot, "Check").AddComponent<UISprite>();
+					Child(slot, "Icon").AddComponent<UISprite>();
+					Label(slot, "Description", "");
+				}
+			}
+		}
+
+		// The quick menu's icons: the popups in the lobby, the attendance book in the mission room, the
+		// main screens elsewhere.
 		static List<HHQuickMenu.QuickMenuIconInfo> QuickMenuIcons()
 		{
 			return new List<HHQuickMenu.QuickMenuIconInfo>
@@ -942,12 +1059,15 @@ namespace HiddenHeart.Start
 					{ HHQuickMenu.eQuickMenuIcon.Lobby, HHQuickMenu.eQuickMenuIcon.Worldmap, HHQuickMenu.eQuickMenuIcon.Inn, HHQuickMenu.eQuickMenuIcon.Shop, HHQuickMenu.eQuickMenuIcon.Setting } },
 				new HHQuickMenu.QuickMenuIconInfo { ExposeScene = GAMEHUD_SCENE.LOBBY, IconList = new List<HHQuickMenu.eQuickMenuIcon>
 					{ HHQuickMenu.eQuickMenuIcon.Notice, HHQuickMenu.eQuickMenuIcon.Event, HHQuickMenu.eQuickMenuIcon.Post, HHQuickMenu.eQuickMenuIcon.Mission, HHQuickMenu.eQuickMenuIcon.Setting } },
+				new HHQuickMenu.QuickMenuIconInfo { ExposeScene = GAMEHUD_SCENE.MISSION_ROOM, IconList = new List<HHQuickMenu.eQuickMenuIcon>
+					{ HHQuickMenu.eQuickMenuIcon.Lobby, HHQuickMenu.eQuickMenuIcon.Worldmap, HHQuickMenu.eQuickMenuIcon.Attendance, HHQuickMenu.eQuickMenuIcon.Post, HHQuickMenu.eQuickMenuIcon.Setting } },
 			};
 		}
 
 		// The option popup: three tabs (settings, game info, language). A setting is a parent named
 		// after it with an On and an Off toggle (one group), or with one toggle; the game info has
-		// the version, the player, and the account buttons (link to Facebook, logout, withdrawal).
+		// the version, the player, and the account buttons (link to Facebook, logout, withdrawal); the
+		// language tab a toggle a language, named with its number (English_10).
 		static void OptionPopup(GameObject go)
 		{
 			var popup = go.AddComponent<HHOptionPopup>();
@@ -957,6 +1077,7 @@ namespace HiddenHeart.Start
 				UIToggle toggle = Toggle(tabs, "Tab" + tab, popup, "onChangedTab");
 				toggle.group = 1;
 				toggle.startsActive = tab == "GameSetting";
+				((HHUILabel)Label<HHUILabel>(toggle.gameObject, "Label", "")).LocalizedTextKey = "OPTION_TAB_" + tab.ToUpperInvariant();
 			}
 			popup.GameSetting = Child(go, "GameSetting");
 			int group = 2;
@@ -977,7 +1098,13 @@ namespace HiddenHeart.Start
 			popup.btnLogout = Button(popup.GameInfo, "btnLogout", "LOGOUT", popup, "onClickedLogout");
 			popup.btnWithdrawal = Button(popup.GameInfo, "btnWithdrawal", "WITHDRAWAL", popup, "onClickedWithdrawal");
 			popup.LanguageSetting = Child(go, "LanguageSetting");
-			Button(go, "btnExit", "CLOSE", popup, "onClickedExit");
+			foreach (SystemLanguage language in new[] { SystemLanguage.English, SystemLanguage.Korean })
+			{
+				UIToggle toggle = Toggle(popup.LanguageSetting, language + "_" + (int)language, popup, "onChangedLanguage");
+				toggle.group = 5;
+				Label(toggle.gameObject, "Label", language == SystemLanguage.Korean ? "한국어" : language.ToString());
+			}
+			((HHUILabel)Label<HHUILabel>(Button(go, "btnExit", "", popup, "onClickedExit").gameObject, "Label", "")).LocalizedTextKey = "CLOSE";
 		}
 
 		// --- prefabs that the game loads by name ---

@@ -73,10 +73,24 @@ namespace HiddenHeartServer
 			result["ReceiveMailItem"] = new JObject(
 				new JProperty("ItemIdx", granted.OwnedIdx),
 				new JProperty("ItemCode", granted.ItemCode ?? mail.ItemCode),
-				new JProperty("ItemType", granted.ItemType),
+				new JProperty("ItemType", MailItemType(granted)),
 				new JProperty("Count", mail.ItemCount),
 				new JProperty("OwnedCrestItemInfo", granted.Crest != null ? (JToken)CrestJson(granted.Crest) : JValue.CreateNull()));
 			return result;
+		}
+
+		/// <summary>A received mail's reward in the mailbox's own kinds: 3 crystals, 4 gold, 5 and 6 the play tickets, 14 a crest; the other items keep their type.</summary>
+		static int MailItemType(Granted granted)
+		{
+			if (granted.Crest != null) return 14;
+			switch (granted.ItemType)
+			{
+				case 1: return 4;
+				case 2: return 3;
+				case 3: return 5;
+				case 4: return 6;
+				default: return granted.ItemType;
+			}
 		}
 
 		JObject ReceiveMailBoxItem(JObject request)
@@ -96,6 +110,10 @@ namespace HiddenHeartServer
 			List<long> ids = asked != null && asked.Count > 0 ? asked.OfType<JObject>().Select(m => L(m, "MailBoxIdx")).ToList() : State.Mails.Select(m => m.Idx).ToList();
 			JObject reply = Ok();
 			reply["ReceiveMailBoxItem"] = new JArray(ids.Select(ReceiveMail));
+			// The client takes each received mail's reward from the reply's own ReceiveMailItem: the
+			// last mail received.
+			JToken last = reply["ReceiveMailBoxItem"].LastOrDefault(r => (bool)r["ReceiveStatus"]);
+			reply["ReceiveMailItem"] = last != null ? last["ReceiveMailItem"] : JValue.CreateNull();
 			return reply;
 		}
 

@@ -434,7 +434,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 			{
 				// One more than the current count subtracted because the claimed day is now used;
 				// AttendanceDay itself is not incremented.
-				AttendResularlyCount.text = string.Format(LocalizedText.TextValue, MonthAttendanceTotal - AttendanceDay + 1);
+				AttendResularlyCount.text = string.Format(LocalizedText.TextValue, MonthAttendanceTotal - (AttendanceDay + 1));
 			}
 			else
 			{

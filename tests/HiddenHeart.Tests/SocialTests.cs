@@ -1,0 +1,124 @@
+using Xunit;
+
+namespace HiddenHeart.Tests
+{
+	public class SocialTests
+	{
+		const string ToLobby =
+			"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
+			"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\n";
+
+		// The friends' follow tab: a recommended player is invited (InviteFriend) and its button is
+		// disabled, so a second invitation is refused; Chan's invitation is accepted (AcceptFriend) and
+		// the game friends' tab shows Chan.
+		[Fact]
+		public void AFriendIsInvitedAndAnInvitationAccepted()
+		{
+			string printed = Player.RunStart(ToLobby + "click FRIEND_MANAGEMENT\nwait 1\nclick TabFollowFriends\nwait 1\nshow\n" +
+				"click RecommendFriend_200001/btnInvite\nwait 1\nclick RecommendFriend_200001/btnInvite\nwait 1\nclick InviteFriend_1011/btnAccept\nwait 1\nshow\n" +
+				"click TabGameFriends\nwait 1\nshow\nquit\n");
+
+			Assert.Contains("          InviteFriend_1011\n", printed);
+			Assert.Contains("lblDescription \"Ari\\n레온\"\n            btnInvite [button]\n", printed);
+			string invited = printed.Substring(printed.IndexOf("API/InviteFriend"));
+			Assert.Equal(1, printed.Split("API/InviteFriend").Length - 1);
+			Assert.Contains("lblDescription \"Ari\\n레온\"\n            btnInvite [button, disabled]\n", invited);
+			string accepted = invited.Substring(invited.IndexOf("API/AcceptFriend"));
+			Assert.DoesNotContain("InviteFriend_1011", accepted);
+			Assert.Contains("          Friend_200003\n", accepted);
+			Assert.Contains("lblName \"Chan [808080](유나)[-]\"\n", accepted);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The mailbox: a mail opened and received (ReceiveMailBoxItem: its crystals in the header),
+		// another deleted (DeleteMailBoxItem), the rest received at once (ReceiveAllMailBoxItem); with
+		// no mail left, receiving all is refused.
+		[Fact]
+		public void MailIsReceivedOneByOneAndAllAtOnce()
+		{
+			string printed = Player.RunStart(ToLobby + "click MESSAGE_BOX\nwait 1\nshow\nclick Grid/0\nwait 1\nshow\nclick btnPopup_Pickup\nwait 1\nshow\n" +
+				"click btnOK\nclick 0/btnDelete\nwait 1\nshow\nclick btnOK\nclick btnPickupAll\nwait 1\nshow\nclick btnOK\nclick btnPickupAll\nwait 1\nshow\nquit\n");
+
+			Assert.Contains("lblName \"Welcome\"\n          lblDescription \"A gift for your first steps.\"\n", printed);
+			Assert.Contains("    0\n      texIcon\n      sprFrame\n      Rank\n      lblSenderName \"CYRATIA\"\n      lblTitle \"Welcome\"\n", printed);
+			string one = printed.Substring(printed.IndexOf("API/ReceiveMailBoxItem"));
+			Assert.Contains("lblMessage \"우편을 받았습니다\"", one);
+			Assert.Contains("lblCrystal \"200\"", one);
+			string deleted = one.Substring(one.IndexOf("API/DeleteMailBoxItem"));
+			Assert.Contains("lblMessage \"우편을 삭제했습니다\"", deleted);
+			Assert.DoesNotContain("lblName \"Play tickets\"", deleted);
+			string all = deleted.Substring(deleted.IndexOf("API/ReceiveAllMailBoxItem"));
+			Assert.Contains("lblMessage \"모든 우편을 받았습니다\"", all);
+			Assert.DoesNotContain("lblName \"A crest\"", all);
+			Assert.Contains("lblMessage \"받을 우편이 없습니다\"", all.Substring(all.LastIndexOf("API/ReceiveAllMailBoxItem")));
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The attendance book (the mission room's quick menu): DailyAttend shows the month's rewards,
+		// the day's reward is received (ReceiveDailyAttendItem), the day is checked and the book
+		// closes; a second receipt the same day is refused.
+		[Fact]
+		public void TheDaysAttendanceRewardIsReceivedOnce()
+		{
+			string printed = Player.RunStart(ToLobby + "click MISSION_ROOM\nwait 1\nclick btnQuickMenu\nclick QuickMenuIcon2\nwait 1\nshow\nclick btnReceive\nwait 0.5\nshow\nwait 2\nshow\n" +
+				"click btnQuickMenu\nclick QuickMenuIcon2\nwait 1\nclick btnReceive\nwait 1\nshow\nquit\n");
+
+			Assert.Contains("        ARLabel \"남은 출석 28일\"\n", printed);
+			Assert.Contains("        Day7\n          Icon [sprite RewardIcon_Crystal]\n          Description \"20\"\n", printed);
+			string received = printed.Substring(printed.IndexOf("API/ReceiveDailyAttendItem"));
+			Assert.Contains("        ARLabel \"남은 출석 27일\"\n", received);
+			Assert.Contains("        Day1\n          Check\n          Icon [sprite RewardIcon_Gold]\n", received);
+			string closed = received.Substring(received.IndexOf("HHUIRoot", received.IndexOf("Day1")));
+			Assert.DoesNotContain("AttendanceBook(Clone)", closed.Substring(0, closed.IndexOf("API/DailyAttend")));
+			string again = printed.Substring(printed.LastIndexOf("API/ReceiveDailyAttendItem"));
+			Assert.Contains("lblMessage \"오늘의 출석 보상은 이미 받았습니다\"", again);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The options' language tab: English reloads the localized texts and every label of a
+		// localized key changes (the option popup's own, the quick menu's); a guest's withdrawal is
+		// refused (its button disabled).
+		[Fact]
+		public void TheLanguageChangesEveryLocalizedLabel()
+		{
+			string printed = Player.RunStart(ToLobby + "click btnQuickMenu\nclick QuickMenuIcon4\nwait 1\nclick TabGameInfo\nclick btnWithdrawal\nshow\nclick TabLanguage\nshow\n" +
+				"click English_10\nwait 2\nshow\nquit\n");
+
+			Assert.Contains("btnWithdrawal [button, disabled]", printed);
+			Assert.DoesNotContain("WITHDRAWAL_WARNING", printed);
+			string korean = printed.Substring(0, printed.IndexOf("English_10 [toggle on]"));
+			Assert.Contains("        TabLanguage [toggle on]\n          Label \"언어\"\n", korean);
+			Assert.Contains("        Label \"닫기\"\n", korean);
+			Assert.Contains("      QuickMenuIcon2 [sprite QuickIcon_Post] [button]\n        Label \"우편함\"\n", korean);
+			string english = printed.Substring(printed.IndexOf("English_10 [toggle on]"));
+			Assert.Contains("        Label \"Close\"\n", english);
+			Assert.Contains("      QuickMenuIcon2 [sprite QuickIcon_Post] [button]\n        Label \"Mailbox\"\n", english);
+			string options = printed.Substring(printed.LastIndexOf("GameOptionPopup(Clone)"));
+			Assert.Contains("        TabGameSetting [toggle off]\n          Label \"Settings\"\n        TabGameInfo [toggle off]\n          Label \"Game info\"\n        TabLanguage [toggle on]\n          Label \"Language\"\n", options);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The lobby's popups open and close: the notice (its close button), the event popup (it closes
+		// by itself: the event page is not reached), the options (close) and the quit popup (Escape,
+		// close).
+		[Fact]
+		public void TheLobbysPopupsOpenAndClose()
+		{
+			string printed = Player.RunStart(ToLobby + "click btnQuickMenu\nclick QuickMenuIcon0\nwait 1\nshow\nclick btnExit\nwait 1\nshow\n" +
+				"click btnQuickMenu\nclick QuickMenuIcon1\nwait 1\nshow\nclick btnQuickMenu\nclick QuickMenuIcon4\nwait 1\nshow\nclick btnExit\nwait 1\nshow\n" +
+				"key Escape\nwait 1\nshow\nclick btnClosePopup\nwait 1\nshow\nquit\n");
+
+			string[] shows = printed.Split("\nHHUIRoot\n");
+			Assert.Contains("    NoticePopup(Clone)\n      TextNotice\n", shows[1]);
+			Assert.DoesNotContain("NoticePopup(Clone)", shows[2]);
+			// An outside page is not reached twice: at the entry's notice and for the event popup.
+			Assert.Equal(2, printed.Split("Couldn't resolve host name").Length - 1);
+			Assert.DoesNotContain("FBEventPopup(Clone)", shows[3]);
+			Assert.Contains("    GameOptionPopup(Clone)\n", shows[4]);
+			Assert.DoesNotContain("GameOptionPopup(Clone)", shows[5]);
+			Assert.Contains("\nFBAppQuitPopup(Clone)\n", shows[6]);
+			Assert.DoesNotContain("FBAppQuitPopup(Clone)", shows[7]);
+			Assert.DoesNotContain("Exception", printed);
+		}
+	}
+}
