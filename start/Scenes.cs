@@ -744,14 +744,18 @@ namespace HiddenHeart.Start
 			}
 		}
 
-		// The friends: a tab (toggle group 1) a list, each list's panel with four rows. The game's and
+		// The friends: a tab (toggle group 1; the game friends' first) a list, each list's panel with four rows. The game's and
 		// the Facebook app's friends (name, level, the send buttons), the Facebook friends to invite,
 		// and the follow tab: the invitations to accept or reject and the players to invite.
 		static void FriendManagementScene(GameObject go)
 		{
 			GameObject tabs = Child(go, "Tabs");
 			foreach (string tab in new[] { "PlatformAppFriends", "PlatformFriends", "GameFriends", "FollowFriends" })
-				Toggle(tabs, "Tab" + tab).group = 1;
+			{
+				UIToggle toggle = Toggle(tabs, "Tab" + tab);
+				toggle.group = 1;
+				toggle.startsActive = tab == "GameFriends";
+			}
 			FriendRows(Child(go, "PlatformAppFriends").AddComponent<HHFriendMgr_PlatformAppFriends>().gameObject, "ScrollList", "btnSendPlayTicket", "btnSendCrystal");
 			FriendRows(Child(go, "PlatformFriends").AddComponent<HHFriendMgr_PlatformFriends>().gameObject, "ScrollList", "btnInvite");
 			FriendRows(Child(go, "GameFriends").AddComponent<HHFriendMgr_GameFriends>().gameObject, "ScrollList", "btnSendPlayTicket", "btnSendCrystal", "btnDeleteFriend");

@@ -29,17 +29,29 @@ namespace HiddenHeartServer
 				new JProperty("Reinforce", other.Reinforce));
 		}
 
-		/// <summary>The social platform's friends: this server knows no platform, so the lists are empty.</summary>
+		// The platform's friends of a linked account (the Facebook stand-in's test user): two who play
+		// (with their game nicknames) and three who could be invited.
+		static readonly string[,] s_platformAppFriends = { { "100000000000002", "Ari" }, { "100000000000003", "Bora" } };
+		static readonly string[] s_platformFriends = { "invite-100000000000004", "invite-100000000000005", "invite-100000000000006" };
+
+		/// <summary>The social platform's friends: none for an account that is not linked to the platform.</summary>
 		JObject PlatformFriends(JObject request)
 		{
 			RequireSession(request);
+			bool linked = !string.IsNullOrEmpty(State.ExternalID);
+			JArray appFriends = new JArray();
+			JArray friends = new JArray();
+			for (int i = 0; linked && i < s_platformAppFriends.GetLength(0); ++i)
+				appFriends.Add(new JObject(new JProperty("user_id", s_platformAppFriends[i, 0]), new JProperty("nickname", s_platformAppFriends[i, 1]), new JProperty("friend_nickname", s_platformAppFriends[i, 1])));
+			for (int i = 0; linked && i < s_platformFriends.Length; ++i)
+				friends.Add(new JObject(new JProperty("user_id", s_platformFriends[i])));
 			JObject reply = Ok();
 			reply["FriendsInfo"] = new JObject(
 				new JProperty("status", 0),
 				new JProperty("message", string.Empty),
-				new JProperty("friends_count", 0),
-				new JProperty("app_friends_info", new JArray()),
-				new JProperty("friends_info", new JArray()));
+				new JProperty("friends_count", appFriends.Count + friends.Count),
+				new JProperty("app_friends_info", appFriends),
+				new JProperty("friends_info", friends));
 			return reply;
 		}
 

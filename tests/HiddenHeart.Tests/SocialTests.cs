@@ -14,7 +14,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void AFriendIsInvitedAndAnInvitationAccepted()
 		{
-			string printed = Player.RunStart(ToLobby + "click FRIEND_MANAGEMENT\nwait 1\nclick TabFollowFriends\nwait 1\nshow\n" +
+			string printed = Player.RunStart(ToLobby + "click FRIEND_MANAGEMENT\nwait 2\nclick TabFollowFriends\nwait 1\nshow\n" +
 				"click RecommendFriend_200001/btnInvite\nwait 1\nclick RecommendFriend_200001/btnInvite\nwait 1\nclick InviteFriend_1011/btnAccept\nwait 1\nshow\n" +
 				"click TabGameFriends\nwait 1\nshow\nquit\n");
 
@@ -27,6 +27,23 @@ namespace HiddenHeart.Tests
 			Assert.DoesNotContain("InviteFriend_1011", accepted);
 			Assert.Contains("          Friend_200003\n", accepted);
 			Assert.Contains("lblName \"Chan [808080](유나)[-]\"\n", accepted);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// A guest linked to Facebook (the options' game info) sees its platform friends: the two who
+		// play, with their game nicknames, and the three to invite, from one PlatformFriends reply.
+		[Fact]
+		public void TheFacebookFriendsOfALinkedAccountAreListed()
+		{
+			string printed = Player.RunStart(ToLobby + "click btnQuickMenu\nclick QuickMenuIcon4\nclick TabGameInfo\nclick btnLinkageAccount\nwait 1\nclick btnOK\nclick btnExit\nwait 1\n" +
+				"click FRIEND_MANAGEMENT\nwait 2\nclick TabPlatformAppFriends\nwait 1\nshow\nclick TabPlatformFriends\nwait 1\nshow\nquit\n");
+
+			string listed = printed.Substring(printed.IndexOf("API/PlatformFriends"));
+			Assert.Equal(1, printed.Split("API/PlatformFriends").Length - 1);
+			Assert.Contains("    PlatformAppFriends\n", listed);
+			Assert.Contains("lblName \"Ari\"\n", listed);
+			Assert.Contains("lblName \"Bora\"\n", listed);
+			Assert.Contains("          PlatformFriend_2\n", listed.Substring(listed.LastIndexOf("    PlatformFriends\n")));
 			Assert.DoesNotContain("Exception", printed);
 		}
 
