@@ -316,6 +316,7 @@ namespace HiddenHeart.Start
 			{ typeof(HHArenaScene), ArenaScene },
 			{ typeof(HHSquadManagementScene), SquadManagementScene },
 			{ typeof(HHAdventureScene), AdventureScene },
+			{ typeof(HHRefineryScene), RefineryScene },
 		};
 
 		// The lobby's screens and the class of each.
@@ -885,8 +886,149 @@ namespace HiddenHeart.Start
 					toggle.onChange.Add(new EventDelegate(popup, "OnChangedToggle"));
 				}
 			popup.tgl_ReinforceOn.group = popup.tgl_ReinforceOff.group = 51;
+			popup.lblSellCount.LocalizedTextKey = "CREST_SALE_BY_BULK_COUNT";
 			popup.btnSell.onClick.Add(new EventDelegate(popup, "OnClickedSell"));
 			popup.btnClosePopup.onClick.Add(new EventDelegate(popup, "OnClickedClosePopup"));
+		}
+
+		// The refinery: its tabs (reinforce, combine, form change; one group, reinforce first), the
+		// panel of each, the crest list and the crest popup that shows what a panel made.
+		static void RefineryScene(GameObject go)
+		{
+			go.GetComponent<HHRefineryScene>().CrestPopupPrefab = Prefab("CrestPopup", CrestPopup);
+			GameObject tabs = Child(go, "MenuTap");
+			foreach (string tab in new[] { "Reinforce", "Combine", "FormChange" })
+			{
+				UIToggle toggle = Toggle(tabs, "Tab" + tab);
+				toggle.group = 60;
+				toggle.startsActive = tab == "Reinforce";
+			}
+			RefineryReinforce(Child(go, "Reinforce"));
+			RefineryCombine(Child(go, "Combine"));
+			RefineryFormChange(Child(go, "FormChange"));
+			RefineryList(Child(go, "List"));
+		}
+
+		// The reinforce panel: the target crest (a tap clears it) with its name, stats, level and
+		// price, the slots of the crests to use up and the reinforce button.
+		static void RefineryReinforce(GameObject go)
+		{
+			var reinforce = go.AddComponent<HHRefineryReinforce>();
+			Fill(reinforce);
+			Button(reinforce.texTargetCrest.gameObject, "btnTarget", "");
+			GameObject slots = Child(go, "Ingredient");
+			reinforce.IngredientObjs = new HHRefineryReinforce.IngredientObject[4];
+			for (int i = 0; i < reinforce.IngredientObjs.Length; ++i)
+			{
+				GameObject slot = Child(slots, i.ToString());
+				reinforce.IngredientObjs[i] = new HHRefineryReinforce.IngredientObject { Icon = slot.AddComponent<UITexture>(), Frame = Child(slot, "Frame").AddComponent<UISprite>() };
+			}
+			Button(go, "btnReinforce", "REINFORCE");
+		}
+
+		// The combine panel: two slots (icon, frame, name), the plus mark, the price and the combine button.
+		static void RefineryCombine(GameObject go)
+		{
+			var combine = go.AddComponent<HHRefineryCombine>();
+			Fill(combine);
+			Label(combine.btnCombine.gameObject, "Label", "COMBINE");
+			GameObject slots = Child(go, "Ingredient");
+			combine.IngredientObjs = new HHRefineryCombine.IngredientObj[2];
+			for (int i = 0; i < combine.IngredientObjs.Length; ++i)
+			{
+				GameObject slot = Child(slots, i.ToString());
+				combine.IngredientObjs[i] = new HHRefineryCombine.IngredientObj { icon = slot.AddComponent<UITexture>(), frame = Child(slot, "Frame").AddComponent<UISprite>(), label = (HHUILabel)Label<HHUILabel>(slot, "lblName", "") };
+			}
+		}
+
+		// The form change panel: the slot tabs (named by their number; a lock on those not open), the
+		// crest and stone slots, the text, price, time and progress, and the button that starts,
+		// cancels or receives the change.
+		static void RefineryFormChange(GameObject go)
+		{
+			var change = go.AddComponent<HHRefineryFormChange>();
+			Fill(change);
+			change.taSlotTooltip.enabled = false;
+			change.btnChangeForm.onClick.Add(new EventDelegate(change, "OnClicked_ChangeForm"));
+			GameObject slots = Child(go, "Ingredient");
+			change.ItemObjects = new HHRefineryFormChange.ItemObject[2];
+			for (int i = 0; i < change.ItemObjects.Length; ++i)
+			{
+				GameObject slot = Child(slots, i.ToString());
+				GameObject grade = Child(slot, "Grade");
+				for (int j = 1; j <= 3; ++j) Child(grade, "Grade_" + j).AddComponent<UISprite>().spriteName = "GradeStar";
+				change.ItemObjects[i] = new HHRefineryFormChange.ItemObject { Icon = slot.AddComponent<UITexture>(), Frame = Child(slot, "Frame").AddComponent<UISprite>(), GradeRoot = grade.transform };
+			}
+			GameObject tabs = Child(go, "SlotTap");
+			change.SlotTaps = new HHRefineryFormChange.SlotTap[2];
+			for (int i = 0; i < change.SlotTaps.Length; ++i)
+			{
+				UIToggle toggle = Toggle(tabs, (i + 1).ToString(), change, "OnChanged_SlotTap");
+				toggle.group = 62;
+				toggle.startsActive = i == 0;
+				GameObject state = Child(toggle.gameObject, "State");
+				change.SlotTaps[i] = new HHRefineryFormChange.SlotTap { TapToggle = toggle, LockIcon = Child(toggle.gameObject, "Lock"), StateIcon = state, sprStateIcon = state.AddComponent<UISprite>() };
+			}
+		}
+
+		// The crest list: its tabs (owned, worn, form change stones), the sort buttons, the count and
+		// the rows (icon with its frame, portrait, name, text, grade, and the choose, clear and sell
+		// buttons) in a clipped panel.
+		static void RefineryList(GameObject go)
+		{
+			var list = go.AddComponent<HHRefineryList>();
+			GameObject tabs = Child(go, "ListTap");
+			foreach (string tab in new[] { "Owned", "Equip", "EtcItem" })
+			{
+				UIToggle toggle = Toggle(tabs, "Tab" + tab);
+				toggle.group = 61;
+				toggle.startsActive = tab == "Owned";
+			}
+			Fill(list);
+			Button(list.CrestSortRoot, "btnSortGrade", "GRADE");
+			Button(list.CrestSortRoot, "btnSortStat", "STAT");
+			GameObject panel = Child(Child(Child(go, "CrestList"), "ScrollView"), "ScrollList_Crest");
+			panel.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 400f);
+			panel.AddComponent<UIScrollView>();
+			GameObject grid = Child(panel, "Grid");
+			grid.AddComponent<UIWidget>();
+			for (int i = 0; i < 5; ++i)
+			{
+				GameObject row = Child(grid, "Row" + i);
+				row.AddComponent<UIWidget>().height = 100;
+				Child(Child(row, "ItemIcon").AddComponent<UITexture>().gameObject, "Frame").AddComponent<UISprite>();
+				Child(row, "Portrait").AddComponent<UITexture>();
+				Label<HHUILabel>(row, "Name", "");
+				Label<HHUILabel>(row, "Description", "");
+				Child(row, "Rank").AddComponent<UISprite>();
+				Button(row, "btnEquip", "CHOOSE");
+				Button(row, "btnClear", "CLEAR");
+				Button(row, "btnSell", "SELL");
+			}
+		}
+
+		// The crest popup: the hammering and the crest's effects with their animations, then the
+		// result (title, name, text, icon, frame, grade, level and its gauge) and the close button.
+		static void CrestPopup(GameObject go)
+		{
+			var popup = go.AddComponent<HHCrestPopup>();
+			popup.InfoRoot = Child(go, "InfoRoot");
+			popup.lblTitle = (HHUILabel)Label<HHUILabel>(popup.InfoRoot, "lblTitle", "");
+			popup.lblName = (HHUILabel)Label<HHUILabel>(popup.InfoRoot, "lblName", "");
+			popup.lblDescription = (HHUILabel)Label<HHUILabel>(popup.InfoRoot, "lblDescription", "");
+			popup.ReinforceRoot = Child(popup.InfoRoot, "Reinforce");
+			popup.lblEnchantLv = (HHUILabel)Label<HHUILabel>(popup.ReinforceRoot, "lblEnchantLv", "");
+			popup.lblExpValue = Label(popup.ReinforceRoot, "lblExpValue", "");
+			popup.ExpGauge = Child(popup.ReinforceRoot, "ExpGauge").AddComponent<UIProgressBar>();
+			Fill(popup);
+			Skeleton(popup.sfxHammering, "Effect");
+			Skeleton(popup.sfxCrestView, "Start", "Loop");
+			popup.sfxHammering.gameObject.SetActive(false);
+			popup.sfxCrestView.gameObject.SetActive(false);
+			popup.particleEmitterRoot.SetActive(false);
+			popup.ReinforceRoot.SetActive(false);
+			popup.InfoRoot.SetActive(false);
+			Button(go, "btnExit", "CLOSE", popup, "OnClicked_Exit");
 		}
 
 		// The header over the frontend's screens: the player's name, level, tickets, gold, crystal.

@@ -36,7 +36,8 @@ namespace HiddenHeartServer
 
 		/// <summary>
 		/// The account as a new guest finds it: the first three heroes of CharacterInfo in every
-		/// squad, two crests, a few items, two welcome mails and three other players.
+		/// squad, two crests (and three for the refinery), a few items (and form change stones), the
+		/// welcome mails and three other players.
 		/// </summary>
 		GameServerState NewAccountState()
 		{
@@ -91,6 +92,26 @@ namespace HiddenHeartServer
 			{
 				s.Others[2].FriendshipState = 1;
 				s.Others[2].InviteIdx = s.NextIdx();
+			}
+			// For the refinery: two crests of the first kind already fully enchanted (to combine), one
+			// of a kind that has another form of its grade (to change its form), and form change stones.
+			int maxLevel = Data.Fixed("CrestReinforce_MaxLevel", 10);
+			if (crests.Count > 2)
+			{
+				JObject first = crests[0];
+				JObject maxRow = EnchantRow(first, maxLevel);
+				for (int i = 0; i < 2; i++)
+				{
+					s.Crests.Add(new GameServerState.OwnedCrest() { Idx = s.NextIdx(), ItemCode = GameServerData.Str(first, "ItemCode"), LevelLimit = GameServerData.Int(first, "LevelLimit", 1),
+						EnchantLv = maxLevel, EnchantPoint = GameServerData.Int(maxRow, "EnchantAccumulatePoint"), MainStatValue = 10 * GameServerData.Int(first, "ItemGrade", 1), SubStatValue = 0.01f });
+				}
+				JObject other = crests[2];
+				s.Crests.Add(new GameServerState.OwnedCrest() { Idx = s.NextIdx(), ItemCode = GameServerData.Str(other, "ItemCode"), LevelLimit = GameServerData.Int(other, "LevelLimit", 1),
+					MainStatValue = 10 * GameServerData.Int(other, "ItemGrade", 1), SubStatValue = 0.01f });
+			}
+			foreach (JObject stone in Data.Rows("PlayPersistentItemInfo").Where(r => GameServerData.Int(r, "EtcType") == 2))
+			{
+				AddItem(s, 13, GameServerData.Str(stone, "ItemCode"), 2, false);
 			}
 			return s;
 		}

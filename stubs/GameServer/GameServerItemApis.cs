@@ -183,10 +183,19 @@ namespace HiddenHeartServer
 			return reply;
 		}
 
+		/// <summary>The CrestEnchantInfo row of a crest's stat type and grade at an enchant level (null: none).</summary>
+		JObject EnchantRow(JObject crestInfo, int enchantLv)
+		{
+			return Data.Rows("CrestEnchantInfo").FirstOrDefault(r => GameServerData.Int(r, "StatType") == GameServerData.Int(crestInfo, "StatType")
+				&& GameServerData.Int(r, "ItemGrade") == GameServerData.Int(crestInfo, "ItemGrade", 1) && GameServerData.Int(r, "EnchantLv") == enchantLv);
+		}
+
 		/// <summary>
-		/// Uses up the listed crests to add enchant points to one (5 per material grade plus half its
-		/// points); each EnchantMaxPoint of CrestEnchantInfo passed is a level, which adds that row's
-		/// STR+DEX+WIS to the main stat. 100 gold per material; up to CrestReinforce_MaxLevel.
+		/// Uses up the listed crests to add enchant points to one: each gives the EnchantPoint of the
+		/// CrestEnchantMiscInfo row of its grade and level and costs that row's Charge gold. The crest
+		/// reaches each level whose EnchantAccumulatePoint (CrestEnchantInfo) its points have, up to
+		/// CrestReinforce_MaxLevel; its main stat is its own plus the row of its level (as the client
+		/// counts it).
 		/// </summary>
 		JObject EnchantOwnedCrestItem(JObject request)
 		{
@@ -206,26 +215,24 @@ namespace HiddenHeartServer
 			{
 				throw new ApiFault(FaultCode.NotAllowed, "This crest is fully enchanted.");
 			}
-			Pay(1, 100 * materials.Count);
-			JObject info = Data.Crest(target.ItemCode);
-			int statType = GameServerData.Int(info, "StatType");
-			int grade = GameServerData.Int(info, "ItemGrade", 1);
+			int charge = 0, points = 0;
 			foreach (GameServerState.OwnedCrest material in materials)
 			{
-				target.EnchantPoint += 5 * GameServerData.Int(Data.Crest(material.ItemCode), "ItemGrade", 1) + material.EnchantPoint / 2;
+				int grade = GameServerData.Int(Data.Crest(material.ItemCode), "ItemGrade", 1);
+				JObject misc = Data.Rows("CrestEnchantMiscInfo").FirstOrDefault(r => GameServerData.Int(r, "ItemGrade") == grade && GameServerData.Int(r, "EnchantLv") == material.EnchantLv);
+				charge += GameServerData.Int(misc, "Charge");
+				points += GameServerData.Int(misc, "EnchantPoint");
+			}
+			Pay(1, charge);
+			foreach (GameServerState.OwnedCrest material in materials)
+			{
 				State.Crests.Remove(material);
 			}
-			while (target.EnchantLv < maxLevel)
+			JObject info = Data.Crest(target.ItemCode);
+			target.EnchantPoint += points;
+			for (JObject next = EnchantRow(info, target.EnchantLv + 1); next != null && target.EnchantLv < maxLevel && target.EnchantPoint >= GameServerData.Int(next, "EnchantAccumulatePoint"); next = EnchantRow(info, target.EnchantLv + 1))
 			{
-				JObject next = Data.Rows("CrestEnchantInfo").FirstOrDefault(r => GameServerData.Int(r, "StatType") == statType && GameServerData.Int(r, "ItemGrade") == grade && GameServerData.Int(r, "EnchantLv") == target.EnchantLv + 1);
-				int need = next != null ? GameServerData.Int(next, "EnchantMaxPoint", 10) : 10 * (target.EnchantLv + 1);
-				if (target.EnchantPoint < need)
-				{
-					break;
-				}
-				target.EnchantPoint -= need;
 				target.EnchantLv++;
-				target.MainStatValue += next != null ? GameServerData.Int(next, "STR") + GameServerData.Int(next, "DEX") + GameServerData.Int(next, "WIS") : 2;
 			}
 			JObject reply = Ok();
 			reply["EnchantOwnedCrestItemInfo"] = CrestJson(target);
@@ -334,9 +341,9 @@ namespace HiddenHeartServer
 		}
 
 		/// <summary>
-		/// Puts a crest in a form change slot (FormChangeDefaultSlotCount slots) for CrestFormChangeInfo's
-		/// Charge gold; it takes twice ShortenTime minutes, or ShortenTime when EID_Count of the
-		/// given stone are used.
+		/// Puts a crest in a form change slot (FormChangeDefaultSlotCount slots) for the Charge gold of
+		/// the CrestFormChangeInfo row of its grade and the stone's EID; it takes twice ShortenTime
+		/// minutes, or ShortenTime (0: done at once) when EID_Count of the given stone are used.
 		/// </summary>
 		JObject StartFormChange(JObject request)
 		{
@@ -353,10 +360,10 @@ namespace HiddenHeartServer
 				throw new ApiFault(FaultCode.NotAllowed, "A crest in use cannot change its form.");
 			}
 			int grade = GameServerData.Int(Data.Crest(crest.ItemCode), "ItemGrade", 1);
-			JObject rule = Data.Rows("CrestFormChangeInfo").FirstOrDefault(r => GameServerData.Int(r, "ItemGrade") == grade);
-			int minutes = 2 * GameServerData.Int(rule, "ShortenTime", 30);
 			long stoneIdx = L(request, "OwnedPersistentItemInfoIdx");
 			GameServerState.OwnedItem stone = stoneIdx != 0 ? State.Item(stoneIdx) : null;
+			JObject rule = Data.Rows("CrestFormChangeInfo").FirstOrDefault(r => GameServerData.Int(r, "ItemGrade") == grade && (stone == null || GameServerData.Str(r, "EID") == stone.ItemCode));
+			int minutes = 2 * GameServerData.Int(rule, "ShortenTime", 30);
 			int stoneCount = GameServerData.Int(rule, "EID_Count", 1);
 			if (stoneIdx != 0 && (stone == null || stone.Left < stoneCount))
 			{
@@ -404,7 +411,7 @@ namespace HiddenHeartServer
 			return reply;
 		}
 
-		/// <summary>Ends a finished form change: the crest becomes the next crest of its stat type and kind with another form.</summary>
+		/// <summary>Ends a finished form change: the crest becomes the next crest of its stat type, grade and kind (another form).</summary>
 		JObject ReceiptFormChange(JObject request)
 		{
 			RequireSession(request);
@@ -422,7 +429,7 @@ namespace HiddenHeartServer
 			crest.InFormChange = false;
 			JObject info = Data.Crest(crest.ItemCode);
 			List<JObject> forms = Data.Rows("CrestItemInfo").Where(r => GameServerData.Int(r, "StatType") == GameServerData.Int(info, "StatType")
-				&& GameServerData.Int(r, "CrestItemType") == GameServerData.Int(info, "CrestItemType")).ToList();
+				&& GameServerData.Int(r, "ItemGrade") == GameServerData.Int(info, "ItemGrade") && GameServerData.Int(r, "CrestItemType") == GameServerData.Int(info, "CrestItemType")).ToList();
 			int at = forms.FindIndex(r => GameServerData.Str(r, "ItemCode") == crest.ItemCode);
 			if (forms.Count > 1 && at >= 0)
 			{

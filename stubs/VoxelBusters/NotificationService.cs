@@ -1,6 +1,8 @@
-// Stand-in for VoxelBusters NativePlugins NotificationService: local notifications kept in a list that can be read back; none is shown.
+// Stand-in for VoxelBusters NativePlugins NotificationService: local notifications kept in a list that can be read back; none is shown, each one scheduled or cancelled is told on the console.
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using UnityEngine;
 
 namespace VoxelBusters.NativePlugins
 {
@@ -27,12 +29,14 @@ namespace VoxelBusters.NativePlugins
 			string id = notification.GetNotificationID(() => "np-" + (++m_generatedIDs));
 			CancelLocalNotification(id);
 			m_scheduled.Add(notification);
+			Debug.Log(string.Format("NativePlugins: local notification {0} \"{1}\" scheduled in {2} min", id, notification.AlertBody, Math.Round((notification.FireDate - DateTime.Now).TotalMinutes)));
 			return id;
 		}
 
 		public void CancelLocalNotification(string notificationID)
 		{
-			m_scheduled.RemoveAll(n => n.HasID(notificationID));
+			if (m_scheduled.RemoveAll(n => n.HasID(notificationID)) > 0)
+				Debug.Log("NativePlugins: local notification " + notificationID + " cancelled");
 		}
 
 		public void CancelAllLocalNotification()

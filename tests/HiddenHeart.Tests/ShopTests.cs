@@ -14,7 +14,7 @@ namespace HiddenHeart.Tests
 		public void AGoldPurchaseLowersTheGoldAndAddsTheItem()
 		{
 			string printed = Player.RunStart(ToLobby + "click SHOP\nwait 2\nclick IID0030/btnBuy\nwait 1\nshow\nclick btnOK\nwait 4\nshow\n" +
-				"click GachaPopup(Clone)/btnOK\nclick btnBack\nwait 1\nclick INVENTORY\nwait 1\nclick TabEtc\nwait 1\nclick Line0/2\nshow\nquit\n");
+				"click GachaPopup(Clone)/btnOK\nclick btnBack\nwait 1\nclick INVENTORY\nwait 1\nclick TabEtc\nwait 1\nclick Line1/4\nshow\nquit\n");
 
 			Assert.Contains("lblMessage \"Buy Speed Scroll for 500 gold?\"", printed);
 			string bought = printed.Substring(printed.IndexOf("API/ShopItemPurchase"));
@@ -77,7 +77,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void AnItemIsSoldFromTheInventory()
 		{
-			string printed = Player.RunStart(ToLobby + "click INVENTORY\nwait 1\nclick TabEtc\nwait 1\nclick Line0/1\nclick HHInventoryScene/btnSell\nwait 1\nclick btnPlus\nshow\n" +
+			string printed = Player.RunStart(ToLobby + "click INVENTORY\nwait 1\nclick TabEtc\nwait 1\nclick Line0/3\nclick HHInventoryScene/btnSell\nwait 1\nclick btnPlus\nshow\n" +
 				"click ItemSellPopup(Clone)/btnSell\nwait 1\nshow\nclick btnPopupClose\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("lblSelectCount \"2\"\n      lblMaxCount \"/5\"\n      lblSellPrice \"10\"\n", printed);
