@@ -19,10 +19,10 @@ namespace HiddenHeart.Tests
 				"click TabGameFriends\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("          InviteFriend_1011\n", printed);
-			Assert.Contains("lblDescription \"Ari\\n레온\"\n            btnInvite [button]\n", printed);
+			Assert.Contains("lblDescription \"Ari\\n유나\"\n            btnInvite [button]\n", printed);
 			string invited = printed.Substring(printed.IndexOf("API/InviteFriend"));
 			Assert.Equal(1, printed.Split("API/InviteFriend").Length - 1);
-			Assert.Contains("lblDescription \"Ari\\n레온\"\n            btnInvite [button, disabled]\n", invited);
+			Assert.Contains("lblDescription \"Ari\\n유나\"\n            btnInvite [button, disabled]\n", invited);
 			string accepted = invited.Substring(invited.IndexOf("API/AcceptFriend"));
 			Assert.DoesNotContain("InviteFriend_1011", accepted);
 			Assert.Contains("          Friend_200003\n", accepted);
