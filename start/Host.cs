@@ -43,7 +43,7 @@ namespace HiddenHeart.Start
 
 		public const string Help =
 			"commands:\n" +
-			"  click NAME       click the active object of that name (or path a/b/c) and run a frame\n" +
+			"  click NAME       click the active object of that name (or path a/b/c), or the native dialog's button of that label, and run a frame\n" +
 			"  type NAME TEXT   type TEXT into the input of that name, press Return and run a frame\n" +
 			"  key KEYCODE      press a key (Escape, Space, A, Mouse0, ...) and run a frame\n" +
 			"  wait SECONDS     let that much game time pass\n" +
@@ -160,10 +160,17 @@ namespace HiddenHeart.Start
 			return !PlayerLoop.QuitRequested;
 		}
 
-		// A click reaches the object as the game's UI delivers it: the OnClick message.
+		// A click reaches the object as the game's UI delivers it: the OnClick message; with no such
+		// object, the open native dialog's button of that label is pressed.
 		void Click(string name)
 		{
 			GameObject target = GameObject.Find(name);
+			if (target == null && NPBinding.UI.PressButton(name))
+			{
+				// A native dialog's button (its label) is pressed.
+				PlayerLoop.RunFrame();
+				return;
+			}
 			if (target == null)
 			{
 				if (!m_quiet) m_out.WriteLine("nothing active is named " + name);

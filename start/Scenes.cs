@@ -94,6 +94,9 @@ namespace HiddenHeart.Start
 			};
 			foreach (var screen in MainScreens)
 				screens.Add(Screen(screen.Key, Prefab(screen.Value.Name, go => MainScreen(go, screen.Value)), wealth, quickMenu));
+			// The gacha and arena shops are the shop screen on its other tabs.
+			foreach (GAMEHUD_SCENE shop in new[] { GAMEHUD_SCENE.GACHA_SHOP, GAMEHUD_SCENE.ARENA_SHOP })
+				screens.Add(Screen(shop, Prefab(typeof(HHShopScene).Name, go => MainScreen(go, typeof(HHShopScene))), wealth, quickMenu));
 			hud._scenePrefabs = screens.ToArray();
 		}
 
@@ -471,8 +474,10 @@ namespace HiddenHeart.Start
 			}
 		}
 
-		// The world map: one theme (the first, Normal) whose stage slots are named by their number,
-		// each a button with its label and its Deactive mark, and the scenario ready popup.
+		// The world map: one theme (the first, Normal; the stage data has no other) whose stage slots
+		// are named by their number, each a button with its label and its Deactive mark, the buttons
+		// to the theme before and after, the tween that slides the themes' root, and the scenario
+		// ready popup.
 		static void WorldMapScene(GameObject go)
 		{
 			var map = go.GetComponent<HHWorldMapScene>();
@@ -489,6 +494,11 @@ namespace HiddenHeart.Start
 				stage.onClick.Add(click);
 			}
 			map.ThemeObjects.Add(new HHWorldMapScene.ThemeObject { root = theme.transform, theme = theme });
+			map.ThemeMovingTween = map.trMapObjRoot.gameObject.AddComponent<TweenPosition>();
+			map.ThemeMovingTween.enabled = false;
+			map.ThemeMovingTween.onFinished.Add(new EventDelegate(map, "OnFinished_TweenMove"));
+			map.btnBefore.onClick.Add(new EventDelegate(map, "OnClicked_BeforeStage"));
+			map.btnNext.onClick.Add(new EventDelegate(map, "OnClicked_NextStage"));
 			map.ReadyPopupPrefab = Prefab("ScenarioReadyPopup", ScenarioReadyPopup);
 		}
 
@@ -805,6 +815,79 @@ namespace HiddenHeart.Start
 			wealth._CrystalLabel = Label(go, "lblCrystal", "");
 			wealth._FriendshipLabel = Label(go, "lblFriendship", "");
 			Button(go, "btnBack", "BACK");
+			wealth.texUserPortrait = Child(go, "UserPortrait").AddComponent<UITexture>();
+			wealth.texUserPortrait.gameObject.AddComponent<BoxCollider>();
+			wealth.texUserPortrait.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(wealth, "OnClicked_UserPortrait"));
+			foreach (string charge in new[] { "btnSinglePlayTicket", "btnGoldCharge", "btnCrystalCharge", "btnMessageBox", "btnChating" })
+				Button(go, charge, "");
+			wealth.goShopPrefab = Prefab("PopupShop", PopupShop);
+			wealth.UserPortraitPrefab = Prefab("UserPortraitPopup", UserPortraitPopup);
+		}
+
+		// The popup shop that the header's charge buttons open: a tab a category (tickets, gold,
+		// crystal; one group), the item slots (icon, name, price, currency icons, sold-out mark, buy)
+		// and the close button.
+		static void PopupShop(GameObject go)
+		{
+			var shop = go.AddComponent<HHPopupShop>();
+			GameObject tabs = Child(go, "Tabs");
+			var categories = new[] { ViewCategory.SCENARIO_PLAYTICKET, ViewCategory.GOLD, ViewCategory.CRYSTAL };
+			shop.tapLists = new HHPopupShop.PopupShopTap[categories.Length];
+			for (int i = 0; i < categories.Length; ++i)
+			{
+				UIToggle toggle = Toggle(tabs, "Tab" + categories[i]);
+				toggle.group = 30;
+				shop.tapLists[i] = new HHPopupShop.PopupShopTap { toggle = toggle, category = categories[i], lblName = (HHUILabel)Label<HHUILabel>(toggle.gameObject, "Label", categories[i].ToString()) };
+			}
+			Label<HHUILabel>(go, "lblTitle", "");
+			GameObject items = Child(go, "ItemList");
+			for (int i = 0; i < 4; ++i)
+			{
+				GameObject item = Child(items, "Item" + i);
+				Child(item, "ItemIcon").AddComponent<UITexture>();
+				Label(item, "lblName", "");
+				Label(item, "lblPrice", "");
+				Child(item, "SoldOut");
+				Label<HHUILabel>(Button(item, "btnBuy", "").gameObject, "Label", "BUY");
+				foreach (string currency in new[] { "Friendship", "Cash", "Crystal", "Gold", "Ad", "ArenaPoint" })
+					Child(item, currency).AddComponent<UISprite>();
+			}
+			Button(go, "btnExit", "CLOSE");
+		}
+
+		// The player's portrait popup: the portrait and border tabs (one group), a grid of choices (a
+		// cell a portrait: its picture and its Select mark; a click chooses it), OK and cancel.
+		static void UserPortraitPopup(GameObject go)
+		{
+			var popup = go.AddComponent<HHUserPortraitPopup>();
+			GameObject tabs = Child(go, "Tabs");
+			foreach (UserPortraitType type in new[] { UserPortraitType.Portrait, UserPortraitType.PortraitBorder })
+			{
+				UIToggle toggle = Toggle(tabs, "Tab" + type, popup, "OnChanged_Tap");
+				toggle.group = 31;
+				toggle.startsActive = type == UserPortraitType.Portrait;
+			}
+			GameObject list = Child(go, "ScrollRoot");
+			list.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 400f);
+			list.AddComponent<UIScrollView>();
+			popup.ScrollRoot = list.transform;
+			GameObject grid = Child(list, "Grid");
+			grid.AddComponent<UIWidget>().height = 100;
+			for (int i = 0; i < 5; ++i)
+			{
+				GameObject line = Child(grid, "Line" + i);
+				for (int j = 0; j < 4; ++j)
+				{
+					UIButton cell = Button(line, "Cell" + j, "");
+					Child(cell.gameObject, "Select");
+					cell.gameObject.AddComponent<UITexture>();
+					var click = new EventDelegate(popup, "OnClicked_Item");
+					click.parameters[0].obj = cell.gameObject;
+					cell.onClick.Add(click);
+				}
+			}
+			Button(go, "btnOK", "OK", popup, "OnClicked_OK");
+			Button(go, "btnCancel", "CANCEL", popup, "OnClicked_Cancel");
 		}
 
 		// The quick menu: the button that slides out the side menu, the curtain behind it, and five

@@ -81,8 +81,9 @@ namespace Telnolor.HiddenHeart.GameHUD
 		}
 
 		/// <summary>
-		/// Attack of a character: the base attack of its level and grade, plus 1% of it for each
-		/// point of its main stat, plus the fixed attack of its crests.
+		/// Attack of a character: the base attack of its level and grade (which holds its table's
+		/// main stat, as the server counts it), plus 1% of it for each point of main stat that its
+		/// crests add, plus the fixed attack of its crests.
 		/// </summary>
 		static int CalculateAttack(OwnedCharInfo charInfo, int mainStatBonus, int attackBonus)
 		{
@@ -91,7 +92,8 @@ namespace Telnolor.HiddenHeart.GameHUD
 			if (stat == null)
 				return charInfo.ATK;
 
-			int mainStat = GetMainStat(charInfo, stat.MSTAT) + mainStatBonus;
+			int tableMainStat = stat.MSTAT == (int)MainStatType.STR ? stat.STR : stat.MSTAT == (int)MainStatType.DEX ? stat.DEX : stat.MSTAT == (int)MainStatType.WIS ? stat.WIS : 0;
+			int mainStat = GetMainStat(charInfo, stat.MSTAT) - tableMainStat + mainStatBonus;
 			float atk = stat.ATK + stat.ATK * MainStatAttackRate * mainStat;
 			return Mathf.RoundToInt(atk) + attackBonus;
 		}

@@ -238,6 +238,7 @@ namespace UnityEngine
 		internal override void DestroyNow()
 		{
 			if (m_destroyed) return;
+			WillDestroy();
 			foreach (Transform child in m_transform.m_children.ToArray())
 				child.gameObject.DestroyNow();
 			bool wasActive = activeInHierarchy;
@@ -246,6 +247,17 @@ namespace UnityEngine
 			m_transform.SetParentRaw(null);
 			m_destroyed = true;
 			PlayerLoop.Unregister(this);
+		}
+
+		// As Unity does it: the scripts of the whole hierarchy are told (OnDisable, OnDestroy), the
+		// object's before its children's, while every object and component is still there; then it goes.
+		void WillDestroy()
+		{
+			bool wasActive = activeInHierarchy;
+			foreach (Component c in m_components.ToArray())
+				PlayerLoop.WillDestroy(c, wasActive);
+			foreach (Transform child in m_transform.m_children.ToArray())
+				child.gameObject.WillDestroy();
 		}
 	}
 }

@@ -172,6 +172,15 @@ namespace UnityEngine
 			Message(mb, mb.m_enabled ? "OnEnable" : "OnDisable", null, false);
 		}
 
+		// A script about to go hears OnDisable and OnDestroy once (DestroyComponent then tells it no more).
+		internal static void WillDestroy(Component c, bool wasActive)
+		{
+			if (c.m_destroyed || !(c is MonoBehaviour mb) || !mb.m_awoken) return;
+			mb.m_awoken = false;
+			if (wasActive && mb.m_enabled) Message(mb, "OnDisable", null, false);
+			Message(mb, "OnDestroy", null, false);
+		}
+
 		internal static void DestroyComponent(Component c, bool wasActive)
 		{
 			if (c.m_destroyed) return;

@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace HiddenHeart.Tests
@@ -64,7 +65,7 @@ namespace HiddenHeart.Tests
 			Assert.Contains("lblMessage \"The crest is worn\"", reopened);
 			Assert.Contains("    CharacterInfoPopup(Clone)\n      Crest\n        CrestFrame\n", reopened);
 			Assert.Contains("          CrestForm(Clone)\n", reopened);
-			Assert.Contains("_attackPower \"393\"", reopened);
+			Assert.Contains("_attackPower \"333\"", reopened);
 			string withdrawn = printed.Substring(printed.IndexOf("API/UnEquipItem"));
 			Assert.Contains("              1004\n", withdrawn.Substring(0, withdrawn.IndexOf("API/SellOwnedCrestItem")));
 			string sold = printed.Substring(printed.IndexOf("API/SellOwnedCrestItem"));
@@ -91,6 +92,80 @@ namespace HiddenHeart.Tests
 			Assert.Contains("lblSoulStoneCurrent \"0\"", promoted);
 			Assert.Contains("lblMessage \"Not enough soul stones\"", promoted);
 			Assert.Equal(1, printed.Split("API/UpgradeOwnedCharacter").Length - 1);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The world map of a player who reached level 15 at a match's result (saved as RateMyApp View):
+		// the first theme's stages (the first open, the others locked, which a click does not open),
+		// no theme before or after, and the rate-my-app dialog, asked once: its OK opens the store page.
+		[Fact]
+		public void TheWorldMapShowsItsStagesAndAsksForARatingOnce()
+		{
+			string saves = Player.NewSaveFolder();
+			Directory.CreateDirectory(saves);
+			File.WriteAllText(Path.Combine(saves, "PlayerPrefs.txt"), "RateMyApp-Hero\t1\n");
+			string printed = Player.RunStart(ToLobby + "click WORLD_MAP\nwait 1\nshow\nclick 2\nclick btnNext\nwait 1\nshow\nclick Rate app ok\nwait 1\n" +
+				"click btnBack\nwait 1\nclick WORLD_MAP\nwait 1\nquit\n", saves);
+
+			Assert.Contains("NativePlugins: dialog \"Rate app title\": Rate app description [Rate app later | Rate app no | Rate app ok]", printed);
+			Assert.Contains("    btnBefore [button, disabled]\n    btnNext [button, disabled]\n", printed);
+			Assert.Contains("      Theme1\n        1 [button]\n          Label \"1-1\"\n        2 [button]\n          Label \"1-2\"\n          Deactive\n", printed);
+			Assert.DoesNotContain("ScenarioReadyPopup(Clone)", printed);
+			Assert.Contains("NativePlugins: store page of", printed);
+			Assert.Equal(1, printed.Split("NativePlugins: dialog").Length - 1);
+			Assert.Contains("RateMyApp-Hero\t4", File.ReadAllText(Path.Combine(saves, "PlayerPrefs.txt")));
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The header: the gold charge opens the popup shop on its gold tab, whose item is bought with
+		// crystals (ShopItemPurchase) and the header shows the server's gold and crystal; a second buy
+		// without crystals is refused before it reaches the server; the mail button opens the mailbox.
+		[Fact]
+		public void TheHeadersChargeOpensThePopupShopAndItsMailTheMailbox()
+		{
+			string printed = Player.RunStart(ToLobby + "click btnGoldCharge\nwait 1\nshow\nclick IID0020/btnBuy\nwait 1\nclick btnOK\nwait 2\nclick btnOK\nwait 1\n" +
+				"click IID0020/btnBuy\nwait 1\nshow\nclick btnOK\nclick PopupShop(Clone)/btnExit\nwait 1\nclick btnMessageBox\nwait 1\nshow\nquit\n");
+
+			Assert.Contains("        TabGOLD [toggle on]\n", printed);
+			Assert.Contains("        IID0020\n", printed);
+			Assert.Equal(1, printed.Split("API/ShopItemPurchase").Length - 1);
+			string bought = printed.Substring(printed.IndexOf("API/ShopItemPurchase"));
+			Assert.Contains("lblMessage \"Not enough crystals\"", bought);
+			Assert.Contains("lblGold \"15,000\"", bought);
+			Assert.Contains("lblCrystal \"0\"", bought);
+			Assert.Contains("API/MailBox", bought);
+			Assert.Contains("\n  HHMessageBoxScene\n", bought);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The player's portrait: the popup offers the owned heroes' portraits with the worn one marked;
+		// a cancelled choice is dropped, and a chosen one (OK) is the player's, marked when it opens again.
+		[Fact]
+		public void ThePlayersPortraitIsChangedAndACancelledChoiceIsDropped()
+		{
+			string printed = Player.RunStart(ToLobby + "click UserPortrait\nwait 1\nshow\nclick 1003\nclick btnCancel\nwait 1\nclick UserPortrait\nwait 1\nshow\n" +
+				"click 1002\nclick btnOK\nwait 1\nclick UserPortrait\nwait 1\nshow\nquit\n");
+
+			string[] shown = printed.Split("UserPortraitPopup(Clone)");
+			Assert.Contains("            1001 [button]\n              Select\n            1002 [button]\n            1003 [button]\n", shown[1]);
+			Assert.Contains("            1001 [button]\n              Select\n            1002 [button]\n            1003 [button]\n", shown[2]);
+			Assert.Contains("            1001 [button]\n            1002 [button]\n              Select\n", shown[3]);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The soul stone popup's Move buttons: the gacha shop's leads to the shop on its gacha tab, the
+		// open stage's to the world map with that stage's ready popup; the locked stage's row has none.
+		[Fact]
+		public void TheSoulStonesMoveButtonsLeadToTheShopAndTheStage()
+		{
+			string toStones = "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick btnSoulStone\nwait 1\n";
+			string printed = Player.RunStart(ToLobby + toStones + "show\nclick Place/0\nwait 1\nshow\nclick btnBack\nwait 1\n" + toStones + "click Place(Clone)/2\nwait 1\nshow\nquit\n");
+
+			Assert.Contains("              Desc \"Item navigation scenario 1-2 (Easy)\"\n              Frame\n            Place(Clone)\n", printed);
+			string shop = printed.Substring(printed.IndexOf("API/LimitedShopItemInfo"));
+			Assert.Contains("    btnGachaShop [button]\n      Label \"GachaShop\"\n      Active\n", shop);
+			Assert.Contains("\n  HHWorldMapScene\n", shop);
+			Assert.Contains("    ScenarioReadyPopup(Clone)\n", shop);
 			Assert.DoesNotContain("Exception", printed);
 		}
 	}
