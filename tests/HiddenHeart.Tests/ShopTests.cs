@@ -62,7 +62,8 @@ namespace HiddenHeart.Tests
 		{
 			string printed = Player.RunStart(ToLobby + "click SHOP\nwait 2\nclick btnGachaShop\nwait 1\nshow\nclick IID0050/btnBuy\nwait 1\nclick btnOK\nframes 2\nshow\nwait 4\nshow\nquit\n");
 
-			Assert.Contains("    ItemList_Gacha\n      IID0050\n", printed);
+			string gacha = printed.Substring(printed.IndexOf("    ItemList_Gacha\n"));
+			Assert.Contains("\n      IID0050\n", gacha.Substring(0, gacha.IndexOf("API/ShopItemPurchase")));
 			string drawn = printed.Substring(printed.IndexOf("API/ShopItemPurchase"));
 			Assert.Contains("      btnOK [button, disabled]\n", drawn);
 			string shown = drawn.Substring(drawn.LastIndexOf("GachaPopup(Clone)"));
