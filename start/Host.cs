@@ -43,7 +43,8 @@ namespace HiddenHeart.Start
 
 		public const string Help =
 			"commands:\n" +
-			"  click NAME       click the active object of that name (or path a/b/c) and run a frame\n" +
+			"  click NAME       click the active object of that name (or path a/b/c), else the immediate-mode GUI's\n" +
+			"                   button of that text, and run a frame\n" +
 			"  type NAME TEXT   type TEXT into the input of that name, press Return and run a frame\n" +
 			"  key KEYCODE      press a key (Escape, Space, A, Mouse0, ...) and run a frame\n" +
 			"  wait SECONDS     let that much game time pass\n" +
@@ -166,7 +167,8 @@ namespace HiddenHeart.Start
 			GameObject target = GameObject.Find(name);
 			if (target == null)
 			{
-				if (!m_quiet) m_out.WriteLine("nothing active is named " + name);
+				// Else a button of the immediate-mode GUI, by its text.
+				if (!GUI.Press(name) && !m_quiet) m_out.WriteLine("nothing active is named " + name);
 				return;
 			}
 			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);

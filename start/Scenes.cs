@@ -1262,6 +1262,19 @@ namespace HiddenHeart.Start
 			Resources.Register("FBEventPopup", Prefab("FBEventPopup", EventPopup));
 			// The crest form that the crest popup copies for a chosen crest (its cells are made by its shape).
 			Resources.Register(HHGameHUDHelper.CrestFormFilePath, Prefab("CrestForm", go => go.AddComponent<HHCrestFormObject>()));
+			// What a scene holds and nothing in the game opens (spawn NAME): the coupon popup (its serial
+			// input, confirm and exit), the ads example and the examples of the maker's popups.
+			Resources.Register("CouponPopup", Prefab("CouponPopup", go =>
+			{
+				go.AddComponent<HHCouponPopup>();
+				Child(go, "inputSerial").AddComponent<UIInput>();
+				Button(go, "btnConfirm", "CONFIRM");
+				Button(go, "btnExit", "EXIT");
+			}));
+			Resources.Register("UnityAdsExample", Prefab("UnityAdsExample", go => go.AddComponent<UnityAdsExample>()));
+			Resources.Register("Example_FBAppQuitPopup", Prefab("Example_FBAppQuitPopup", go => go.AddComponent<Example_FBAppQuitPopup>()));
+			Resources.Register("Example_FBEventPopup", Prefab("Example_FBEventPopup", go => go.AddComponent<Example_FBEventPopup>()));
+			Resources.Register("Example_FBLoadingIndicator", Prefab("Example_FBLoadingIndicator", go => go.AddComponent<Example_FBLoadingIndicator>()));
 		}
 
 		// The quit popup: its message, the quit button and the close button.

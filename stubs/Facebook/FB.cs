@@ -109,7 +109,7 @@ public static class FB
 
 	/// <summary>
 	/// The app request dialog. The test user sends it to the given recipients, or, when none are given,
-	/// to the invitable friends (those that the usual "app_non_users" filter offers).
+	/// to the invitable friends (those that the usual "app_non_users" filter offers); what it sends is printed.
 	/// </summary>
 	public static void AppRequest(string message, string[] to, List<object> filters, string[] excludeIds, int? maxRecipients, string data, string title, Action<FBResult> callback)
 	{
@@ -143,6 +143,7 @@ public static class FB
 					json.Append(i > 0 ? "," : string.Empty).Append('"').Append(Escape(recipients[i])).Append('"');
 				json.Append("]}");
 				result = new FBResult(json.ToString(), null);
+				Debug.Log("FB.AppRequest \"" + message + "\" (" + title + ") sent: " + json);
 			}
 			if (callback != null)
 				callback(result);

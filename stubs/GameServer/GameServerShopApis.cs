@@ -200,8 +200,8 @@ namespace HiddenHeartServer
 					new JProperty("Descriptions", GameServerData.Str(row, "Descriptions")),
 					new JProperty("IsPurchasable", true)));
 			}
-			// The period of the refresh term that holds now (terms from midnight UTC).
-			int term = Math.Max(1, Data.Fixed("ItemShop_RefreshTerm", 360));
+			// The period of the refresh term that holds now (terms of hours, as the client reads it, from midnight UTC).
+			int term = Math.Max(1, Data.Fixed("ItemShop_RefreshTerm", 3)) * 60;
 			DateTime now = DateTime.UtcNow;
 			DateTime start = now.Date.AddMinutes((int)(now.TimeOfDay.TotalMinutes / term) * term);
 			JObject reply = Ok();

@@ -1,6 +1,7 @@
 // Stand-ins for what the phone and the editor hold: Android's Java bridge (there is no Java VM here, so
 // each call throws, as it does off the device), crash reports, the legacy network view id, the
-// animator and asset bundles of the art that is not here, and the immediate-mode GUI (draws nothing).
+// animator and asset bundles of the art that is not here, and the immediate-mode GUI (draws nothing;
+// a button answers the click that the player gives it by its text).
 using System;
 using System.Collections.Generic;
 
@@ -119,9 +120,37 @@ namespace UnityEngine
 
 	public static class GUI
 	{
+		static string s_pressed;
+		static readonly HashSet<string> s_drawn = new HashSet<string>();
+
 		public static GUISkin skin { get; set; } = new GUISkin();
-		public static bool Button(Rect position, string text) { return false; }
-		public static bool Button(Rect position, string text, GUIStyle style) { return false; }
+		public static bool Button(Rect position, string text) { return Button(position, text, skin.button); }
+
+		/// <summary>True once, in the frame's OnGUI, for the button whose text the player clicked.</summary>
+		public static bool Button(Rect position, string text, GUIStyle style)
+		{
+			s_drawn.Add(text);
+			if (s_pressed == null || s_pressed != text) return false;
+			s_pressed = null;
+			return true;
+		}
+
+		/// <summary>A frame's OnGUI begins: the buttons are drawn anew.</summary>
+		internal static void BeginFrame()
+		{
+			s_drawn.Clear();
+		}
+
+		/// <summary>A click on the button of that text that the last frame drew, in the next frame's OnGUI; false when there is none.</summary>
+		public static bool Press(string text)
+		{
+			if (!s_drawn.Contains(text)) return false;
+			s_pressed = text;
+			PlayerLoop.RunFrame();
+			bool taken = s_pressed == null;
+			s_pressed = null;
+			return taken;
+		}
 	}
 }
 namespace UnityEngine.UI

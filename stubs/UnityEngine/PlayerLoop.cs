@@ -392,6 +392,8 @@ namespace UnityEngine
 			RunCoroutines(Phase.Update);
 			RunInvokes();
 			Broadcast("LateUpdate", mb => mb.m_started);
+			GUI.BeginFrame();
+			Broadcast("OnGUI", mb => mb.m_started);
 			RunCoroutines(Phase.EndOfFrame);
 
 			foreach (DestroyEntry entry in s_destroys.ToArray())

@@ -41,6 +41,7 @@ namespace VoxelBusters.NativePlugins
 
 		public void CancelAllLocalNotification()
 		{
+			Debug.Log("NativePlugins: all " + m_scheduled.Count + " local notifications cancelled");
 			m_scheduled.Clear();
 		}
 	}

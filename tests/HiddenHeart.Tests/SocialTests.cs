@@ -31,12 +31,13 @@ namespace HiddenHeart.Tests
 		}
 
 		// A guest linked to Facebook (the options' game info) sees its platform friends: the two who
-		// play, with their game nicknames, and the three to invite, from one PlatformFriends reply.
+		// play, with their game nicknames, and the three to invite, from one PlatformFriends reply;
+		// an invitation sends the app request to the friends who do not play.
 		[Fact]
-		public void TheFacebookFriendsOfALinkedAccountAreListed()
+		public void TheFacebookFriendsOfALinkedAccountAreListedAndInvited()
 		{
 			string printed = Player.RunStart(ToLobby + "click btnQuickMenu\nclick QuickMenuIcon4\nclick TabGameInfo\nclick btnLinkageAccount\nwait 1\nclick btnOK\nclick btnExit\nwait 1\n" +
-				"click FRIEND_MANAGEMENT\nwait 2\nclick TabPlatformAppFriends\nwait 1\nshow\nclick TabPlatformFriends\nwait 1\nshow\nquit\n");
+				"click FRIEND_MANAGEMENT\nwait 2\nclick TabPlatformAppFriends\nwait 1\nshow\nclick TabPlatformFriends\nwait 1\nshow\nclick PlatformFriend_0/btnInvite\nwait 1\nquit\n");
 
 			string listed = printed.Substring(printed.IndexOf("API/PlatformFriends"));
 			Assert.Equal(1, printed.Split("API/PlatformFriends").Length - 1);
@@ -44,6 +45,8 @@ namespace HiddenHeart.Tests
 			Assert.Contains("lblName \"Ari\"\n", listed);
 			Assert.Contains("lblName \"Bora\"\n", listed);
 			Assert.Contains("          PlatformFriend_2\n", listed.Substring(listed.LastIndexOf("    PlatformFriends\n")));
+			Assert.Contains("FB.AppRequest \"Invite Popup\" (MonsterCrew) sent: {\"request\":\"1\",\"to\":[\"invite-100000000000004\",\"invite-100000000000005\",\"invite-100000000000006\"]}\n",
+				listed.Substring(listed.LastIndexOf("    PlatformFriends\n")));
 			Assert.DoesNotContain("Exception", printed);
 		}
 
@@ -135,6 +138,61 @@ namespace HiddenHeart.Tests
 			Assert.DoesNotContain("GameOptionPopup(Clone)", shows[5]);
 			Assert.Contains("\nFBAppQuitPopup(Clone)\n", shows[6]);
 			Assert.DoesNotContain("FBAppQuitPopup(Clone)", shows[7]);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The options' notification toggles: the shop's refresh is scheduled while its toggle is on
+		// (four a day, one a refresh term); off cancels the scheduled notifications, on schedules
+		// them again.
+		[Fact]
+		public void TheShopRefreshNotificationsFollowTheirToggle()
+		{
+			string printed = Player.RunStart(ToLobby + "click btnQuickMenu\nclick QuickMenuIcon4\nwait 1\nclick RefreshShop/Toggle\nshow\nclick RefreshShop/Toggle\nshow\nquit\n");
+
+			string[] shows = printed.Split("\nHHUIRoot\n");
+			Assert.Contains("NativePlugins: local notification 10003_03 \"상점이 갱신되었습니다\" scheduled in ", shows[0]);
+			Assert.Contains("NativePlugins: all 4 local notifications cancelled\n", shows[0]);
+			Assert.Contains("        RefreshShop\n          Toggle [toggle off]\n", shows[1]);
+			Assert.Equal(4, shows[1].Split("\"상점이 갱신되었습니다\" scheduled in ").Length - 1);
+			Assert.Contains("        RefreshShop\n          Toggle [toggle on]\n", shows[2]);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The coupon popup (nothing in the game opens it; a scene holds it): an empty serial is
+		// refused with a warning, and its exit closes it.
+		[Fact]
+		public void TheCouponPopupRefusesAnEmptySerialAndCloses()
+		{
+			string printed = Player.RunStart(ToLobby + "spawn CouponPopup\nclick btnConfirm\nwait 1\nshow\nclick btnOK\nclick CouponPopup/btnExit\nwait 1\nshow\nquit\n");
+
+			string[] shows = printed.Split("\nHHUIRoot\n");
+			Assert.Contains("      lblMessage \"GAMESTART_PLAYTICKET_WARNING\"\n", shows[1]);
+			Assert.Contains("\nCouponPopup\n  inputSerial [input \"\"]\n", shows[1]);
+			Assert.DoesNotContain("CouponPopup", shows[2]);
+			Assert.DoesNotContain("GAMESTART_PLAYTICKET_WARNING", shows[2]);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The examples joined to their stand-ins: the ads example initializes the ads before the
+		// lobby does; the maker's three examples, by their on-screen buttons, open the quit popup
+		// (closed by its button), show and hide the loading indicator, and open the event popup,
+		// which closes by itself as the event page is not reached.
+		[Fact]
+		public void TheExamplesRunAgainstTheirStandIns()
+		{
+			string printed = Player.RunStart("spawn UnityAdsExample\nwait 2\nspawn Example_FBAppQuitPopup\nclick Load FBExitPopup\nshow\nclick btnClosePopup\nwait 1\nshow\n" +
+				"spawn Example_FBLoadingIndicator\nclick Start\nshow\nclick End\nshow\nspawn Example_FBEventPopup\nclick Load FBEventPopup\nshow\nwait 4\nshow\nquit\n");
+
+			Assert.Contains("scene 1 Entry\nUnityAds: initialized\n", printed);
+			string[] shows = printed.Split("\nHHUIRoot\n");
+			Assert.Contains("\nFBAppQuitPopup(Clone)\n  lblAppQuitMsg\n", shows[1]);
+			Assert.DoesNotContain("FBAppQuitPopup(Clone)", shows[2]);
+			Assert.Contains("\nFBLoadingIndicator\n  Label \"LOADING\"\n", shows[3]);
+			Assert.DoesNotContain("\nFBLoadingIndicator\n", shows[4]);
+			Assert.Contains("\nFBEventPopup(Clone)\n", shows[5]);
+			Assert.Contains("Error: Couldn't resolve host name", printed);
+			Assert.DoesNotContain("FBEventPopup(Clone)", shows[6]);
+			Assert.DoesNotContain("nothing active is named Load", printed);
 			Assert.DoesNotContain("Exception", printed);
 		}
 	}

@@ -331,6 +331,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
         public void onClickedInvite(string name)
         {
+            InviteFriend();
         }
 
         protected void RequestList()
