@@ -203,7 +203,8 @@ namespace HiddenHeart.Start
 		/// <summary>
 		/// What the screen shows: the active objects, indented by depth, each with what its widgets
 		/// show: a label's text, a button (and whether it can be clicked), a toggle's state, a sprite's
-		/// name, an input's value, a pawn's health, the match's state, the HUD's messages.
+		/// name, an input's value, a pawn's health (and its speed when an effect changed it), the match's state, the HUD's messages, a healing
+		/// shrine's pool, the shaken camera's offset and the camera's effects (grayscale, flash, warning).
 		/// </summary>
 		public static string Show()
 		{
@@ -218,6 +219,7 @@ namespace HiddenHeart.Start
 			sb.Append(' ', depth * 2).Append(t.name);
 			foreach (Component c in t.GetComponents<Component>())
 			{
+				if (c is Telnolor.HiddenHeart.Level.HHHealingShrine shrine) sb.Append(" [pool ").Append(shrine.Health).Append(shrine.enabled ? "]" : ", off]");
 				if (c is Behaviour b && !b.enabled) continue;
 				if (c is UILabel label && label.text.Length > 0) sb.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
 				else if (c is UIButton button) sb.Append(button.isEnabled ? " [button]" : " [button, disabled]");
@@ -228,6 +230,14 @@ namespace HiddenHeart.Start
 				else if (c is PlayMakerFSM fsm && fsm.Fsm.ActiveState != null) sb.Append(" [fsm ").Append(fsm.Fsm.ActiveState.Name).Append(']');
 				else if (c is Telnolor.Core.NxGameInfo game && game.currentState != null && game.currentState.currentState != null) sb.Append(" [state ").Append(game.currentState.currentState).Append(']');
 				else if (c is Telnolor.Engine.NxGamePawn pawn) sb.Append(" [hp ").Append(pawn.Health).Append('/').Append(pawn.HealthMax).Append(']');
+				if (c is Telnolor.HiddenHeart.HHGamePawn speeded && speeded.SpeedRateMultiplier != 1f) sb.Append(" [speed x").Append(speeded.SpeedRateMultiplier.ToString("0.##", CultureInfo.InvariantCulture)).Append(']');
+				else if (c is Telnolor.HiddenHeart.CameraExtend.HHCameraShake) sb.Append(" [at ").Append(t.localPosition.x.ToString("0.00", CultureInfo.InvariantCulture)).Append(' ').Append(t.localPosition.y.ToString("0.00", CultureInfo.InvariantCulture)).Append(']');
+				else if (c is Telnolor.HiddenHeart.CameraExtend.HHPostProcess post)
+				{
+					if (post.bGrayscale) sb.Append(" [grayscale]");
+					if (post.bFlashEffect) sb.Append(" [flash ").Append(post.FlashAmount.ToString("0.00", CultureInfo.InvariantCulture)).Append(']');
+					if (post.bWarningFilter) sb.Append(" [warning ").Append(post.WarningColor.a.ToString("0.00", CultureInfo.InvariantCulture)).Append(']');
+				}
 				else if (c is Telnolor.Core.NxHUD hud)
 					foreach (var message in hud.LocalMessages)
 						if (message != null && message.IsShown) sb.Append(" [message \"").Append(message.StringMessage).Append("\"]");

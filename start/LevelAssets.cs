@@ -12,7 +12,8 @@ namespace HiddenHeart.Start
 	/// player starts, one a slot, a co-op zone's also the partners' squads' and the raid boss's, and the spawn
 	/// points of its waves) and the
 	/// characters (the SpineModelName of each FamilyInfo row: the character asset with a skeleton made in
-	/// code, its sockets and body box). Art is blank.
+	/// code, its sockets and body box) and the areas that a zone's AreaInfo places (each named after its
+	/// class: a trigger square of 2 units with its values). Art is blank.
 	/// </summary>
 	public static class LevelAssets
 	{
@@ -59,6 +60,10 @@ namespace HiddenHeart.Start
 					var matchType = (Telnolor.HiddenHeart.MatchType)stageType.Value;
 					Resources.Register(name, Prefab(name, go => BattleZone(go, matchType)));
 				}
+			Area<HHDamageArea>(a => { a.DamageAmount = 10; a.DamageEventTimer = 1f; });
+			Area<HHHealingShrine>(a => { a.Health = 100; a.bIgnoreTeam = true; });
+			Area<HHShrineArea>(a => { a.bIgnoreTeam = true; a.CuriousType = Telnolor.HiddenHeart.CuriousSkillType.Berserk; a.ApplyValue = 50; a.KeepTime = 10; });
+			Area<HHPhysicsArea>(a => a.Friction = 100f);
 			foreach (JToken row in Table("FamilyInfo"))
 			{
 				string model = (string)row["SpineModelName"];
@@ -121,6 +126,20 @@ namespace HiddenHeart.Start
 				point.transform.localPosition = SpawnPoints[i];
 				point.GUID = (i + 1).ToString();
 			}
+		}
+
+		// An area: its trigger square (2 units, about its location), the nav obstacle that the shrines
+		// require, and the area's values: the damage area hurts the squad every second, the shrines
+		// act on every pawn that enters them (the squad's team is made after the level's areas).
+		static void Area<T>(System.Action<T> values) where T : HHAreaInfoBase
+		{
+			string name = typeof(T).Name;
+			Resources.Register(name, Prefab(name, go =>
+			{
+				go.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-1f, -1f), new Vector2(1f, -1f), new Vector2(1f, 1f), new Vector2(-1f, 1f) };
+				if (typeof(T) != typeof(HHDamageArea) && typeof(T) != typeof(HHPhysicsArea)) go.AddComponent<Telnolor.PolyNav2D.PolyNavObstacle>();
+				values(go.AddComponent<T>());
+			}));
 		}
 
 		static void PlayerStart(HHLevelZoneCreator zone, string name, Vector3 location, byte team, byte slot)

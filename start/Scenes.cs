@@ -112,6 +112,7 @@ namespace HiddenHeart.Start
 			loading(new GameObject(loadingName));
 			LevelAssets.Navigation();
 			var hud = HudRoot<HHBackendController>();
+			GameObject.Find("Main Camera").AddComponent<Telnolor.HiddenHeart.CameraExtend.HHCameraShake>();
 			var camera = GameObject.Find("Main Camera").AddComponent<Telnolor.HiddenHeart.CameraExtend.HHCamera>();
 			typeof(Telnolor.HiddenHeart.CameraExtend.HHCamera).GetField("_UICamera", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(camera, hud.GetComponentInChildren<Camera>());
 			hud._scenePrefabs = new[]

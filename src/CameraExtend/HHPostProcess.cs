@@ -41,6 +41,14 @@ namespace Telnolor.HiddenHeart.CameraExtend
 		#region Grayscale
 		public bool bGrayscale { get; private set; }
 
+		// A new level's picture starts plain: the grayscale and photo filter that the last level left
+		// on (a lost match's, whose end state is never left) are off.
+		void OnLevelWasLoaded(int level)
+		{
+			bGrayscale = false;
+			bPhotoFilter = false;
+		}
+
 		public void ActivateGrayscale(bool bToggle)
 		{
 			bGrayscale = bToggle;

@@ -22,11 +22,21 @@ namespace HiddenHeartServer
 		public const int ArenaEnemyTeam = 1;
 
 		/// <summary>
+		/// The areas of stage 2's first zone (AreaInfoPrefabPackage, x, y): a damage area and a healing shrine at the squad's starts,
+		/// a shrine area on the squad's way in, and a physics area under the enemies.
+		/// </summary>
+		static readonly object[][] Stage2Areas =
+		{
+			new object[] { "HHDamageArea", 0.0, 2.5 }, new object[] { "HHHealingShrine", 1.0, 2.5 },
+			new object[] { "HHShrineArea", -3.0, 2.5 }, new object[] { "HHPhysicsArea", 6.0, 2.5 },
+		};
+
+		/// <summary>
 		/// The level map of a match, as DeserializeGridMapData reads it: BattleZoneInfos, each with
 		/// ZonePrefabName "BattleZone_{StageType}_{n}", its GamePawns (GUID, Location, Scale2D, CID,
 		/// PawnType, bZoneBoss, TeamNumber, treasure box, stats of CharacterInfo), the level script of
 		/// the zone in playMakerObjects ("LevelScript.Stage{Idx}.Zone{n}": the client has it when its
-		/// data holds one), WaveGamePawns and an empty AreaInfo. Scenario, tutorial and ruin stages have two zones of
+		/// data holds one), WaveGamePawns and AreaInfo (empty but in stage 2's first zone: Stage2Areas). Scenario, tutorial and ruin stages have two zones of
 		/// monsters (the stage's BossCID in the last); co-op one empty zone (its boss is the reply's
 		/// stageBossInfo); arena one empty zone (the opponents' squads are sent apart). Played as the wave
 		/// defense (ScenarioGameClass WaveGame), each zone has no boss and two waves of two more monsters,
@@ -109,7 +119,10 @@ namespace HiddenHeartServer
 					new JProperty("GamePawns", new JArray(zones[i])),
 					new JProperty("playMakerObjects", new JArray(string.Format("LevelScript.Stage{0}.Zone{1}", GameServerData.Int(stage, "Idx"), i + 1))),
 					new JProperty("WaveGamePawns", i < waves.Count ? waves[i] : new JArray()),
-					new JProperty("AreaInfo", new JArray())));
+					new JProperty("AreaInfo", new JArray(GameServerData.Int(stage, "Idx") == 2 && i == 0 && match.Mode == "Scenario" ? Stage2Areas.Select((a, n) => new JObject(
+						new JProperty("GUID", n + 1), new JProperty("AreaInfoPrefabPackage", a[0]),
+						new JProperty("Location", new JObject(new JProperty("x", a[1]), new JProperty("y", a[2]))),
+						new JProperty("Scale2D", new JObject(new JProperty("x", 1.0), new JProperty("y", 1.0))))) : Enumerable.Empty<JObject>()))));
 			}
 			return new JObject(new JProperty("BattleZoneInfos", zoneArray));
 		}

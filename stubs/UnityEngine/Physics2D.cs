@@ -1,5 +1,7 @@
 // Stand-in for Unity's 2D colliders and the Physics2D queries that the game calls (ray cast, overlap
-// circle): they test the enabled colliders of the active objects, on the x-y plane.
+// circle): they test the enabled colliders of the active objects, on the x-y plane. Each physics step
+// sends the trigger messages (OnTriggerEnter2D, OnTriggerStay2D, OnTriggerExit2D) to the objects of two
+// touching colliders of which one is a trigger (the game's actors carry no rigid body here).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -41,7 +43,7 @@ namespace UnityEngine
 
 	public class PolygonCollider2D : Collider2D
 	{
-		readonly List<Vector2[]> m_paths = new List<Vector2[]> { new Vector2[0] };
+		List<Vector2[]> m_paths = new List<Vector2[]> { new Vector2[0] }; // serialized: a copy of the object keeps its paths
 		public int pathCount { get { return m_paths.Count; } set { while (m_paths.Count < value) m_paths.Add(new Vector2[0]); if (m_paths.Count > value) m_paths.RemoveRange(value, m_paths.Count - value); } }
 		public Vector2[] points { get { return m_paths[0]; } set { m_paths[0] = value ?? new Vector2[0]; } }
 		public Vector2[] GetPath(int index) { return m_paths[index]; }
@@ -115,6 +117,56 @@ namespace UnityEngine
 			for (int i = 0, j = poly.Length - 1; i < poly.Length; j = i++)
 				if (SegmentDistance(point, poly[j], poly[i]) <= radius) return true;
 			return false;
+		}
+
+		// Two colliders touch: a circle by its distance, outlines by a corner inside the other or a
+		// crossing edge (an empty outline is the point at its centre).
+		static bool Touch(Collider2D a, Collider2D b)
+		{
+			if (a is CircleCollider2D circle)
+			{
+				Vector3 s = circle.transform.lossyScale;
+				return Overlaps(b, circle.Center, circle.radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)));
+			}
+			if (b is CircleCollider2D) return Touch(b, a);
+			Vector2[] pa = a.WorldOutline(), pb = b.WorldOutline();
+			if (pa.Length == 0) return Overlaps(b, a.Center, 0f);
+			if (pb.Length == 0) return Overlaps(a, b.Center, 0f);
+			foreach (Vector2 p in pa) if (Inside(pb, p)) return true;
+			foreach (Vector2 p in pb) if (Inside(pa, p)) return true;
+			for (int i = 0, j = pa.Length - 1; i < pa.Length; j = i++)
+				for (int k = 0, l = pb.Length - 1; k < pb.Length; l = k++)
+					if (Cross(pa[j], pa[i], pb[l]) * Cross(pa[j], pa[i], pb[k]) < 0f && Cross(pb[l], pb[k], pa[j]) * Cross(pb[l], pb[k], pa[i]) < 0f) return true;
+			return false;
+		}
+
+		static float Cross(Vector2 a, Vector2 b, Vector2 p) { return (b.x - a.x) * (p.y - a.y) - (b.y - a.y) * (p.x - a.x); }
+
+		static HashSet<KeyValuePair<Collider2D, Collider2D>> s_touching = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
+
+		// A physics step: the trigger messages of the pairs that began, go on or ended touching.
+		internal static void SimulateTriggers()
+		{
+			var live = new List<Collider2D>();
+			foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>())
+				if (c.enabled && c.gameObject.activeInHierarchy) live.Add(c);
+			var touching = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
+			for (int i = 0; i < live.Count; i++)
+				for (int j = i + 1; j < live.Count; j++)
+					if ((live[i].isTrigger || live[j].isTrigger) && live[i].gameObject != live[j].gameObject && Touch(live[i], live[j]))
+						touching.Add(new KeyValuePair<Collider2D, Collider2D>(live[i], live[j]));
+			HashSet<KeyValuePair<Collider2D, Collider2D>> before = s_touching;
+			s_touching = touching;
+			foreach (var pair in touching) Send(pair, before.Contains(pair) ? "OnTriggerStay2D" : "OnTriggerEnter2D");
+			foreach (var pair in before)
+				if (!touching.Contains(pair) && pair.Key != null && pair.Value != null) Send(pair, "OnTriggerExit2D");
+		}
+
+		// Unity sends them to disabled behaviours too.
+		static void Send(KeyValuePair<Collider2D, Collider2D> pair, string message)
+		{
+			foreach (MonoBehaviour mb in pair.Key.GetComponents<MonoBehaviour>()) PlayerLoop.Message(mb, message, pair.Value, false);
+			foreach (MonoBehaviour mb in pair.Value.GetComponents<MonoBehaviour>()) PlayerLoop.Message(mb, message, pair.Key, false);
 		}
 
 		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) { return OverlapCircleAll(point, radius, DefaultRaycastLayers); }

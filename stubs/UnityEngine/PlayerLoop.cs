@@ -380,6 +380,7 @@ namespace UnityEngine
 				s_fixedAccumulator -= Time.fixedDeltaTime;
 				Time.fixedTime += Time.fixedDeltaTime;
 				Broadcast("FixedUpdate", mb => mb.m_started);
+				Physics2D.SimulateTriggers();
 				RunCoroutines(Phase.Fixed);
 			}
 

@@ -10,7 +10,7 @@ namespace HiddenHeart.Tests
 
 		// A new player's first stage is the tutorial (the server's Enter answers GameClass=TutorialGame):
 		// Surrender ends it, and the server counts it done.
-		const string PastTheTutorial = ToWorldMap +
+		internal const string PastTheTutorial = ToWorldMap +
 			"click 1\nwait 1\nclick btnEnter\nwait 8\nclick PauseButtonPrefab(Clone)\nclick btnSurrender\nwait 3\nclick btnExit\nwait 3\n";
 
 		// The first Enter of a new player loads the tutorial's level (EScene.LoadMaterial) with
