@@ -212,7 +212,7 @@ namespace HiddenHeart.Start
 		/// <summary>
 		/// What the screen shows: the active objects, indented by depth, each with what its widgets
 		/// show: a label's text, a button (and whether it can be clicked), a toggle's state, a sprite's
-		/// name, an input's value, a pawn's health (and its speed when an effect changed it), the match's state, the HUD's messages, a healing
+		/// name (a blank sprite's colour when it is not white), an input's value, a pawn's health (and its speed when an effect changed it), the match's state, the HUD's messages, a healing
 		/// shrine's pool, the shaken camera's offset and the camera's effects (grayscale, flash, warning).
 		/// </summary>
 		public static string Show()
@@ -234,6 +234,7 @@ namespace HiddenHeart.Start
 				else if (c is UIButton button) sb.Append(button.isEnabled ? " [button]" : " [button, disabled]");
 				else if (c is UIToggle toggle) sb.Append(toggle.value ? " [toggle on]" : " [toggle off]");
 				else if (c is UISprite sprite && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append(" [sprite ").Append(sprite.spriteName).Append(']');
+				else if (c is UISprite tinted && tinted.color != Color.white) sb.AppendFormat(CultureInfo.InvariantCulture, " [color {0:0.00} {1:0.00} {2:0.00}]", tinted.color.r, tinted.color.g, tinted.color.b);
 				else if (c is UIInput input) sb.Append(" [input \"").Append(input.value).Append("\"]");
 				else if (c is UnityEngine.UI.Text text && text.text.Length > 0) sb.Append(" \"").Append(text.text).Append('"');
 				else if (c is PlayMakerFSM fsm && fsm.Fsm.ActiveState != null) sb.Append(" [fsm ").Append(fsm.Fsm.ActiveState.Name).Append(']');

@@ -87,6 +87,7 @@ namespace HiddenHeart.Start
 			var hud = HudRoot<HHFrontendController>();
 			hud.gameObject.AddComponent<HHPlayerInfoMgr>();
 			hud.QuickMenuIconInfos = QuickMenuIcons();
+			hud.WebViewPrefab = WebViewPopup;
 			GameObject wealth = Prefab("WealthInfo", WealthInfo);
 			GameObject quickMenu = Prefab("QuickMenu", QuickMenu);
 			var screens = new List<GameHudSceneInfo>
@@ -1326,10 +1327,55 @@ namespace HiddenHeart.Start
 				Button(go, "btnConfirm", "CONFIRM");
 				Button(go, "btnExit", "EXIT");
 			}));
+			// The web view's popup (its page area, and its bottom bar with the toggle and the OK button,
+			// which its Init wires; nothing in the game calls Init: the HUD's OpenWebView has no caller).
+			WebViewPopup = Prefab("HHCommonWebView", WebView);
+			Resources.Register("HHCommonWebView", WebViewPopup);
+			// The guild screen (no lobby button or HUD screen of its own): the join tab's tabs and its
+			// make form (the emblem, the name, tag and description inputs, the name's and tag's check
+			// buttons with their check marks, the make button) and the my-guild tab.
+			Resources.Register("HHGuildScene", Prefab("HHGuildScene", go =>
+			{
+				var guild = go.AddComponent<HHGuildScene>();
+				GameObject join = Child(go, "JoinTab");
+				GameObject tab = Child(join, "Tab");
+				UIToggle joinTab = Toggle(tab, "TabJoin");
+				joinTab.group = 7;
+				joinTab.startsActive = true;
+				Toggle(tab, "TabMake").group = 7;
+				Child(join, "Join");
+				GameObject make = Child(join, "Make");
+				GameObject emblem = Button(make, "btnEmblem", "").gameObject;
+				Child(emblem, "Border").AddComponent<UISprite>();
+				Child(emblem, "Icon").AddComponent<UISprite>();
+				foreach (string input in new[] { "InputName", "InputTag", "InputDescription" })
+				{
+					var field = Child(make, input).AddComponent<UIInput>();
+					field.label = Label(field.gameObject, "Label", "");
+					if (input != "InputDescription")
+						Child(Button(field.gameObject, "btnCheck", "CHECK").gameObject, "Icon").AddComponent<UISprite>();
+				}
+				Button(make, "btnMakeGuild", "MAKE", guild, "OnClicked_MakeGuild");
+				Child(go, "MyGuildTab");
+			}));
 			Resources.Register("UnityAdsExample", Prefab("UnityAdsExample", go => go.AddComponent<UnityAdsExample>()));
 			Resources.Register("Example_FBAppQuitPopup", Prefab("Example_FBAppQuitPopup", go => go.AddComponent<Example_FBAppQuitPopup>()));
 			Resources.Register("Example_FBEventPopup", Prefab("Example_FBEventPopup", go => go.AddComponent<Example_FBEventPopup>()));
 			Resources.Register("Example_FBLoadingIndicator", Prefab("Example_FBLoadingIndicator", go => go.AddComponent<Example_FBLoadingIndicator>()));
+		}
+
+		// The web view's popup: the page's area (its collider's height is the page's) and the bottom bar.
+		static GameObject WebViewPopup;
+
+		static void WebView(GameObject go)
+		{
+			go.AddComponent<UIPanel>();
+			go.AddComponent<HHCommonWebView>();
+			Child(go, "WebViewArea").AddComponent<BoxCollider>().size = new Vector3(1280f, 620f, 0f);
+			GameObject bottom = Child(go, "Bottom");
+			bottom.transform.localPosition = new Vector3(0f, -310f, 0f);
+			Label(Toggle(bottom, "DoNotShowAgain").gameObject, "Label", "DO NOT SHOW AGAIN");
+			Button(bottom, "btnOK", "OK");
 		}
 
 		// The quit popup: its message, the quit button and the close button.

@@ -195,5 +195,47 @@ namespace HiddenHeart.Tests
 			Assert.DoesNotContain("nothing active is named Load", printed);
 			Assert.DoesNotContain("Exception", printed);
 		}
+
+		// The web view's popup (nothing in the game opens it; a scene holds it): spawned, it shows
+		// its page area and bottom bar and loads no page, as only its Init (from the HUD's OpenWebView,
+		// which nothing calls) loads one and wires its OK button, so OK leaves it open.
+		[Fact]
+		public void TheWebViewPopupLoadsNoPageWithoutItsInit()
+		{
+			string printed = Player.RunStart(ToLobby + "spawn HHCommonWebView\nwait 1\nclick HHCommonWebView/Bottom/btnOK\nwait 1\nshow\nquit\n");
+
+			Assert.Contains("\nHHCommonWebView\n  WebViewArea\n  Bottom\n    DoNotShowAgain [toggle off]\n", printed);
+			Assert.DoesNotContain("WebView: ", printed);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The guild screen (no lobby button; a scene holds it): the join tab shows first, the make
+		// tab's name check refuses a name of one letter (its check mark stays gray) and takes one of two.
+		[Fact]
+		public void TheGuildNameCheckRefusesAOneLetterName()
+		{
+			string printed = Player.RunStart(ToLobby + "spawn HHGuildScene\nshow\nclick TabMake\ntype InputName a\nclick InputName/btnCheck\nshow\n" +
+				"type InputName ab\nclick InputName/btnCheck\nshow\nquit\n");
+
+			string[] shows = printed.Split("\nHHUIRoot\n");
+			Assert.Contains("\nHHGuildScene\n  JoinTab\n    Tab\n      TabJoin [toggle on]\n      TabMake [toggle off]\n    Join\n", shows[1]);
+			Assert.Contains("      InputName [input \"a\"]\n        Label \"a\"\n        btnCheck [button]\n          Label \"CHECK\"\n          Icon [color 0.20 0.20 0.20]\n", shows[2]);
+			Assert.Contains("      InputName [input \"ab\"]\n        Label \"ab\"\n        btnCheck [button]\n          Label \"CHECK\"\n          Icon\n", shows[3]);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The mission room (its code only lays out its rows; the server has no mission API) opens
+		// from the lobby and the header's back button closes it.
+		[Fact]
+		public void TheMissionRoomOpensAndCloses()
+		{
+			string printed = Player.RunStart(ToLobby + "click MISSION_ROOM\nwait 1\nshow\nclick btnBack\nwait 1\nshow\nquit\n");
+
+			string[] shows = printed.Split("\nHHUIRoot\n");
+			Assert.Contains("\n  HHMissionScene\n    TapAll [toggle off]\n", shows[1]);
+			Assert.DoesNotContain("HHMissionScene", shows[2]);
+			Assert.Contains("\n  LobbyScene\n", shows[2]);
+			Assert.DoesNotContain("Exception", printed);
+		}
 	}
 }
