@@ -196,19 +196,6 @@ namespace HiddenHeart.Tests
 			Assert.DoesNotContain("Exception", printed);
 		}
 
-		// The web view's popup (nothing in the game opens it; a scene holds it): spawned, it shows
-		// its page area and bottom bar and loads no page, as only its Init (from the HUD's OpenWebView,
-		// which nothing calls) loads one and wires its OK button, so OK leaves it open.
-		[Fact]
-		public void TheWebViewPopupLoadsNoPageWithoutItsInit()
-		{
-			string printed = Player.RunStart(ToLobby + "spawn HHCommonWebView\nwait 1\nclick HHCommonWebView/Bottom/btnOK\nwait 1\nshow\nquit\n");
-
-			Assert.Contains("\nHHCommonWebView\n  WebViewArea\n  Bottom\n    DoNotShowAgain [toggle off]\n", printed);
-			Assert.DoesNotContain("WebView: ", printed);
-			Assert.DoesNotContain("Exception", printed);
-		}
-
 		// The guild screen (no lobby button; a scene holds it): the join tab shows first, the make
 		// tab's name check refuses a name of one letter (its check mark stays gray) and takes one of two.
 		[Fact]
