@@ -272,6 +272,7 @@ namespace HiddenHeart.Start
 			{ "StartMatchPrefab", typeof(Telnolor.HiddenHeart.HUD.HHAnimatorHelper) },
 			{ "BossApearPrefab", typeof(Telnolor.HiddenHeart.HUD.HHAnimatorHelper) },
 			{ "GoSignPrefab", typeof(Telnolor.HiddenHeart.HUD.HHAnimatorHelper) },
+			{ "TreasureBoxPrefab", typeof(Telnolor.HiddenHeart.HUD.HHDroppedTreasureBoxHelper) },
 		};
 
 		// A mode's loading screen: its progress bar, step and tip, the featured character.

@@ -41,7 +41,8 @@ namespace HiddenHeartServer
 		/// stageBossInfo); arena one empty zone (the opponents' squads are sent apart). Played as the wave
 		/// defense (ScenarioGameClass WaveGame), each zone has no boss and two waves of two more monsters,
 		/// each of which comes at the zone's spawn points when the monsters before it are beaten. Every
-		/// second monster and every boss carries a treasure box, whose UID the match keeps.
+		/// second monster and every boss carries a treasure box, whose UID the match keeps; in stage 2's first
+		/// zone the box holds a trapped monster (TrappedPawnGUID), a pawn that the zone does not spawn.
 		/// </summary>
 		JObject BuildLevelMap(GameServerState.Match match, JObject stage, List<GameServerState.OwnedChar> opponents)
 		{
@@ -92,6 +93,14 @@ namespace HiddenHeartServer
 						last.Add(pawn(boss, true, pawnLevel + 2, true));
 					}
 					zones.Add(last);
+					if (GameServerData.Int(stage, "Idx") == 2 && match.Mode == "Scenario" && !wave)
+					{
+						// Stage 2's box carrier of the first zone holds a trapped monster, which comes out of its box.
+						JObject trapped = pawn(monsters[0], false, pawnLevel, false);
+						trapped["PawnType"] = PawnTypeWave;
+						((JArray)zones[0][1]["TrappedPawnGUID"]).Add(trapped["GUID"]);
+						zones[0].Add(trapped);
+					}
 					for (int i = 0; wave && i < zones.Count; i++)
 					{
 						waves.Add(new JArray());

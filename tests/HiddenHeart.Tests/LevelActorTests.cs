@@ -17,13 +17,14 @@ namespace HiddenHeart.Tests
 		// hurts the squad every second from the start, while the enemies are still untouched; the
 		// shrine area on the way in gives the squad its berserk (speed x1.5); the healing shrine at
 		// the first slot heals a hurt pawn from its pool of 100, which that empties, and then turns
-		// itself off; the felled squad's loss turns the camera gray.
+		// itself off; the felled box carrier drops its trap, out of which the monster trapped in it
+		// comes; the felled squad's loss turns the camera gray.
 		[Fact]
-		public void TheAreasOfAZoneActOnTheSquadAndTheShrineStopsWhenItsPoolIsEmpty()
+		public void TheAreasOfAZoneActOnTheSquadAndTheShrineStopsWhenItsPoolIsEmptyAndATrapOpens()
 		{
 			string printed = Player.RunStart(ScenarioTests.PastTheTutorial +
 				"click 1\nwait 1\nclick btnEnter\nwait 6\nclick AutoSkillButtonPrefab(Clone)\nwait 90\nclick btnExit\nwait 5\n" +
-				"click 2\nwait 1\nclick btnEnter\nwait 5\nshow\nwait 8\nshow\nconsole KillSquad\nwait 5\nshow\nquit\n");
+				"click 2\nwait 1\nclick btnEnter\nwait 5\nshow\nwait 8\nshow\nwait 15\nshow\nconsole KillSquad\nwait 5\nshow\nquit\n");
 
 			string[] shown = printed.Substring(printed.LastIndexOf("scene 4 Scenario")).Split("\nHHScenarioGame [state ");
 			Assert.Contains("\nHHHealingShrine(Clone) [pool 100]\n", shown[1]);
@@ -32,10 +33,16 @@ namespace HiddenHeart.Tests
 
 			Assert.Equal(3, Regex.Matches(shown[2], @"\nHHAIPlayerPawn \[hp \d+/\d+\] \[speed x1.5\]\n").Count);
 			Assert.Contains("\nHHHealingShrine(Clone) [pool 0, off]\n", shown[2]);
+			// Once the first zone is won: its three monsters and the trapped one (made after the trap),
+			// and the next zone's two when that has begun.
+			Assert.DoesNotContain("\nHHDroppedTrap\n", shown[1]);
+			Assert.Contains("\nHHDroppedTrap\nHHAIPawn [hp ", shown[3]);
+			Assert.Contains(Regex.Matches(shown[3], @"\nHHAIPawn \[hp \d+/\d+\]\n").Count, new[] { 4, 6 });
 
-			Assert.StartsWith("MatchOver]", shown[3]);
+			Assert.StartsWith("MatchOver]", shown[4]);
 			Assert.DoesNotContain("[grayscale]", shown[1]);
-			Assert.Contains("\nHHPostProcess [grayscale]\n", shown[2]);
+			Assert.DoesNotContain("[grayscale]", shown[2]);
+			Assert.Contains("\nHHPostProcess [grayscale]\n", shown[3]);
 			Assert.DoesNotContain("Exception", printed);
 		}
 
