@@ -30,6 +30,10 @@ namespace HiddenHeart.Start
 				if (s_server == null)
 				{
 					s_server = new HiddenHeartServer.GameServer(Path.Combine(Application.dataPath, "Resources", "GameData"));
+					// The game counts its time by frames (a wait runs fast), so the server's ticket clock
+					// goes on with the game's time from the host's time at its start.
+					DateTime started = DateTime.UtcNow.AddSeconds(-Time.unscaledTime);
+					s_server.Clock = () => started.AddSeconds(Time.unscaledTime);
 					Environment.SetEnvironmentVariable("CYRATIA_API_HOST", s_server.Start(0));
 				}
 				return s_server.BaseUrl;

@@ -14,7 +14,7 @@
 //     DivertAccount (links the guest to the external ID), Notice, ConstData (every table file of the
 //     data folder under its name, plus LocalizedText_KO), UserInfo (user, player, characters, the
 //     three squads, crests, items, attendance, scenario and ruin progress, ad counts), PlayerInfo,
-//     StageClearInfo, RefreshPlayTicket (tickets charge by time, ScenarioPlayTicketChargeTime
+//     StageClearInfo, RefreshPlayTicket (tickets charge by Clock time, ScenarioPlayTicketChargeTime
 //     minutes each, up to the level's MaxTicket), UpdateTutorialStatus.
 //   Shop (GameServerShopApis.cs): ShopItemPurchase (pays the CurrencyType price of a ShopItemInfo
 //     row, grants its reward), ShopIAPItemPurchase (a purchase token), ShopIAPItemVerify (the
@@ -98,6 +98,8 @@ namespace HiddenHeartServer
 		public bool VerifySignature { get; set; }
 		/// <summary>Where each request is logged (null: nowhere).</summary>
 		public TextWriter Log { get; set; }
+		/// <summary>The server's clock for the play tickets' charge (default: the host's UTC clock).</summary>
+		public Func<DateTime> Clock { get; set; } = () => DateTime.UtcNow;
 
 		public int Port { get; private set; }
 		/// <summary>The URL to point the client at: http://127.0.0.1:{port}/API.</summary>

@@ -272,7 +272,7 @@ namespace HiddenHeartServer
 			GameServerState s = State;
 			TimeSpan interval = TimeSpan.FromMinutes(Math.Max(1, Data.Fixed("ScenarioPlayTicketChargeTime", 10)));
 			int max = Data.MaxScenarioTickets(s.PlayerLevel);
-			DateTime now = DateTime.UtcNow;
+			DateTime now = Clock();
 			if (s.ShoesTicket < max)
 			{
 				if (s.ShoesNextCharge == DateTime.MinValue)

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace HiddenHeart.Tests
@@ -167,6 +168,63 @@ namespace HiddenHeart.Tests
 			Assert.Contains("\n  HHWorldMapScene\n", shop);
 			Assert.Contains("    ScenarioReadyPopup(Clone)\n", shop);
 			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// A spent play ticket comes back after its charge time (ScenarioPlayTicketChargeTime, 10 minutes):
+		// the player info's countdown runs out in game time and RefreshPlayTicket brings the server's count,
+		// whose clock goes on with the game's; not before.
+		[Fact]
+		public void ASpentPlayTicketComesBackAfterItsChargeTime()
+		{
+			string play = "click 1\nwait 1\nclick btnEnter\nwait 8\nclick PauseButtonPrefab(Clone)\nclick btnSurrender\nwait 3\nclick btnExit\nwait 3\n";
+			string printed = Player.RunStart(ToLobby + "click WORLD_MAP\nwait 1\n" + play + play + "wait 570\nshow\nwait 80\nshow\nquit\n");
+
+			int refreshed = printed.IndexOf("API/RefreshPlayTicket");
+			Assert.True(refreshed > 0);
+			string before = printed.Substring(0, refreshed);
+			Assert.Contains("lblPlayTicketScenario \"29/30\"", before.Substring(before.IndexOf("\nHHUIRoot\n")));
+			Assert.Contains("lblPlayTicketScenario \"30/30\"", printed.Substring(refreshed));
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The quick menu away from the lobby: its icons go to the world map (where its own icon is
+		// disabled), the squad, the shop and back to the lobby.
+		[Fact]
+		public void TheQuickMenusIconsGoToTheirScreens()
+		{
+			string menu = "click btnQuickMenu\nwait 1\n";
+			string printed = Player.RunStart(ToLobby + "click INVENTORY\nwait 1\n" + menu + "click QuickMenuIcon1\nwait 1\nshow\n" + menu +
+				"click QuickMenuIcon2\nwait 1\nshow\n" + menu + "click QuickMenuIcon3\nwait 1\nshow\n" + menu + "click QuickMenuIcon0\nwait 1\nshow\nquit\n");
+
+			string[] shown = printed.Split("\nHHUIRoot\n");
+			Assert.Contains("      QuickMenuIcon1 [sprite QuickIcon_Worldmap]\n", shown[1]);
+			Assert.Contains("\n  HHWorldMapScene\n", shown[1]);
+			Assert.Contains("\n  HHSquadManagementScene\n", shown[2]);
+			Assert.Contains("\n  HHShopScene\n", shown[3]);
+			Assert.Contains("\n  LobbyScene\n", shown[4]);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The crest popup's sort buttons: the grade's turns the list to low grades first, the stat's to
+		// the DEX crests first.
+		[Fact]
+		public void TheCrestPopupsSortButtonsReorderItsList()
+		{
+			string printed = Player.RunStart(ToLobby + "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick CrestFrame/0\nwait 1\nshow\n" +
+				"click btnSortGrade\nwait 1\nshow\nclick btnSortStat\nwait 1\nshow\nquit\n");
+
+			string[] shown = printed.Split("        EquipCrestPopup(Clone)\n");
+			Assert.Equal("1005 1012 1013 1004 1014", CrestOrder(shown[1]));
+			Assert.Contains("Label \"등급▲\"", shown[2]);
+			Assert.Equal("1012 1013 1004 1005 1014", CrestOrder(shown[2]));
+			Assert.Contains("Label \"DEX first\"", shown[3]);
+			Assert.Equal("1014 1012 1013 1004 1005", CrestOrder(shown[3]));
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		static string CrestOrder(string shown)
+		{
+			return string.Join(" ", System.Text.RegularExpressions.Regex.Matches(shown.Substring(0, shown.IndexOf("lblCount")), @"\n {14}(\d{4})(?=\n)").Select(m => m.Groups[1].Value));
 		}
 	}
 }
