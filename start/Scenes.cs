@@ -1328,6 +1328,14 @@ namespace HiddenHeart.Start
 				Button(go, "btnConfirm", "CONFIRM");
 				Button(go, "btnExit", "EXIT");
 			}));
+			// The credits (nothing in the game opens them; the options' credit handler is empty): the
+			// sample label that they copy for each line, and the exit button that a scene wires to OnExit.
+			Resources.Register("CreditPopup", Prefab("CreditPopup", go =>
+			{
+				var credits = go.AddComponent<HHCreditPopup>();
+				credits.Sample = Label(go, "Sample", "");
+				Button(go, "btnExit", "EXIT", credits, "OnExit");
+			}));
 			// The web view's popup (its page area, and its bottom bar with the toggle and the OK button,
 			// which its Init wires; nothing in the game calls Init: the HUD's OpenWebView has no caller).
 			WebViewPopup = Prefab("HHCommonWebView", WebView);

@@ -226,5 +226,18 @@ namespace HiddenHeart.Tests
 		{
 			return string.Join(" ", System.Text.RegularExpressions.Regex.Matches(shown.Substring(0, shown.IndexOf("lblCount")), @"\n {14}(\d{4})(?=\n)").Select(m => m.Groups[1].Value));
 		}
+
+		// The credits (a scene holds them; nothing in the game opens them): a line starts scrolling
+		// every two seconds, a copy of the sample label named by its number, and the exit closes them.
+		[Fact]
+		public void TheCreditsScrollAndClose()
+		{
+			string printed = Player.RunStart(ToLobby + "spawn CreditPopup\nwait 5\nshow\nclick CreditPopup/btnExit\nwait 1\nshow\nquit\n");
+
+			string shown = printed.Substring(printed.IndexOf("\nCreditPopup\n"));
+			Assert.Contains("\n  title_1\n  title_0\n", shown);
+			Assert.DoesNotContain("\nCreditPopup\n", shown.Substring(shown.IndexOf("LobbyScene")));
+			Assert.DoesNotContain("Exception", printed);
+		}
 	}
 }
