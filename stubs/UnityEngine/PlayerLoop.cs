@@ -402,6 +402,10 @@ namespace UnityEngine
 			RunCoroutines(Phase.Update);
 			RunInvokes();
 			Broadcast("LateUpdate", mb => mb.m_started);
+			// Rendering: the scripts on each enabled camera hear OnPreCull before it culls.
+			foreach (Camera camera in Camera.allCameras)
+				foreach (MonoBehaviour mb in camera.GetComponents<MonoBehaviour>())
+					if (Alive(mb) && mb.m_awoken && mb.m_enabled) Message(mb, "OnPreCull", null, false);
 			GUI.BeginFrame();
 			Broadcast("OnGUI", mb => mb.m_started);
 			RunCoroutines(Phase.EndOfFrame);

@@ -15,6 +15,8 @@ namespace UnityEngine
 		public static Shader Find(string name) { return new Shader { name = name }; }
 		public static void SetGlobalVector(string propertyName, Vector4 vec) { s_globalVectors[propertyName] = vec; }
 		public static void SetGlobalTexture(string propertyName, Texture tex) { s_globalTextures[propertyName] = tex; }
+		public static Vector4 GetGlobalVector(string propertyName) { return s_globalVectors.TryGetValue(propertyName, out Vector4 vec) ? vec : Vector4.zero; }
+		public static Texture GetGlobalTexture(string propertyName) { return s_globalTextures.TryGetValue(propertyName, out Texture tex) ? tex : null; }
 		public static int PropertyToID(string name) { return name.GetHashCode(); }
 	}
 

@@ -164,6 +164,24 @@ namespace HiddenHeart.Tests
 			Assert.Equal(0f, material.GetTextureOffset("_MainTex").x, 2);
 		}
 
+		// The per-object camera hands the shaders the glow buffer (a texture of half the screen that
+		// its hidden camera draws the glowing layers into) and its size, as its camera renders.
+		[Fact]
+		public void PerObjectCameraGivesTheShadersItsGlowBuffer()
+		{
+			Player.Boot(null, new StringWriter());
+			var go = new GameObject("Glow Camera");
+			var camera = go.AddComponent<Camera>();
+			go.AddComponent<HHPerObjectCamera>().SetParams(camera, 1 << 8);
+			Assert.Null(Shader.GetGlobalTexture("_GlobalGlowBufferTexture"));
+			PlayerLoop.RunFrame();
+
+			var buffer = (RenderTexture)Shader.GetGlobalTexture("_GlobalGlowBufferTexture");
+			Assert.Equal(Screen.width / 2, buffer.width);
+			Assert.Equal(Screen.height / 2, buffer.height);
+			Assert.True(new Vector4(buffer.width, buffer.height, 0f, 0f) == Shader.GetGlobalVector("_GlobalGlowBufferTextureSize"));
+		}
+
 		// The game's camera: a shake moves it up and down and settles it back; a flash shows its
 		// strength while on and is gone after its loops; the warning pulses red for three seconds.
 		[Fact]
