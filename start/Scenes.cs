@@ -604,12 +604,10 @@ namespace HiddenHeart.Start
 			arena.AremaRewardRoot.SetActive(false);
 		}
 
-		// The scenario ready popup: its fields, the squad's three slots, the reward strip (Exp and
-		// Gold first), the difficulty toggles with their locks, the clear grade marks, the enter
-		// and close buttons.
-		static void ScenarioReadyPopup(GameObject go)
+		// What every ready popup has: its fields (its own and the base's), the squad's three slots and
+		// the reward strip (Exp and Gold first).
+		static void ReadyPopup(HHReadyPopup popup)
 		{
-			var popup = go.AddComponent<HHScenarioReadyPopup>();
 			Fill(popup);
 			Fill(popup, typeof(HHReadyPopup));
 			popup.ReadyPawnObjs = new HHReadyPopup.ReadyPawnObject[3];
@@ -624,6 +622,15 @@ namespace HiddenHeart.Start
 				item.AddComponent<UITexture>().width = 80;
 				item.AddComponent<UIEventTrigger>();
 			}
+		}
+
+		// The scenario ready popup: its fields, the squad's three slots, the reward strip (Exp and
+		// Gold first), the difficulty toggles with their locks, the clear grade marks, the enter
+		// and close buttons.
+		static void ScenarioReadyPopup(GameObject go)
+		{
+			var popup = go.AddComponent<HHScenarioReadyPopup>();
+			ReadyPopup(popup);
 			GameObject difficulty = Child(popup.StageInfoRoot, "Difficulty");
 			popup.DifficultyObjs = new HHScenarioReadyPopup.DifficultyObject[3];
 			string[] names = { "Normal", "Hard", "Hell" };
@@ -684,20 +691,7 @@ namespace HiddenHeart.Start
 				Button(row, "btnClear", "CLEAR");
 			}
 			popup.FriendScrollRoot = friends.transform;
-			Fill(popup);
-			Fill(popup, typeof(HHReadyPopup));
-			popup.ReadyPawnObjs = new HHReadyPopup.ReadyPawnObject[3];
-			for (int i = 0; i < popup.ReadyPawnObjs.Length; ++i)
-			{
-				GameObject slot = Child(popup.StageInfoRoot, "ReadyPawn" + i);
-				popup.ReadyPawnObjs[i] = new HHReadyPopup.ReadyPawnObject { Portrait = Child(slot, "Portrait").AddComponent<UITexture>(), GradeRoot = Child(slot, "Grade").transform };
-			}
-			foreach (string reward in new[] { "Exp", "Gold" })
-			{
-				GameObject item = Child(popup.RewardScrollView.gameObject, reward);
-				item.AddComponent<UITexture>().width = 80;
-				item.AddComponent<UIEventTrigger>();
-			}
+			ReadyPopup(popup);
 			popup.SelectFirendsObjs = new HHCOOPReadyPopup.SelectFirendsObject[2];
 			for (int i = 0; i < popup.SelectFirendsObjs.Length; ++i)
 			{
