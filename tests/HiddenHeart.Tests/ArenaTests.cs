@@ -4,10 +4,6 @@ namespace HiddenHeart.Tests
 {
 	public class ArenaTests
 	{
-		const string ToLobby =
-			"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
-			"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\n";
-
 		// The arena screen: a squad emptied in the squad view is refused at Start (SELECT_SQUADMEMBER).
 		// Slots 1 and 2 set again (OrganizePunitiveExpedition) and the short squad confirmed, the match
 		// is entered (NotifyEnterGame, EnterArenaGame, the rumble level with the loading screen of both
@@ -17,7 +13,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void AnArenaMatchIsPlayedToItsResult()
 		{
-			string printed = Player.RunStart(ToLobby +
+			string printed = Player.RunStart(Player.ToLobby +
 				"click ARENA_READY\nwait 2\nclick btnSetSquad\nclick MyPawns/1001\nclick MyPawns/1002\nclick MyPawns/1003\n" +
 				"click btnCompleteSetSquad\nclick btnGameStart\nwait 1\nshow\nclick btnOK\n" +
 				"click CharInfo_1001\nclick CharInfo_1001\nclick CharInfo_1003\nclick CharInfo_1003\nclick btnCompleteSetSquad\nwait 1\n" +

@@ -13,8 +13,8 @@ namespace HiddenHeart.Tests
 		public void ACOOPSkirmishIsWonByKillingTheRaidBoss()
 		{
 			string printed = Player.RunStart(
-				"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
-				"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\nclick COOP_LIST\nwait 1\nclick 0\nwait 1\nshow\n" +
+				Player.ToLobby +
+				"click COOP_LIST\nwait 1\nclick 0\nwait 1\nshow\n" +
 				"click btnEnter\nwait 6\nshow\nwait 25\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
 
 			Assert.Contains("    1 [button]\n", printed);

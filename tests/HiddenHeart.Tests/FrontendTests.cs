@@ -6,10 +6,6 @@ namespace HiddenHeart.Tests
 {
 	public class FrontendTests
 	{
-		const string ToLobby =
-			"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
-			"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\n";
-
 		// The lobby's daily ad: a first tap shows the tooltip, a second plays the ad (PreviewAds, the ad
 		// stand-in plays it to its end, ReceiptAdsItem) and the reward popup and the header show the
 		// server's crystals; after the day's five ads the tooltip says so and a tap sends nothing.
@@ -17,7 +13,7 @@ namespace HiddenHeart.Tests
 		public void TheDailyAdsRewardReachesTheCurrenciesUntilNoneIsLeft()
 		{
 			string ad = "click btnUnityAds\nclick btnUnityAds\nwait 2\n";
-			string printed = Player.RunStart(ToLobby + "click btnUnityAds\nshow\nclick btnUnityAds\nwait 1\nshow\n" + ad + ad + ad + ad +
+			string printed = Player.RunStart(Player.ToLobby + "click btnUnityAds\nshow\nclick btnUnityAds\nwait 1\nshow\n" + ad + ad + ad + ad +
 				"click btnUnityAds\nclick btnUnityAds\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("lblAdTooltip \"Watch an ad for a reward (5/5 left today)\"", printed);
@@ -37,7 +33,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void TheAdventureOpensItsOpenModeAndRefusesALockedOne()
 		{
-			string printed = Player.RunStart(ToLobby + "click ADVENTURE\nwait 1\nshow\nclick ModeCOOP\nwait 1\nshow\nclick ModeScenario\nwait 1\nshow\nquit\n");
+			string printed = Player.RunStart(Player.ToLobby + "click ADVENTURE\nwait 1\nshow\nclick ModeCOOP\nwait 1\nshow\nclick ModeScenario\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("    ModeCOOP [button, disabled]\n      Label \"COOP_LIST\"\n      Lock\n        lblLockDescription", printed);
 			string afterLocked = printed.Substring(printed.IndexOf("ModeCOOP [button, disabled]") + 1);
@@ -54,7 +50,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void ACrestIsEquippedTakenOffAndSoldFromTheCharacterInfo()
 		{
-			string printed = Player.RunStart(ToLobby + "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick CrestFrame/0\nwait 1\n" +
+			string printed = Player.RunStart(Player.ToLobby + "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick CrestFrame/0\nwait 1\n" +
 				"click 1005/btnEquip\nshow\nclick 1004/btnEquip\nclick btnSave\nclick btnOK\nwait 1\nclick EquipCrestPopup(Clone)/btnExit\nwait 1\n" +
 				"click CharacterInfoPopup(Clone)/btnExit\nwait 1\nclick CharInfo_1001\nwait 1\nshow\n" +
 				"click CrestFrame/0\nwait 1\nclick MgrButton/btnWithdraw\nclick btnOK\nwait 1\nshow\nclick 1005/btnSell\nclick btnOK\nwait 1\nshow\nquit\n");
@@ -82,7 +78,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void AHeroIsPromotedWithItsSoulStonesOnceAndThenRefused()
 		{
-			string printed = Player.RunStart(ToLobby + "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick btnSoulStone\nwait 1\nshow\n" +
+			string printed = Player.RunStart(Player.ToLobby + "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick btnSoulStone\nwait 1\nshow\n" +
 				"click btnPromotion\nwait 1\nshow\nclick btnSoulStone\nwait 1\nclick btnPromotion\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("            lblPrice \"2,000\"\n", printed);
@@ -105,7 +101,7 @@ namespace HiddenHeart.Tests
 			string saves = Player.NewSaveFolder();
 			Directory.CreateDirectory(saves);
 			File.WriteAllText(Path.Combine(saves, "PlayerPrefs.txt"), "RateMyApp-Hero\t1\n");
-			string printed = Player.RunStart(ToLobby + "click WORLD_MAP\nwait 1\nshow\nclick 2\nclick btnNext\nwait 1\nshow\nclick Rate app ok\nwait 1\n" +
+			string printed = Player.RunStart(Player.ToLobby + "click WORLD_MAP\nwait 1\nshow\nclick 2\nclick btnNext\nwait 1\nshow\nclick Rate app ok\nwait 1\n" +
 				"click btnBack\nwait 1\nclick WORLD_MAP\nwait 1\nquit\n", saves);
 
 			Assert.Contains("NativePlugins: dialog \"Rate app title\": Rate app description [Rate app later | Rate app no | Rate app ok]", printed);
@@ -124,7 +120,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void TheHeadersChargeOpensThePopupShopAndItsMailTheMailbox()
 		{
-			string printed = Player.RunStart(ToLobby + "click btnGoldCharge\nwait 1\nshow\nclick IID0020/btnBuy\nwait 1\nclick btnOK\nwait 2\nclick btnOK\nwait 1\n" +
+			string printed = Player.RunStart(Player.ToLobby + "click btnGoldCharge\nwait 1\nshow\nclick IID0020/btnBuy\nwait 1\nclick btnOK\nwait 2\nclick btnOK\nwait 1\n" +
 				"click IID0020/btnBuy\nwait 1\nshow\nclick btnOK\nclick PopupShop(Clone)/btnExit\nwait 1\nclick btnMessageBox\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("        TabGOLD [toggle on]\n", printed);
@@ -144,7 +140,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void ThePlayersPortraitIsChangedAndACancelledChoiceIsDropped()
 		{
-			string printed = Player.RunStart(ToLobby + "click UserPortrait\nwait 1\nshow\nclick 1003\nclick btnCancel\nwait 1\nclick UserPortrait\nwait 1\nshow\n" +
+			string printed = Player.RunStart(Player.ToLobby + "click UserPortrait\nwait 1\nshow\nclick 1003\nclick btnCancel\nwait 1\nclick UserPortrait\nwait 1\nshow\n" +
 				"click 1002\nclick btnOK\nwait 1\nclick UserPortrait\nwait 1\nshow\nquit\n");
 
 			string[] shown = printed.Split("UserPortraitPopup(Clone)");
@@ -160,7 +156,7 @@ namespace HiddenHeart.Tests
 		public void TheSoulStonesMoveButtonsLeadToTheShopAndTheStage()
 		{
 			string toStones = "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick btnSoulStone\nwait 1\n";
-			string printed = Player.RunStart(ToLobby + toStones + "show\nclick Place/0\nwait 1\nshow\nclick btnBack\nwait 1\n" + toStones + "click Place(Clone)/2\nwait 1\nshow\nquit\n");
+			string printed = Player.RunStart(Player.ToLobby + toStones + "show\nclick Place/0\nwait 1\nshow\nclick btnBack\nwait 1\n" + toStones + "click Place(Clone)/2\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("              Desc \"Item navigation scenario 1-2 (Easy)\"\n              Frame\n            Place(Clone)\n", printed);
 			string shop = printed.Substring(printed.IndexOf("API/LimitedShopItemInfo"));
@@ -177,7 +173,7 @@ namespace HiddenHeart.Tests
 		public void ASpentPlayTicketComesBackAfterItsChargeTime()
 		{
 			string play = "click 1\nwait 1\nclick btnEnter\nwait 8\nclick PauseButtonPrefab(Clone)\nclick btnSurrender\nwait 3\nclick btnExit\nwait 3\n";
-			string printed = Player.RunStart(ToLobby + "click WORLD_MAP\nwait 1\n" + play + play + "wait 570\nshow\nwait 80\nshow\nquit\n");
+			string printed = Player.RunStart(Player.ToLobby + "click WORLD_MAP\nwait 1\n" + play + play + "wait 570\nshow\nwait 80\nshow\nquit\n");
 
 			int refreshed = printed.IndexOf("API/RefreshPlayTicket");
 			Assert.True(refreshed > 0);
@@ -193,7 +189,7 @@ namespace HiddenHeart.Tests
 		public void TheQuickMenusIconsGoToTheirScreens()
 		{
 			string menu = "click btnQuickMenu\nwait 1\n";
-			string printed = Player.RunStart(ToLobby + "click INVENTORY\nwait 1\n" + menu + "click QuickMenuIcon1\nwait 1\nshow\n" + menu +
+			string printed = Player.RunStart(Player.ToLobby + "click INVENTORY\nwait 1\n" + menu + "click QuickMenuIcon1\nwait 1\nshow\n" + menu +
 				"click QuickMenuIcon2\nwait 1\nshow\n" + menu + "click QuickMenuIcon3\nwait 1\nshow\n" + menu + "click QuickMenuIcon0\nwait 1\nshow\nquit\n");
 
 			string[] shown = printed.Split("\nHHUIRoot\n");
@@ -210,7 +206,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void TheCrestPopupsSortButtonsReorderItsList()
 		{
-			string printed = Player.RunStart(ToLobby + "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick CrestFrame/0\nwait 1\nshow\n" +
+			string printed = Player.RunStart(Player.ToLobby + "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick CrestFrame/0\nwait 1\nshow\n" +
 				"click btnSortGrade\nwait 1\nshow\nclick btnSortStat\nwait 1\nshow\nquit\n");
 
 			string[] shown = printed.Split("        EquipCrestPopup(Clone)\n");
@@ -232,7 +228,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void TheCreditsScrollAndClose()
 		{
-			string printed = Player.RunStart(ToLobby + "spawn CreditPopup\nwait 5\nshow\nclick CreditPopup/btnExit\nwait 1\nshow\nquit\n");
+			string printed = Player.RunStart(Player.ToLobby + "spawn CreditPopup\nwait 5\nshow\nclick CreditPopup/btnExit\nwait 1\nshow\nquit\n");
 
 			string shown = printed.Substring(printed.IndexOf("\nCreditPopup\n"));
 			Assert.Contains("\n  title_1\n  title_0\n", shown);

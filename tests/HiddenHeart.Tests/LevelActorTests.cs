@@ -22,7 +22,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void TheAreasOfAZoneActOnTheSquadAndTheShrineStopsWhenItsPoolIsEmptyAndATrapOpens()
 		{
-			string printed = Player.RunStart(ScenarioTests.PastTheTutorial +
+			string printed = Player.RunStart(Player.PastTheTutorial +
 				"click 1\nwait 1\nclick btnEnter\nwait 6\nclick AutoSkillButtonPrefab(Clone)\nwait 90\nclick btnExit\nwait 5\n" +
 				"click 2\nwait 1\nclick btnEnter\nwait 5\nshow\nwait 8\nshow\nwait 15\nshow\nconsole KillSquad\nwait 5\nshow\nquit\n");
 

@@ -12,6 +12,16 @@ namespace HiddenHeart.Tests
 {
 	static class Player
 	{
+		// A new player's way to the lobby: the terms, a guest login, a nickname, past the notice.
+		public const string ToLobby =
+			"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
+			"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\n";
+
+		// A new player's first stage is the tutorial (the server's Enter answers GameClass=TutorialGame):
+		// Surrender ends it, and the server counts it done.
+		public const string PastTheTutorial = ToLobby + "click WORLD_MAP\nwait 1\n" +
+			"click 1\nwait 1\nclick btnEnter\nwait 8\nclick PauseButtonPrefab(Clone)\nclick btnSurrender\nwait 3\nclick btnExit\nwait 3\n";
+
 		public static string NewSaveFolder()
 		{
 			return Path.Combine(Path.GetTempPath(), "HiddenHeart.Tests", Guid.NewGuid().ToString("N"));

@@ -4,9 +4,7 @@ namespace HiddenHeart.Tests
 {
 	public class RefineryTests
 	{
-		const string ToRefinery =
-			"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
-			"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\nclick REFINERY\nwait 2\n";
+		const string ToRefinery = Player.ToLobby + "click REFINERY\nwait 2\n";
 
 		// Reinforce: a crest chosen as the target and another to use up; the panel shows the level and
 		// stat it would reach and the price, the server enchants it (EnchantOwnedCrestItem) and the

@@ -12,9 +12,7 @@ namespace HiddenHeart.Tests
 		public void ARuinMatchIsPlayedToItsResult()
 		{
 			string printed = Player.RunStart(
-				"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
-				"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\nclick WORLD_MAP\nwait 1\n" +
-				"click 1\nwait 1\nclick btnEnter\nwait 8\nclick PauseButtonPrefab(Clone)\nclick btnSurrender\nwait 3\nclick btnExit\nwait 3\n" +
+				Player.PastTheTutorial +
 				"click 1\nwait 1\nclick btnEnter\nwait 6\nclick AutoSkillButtonPrefab(Clone)\nwait 90\nshow\nclick btnExit\nwait 5\nshow\nquit\n",
 				scene: "Ruin");
 

@@ -4,14 +4,7 @@ namespace HiddenHeart.Tests
 {
 	public class ScenarioTests
 	{
-		const string ToWorldMap =
-			"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
-			"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\nclick WORLD_MAP\nwait 1\n";
-
-		// A new player's first stage is the tutorial (the server's Enter answers GameClass=TutorialGame):
-		// Surrender ends it, and the server counts it done.
-		internal const string PastTheTutorial = ToWorldMap +
-			"click 1\nwait 1\nclick btnEnter\nwait 8\nclick PauseButtonPrefab(Clone)\nclick btnSurrender\nwait 3\nclick btnExit\nwait 3\n";
+		const string ToWorldMap = Player.ToLobby + "click WORLD_MAP\nwait 1\n";
 
 		// The first Enter of a new player loads the tutorial's level (EScene.LoadMaterial) with
 		// HHTutorialGame; with auto battle it is won: Start/End/LeaveTutorialGame go to the server, the
@@ -42,7 +35,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void AScenarioStageIsPlayedToItsResult()
 		{
-			string printed = Player.RunStart(PastTheTutorial +
+			string printed = Player.RunStart(Player.PastTheTutorial +
 				"click 1\nwait 1\nshow\nclick btnEnter\nwait 6\nshow\n" +
 				"click AutoSkillButtonPrefab(Clone)\nwait 90\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
 
@@ -81,7 +74,7 @@ namespace HiddenHeart.Tests
 		public void SurrenderEndsAMatchAndAPlayWithoutTicketsIsRefused()
 		{
 			const string surrender = "click 1\nwait 1\nclick btnEnter\nwait 8\nclick PauseButtonPrefab(Clone)\nshow\nclick btnSurrender\nwait 3\nshow\nclick btnExit\nwait 3\n";
-			var commands = new System.Text.StringBuilder(PastTheTutorial);
+			var commands = new System.Text.StringBuilder(Player.PastTheTutorial);
 			for (int i = 0; i < 30; ++i)
 				commands.Append(surrender);
 			string printed = Player.RunStart(commands + "show\nclick 1\nwait 1\nclick btnEnter\nwait 1\nshow\nquit\n");
@@ -110,7 +103,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void AConsoleCommandActsOnTheMatch()
 		{
-			string printed = Player.RunStart(PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 12\nshow\nconsole KillEnemy\nwait 1\nshow\n" +
+			string printed = Player.RunStart(Player.PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 12\nshow\nconsole KillEnemy\nwait 1\nshow\n" +
 				"click AutoSkillButtonPrefab(Clone)\nwait 60\nshow\nquit\n");
 
 			string level = printed.Substring(printed.IndexOf("scene 4 Scenario"));
@@ -128,7 +121,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void TheSquadFallsAndTheRevivalPopupEndsTheMatch()
 		{
-			string printed = Player.RunStart(PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 6\nconsole KillSquad\nwait 5\nshow\nquit\n");
+			string printed = Player.RunStart(Player.PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 6\nconsole KillSquad\nwait 5\nshow\nquit\n");
 
 			string level = printed.Substring(printed.IndexOf("scene 4 Scenario"));
 			string over = level.Substring(level.IndexOf("RevivalPopup(Clone) under HHUIRoot\n"));

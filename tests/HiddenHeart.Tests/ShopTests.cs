@@ -4,16 +4,12 @@ namespace HiddenHeart.Tests
 {
 	public class ShopTests
 	{
-		const string ToLobby =
-			"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
-			"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\n";
-
 		// The item shop: a gold item is bought (ShopItemPurchase) and the gacha popup shows it, the header
 		// the gold left, and the inventory's Etc tab has the item.
 		[Fact]
 		public void AGoldPurchaseLowersTheGoldAndAddsTheItem()
 		{
-			string printed = Player.RunStart(ToLobby + "click SHOP\nwait 2\nclick IID0030/btnBuy\nwait 1\nshow\nclick btnOK\nwait 4\nshow\n" +
+			string printed = Player.RunStart(Player.ToLobby + "click SHOP\nwait 2\nclick IID0030/btnBuy\nwait 1\nshow\nclick btnOK\nwait 4\nshow\n" +
 				"click GachaPopup(Clone)/btnOK\nclick btnBack\nwait 1\nclick INVENTORY\nwait 1\nclick TabEtc\nwait 1\nclick Line1/4\nshow\nquit\n");
 
 			Assert.Contains("lblMessage \"Buy Speed Scroll for 500 gold?\"", printed);
@@ -30,7 +26,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void APurchaseWithTooLittleGoldIsRefused()
 		{
-			string printed = Player.RunStart(ToLobby + "click SHOP\nwait 2\nclick IID0031/btnBuy\nwait 1\nshow\nclick btnOK\nwait 1\nshow\nquit\n");
+			string printed = Player.RunStart(Player.ToLobby + "click SHOP\nwait 2\nclick IID0031/btnBuy\nwait 1\nshow\nclick btnOK\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("lblPrice \"10,000\"", printed);
 			Assert.Contains("lblMessage \"Not enough gold\"", printed);
@@ -45,7 +41,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void ARealMoneyPurchaseEndsUnpaid()
 		{
-			string printed = Player.RunStart(ToLobby + "click btnCrystalCharge\nwait 1\nclick IID0010/btnBuy\nwait 1\nshow\nclick btnOK\nwait 3\nshow\nclick btnOK\nwait 1\nshow\nquit\n");
+			string printed = Player.RunStart(Player.ToLobby + "click btnCrystalCharge\nwait 1\nclick IID0010/btnBuy\nwait 1\nshow\nclick btnOK\nwait 3\nshow\nclick btnOK\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("lblMessage \"Buy 크리스탈 100개 for $0.99?\"", printed);
 			string started = printed.Substring(printed.IndexOf("API/ShopIAPItemPurchase"));
@@ -60,7 +56,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void AGachaDrawShowsTheCrestTheServerDrew()
 		{
-			string printed = Player.RunStart(ToLobby + "click SHOP\nwait 2\nclick btnGachaShop\nwait 1\nshow\nclick IID0050/btnBuy\nwait 1\nclick btnOK\nframes 2\nshow\nwait 4\nshow\nquit\n");
+			string printed = Player.RunStart(Player.ToLobby + "click SHOP\nwait 2\nclick btnGachaShop\nwait 1\nshow\nclick IID0050/btnBuy\nwait 1\nclick btnOK\nframes 2\nshow\nwait 4\nshow\nquit\n");
 
 			string gacha = printed.Substring(printed.IndexOf("    ItemList_Gacha\n"));
 			Assert.Contains("\n      IID0050\n", gacha.Substring(0, gacha.IndexOf("API/ShopItemPurchase")));
@@ -78,7 +74,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void AnItemIsSoldFromTheInventory()
 		{
-			string printed = Player.RunStart(ToLobby + "click INVENTORY\nwait 1\nclick TabEtc\nwait 1\nclick Line0/3\nclick HHInventoryScene/btnSell\nwait 1\nclick btnPlus\nshow\n" +
+			string printed = Player.RunStart(Player.ToLobby + "click INVENTORY\nwait 1\nclick TabEtc\nwait 1\nclick Line0/3\nclick HHInventoryScene/btnSell\nwait 1\nclick btnPlus\nshow\n" +
 				"click ItemSellPopup(Clone)/btnSell\nwait 1\nshow\nclick btnPopupClose\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("lblSelectCount \"2\"\n      lblMaxCount \"/5\"\n      lblSellPrice \"10\"\n", printed);

@@ -4,17 +4,13 @@ namespace HiddenHeart.Tests
 {
 	public class SocialTests
 	{
-		const string ToLobby =
-			"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
-			"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\n";
-
 		// The friends' follow tab: a recommended player is invited (InviteFriend) and its button is
 		// disabled, so a second invitation is refused; Chan's invitation is accepted (AcceptFriend) and
 		// the game friends' tab shows Chan.
 		[Fact]
 		public void AFriendIsInvitedAndAnInvitationAccepted()
 		{
-			string printed = Player.RunStart(ToLobby + "click FRIEND_MANAGEMENT\nwait 2\nclick TabFollowFriends\nwait 1\nshow\n" +
+			string printed = Player.RunStart(Player.ToLobby + "click FRIEND_MANAGEMENT\nwait 2\nclick TabFollowFriends\nwait 1\nshow\n" +
 				"click RecommendFriend_200001/btnInvite\nwait 1\nclick RecommendFriend_200001/btnInvite\nwait 1\nclick InviteFriend_1011/btnAccept\nwait 1\nshow\n" +
 				"click TabGameFriends\nwait 1\nshow\nquit\n");
 
@@ -36,7 +32,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void TheFacebookFriendsOfALinkedAccountAreListedAndInvited()
 		{
-			string printed = Player.RunStart(ToLobby + "click btnQuickMenu\nclick QuickMenuIcon4\nclick TabGameInfo\nclick btnLinkageAccount\nwait 1\nclick btnOK\nclick btnExit\nwait 1\n" +
+			string printed = Player.RunStart(Player.ToLobby + "click btnQuickMenu\nclick QuickMenuIcon4\nclick TabGameInfo\nclick btnLinkageAccount\nwait 1\nclick btnOK\nclick btnExit\nwait 1\n" +
 				"click FRIEND_MANAGEMENT\nwait 2\nclick TabPlatformAppFriends\nwait 1\nshow\nclick TabPlatformFriends\nwait 1\nshow\nclick PlatformFriend_0/btnInvite\nwait 1\nquit\n");
 
 			string listed = printed.Substring(printed.IndexOf("API/PlatformFriends"));
@@ -56,7 +52,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void MailIsReceivedOneByOneAndAllAtOnce()
 		{
-			string printed = Player.RunStart(ToLobby + "click MESSAGE_BOX\nwait 1\nshow\nclick Grid/0\nwait 1\nshow\nclick btnPopup_Pickup\nwait 1\nshow\n" +
+			string printed = Player.RunStart(Player.ToLobby + "click MESSAGE_BOX\nwait 1\nshow\nclick Grid/0\nwait 1\nshow\nclick btnPopup_Pickup\nwait 1\nshow\n" +
 				"click btnOK\nclick 0/btnDelete\nwait 1\nshow\nclick btnOK\nclick btnPickupAll\nwait 1\nshow\nclick btnOK\nclick btnPickupAll\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("lblName \"Welcome\"\n          lblDescription \"A gift for your first steps.\"\n", printed);
@@ -80,7 +76,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void TheDaysAttendanceRewardIsReceivedOnce()
 		{
-			string printed = Player.RunStart(ToLobby + "click MISSION_ROOM\nwait 1\nclick btnQuickMenu\nclick QuickMenuIcon2\nwait 1\nshow\nclick btnReceive\nwait 0.5\nshow\nwait 2\nshow\n" +
+			string printed = Player.RunStart(Player.ToLobby + "click MISSION_ROOM\nwait 1\nclick btnQuickMenu\nclick QuickMenuIcon2\nwait 1\nshow\nclick btnReceive\nwait 0.5\nshow\nwait 2\nshow\n" +
 				"click btnQuickMenu\nclick QuickMenuIcon2\nwait 1\nclick btnReceive\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("        ARLabel \"남은 출석 28일\"\n", printed);
@@ -101,7 +97,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void TheLanguageChangesEveryLocalizedLabel()
 		{
-			string printed = Player.RunStart(ToLobby + "click btnQuickMenu\nclick QuickMenuIcon4\nwait 1\nclick TabGameInfo\nclick btnWithdrawal\nshow\nclick TabLanguage\nshow\n" +
+			string printed = Player.RunStart(Player.ToLobby + "click btnQuickMenu\nclick QuickMenuIcon4\nwait 1\nclick TabGameInfo\nclick btnWithdrawal\nshow\nclick TabLanguage\nshow\n" +
 				"click English_10\nwait 2\nshow\nquit\n");
 
 			Assert.Contains("btnWithdrawal [button, disabled]", printed);
@@ -124,7 +120,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void TheLobbysPopupsOpenAndClose()
 		{
-			string printed = Player.RunStart(ToLobby + "click btnQuickMenu\nclick QuickMenuIcon0\nwait 1\nshow\nclick btnExit\nwait 1\nshow\n" +
+			string printed = Player.RunStart(Player.ToLobby + "click btnQuickMenu\nclick QuickMenuIcon0\nwait 1\nshow\nclick btnExit\nwait 1\nshow\n" +
 				"click btnQuickMenu\nclick QuickMenuIcon1\nwait 1\nshow\nclick btnQuickMenu\nclick QuickMenuIcon4\nwait 1\nshow\nclick btnExit\nwait 1\nshow\n" +
 				"key Escape\nwait 1\nshow\nclick btnClosePopup\nwait 1\nshow\nquit\n");
 
@@ -147,7 +143,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void TheShopRefreshNotificationsFollowTheirToggle()
 		{
-			string printed = Player.RunStart(ToLobby + "click btnQuickMenu\nclick QuickMenuIcon4\nwait 1\nclick RefreshShop/Toggle\nshow\nclick RefreshShop/Toggle\nshow\nquit\n");
+			string printed = Player.RunStart(Player.ToLobby + "click btnQuickMenu\nclick QuickMenuIcon4\nwait 1\nclick RefreshShop/Toggle\nshow\nclick RefreshShop/Toggle\nshow\nquit\n");
 
 			string[] shows = printed.Split("\nHHUIRoot\n");
 			Assert.Contains("NativePlugins: local notification 10003_03 \"상점이 갱신되었습니다\" scheduled in ", shows[0]);
@@ -163,7 +159,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void TheCouponPopupRefusesAnEmptySerialAndCloses()
 		{
-			string printed = Player.RunStart(ToLobby + "spawn CouponPopup\nclick btnConfirm\nwait 1\nshow\nclick btnOK\nclick CouponPopup/btnExit\nwait 1\nshow\nquit\n");
+			string printed = Player.RunStart(Player.ToLobby + "spawn CouponPopup\nclick btnConfirm\nwait 1\nshow\nclick btnOK\nclick CouponPopup/btnExit\nwait 1\nshow\nquit\n");
 
 			string[] shows = printed.Split("\nHHUIRoot\n");
 			Assert.Contains("      lblMessage \"GAMESTART_PLAYTICKET_WARNING\"\n", shows[1]);
@@ -201,7 +197,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void TheGuildNameCheckRefusesAOneLetterName()
 		{
-			string printed = Player.RunStart(ToLobby + "spawn HHGuildScene\nshow\nclick TabMake\ntype InputName a\nclick InputName/btnCheck\nshow\n" +
+			string printed = Player.RunStart(Player.ToLobby + "spawn HHGuildScene\nshow\nclick TabMake\ntype InputName a\nclick InputName/btnCheck\nshow\n" +
 				"type InputName ab\nclick InputName/btnCheck\nshow\nquit\n");
 
 			string[] shows = printed.Split("\nHHUIRoot\n");
@@ -216,7 +212,7 @@ namespace HiddenHeart.Tests
 		[Fact]
 		public void TheMissionRoomOpensAndCloses()
 		{
-			string printed = Player.RunStart(ToLobby + "click MISSION_ROOM\nwait 1\nshow\nclick btnBack\nwait 1\nshow\nquit\n");
+			string printed = Player.RunStart(Player.ToLobby + "click MISSION_ROOM\nwait 1\nshow\nclick btnBack\nwait 1\nshow\nquit\n");
 
 			string[] shows = printed.Split("\nHHUIRoot\n");
 			Assert.Contains("\n  HHMissionScene\n    TapAll [toggle off]\n", shows[1]);

@@ -15,9 +15,7 @@ namespace HiddenHeart.Tests
 		public void AWaveMatchPassesItsWavesAndIsPlayedToItsResult()
 		{
 			string printed = Player.RunStart(
-				"wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\nclick btnOK\nclick btnGuestLogin\nwait 1\n" +
-				"type NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\nclick WORLD_MAP\nwait 1\n" +
-				"click 1\nwait 1\nclick btnEnter\nwait 8\nclick PauseButtonPrefab(Clone)\nclick btnSurrender\nwait 3\nclick btnExit\nwait 3\n" +
+				Player.PastTheTutorial +
 				"click 1\nwait 1\nclick btnEnter\nwait 40\nshow\nkey Space\nwait 30\nshow\nconsole KillSquad\nwait 8\nshow\nclick btnExit\nwait 5\nshow\nquit\n",
 				scene: "WaveDefense");
 
