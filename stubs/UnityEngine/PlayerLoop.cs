@@ -454,10 +454,20 @@ namespace UnityEngine
 				if (Alive(mb) && mb.gameObject.activeInHierarchy) Message(mb, "OnApplicationPause", paused, false);
 		}
 
-		/// <summary>Forgets every object, scene, timer and clock: a new player (for a fresh start or a test).</summary>
+		/// <summary>
+		/// Forgets every object, scene, timer and clock but the frame count, which goes on from a frame of
+		/// its own (a new player in the same process, for a fresh start or a test; a script knows a quit
+		/// player by its last frame).
+		/// </summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in s_objects.ToArray()) go.m_destroyed = true;
+			// The player before ends as a player does: its scripts hear that the application quits.
+			RequestQuit();
+			foreach (GameObject go in s_objects.ToArray())
+			{
+				go.m_destroyed = true;
+				foreach (Component c in go.m_components) c.m_destroyed = true;
+			}
 			s_objects.Clear();
 			s_behaviours.Clear();
 			s_coroutines.Clear();
@@ -475,7 +485,7 @@ namespace UnityEngine
 			loadedLevelName = "";
 			QuitRequested = false;
 			Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.fixedTime = 0f;
-			Time.frameCount = 0;
+			Time.frameCount++;
 			Time.timeScale = 1f;
 			Input.Reset();
 		}

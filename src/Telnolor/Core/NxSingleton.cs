@@ -10,19 +10,17 @@ namespace Telnolor.Core
 	public class NxSingleton<T> : MonoBehaviour where T : MonoBehaviour
 	{
 		static T s_instance;
-		// The frame in which the application began to quit (-1: it has not). A player whose clock
-		// has started again from an earlier frame is a new one.
+		// The frame in which the application began to quit (-1: it has not). A quitting player runs
+		// no frame after it, so a later frame is a new player's.
 		static int s_quitFrame = -1;
-		static int s_lastFrame;
 
 		public static T instance
 		{
 			get
 			{
 				if (s_instance != null) return s_instance;
-				if (Time.frameCount < s_lastFrame) s_quitFrame = -1;
-				s_lastFrame = Time.frameCount;
-				if (s_quitFrame >= 0 && Time.frameCount >= s_quitFrame) return null;
+				if (s_quitFrame == Time.frameCount) return null;
+				s_quitFrame = -1;
 				s_instance = FindObjectOfType<T>();
 				if (s_instance == null)
 				{

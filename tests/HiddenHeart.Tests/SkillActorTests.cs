@@ -1,0 +1,123 @@
+using System.IO;
+using Telnolor.Core;
+using Telnolor.HiddenHeart;
+using Telnolor.HiddenHeart.Archetype;
+using Telnolor.HiddenHeart.Level;
+using Telnolor.HiddenHeart.SpineExtends;
+using UnityEngine;
+using Xunit;
+
+namespace HiddenHeart.Tests
+{
+	/// <summary>
+	/// A running match of stage 1-1 (past the tutorial), played in this process once for the tests
+	/// of this class (the game keeps its login in statics, so a process logs in once).
+	/// </summary>
+	public sealed class RunningMatch
+	{
+		public RunningMatch()
+		{
+			var host = Player.Boot(null, new StringWriter());
+			foreach (string line in (Player.PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 6").Split('\n'))
+				host.Execute(line);
+		}
+
+		/// <summary>The squad's first pawn (with its controller) and an enemy that is still unhurt.</summary>
+		public void Pawns(out HHAIPlayerPawn caster, out HHAIPawn enemy)
+		{
+			caster = null;
+			enemy = null;
+			foreach (HHAIPawn pawn in Object.FindObjectsOfType(typeof(HHAIPawn)))
+			{
+				if (pawn is HHAIPlayerPawn)
+					caster = caster ?? (HHAIPlayerPawn)pawn;
+				else if (pawn.Health == pawn.HealthMax)
+					enemy = enemy ?? pawn;
+			}
+		}
+	}
+
+	// The actors that the skills make in a match, each hitting through its own notify.
+	public class SkillActorTests : IClassFixture<RunningMatch>
+	{
+		readonly RunningMatch match;
+
+		public SkillActorTests(RunningMatch match)
+		{
+			this.match = match;
+		}
+
+		// A skill's effect asset (a name holding "SkeletonData", which the skills play as a damage
+		// actor): its "Effect" animation of a second carries the calc-damage notify at 0.5 s.
+		static void RegisterDamageEffect(string name)
+		{
+			using (PlayerLoop.BuildAssets())
+			{
+				var data = new Spine.SkeletonData(name);
+				data.AddAnimation("Effect", 1f);
+				var dataAsset = ScriptableObject.CreateInstance<HHSkeletonDataAsset>();
+				dataAsset.SetSkeletonData(data);
+				var go = new GameObject(name);
+				var anim = go.AddComponent<HHSkeletonAnimation>();
+				anim.skeletonDataAsset = dataAsset;
+				anim.AnimNotifyCollection = new FAnimNotifyEventCollection
+				{
+					AnimNotifyCollection = new[] { new FAnimNotifyEventCollection.AnimNotifyEventCollection("Effect",
+						new FAnimNotifyEvent(0.5f, ScriptableObject.CreateInstance<HHSpineAnimNotifyScriptable_CalcDamage>())) }
+				};
+				go.AddComponent<HHSpineEmitter>();
+				Resources.Register(name, go);
+			}
+		}
+
+		// The meteor skill (SK_0301, of CIDs 1005/1006) made as a damage actor on the enemy: its
+		// effect's calc-damage notify hurts every enemy in the skill's radius, once, and the actor
+		// is gone when the effect ends.
+		[Fact]
+		public void DamageActorHurtsTheEnemyInItsRadiusThroughItsNotify()
+		{
+			match.Pawns(out HHAIPlayerPawn caster, out HHAIPawn enemy);
+			RegisterDamageEffect("P_Proj_Meteor_SkeletonData");
+			var meteor = NxSingleton<HHArchetypeDataManager>.instance.GetSkillInfo("SK_0301");
+			meteor.thisProjectileArchetype.ProjFlightPackage = "P_Proj_Meteor_SkeletonData";
+			HHSkillInventory skill = caster.CreateSkillInventory(meteor);
+			int health = enemy.Health;
+
+			HHDamageActor actor = HHDamageActor.CreateInstance(caster, enemy.Location, skill, 50f, null, enemy);
+			PlayerLoop.RunFrames(10);
+			Assert.Equal(health, enemy.Health);
+			PlayerLoop.RunFrames(10);
+			int hurt = enemy.Health;
+			Assert.True(hurt < health);
+			PlayerLoop.RunFrames(20);
+			Assert.Equal(hurt, enemy.Health);
+			Assert.True(actor.bDeleteMe);
+		}
+
+		// A mouse trap (what a trap skill's tracer projectile leaves where it lands; its life is the
+		// skill's FixedDamage, here 3 s on a copy of the meteor skill, plus 0.01 a grade and level of
+		// the caster) set on the enemy: the enemy in its radius is hurt about once a second while it
+		// lasts (a hit may be evaded), and not after.
+		[Fact]
+		public void MouseTrapHurtsTheEnemyOnItWhileItLasts()
+		{
+			match.Pawns(out HHAIPlayerPawn caster, out HHAIPawn enemy);
+			var trap = new HHSkillInventoryArchetype();
+			trap.CopyFrom(NxSingleton<HHArchetypeDataManager>.instance.GetSkillInfo("SK_0301"));
+			trap.FixedDamage = 3f;
+			trap.thisProjectileArchetype = NxSingleton<HHArchetypeDataManager>.instance.GetProjectileArchetype(3);
+			int health = enemy.Health;
+
+			HHMouseTrapActor actor = HHMouseTrapActor.CreateInstance(caster, enemy.Location, trap,
+				trap.FixedDamage + (caster.GetGrade() + caster.GetPlayerLevel()) * 0.01f, 200, "HHDmgType_Magic");
+			PlayerLoop.RunSeconds(2.9f);
+			Assert.False(actor.bDeleteMe);
+			Assert.True(enemy.Health < health);
+			PlayerLoop.RunSeconds(0.3f);
+			Assert.True(actor.bDeleteMe);
+			int after = enemy.Health;
+			PlayerLoop.RunSeconds(1.5f);
+			Assert.Equal(after, enemy.Health);
+		}
+	}
+}
