@@ -217,7 +217,7 @@ namespace HiddenHeart.Start
 		/// What the screen shows: the active objects, indented by depth, each with what its widgets
 		/// show: a label's text, a button (and whether it can be clicked), a toggle's state, a sprite's
 		/// name (a blank sprite's colour when it is not white), an input's value, a pawn's health (and its speed when an effect changed it), the match's state, the HUD's messages, a healing
-		/// shrine's pool, the shaken camera's offset and the camera's effects (grayscale, flash, warning).
+		/// shrine's pool, the shaken camera's offset, where it views and how wide (what the player controller frames) and the camera's effects (grayscale, flash, warning).
 		/// </summary>
 		public static string Show()
 		{
@@ -245,7 +245,7 @@ namespace HiddenHeart.Start
 				else if (c is Telnolor.Core.NxGameInfo game && game.currentState != null && game.currentState.currentState != null) sb.Append(" [state ").Append(game.currentState.currentState).Append(']');
 				else if (c is Telnolor.Engine.NxGamePawn pawn) sb.Append(" [hp ").Append(pawn.Health).Append('/').Append(pawn.HealthMax).Append(']');
 				if (c is Telnolor.HiddenHeart.HHGamePawn speeded && speeded.SpeedRateMultiplier != 1f) sb.Append(" [speed x").Append(speeded.SpeedRateMultiplier.ToString("0.##", CultureInfo.InvariantCulture)).Append(']');
-				else if (c is Telnolor.HiddenHeart.CameraExtend.HHCameraShake) sb.Append(" [at ").Append(t.localPosition.x.ToString("0.00", CultureInfo.InvariantCulture)).Append(' ').Append(t.localPosition.y.ToString("0.00", CultureInfo.InvariantCulture)).Append(']');
+				else if (c is Telnolor.HiddenHeart.CameraExtend.HHCameraShake) sb.AppendFormat(CultureInfo.InvariantCulture, " [at {0:0.00} {1:0.00}] [view {2:0.00} {3:0.00}, size {4:0.00}]", t.localPosition.x, t.localPosition.y, t.position.x, t.position.y, t.GetComponent<Camera>().orthographicSize);
 				else if (c is Telnolor.HiddenHeart.CameraExtend.HHPostProcess post)
 				{
 					if (post.bGrayscale) sb.Append(" [grayscale]");

@@ -64,6 +64,12 @@ namespace HiddenHeart.Start
 			Area<HHHealingShrine>(a => { a.Health = 100; a.bIgnoreTeam = true; });
 			Area<HHShrineArea>(a => { a.bIgnoreTeam = true; a.CuriousType = Telnolor.HiddenHeart.CuriousSkillType.Berserk; a.ApplyValue = 50; a.KeepTime = 10; });
 			Area<HHPhysicsArea>(a => a.Friction = 100f);
+			foreach (JToken row in Table("ProjectileAssetInfo"))
+			{
+				string effect = (string)row["ProjFlightPackage"];
+				if (Telnolor.HiddenHeart.HHHelper.IsSpineAnimationAsset(effect))
+					Resources.Register(effect, Prefab(effect, DamageEffect));
+			}
 			foreach (JToken row in Table("FamilyInfo"))
 			{
 				string model = (string)row["SpineModelName"];
@@ -175,6 +181,26 @@ namespace HiddenHeart.Start
 			asset.PawnCollider.center = new Vector2(0f, 0.8f);
 			asset.PawnCollider.enabled = false;
 			asset.PawnAnim_WonTheMatch = "Win";
+			asset.PawnAnim_Roar = "Skill_Roar";
+		}
+
+		// A skill's effect that hurts where it plays (a projectile's package named as Spine data, which
+		// the skills play as a damage actor): its "Effect" of a second, whose calc-damage notify at half
+		// a second is when the damage is dealt.
+		static void DamageEffect(GameObject go)
+		{
+			var data = new Spine.SkeletonData(go.name);
+			data.AddAnimation("Effect", 1f);
+			var dataAsset = ScriptableObject.CreateInstance<HHSkeletonDataAsset>();
+			dataAsset.SetSkeletonData(data);
+			var anim = go.AddComponent<HHSkeletonAnimation>();
+			anim.skeletonDataAsset = dataAsset;
+			anim.AnimNotifyCollection = new FAnimNotifyEventCollection
+			{
+				AnimNotifyCollection = new[] { new FAnimNotifyEventCollection.AnimNotifyEventCollection("Effect",
+					new FAnimNotifyEvent(0.5f, ScriptableObject.CreateInstance<HHSpineAnimNotifyScriptable_CalcDamage>())) }
+			};
+			go.AddComponent<HHSpineEmitter>();
 		}
 
 		static Transform Socket(GameObject parent, string name, float height)

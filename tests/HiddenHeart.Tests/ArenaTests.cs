@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace HiddenHeart.Tests
@@ -42,6 +43,20 @@ namespace HiddenHeart.Tests
 			string back = over.Substring(over.IndexOf("scene 2 Frontend"));
 			Assert.Contains("\n  HHArenaScene\n", back);
 			Assert.Contains("lblArenaPoint \"5\"\n", back);
+		}
+
+		// The fighters cast their skills: Ari's mage, once the bell has brought it in, casts the meteor,
+		// whose damage actors fall in turn and whose effect's notify fells the player's fighter under it.
+		[Fact]
+		public void TheMagesMeteorFallsAsDamageActorsAndFellsTheFighterUnderIt()
+		{
+			string printed = Player.RunStart(Player.ToLobby +
+				"click ARENA_READY\nwait 2\nclick btnGameStart\nwait 39.4\nshow\nwait 0.4\nshow\nquit\n");
+
+			string[] shown = printed.Substring(printed.IndexOf("scene 7 Arena")).Split("\nHHArenaGame [state ");
+			Assert.Equal(2, Regex.Matches(shown[1], "(?<=\n)HHDamageActor\n  P_Proj_Meteor_SkeletonData\n").Count);
+			Assert.Contains("\nHHArenaPawn [hp 80/1000]\n", shown[1]);
+			Assert.DoesNotContain("\nHHArenaPawn [hp 80/1000]\n", shown[2]);
 		}
 	}
 }

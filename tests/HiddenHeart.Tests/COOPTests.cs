@@ -15,7 +15,7 @@ namespace HiddenHeart.Tests
 			string printed = Player.RunStart(
 				Player.ToLobby +
 				"click COOP_LIST\nwait 1\nclick 0\nwait 1\nshow\n" +
-				"click btnEnter\nwait 6\nshow\nwait 25\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
+				"click btnEnter\nwait 18\nshow\nwait 25\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
 
 			Assert.Contains("    1 [button]\n", printed);
 			Assert.Contains("          lblName \"Chan\"\n", printed);

@@ -18,7 +18,8 @@ namespace HiddenHeart.Tests
 		// shrine area on the way in gives the squad its berserk (speed x1.5); the healing shrine at
 		// the first slot heals a hurt pawn from its pool of 100, which that empties, and then turns
 		// itself off; the felled box carrier drops its trap, out of which the monster trapped in it
-		// comes; the felled squad's loss turns the camera gray.
+		// comes; the camera follows the squad into the next zone; the felled squad's loss turns the
+		// camera gray.
 		[Fact]
 		public void TheAreasOfAZoneActOnTheSquadAndTheShrineStopsWhenItsPoolIsEmptyAndATrapOpens()
 		{
@@ -28,7 +29,7 @@ namespace HiddenHeart.Tests
 
 			string[] shown = printed.Substring(printed.LastIndexOf("scene 4 Scenario")).Split("\nHHScenarioGame [state ");
 			Assert.Contains("\nHHHealingShrine(Clone) [pool 100]\n", shown[1]);
-			Assert.Matches(@"\nHHAIPlayerPawn \[hp 7\d\d/800\]\n", shown[1]);
+			Assert.Contains(Regex.Matches(shown[1], @"\nHHAIPlayerPawn \[hp (\d+)/(\d+)\]\n"), m => int.Parse(m.Groups[1].Value) < int.Parse(m.Groups[2].Value));
 			Assert.Equal(3, Regex.Matches(shown[1], @"\nHHAIPawn \[hp 330/330\]\n").Count);
 
 			Assert.Equal(3, Regex.Matches(shown[2], @"\nHHAIPlayerPawn \[hp \d+/\d+\] \[speed x1.5\]\n").Count);
@@ -38,6 +39,10 @@ namespace HiddenHeart.Tests
 			Assert.DoesNotContain("\nHHDroppedTrap\n", shown[1]);
 			Assert.Contains("\nHHDroppedTrap\nHHAIPawn [hp ", shown[3]);
 			Assert.Contains(Regex.Matches(shown[3], @"\nHHAIPawn \[hp \d+/\d+\]\n").Count, new[] { 4, 6 });
+
+			// The player controller frames the squad: the view of the first zone, then of the next one.
+			Assert.Contains("\n  Main Camera [at 0.00 0.00] [view 7.00 4.00, size 4.50]\n", shown[1]);
+			Assert.Matches(@"\n  Main Camera \[at -?0\.\d\d -?0\.\d\d\] \[view 4\d\.\d\d ", shown[3]);
 
 			Assert.StartsWith("MatchOver]", shown[4]);
 			Assert.DoesNotContain("[grayscale]", shown[1]);

@@ -3,7 +3,6 @@ using Telnolor.Core;
 using Telnolor.HiddenHeart;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.Level;
-using Telnolor.HiddenHeart.SpineExtends;
 using UnityEngine;
 using Xunit;
 
@@ -47,40 +46,14 @@ namespace HiddenHeart.Tests
 			this.match = match;
 		}
 
-		// A skill's effect asset (a name holding "SkeletonData", which the skills play as a damage
-		// actor): its "Effect" animation of a second carries the calc-damage notify at 0.5 s.
-		static void RegisterDamageEffect(string name)
-		{
-			using (PlayerLoop.BuildAssets())
-			{
-				var data = new Spine.SkeletonData(name);
-				data.AddAnimation("Effect", 1f);
-				var dataAsset = ScriptableObject.CreateInstance<HHSkeletonDataAsset>();
-				dataAsset.SetSkeletonData(data);
-				var go = new GameObject(name);
-				var anim = go.AddComponent<HHSkeletonAnimation>();
-				anim.skeletonDataAsset = dataAsset;
-				anim.AnimNotifyCollection = new FAnimNotifyEventCollection
-				{
-					AnimNotifyCollection = new[] { new FAnimNotifyEventCollection.AnimNotifyEventCollection("Effect",
-						new FAnimNotifyEvent(0.5f, ScriptableObject.CreateInstance<HHSpineAnimNotifyScriptable_CalcDamage>())) }
-				};
-				go.AddComponent<HHSpineEmitter>();
-				Resources.Register(name, go);
-			}
-		}
-
-		// The meteor skill (SK_0301, of CIDs 1005/1006) made as a damage actor on the enemy: its
-		// effect's calc-damage notify hurts every enemy in the skill's radius, once, and the actor
-		// is gone when the effect ends.
+		// The meteor skill (SK_0301, of CIDs 1005/1006; its projectile's package is a Spine effect, so
+		// it falls as a damage actor) made on the enemy: its effect's calc-damage notify hurts every
+		// enemy in the skill's radius, once, and the actor is gone when the effect ends.
 		[Fact]
 		public void DamageActorHurtsTheEnemyInItsRadiusThroughItsNotify()
 		{
 			match.Pawns(out HHAIPlayerPawn caster, out HHAIPawn enemy);
-			RegisterDamageEffect("P_Proj_Meteor_SkeletonData");
-			var meteor = NxSingleton<HHArchetypeDataManager>.instance.GetSkillInfo("SK_0301");
-			meteor.thisProjectileArchetype.ProjFlightPackage = "P_Proj_Meteor_SkeletonData";
-			HHSkillInventory skill = caster.CreateSkillInventory(meteor);
+			HHSkillInventory skill = caster.CreateSkillInventory(NxSingleton<HHArchetypeDataManager>.instance.GetSkillInfo("SK_0301"));
 			int health = enemy.Health;
 
 			HHDamageActor actor = HHDamageActor.CreateInstance(caster, enemy.Location, skill, 50f, null, enemy);

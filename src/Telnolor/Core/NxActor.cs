@@ -244,7 +244,7 @@ namespace Telnolor.Core
 			OnStart();
 		}
 
-		/// <summary>Runs OnPostBeginPlay once: when the actor is spawned, or at its first Start when it was placed.</summary>
+		/// <summary>Runs OnPostBeginPlay once, at the actor's first Start.</summary>
 		internal void BeginPlay()
 		{
 			if (m_bBegunPlay) return;

@@ -181,6 +181,9 @@ namespace Telnolor.Engine
 		{
 			base.OnAwake();
 			AddToPawnList();
+			// The pawn holds its inventory from its first moment: the game gives it its items before it
+			// begins play.
+			CreateInventoryManager();
 			EyeHeight = BaseEyeHeight;
 			defaultBaseEyeHeight = BaseEyeHeight;
 			Type machineType = StateMachineBehaviourExClass;

@@ -28,7 +28,9 @@ namespace Telnolor.Helper
 
 		/// <summary>
 		/// Spawns an actor of type T on this device: a new object with the actor, put at location and
-		/// rotation with its owner (and the owner's instigator) set before it wakes, then begun.
+		/// rotation with its owner (and the owner's instigator) set before it wakes. It begins play at its
+		/// Start, as a new object's scripts do, so the spawner sets it up first (the game gives a pawn its
+		/// items before the pawn makes its moves, among them one for each of its skills).
 		/// </summary>
 		public static T SpawnLocal<T>(Vector3 location, Quaternion rotation, NxActor owner, NetworkViewID viewID = default(NetworkViewID)) where T : NxActor
 		{
@@ -55,7 +57,6 @@ namespace Telnolor.Helper
 			if (actor is NxGamePawn && owner is Telnolor.Engine.Controller.NxController)
 				((NxGamePawn)actor).Controller = (Telnolor.Engine.Controller.NxController)owner;
 			host.SetActive(true);
-			actor.BeginPlay();
 			return actor;
 		}
 
