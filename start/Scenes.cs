@@ -112,6 +112,8 @@ namespace HiddenHeart.Start
 			new GameObject("WorldInfo").AddComponent<NxWorldInfo>().GameInfoClassName = gameClass.FullName;
 			loading(new GameObject(loadingName));
 			LevelAssets.Navigation();
+			// What tells the level scripts of the match (its events: match in progress, pawn dead, boss ...).
+			new GameObject("playMakerEventBroadcaster").AddComponent<Telnolor.HiddenHeart.PlayMaker.playMakerEventBroadcaster>();
 			var hud = HudRoot<HHBackendController>();
 			GameObject.Find("Main Camera").AddComponent<Telnolor.HiddenHeart.CameraExtend.HHCameraShake>();
 			var camera = GameObject.Find("Main Camera").AddComponent<Telnolor.HiddenHeart.CameraExtend.HHCamera>();

@@ -29,7 +29,8 @@ namespace HiddenHeart.Tests
 		// From the lobby: the world map shows stage 1-1 open, its ready popup shows the squad and the
 		// ticket cost, and Start enters the game: the server answers with the level map, the scenario
 		// level (EScene.LoadCloth) loads, its match starts with the map's enemies and the squad walks
-		// in (past the tutorial). With auto battle on, the squad clears the first zone, moves on, kills the boss of the
+		// in (past the tutorial); the first zone's level script, told that the match is in progress, holds
+		// the game in its scene (InPlayMakerScene) until a pawn falls. With auto battle on, the squad clears the first zone, moves on, kills the boss of the
 		// last one and wins: End/LeaveScenarioGame go to the server, the result screen shows the gold
 		// and exp it granted, and Exit goes back to the world map with the gold added.
 		[Fact]
@@ -47,7 +48,8 @@ namespace HiddenHeart.Tests
 			string level = printed.Substring(printed.IndexOf("scene 4 Scenario"));
 			string started = level.Substring(0, level.IndexOf("\nHHScenarioGame [state ", level.IndexOf("HHAIPlayerPawn")));
 			Assert.Contains("\nHHScenarioGameHUD\n", started);
-			Assert.Contains("\nHHScenarioGame [state MatchInProgress]\n", started);
+			Assert.Contains("\nHHScenarioGame [state InPlayMakerScene]\n", started);
+			Assert.Contains("\nLevelScript.Stage1.Zone1(Clone) [fsm Ambush]\n", started);
 			Assert.Contains("\nHHAIPawn [hp ", started);
 			Assert.Contains("\nHHAIPlayerController\n", started);
 			Assert.Contains("\nHHAIPlayerPawn [hp 800/800]\n", started);
