@@ -88,6 +88,7 @@ namespace HiddenHeart.Start
 			hud.gameObject.AddComponent<HHPlayerInfoMgr>();
 			hud.QuickMenuIconInfos = QuickMenuIcons();
 			hud.WebViewPrefab = WebViewPopup;
+			Broadcast(Child(hud.gameObject, "Broadcast"));
 			GameObject wealth = Prefab("WealthInfo", WealthInfo);
 			GameObject quickMenu = Prefab("QuickMenu", QuickMenu);
 			var screens = new List<GameHudSceneInfo>
@@ -1138,6 +1139,37 @@ namespace HiddenHeart.Start
 				Button(go, charge, "");
 			wealth.goShopPrefab = Prefab("PopupShop", PopupShop);
 			wealth.UserPortraitPrefab = Prefab("UserPortraitPopup", UserPortraitPopup);
+		}
+
+		// The broadcast over the frontend's screens: the banner of one notice, the button to the list of
+		// the last notices (which the header's chat button opens too), and that list (its scroll list's
+		// lines, its close button, and the dim beside it, whose click closes it too).
+		static void Broadcast(GameObject go)
+		{
+			var broadcast = go.AddComponent<HHBroadcast>();
+			broadcast.AloneRoot = BroadcastLine(Child(go, "Alone")).gameObject;
+			Button(go, "btnAll", "ALL");
+			broadcast.AllRoot = Child(go, "All");
+			Child(broadcast.AllRoot, "Dim").AddComponent<UIEventTrigger>();
+			GameObject list = Child(broadcast.AllRoot, "ScrollList");
+			list.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 400f);
+			list.AddComponent<UIScrollView>();
+			GameObject lines = Child(list, "Lines");
+			lines.AddComponent<UIWidget>();
+			for (int i = 0; i < 12; ++i)
+				BroadcastLine(Child(lines, "Line" + i)).height = 40;
+			Button(broadcast.AllRoot, "btnExit", "CLOSE");
+		}
+
+		// A notice's line: the player's name, the icon of its kind, its text and its background.
+		static UIWidget BroadcastLine(GameObject line)
+		{
+			var widget = line.AddComponent<UIWidget>();
+			Label(line, "lblHead", "");
+			Child(line, "sprIcon").AddComponent<UISprite>();
+			Label(line, "lblTail", "");
+			Child(line, "Background").AddComponent<UISprite>();
+			return widget;
 		}
 
 		// The popup shop that the header's charge buttons open: a tab a category (tickets, gold,

@@ -116,12 +116,14 @@ namespace HiddenHeart.Tests
 
 		// The header: the gold charge opens the popup shop on its gold tab, whose item is bought with
 		// crystals (ShopItemPurchase) and the header shows the server's gold and crystal; a second buy
-		// without crystals is refused before it reaches the server; the mail button opens the mailbox.
+		// without crystals is refused before it reaches the server; the mail button opens the mailbox;
+		// the chat button opens the broadcast's list of notices, and its close button closes it.
 		[Fact]
 		public void TheHeadersChargeOpensThePopupShopAndItsMailTheMailbox()
 		{
 			string printed = Player.RunStart(Player.ToLobby + "click btnGoldCharge\nwait 1\nshow\nclick IID0020/btnBuy\nwait 1\nclick btnOK\nwait 2\nclick btnOK\nwait 1\n" +
-				"click IID0020/btnBuy\nwait 1\nshow\nclick btnOK\nclick PopupShop(Clone)/btnExit\nwait 1\nclick btnMessageBox\nwait 1\nshow\nquit\n");
+				"click IID0020/btnBuy\nwait 1\nshow\nclick btnOK\nclick PopupShop(Clone)/btnExit\nwait 1\nclick btnMessageBox\nwait 1\nshow\n" +
+				"click btnChating\nshow\nclick All/btnExit\nshow\nquit\n");
 
 			Assert.Contains("        TabGOLD [toggle on]\n", printed);
 			Assert.Contains("        IID0020\n", printed);
@@ -133,6 +135,10 @@ namespace HiddenHeart.Tests
 			Assert.Contains("API/MailBox", bought);
 			Assert.Contains("\n  HHMessageBoxScene\n", bought);
 			Assert.DoesNotContain("Exception", printed);
+
+			string[] shown = bought.Split("\nMain Camera\n");
+			Assert.Contains("\n  Broadcast\n    btnAll [button]\n      Label \"ALL\"\n    All\n      Dim\n      ScrollList\n", shown[shown.Length - 2]);
+			Assert.DoesNotContain("\n    All\n", shown[shown.Length - 1]);
 		}
 
 		// The player's portrait: the popup offers the owned heroes' portraits with the worn one marked;
