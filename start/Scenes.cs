@@ -565,9 +565,7 @@ namespace HiddenHeart.Start
 				toggle.startsActive = tab == "League";
 			}
 			UnityEngine.Object.DestroyImmediate(ranking.ScrollRoot.gameObject);
-			GameObject ranks = Child(ranking.gameObject, "RankList");
-			ranks.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 400f);
-			ranks.AddComponent<UIScrollView>();
+			GameObject ranks = ScrollPanel(ranking.gameObject, "RankList");
 			GameObject grid = Child(ranks, "Grid");
 			grid.AddComponent<UIWidget>().height = 100;
 			for (int i = 0; i < 5; ++i)
@@ -672,9 +670,7 @@ namespace HiddenHeart.Start
 		{
 			var popup = go.AddComponent<HHCOOPReadyPopup>();
 			popup.TapGroupIndex = 31;
-			GameObject friends = Child(go, "FriendScrollRoot");
-			friends.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 400f);
-			friends.AddComponent<UIScrollView>();
+			GameObject friends = ScrollPanel(go, "FriendScrollRoot");
 			GameObject rows = Child(friends, "Grid");
 			rows.AddComponent<UIWidget>().height = 100;
 			for (int i = 0; i < 5; ++i)
@@ -882,9 +878,7 @@ namespace HiddenHeart.Start
 			popup.CrestSortRoot = Child(go, "Sort");
 			Button(popup.CrestSortRoot, "btnSortGrade", "GRADE");
 			Button(popup.CrestSortRoot, "btnSortStat", "STAT");
-			GameObject list = Child(go, "ScrollList");
-			list.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 400f);
-			list.AddComponent<UIScrollView>();
+			GameObject list = ScrollPanel(go, "ScrollList");
 			GameObject grid = Child(list, "Grid");
 			grid.AddComponent<UIWidget>();
 			for (int i = 0; i < 5; ++i)
@@ -1075,9 +1069,7 @@ namespace HiddenHeart.Start
 			Fill(list);
 			Button(list.CrestSortRoot, "btnSortGrade", "GRADE");
 			Button(list.CrestSortRoot, "btnSortStat", "STAT");
-			GameObject panel = Child(Child(Child(go, "CrestList"), "ScrollView"), "ScrollList_Crest");
-			panel.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 400f);
-			panel.AddComponent<UIScrollView>();
+			GameObject panel = ScrollPanel(Child(Child(go, "CrestList"), "ScrollView"), "ScrollList_Crest");
 			GameObject grid = Child(panel, "Grid");
 			grid.AddComponent<UIWidget>();
 			for (int i = 0; i < 5; ++i)
@@ -1151,9 +1143,7 @@ namespace HiddenHeart.Start
 			Button(go, "btnAll", "ALL");
 			broadcast.AllRoot = Child(go, "All");
 			Child(broadcast.AllRoot, "Dim").AddComponent<UIEventTrigger>();
-			GameObject list = Child(broadcast.AllRoot, "ScrollList");
-			list.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 400f);
-			list.AddComponent<UIScrollView>();
+			GameObject list = ScrollPanel(broadcast.AllRoot, "ScrollList");
 			GameObject lines = Child(list, "Lines");
 			lines.AddComponent<UIWidget>();
 			for (int i = 0; i < 12; ++i)
@@ -1204,9 +1194,7 @@ namespace HiddenHeart.Start
 				toggle.group = 31;
 				toggle.startsActive = type == UserPortraitType.Portrait;
 			}
-			GameObject list = Child(go, "ScrollRoot");
-			list.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 400f);
-			list.AddComponent<UIScrollView>();
+			GameObject list = ScrollPanel(go, "ScrollRoot");
 			popup.ScrollRoot = list.transform;
 			GameObject grid = Child(list, "Grid");
 			grid.AddComponent<UIWidget>().height = 100;
@@ -1493,9 +1481,7 @@ namespace HiddenHeart.Start
 		/// </summary>
 		static GameObject ScrollList(GameObject parent, string name)
 		{
-			GameObject root = Child(parent, name);
-			root.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 400f);
-			root.AddComponent<UIScrollView>();
+			GameObject root = ScrollPanel(parent, name);
 			GameObject grid = Child(root, "Grid");
 			grid.AddComponent<UIWidget>().height = 100;
 			for (int i = 0; i < 5; ++i)
@@ -1541,6 +1527,15 @@ namespace HiddenHeart.Start
 				fill(go);
 				return go;
 			}
+		}
+
+		// A clipped panel (600 by 400) that scrolls, named name under parent.
+		static GameObject ScrollPanel(GameObject parent, string name)
+		{
+			GameObject panel = Child(parent, name);
+			panel.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 400f);
+			panel.AddComponent<UIScrollView>();
+			return panel;
 		}
 
 		static GameObject Child(GameObject parent, string name)

@@ -197,8 +197,8 @@ namespace Telnolor.Engine
 		}
 
 		/// <summary>
-		/// The pawn begins play: a default controller at startup, its animations, its inventory, and
-		/// the controller that spawned it (its owner, when it is one) possesses it.
+		/// The pawn begins play: a default controller at startup, its animations, and the controller
+		/// that spawned it (its owner, when it is one) possesses it.
 		/// </summary>
 		public override void OnPostBeginPlay()
 		{
@@ -209,7 +209,6 @@ namespace Telnolor.Engine
 			if (WorldInfo != null && WorldInfo.bStartup && Health > 0 && !bDontPossess)
 				SpawnDefaultController();
 			InitAnimTree();
-			CreateInventoryManager();
 			if (!bDontPossess && Controller != null && Controller.Pawn != this)
 				Controller.Possess(this, false);
 		}
