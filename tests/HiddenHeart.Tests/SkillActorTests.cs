@@ -1,8 +1,13 @@
+using System.Collections.Generic;
 using System.IO;
+using HutongGames.PlayMaker;
 using Telnolor.Core;
 using Telnolor.HiddenHeart;
 using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.Level;
+using Telnolor.HiddenHeart.Networks;
+using Telnolor.HiddenHeart.PlayMaker.Actions;
+using Telnolor.Network;
 using UnityEngine;
 using Xunit;
 
@@ -91,6 +96,42 @@ namespace HiddenHeart.Tests
 			int after = enemy.Health;
 			PlayerLoop.RunSeconds(1.5f);
 			Assert.Equal(after, enemy.Health);
+		}
+
+		// An AI actor factory of the zone, handed a pawn entry of the zone whose replication info waits
+		// in the pool and one spawn point, and started by a level script's playMaker_ActivateAIFactory:
+		// it brings that pawn in at the point, with the entry's health, once. (Nothing in the game's
+		// code makes a factory or hands it its pawns: playMaker_GetLevelActor only finishes.)
+		[Fact]
+		public void ActorFactoryStartedByALevelScriptSpawnsItsPawnAtItsPoint()
+		{
+			ZoneInfos zone = NxSingleton<HHLevelManager>.instance.CurrentBattleZoneInfo;
+			HHGamePawnActor entry = zone.GamePawns[0];
+			zone.GamePawns.Add(new HHGamePawnActor() { GUID = 990001, CID = entry.CID, PlayerLevel = entry.PlayerLevel, TeamNumber = entry.TeamNumber,
+				HP = 777, ATK = entry.ATK, Scale2D = Vector2.one, OptionObject = string.Empty, TrappedPawnGUID = new List<long>() });
+			var pri = ScriptableObject.CreateInstance<HHPlayerReplicationInfo>();
+			pri.PlayerID = 990001;
+			NxPlayerReplicationInfo.AddInactivePRI(pri);
+			HHLevelZoneNavigationPoint point = zone.ZonePrefab.RootZoneNavigationPoints.GetComponentsInChildren<HHLevelZoneNavigationPoint>()[0];
+			var factory = new GameObject("Factory").AddComponent<HHActorFactoryAIActor>();
+			factory.SpawnLocations = new List<HHLevelZoneNavigationPoint>() { point };
+			factory.GamePawnGUID = new List<long>() { 990001 };
+			factory.Reset();
+
+			var script = new GameObject("LevelScript").AddComponent<PlayMakerFSM>();
+			var activate = (playMaker_ActivateAIFactory)script.Fsm.AddState("Spawn").AddAction(typeof(playMaker_ActivateAIFactory));
+			activate.storeLevelActor = new FsmObject() { Value = factory };
+			script.Fsm.StartState = "Spawn";
+			PlayerLoop.RunSeconds(2f);
+
+			HHAIPawn spawned = null;
+			foreach (HHAIPawn pawn in Object.FindObjectsOfType(typeof(HHAIPawn)))
+				if (pawn.PlayerReplicationInfo == pri)
+					spawned = pawn;
+			Assert.NotNull(spawned);
+			Assert.Equal(777, spawned.HealthMax);
+			Assert.True(Vector3.Distance(point.position, spawned.Location) < 1.5f);
+			Assert.False(factory.IsActivate);
 		}
 	}
 }
