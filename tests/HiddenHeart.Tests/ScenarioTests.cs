@@ -30,7 +30,8 @@ namespace HiddenHeart.Tests
 		// ticket cost, and Start enters the game: the server answers with the level map, the scenario
 		// level (EScene.LoadCloth) loads, its match starts with the map's enemies and the squad walks
 		// in (past the tutorial); the first zone's level script, told that the match is in progress, holds
-		// the game in its scene (InPlayMakerScene) until a pawn falls. With auto battle on, the squad clears the first zone, moves on, kills the boss of the
+		// the game in its scene (InPlayMakerScene) until a pawn falls. With auto battle on, the goblin
+		// archers set their mouse traps, the squad clears the first zone, moves on, kills the boss of the
 		// last one and wins: End/LeaveScenarioGame go to the server, the result screen shows the gold
 		// and exp it granted, and Exit goes back to the world map with the gold added.
 		[Fact]
@@ -38,7 +39,7 @@ namespace HiddenHeart.Tests
 		{
 			string printed = Player.RunStart(Player.PastTheTutorial +
 				"click 1\nwait 1\nshow\nclick btnEnter\nwait 6\nshow\n" +
-				"click AutoSkillButtonPrefab(Clone)\nwait 90\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
+				"click AutoSkillButtonPrefab(Clone)\nwait 10\nshow\nwait 80\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
 
 			Assert.Contains("        1 [button]\n          Label \"1-1\"\n", printed);
 			Assert.Contains("      lblUsePlayTicketCount \"x 1\"\n", printed);
@@ -54,6 +55,9 @@ namespace HiddenHeart.Tests
 			Assert.Contains("\nHHAIPlayerController\n", started);
 			Assert.Contains("\nHHAIPlayerPawn [hp 800/800]\n", started);
 			Assert.Contains("\nBattleZone_1_2\n", started);
+			// A goblin archer's trap skill has left its trap where its shot landed.
+			string fighting = level.Substring(level.IndexOf("\nHHScenarioGame [state ", level.IndexOf("HHAIPlayerPawn")));
+			Assert.Contains("\nHHMouseTrapActor\n", fighting.Substring(0, fighting.IndexOf("API/EndScenarioMatch")));
 
 			string over = level.Substring(level.IndexOf("API/EndScenarioMatch"));
 			Assert.Contains("API/LeaveScenarioGame", over);

@@ -26,7 +26,10 @@ namespace HiddenHeart.Tests
 				host.Execute(line);
 		}
 
-		/// <summary>The squad's first pawn (with its controller) and an enemy that is still unhurt.</summary>
+		/// <summary>
+		/// The squad's first pawn (with its controller) and an enemy that is still unhurt and not casting
+		/// a skill (a caster is not hurt), blinded so that it casts none and evading no hit.
+		/// </summary>
 		public void Pawns(out HHAIPlayerPawn caster, out HHAIPawn enemy)
 		{
 			caster = null;
@@ -35,9 +38,11 @@ namespace HiddenHeart.Tests
 			{
 				if (pawn is HHAIPlayerPawn)
 					caster = caster ?? (HHAIPlayerPawn)pawn;
-				else if (pawn.Health == pawn.HealthMax)
+				else if (pawn.Health == pawn.HealthMax && !pawn.bIsInvulnerable)
 					enemy = enemy ?? pawn;
 			}
+			enemy.bCanNotBeUsedSkill = Telnolor.CommonConstant.ECanNotBeUsedSkillType.ECanNotBeUsedSkillType_Blind;
+			enemy.AdjustEvasionRate = -1f;
 		}
 	}
 
@@ -75,7 +80,7 @@ namespace HiddenHeart.Tests
 		// A mouse trap (what a trap skill's tracer projectile leaves where it lands; its life is the
 		// skill's FixedDamage, here 3 s on a copy of the meteor skill, plus 0.01 a grade and level of
 		// the caster) set on the enemy: the enemy in its radius is hurt about once a second while it
-		// lasts (a hit may be evaded), and not after.
+		// lasts, and not after.
 		[Fact]
 		public void MouseTrapHurtsTheEnemyOnItWhileItLasts()
 		{

@@ -572,9 +572,14 @@ namespace Telnolor.Core
 			StartHumans();
 			StartBots();
 
-			// Every pawn and squad learns that the match starts (their inventories and plans wait for it).
+			// Every pawn, its items and every squad learn that the match starts (the items' timers and
+			// the plans wait for it).
 			for (NxGamePawn P = NxGamePawn.AllPawns; P != null; P = P.NextPawn)
+			{
 				P.MatchStarting();
+				if (P.InvManager != null)
+					P.InvManager.MatchStarting();
+			}
 			var squads = new System.Collections.Generic.HashSet<NxSquadAI>();
 			for (NxAIController B = NxAIController.AllAIControllers; B != null; B = B.NextBot)
 				if (B.Squad != null && squads.Add(B.Squad))

@@ -288,11 +288,9 @@ namespace Telnolor.Engine
 		{
 		}
 
-		/// <summary>The match starts: the pawn's items are told.</summary>
+		/// <summary>The match starts (the game info tells the pawn's items itself).</summary>
 		public virtual void MatchStarting()
 		{
-			if (InvManager != null)
-				InvManager.MatchStarting();
 		}
 
 		/// <summary>Sets up the pawn's animations (the base pawn has none).</summary>
