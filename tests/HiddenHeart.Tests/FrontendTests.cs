@@ -157,12 +157,16 @@ namespace HiddenHeart.Tests
 		}
 
 		// The soul stone popup's Move buttons: the gacha shop's leads to the shop on its gacha tab, the
-		// open stage's to the world map with that stage's ready popup; the locked stage's row has none.
+		// open stage's to the world map with that stage's ready popup; the locked stage's row has none,
+		// and the arena's row after it leads to the arena.
 		[Fact]
 		public void TheSoulStonesMoveButtonsLeadToTheShopAndTheStage()
 		{
 			string toStones = "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick btnSoulStone\nwait 1\n";
-			string printed = Player.RunStart(Player.ToLobby + toStones + "show\nclick Place/0\nwait 1\nshow\nclick btnBack\nwait 1\n" + toStones + "click Place(Clone)/2\nwait 1\nshow\nquit\n");
+			string printed = Player.RunStart(Player.ToLobby + toStones + "click Place(Clone)/4\nwait 1\nshow\nclick btnBack\nwait 1\n" + toStones +
+				"show\nclick Place/0\nwait 1\nshow\nclick btnBack\nwait 1\n" + toStones + "click Place(Clone)/2\nwait 1\nshow\nquit\n");
+
+			Assert.Contains("\n  HHArenaScene\n", printed);
 
 			Assert.Contains("              Desc \"Item navigation scenario 1-2 (Easy)\"\n              Frame\n            Place(Clone)\n", printed);
 			string shop = printed.Substring(printed.IndexOf("API/LimitedShopItemInfo"));

@@ -383,10 +383,8 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
         public void OnClicked_Move(object arg)
         {
             int key = (int)arg;
-            // Keys can have gaps because rows without a move button still take an index. This
-            // count check can therefore turn away a key that is present, such as key 3 when only
-            // keys 0 and 3 exist.
-            if (MovePoints.Count <= key)
+            // Keys can have gaps because rows without a move button still take an index.
+            if (MovePoints.ContainsKey(key) == false)
             {
                 return;
             }
