@@ -1100,17 +1100,20 @@ namespace Telnolor.HiddenHeart
         }
 
         /// <summary>
-        /// Searches for an attack position near spotActor, in this order of preference. First the
-        /// outer distance on this pawn's side, then BestSpotDistance, then minSpotDistance. For
-        /// ranged attackers it also tries the pawn's own x with a vertical shift. Finally it tries
-        /// the same three distances on the far side of the target. Returns NxHelper.outOfTheWay
-        /// when nothing is reachable, including when spotActor is null.
+        /// FindBestSpotForAttack with this pawn's collision radius as minSpotDistance.
         /// </summary>
         public Vector3 FindBestSpotForAttack(NxGamePawn spotActor, float BestSpotDistance, float withinVerticalAttackRange)
         {
             return FindBestSpotForAttack(spotActor, BestSpotDistance, withinVerticalAttackRange, GetCollisionRadius());
         }
 
+        /// <summary>
+        /// Searches for an attack position near spotActor, in this order of preference. First the
+        /// outer distance on this pawn's side, then BestSpotDistance, then minSpotDistance. For
+        /// ranged attackers it also tries the pawn's own x with a vertical shift. Finally it tries
+        /// the same three distances on the far side of the target. Returns NxHelper.outOfTheWay
+        /// when nothing is reachable, including when spotActor is null.
+        /// </summary>
         public Vector3 FindBestSpotForAttack(NxGamePawn spotActor, float BestSpotDistance, float withinVerticalAttackRange, float minSpotDistance)
         {
             //! 예외 처리

@@ -736,8 +736,8 @@ namespace HiddenHeart.Start
 		}
 
 		// The friends: a tab (toggle group 1; the game friends' first) a list, each list's panel with four rows. The game's and
-		// the Facebook app's friends (name, level, the send buttons), the Facebook friends to invite,
-		// and the follow tab: the invitations to accept or reject and the players to invite.
+		// the Facebook app's friends (name, level, the send buttons), the Facebook friends to invite (the
+		// invite buttons wired to the list's InviteFriend, as the scene wires them), and the follow tab: the invitations to accept or reject and the players to invite.
 		static void FriendManagementScene(GameObject go)
 		{
 			GameObject tabs = Child(go, "Tabs");
@@ -748,7 +748,10 @@ namespace HiddenHeart.Start
 				toggle.startsActive = tab == "GameFriends";
 			}
 			FriendRows(Child(go, "PlatformAppFriends").AddComponent<HHFriendMgr_PlatformAppFriends>().gameObject, "ScrollList", "btnSendPlayTicket", "btnSendCrystal");
-			FriendRows(Child(go, "PlatformFriends").AddComponent<HHFriendMgr_PlatformFriends>().gameObject, "ScrollList", "btnInvite");
+			var platformFriends = Child(go, "PlatformFriends").AddComponent<HHFriendMgr_PlatformFriends>();
+			FriendRows(platformFriends.gameObject, "ScrollList", "btnInvite");
+			foreach (UIButton invite in platformFriends.GetComponentsInChildren<UIButton>(true))
+				invite.onClick.Add(new EventDelegate(platformFriends, "InviteFriend"));
 			FriendRows(Child(go, "GameFriends").AddComponent<HHFriendMgr_GameFriends>().gameObject, "ScrollList", "btnSendPlayTicket", "btnSendCrystal", "btnDeleteFriend");
 			GameObject follow = Child(go, "FollowFriends");
 			follow.AddComponent<HHFriendMgr_InviteList>();

@@ -331,7 +331,6 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
         public void onClickedInvite(string name)
         {
-            InviteFriend();
         }
 
         protected void RequestList()

@@ -1,10 +1,8 @@
 namespace Telnolor.Encryption
 {
 	/// <summary>
-	/// The engine's text cryptor, as the game calls it for its hidden resources (the HUD info file,
-	/// the store key). By the rules of this project it decodes nothing: Decrypt hands the text on
-	/// unchanged. Nothing hidden is decoded here and no decoder is written; data that is meant to be
-	/// read here ships in plain form.
+	/// The engine's text cryptor, as the game calls it for the HUD info file and the store key:
+	/// Decrypt hands the text on unchanged.
 	/// </summary>
 	public static class CryptorEngine
 	{
