@@ -440,11 +440,9 @@ namespace Telnolor.HiddenHeart
             }
             else
             {
-                Vector3 k = (NewPlayer.Pawn as HHGamePawn).originScale3D;
-                // When a start spot is used, its X and Y scale multiply the pawn's own scale
-                // (originScale3D; Scale3D also holds the depth scale of where it stands, which a
-                // pawn turned while it was possessed already has). Without one, the pawn keeps its
-                // own scale, and Z is never changed.
+                Vector3 k = NewPlayer.Pawn.Scale3D;
+                // When a start spot is used, its X and Y scale multiply the pawn's scale. Without
+                // one, the pawn keeps its current scale, and Z is never changed.
                 k.x *= startSpot != null ? startSpot.scale.x : 1f;
                 k.y *= startSpot != null ? startSpot.scale.y : 1f;
                 (NewPlayer.Pawn as HHGamePawn).originScale3D = k;

@@ -678,7 +678,7 @@ namespace Telnolor.HiddenHeart
             if (HHLoadingScene.instance != null || PlayerOwner == null || PlayerOwner.WorldInfo == null || PlayerOwner.WorldInfo.GameInfo == null
                 || PlayerOwner.WorldInfo.bStartup == false
                 || PlayerOwner.WorldInfo.GameInfo.MatchIsInProgress() == false
-                || PlayerOwner.IsInState(PlayerOwner.PlayerWalkingState) == false)
+                || PlayerOwner.IsInState(NxControllerStateMachine.EControllerState.Playing) == false)
                 return;
 
             if (BackendHudCtrl != null)
