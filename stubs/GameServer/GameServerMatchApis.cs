@@ -531,7 +531,8 @@ namespace HiddenHeartServer
 					s.TutorialStatus = 2;
 					break;
 				case "Arena":
-					int rankPoint = win ? 10 + 2 * s.WinningStreak : -5;
+					// A draw (MatchResultType 8, the arena's Draw) neither gains nor loses rank points.
+					int rankPoint = win ? 10 + 2 * s.WinningStreak : resultType == 8 ? 0 : -5;
 					int arenaPoint = win ? 5 : 1;
 					s.WinningStreak = win ? s.WinningStreak + 1 : 0;
 					s.RankPoint = Math.Max(0, s.RankPoint + rankPoint);

@@ -1,4 +1,7 @@
+using System.IO;
 using System.Text.RegularExpressions;
+using Telnolor.HiddenHeart;
+using UnityEngine;
 using Xunit;
 
 namespace HiddenHeart.Tests
@@ -57,6 +60,22 @@ namespace HiddenHeart.Tests
 			Assert.Equal(2, Regex.Matches(shown[1], "(?<=\n)HHDamageActor\n  P_Proj_Meteor_SkeletonData\n").Count);
 			Assert.Contains("\nHHArenaPawn [hp 80/1000]\n", shown[1]);
 			Assert.DoesNotContain("\nHHArenaPawn [hp 80/1000]\n", shown[2]);
+		}
+
+		// The time limit ends an arena match in a draw (the game's EndGame turns it into Draw, result
+		// type 8): the server scores it as one, with no rank points lost.
+		[Fact]
+		public void TheTimeLimitEndsAnArenaMatchInADraw()
+		{
+			var host = Player.Boot(null, new StringWriter());
+			foreach (string line in (Player.ToLobby + "click ARENA_READY\nwait 2\nclick btnGameStart\nwait 10").Split('\n'))
+				host.Execute(line);
+			Object.FindObjectOfType<HHArenaGame>().EndGame(null, "TimeLimit");
+			host.Execute("wait 5");
+
+			string shown = HiddenHeart.Start.Host.Show();
+			Assert.Contains("\n    Result_Fail\n", shown);
+			Assert.Contains("    lblArenaScore \"+0\"\n", shown);
 		}
 	}
 }

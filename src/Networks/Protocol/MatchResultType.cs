@@ -3,7 +3,7 @@ namespace Telnolor.HiddenHeart
 	/// <summary>
 	/// How a match ended, sent to the server when a match is left (MatchResultType) and written,
 	/// by name, in the HUD's EndGameReason. MRT_Win, MRT_Killed_Boss and MRT_Killed_All_Enemy are
-	/// wins; the others are losses. Each name has its own value, so ToString() gives it back.
+	/// wins; FAIL_DRAW (8, the arena's Draw) is a draw; the others are losses. Each name has its own value, so ToString() gives it back.
 	/// </summary>
 	public enum MatchResultType
 	{
@@ -15,10 +15,10 @@ namespace Telnolor.HiddenHeart
 		MRT_TimeOut = 5,
 		MRT_KilledBySquadKill = 6,
 		MRT_KilledByNoLife = 7,
-		SURRENDER = 8,
+		FAIL_DRAW = 8,
 		TIMETOVER_DEFENSE_LIMIT_FAIL = 9,
 		TIMETOVER_HP_FAIL = 10,
 		ARENA_HP_LOSE = 11,
-		FAIL_DRAW = 12,
+		SURRENDER = 12,
 	}
 }
