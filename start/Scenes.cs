@@ -115,6 +115,8 @@ namespace HiddenHeart.Start
 			LevelAssets.Navigation();
 			// What tells the level scripts of the match (its events: match in progress, pawn dead, boss ...).
 			new GameObject("playMakerEventBroadcaster").AddComponent<Telnolor.HiddenHeart.PlayMaker.playMakerEventBroadcaster>();
+			// What records the match with Everyplay when the player turned recording on.
+			new GameObject("EveryplayHelper").AddComponent<Telnolor.HiddenHeart.HHEveryplayHelper>();
 			var hud = HudRoot<HHBackendController>();
 			GameObject.Find("Main Camera").AddComponent<Telnolor.HiddenHeart.CameraExtend.HHCameraShake>();
 			var camera = GameObject.Find("Main Camera").AddComponent<Telnolor.HiddenHeart.CameraExtend.HHCamera>();
@@ -155,11 +157,24 @@ namespace HiddenHeart.Start
 			// 0 to 9, the miss and the critical marks (blank).
 			foreach (string name in new[] { "SpriteRendererPrefab", "SelectionCirclePrefab" })
 				Resources.Register(name, Prefab(name, go => go.AddComponent<SpriteRenderer>()));
-			var digits = ScriptableObject.CreateInstance<HHSpriteAssets>();
-			digits.SpriteCollection = new Sprite[13];
-			for (int i = 0; i < digits.SpriteCollection.Length; ++i)
-				digits.SpriteCollection[i] = Sprite.Create(new Texture2D(16, 16), new Rect(0f, 0f, 16f, 16f), new Vector2(0.5f, 0.5f));
-			Resources.Register("DamageSpriteAssets", digits);
+			Resources.Register("DamageSpriteAssets", BlankSprites(13));
+			// The panel of the items taken into the match: an icon an entry item, and their art (blank).
+			Resources.Register("PlayConsumableItemInfoPrefab", Prefab("PlayConsumableItemInfoPrefab", go =>
+			{
+				for (int i = 0; i < 2; ++i)
+					Child(go, "Icon" + i).AddComponent<SpriteRenderer>();
+				TeamHudPart(go, typeof(Telnolor.HiddenHeart.HUD.HHUIPlayConsumableItemInfo));
+			}));
+			Resources.Register("PlayConsumableItemSpriteAssets", BlankSprites(2));
+		}
+
+		static HHSpriteAssets BlankSprites(int count)
+		{
+			var sprites = ScriptableObject.CreateInstance<HHSpriteAssets>();
+			sprites.SpriteCollection = new Sprite[count];
+			for (int i = 0; i < count; ++i)
+				sprites.SpriteCollection[i] = Sprite.Create(new Texture2D(16, 16), new Rect(0f, 0f, 16f, 16f), new Vector2(0.5f, 0.5f));
+			return sprites;
 		}
 
 		// A part of the team HUD: its class with its fields filled, and the foreground of each gauge.
@@ -246,6 +261,7 @@ namespace HiddenHeart.Start
 			Fill(result);
 			Child(go, "UserInfo");
 			result.btnExit.onClick.Add(new EventDelegate(result, "OnClicked_Exit"));
+			Button(result.ShareEveryPlayRoot, "btnShareEveryplay", "SHARE", result, "OnClicked_ShowEveryplay");
 		}
 
 		// The pause popup: its title and the buttons that it wires by name when it starts.
@@ -277,6 +293,7 @@ namespace HiddenHeart.Start
 			{ "BossApearPrefab", typeof(Telnolor.HiddenHeart.HUD.HHAnimatorHelper) },
 			{ "GoSignPrefab", typeof(Telnolor.HiddenHeart.HUD.HHAnimatorHelper) },
 			{ "TreasureBoxPrefab", typeof(Telnolor.HiddenHeart.HUD.HHDroppedTreasureBoxHelper) },
+			{ "GameTimePrefab", typeof(Telnolor.HiddenHeart.HUD.HHDisplayGameTimeHelper) },
 		};
 
 		// A mode's loading screen: its progress bar, step and tip, the featured character.
@@ -432,15 +449,15 @@ namespace HiddenHeart.Start
 		}
 
 		// The lobby: a button a screen, named after it (the lobby opens the screen its name says); the
-		// world map's button is a mode with its lock (open from the level of its constraint); the daily
+		// world map's and the co-op list's buttons are modes with their locks (open from the level of its constraint); the daily
 		// ad's button with its tooltip, which a first tap shows and a tap while it shows plays the ad.
 		static void LobbyScene(GameObject go)
 		{
 			var lobby = go.AddComponent<HHLobbyScene>();
 			foreach (GAMEHUD_SCENE scene in MainScreens.Keys)
 				Button(go, scene.ToString(), scene.ToString());
-			GameObject map = go.transform.Find(GAMEHUD_SCENE.WORLD_MAP.ToString()).gameObject;
-			lobby.ModeObjects = new[] { new HHLobbyScene.ModeObject { Type = MatchType.SCENARIO, Root = map, LockObj = Child(map, "Lock") } };
+			GameObject map = go.transform.Find(GAMEHUD_SCENE.WORLD_MAP.ToString()).gameObject, coop = go.transform.Find(GAMEHUD_SCENE.COOP_LIST.ToString()).gameObject;
+			lobby.ModeObjects = new[] { new HHLobbyScene.ModeObject { Type = MatchType.SCENARIO, Root = map, LockObj = Child(map, "Lock") }, new HHLobbyScene.ModeObject { Type = MatchType.COOP, Root = coop, LockObj = Child(coop, "Lock") } };
 			Button(go, "btnUnityAds", "AD", lobby, "OnClicked_UnityAds");
 			lobby.tpAdTooltip = Child(go, "AdTooltip").AddComponent<TweenPosition>();
 			lobby.tpAdTooltip.enabled = false;
@@ -550,8 +567,8 @@ namespace HiddenHeart.Start
 
 		// The arena: the ranking (its League and Total tabs and a list of ranks) in the default view and
 		// the pawn list in the squad view; the squad's three slots (a click shows the pawn's tooltip, or
-		// takes the pawn out of the squad while the squad is set), the squad, start, reward and rule
-		// buttons, and the reward popup (a label a league's rank, named after its first rank).
+		// takes the pawn out of the squad while the squad is set), the squad, start, reward, rule and
+		// shop buttons, the Everyplay toggle, and the reward popup (a label a league's rank, named after its first rank).
 		static void ArenaScene(GameObject go)
 		{
 			var arena = go.GetComponent<HHArenaScene>();
@@ -594,6 +611,10 @@ namespace HiddenHeart.Start
 			Button(go, "btnGameStart", "START", arena, "OnClicked_GameStart");
 			Button(go, "btnArenaReward", "REWARD", arena, "OnClicked_ArenaReward");
 			Button(go, "btnArenaRule", "RULE", arena, "OnClicked_ArenaRule");
+			Button(go, "btnArenaShop", "SHOP", arena, "OnClicked_ArenaShop");
+			var replay = new EventDelegate(arena, "onChangedRecordEveryplay");
+			replay.parameters[0].obj = arena.tglReplay;
+			arena.tglReplay.onChange.Add(replay);
 
 			var reward = arena.AremaRewardRoot.AddComponent<HHArenaRewardPopup>();
 			Fill(reward);
@@ -605,16 +626,25 @@ namespace HiddenHeart.Start
 			arena.AremaRewardRoot.SetActive(false);
 		}
 
-		// What every ready popup has: its fields (its own and the base's), the squad's three slots and
-		// the reward strip (Exp and Gold first).
+		// What every ready popup has: its fields (its own and the base's), the squad's three slots
+		// (buttons named by their pawn: its stats on the stage view, out of the squad in the pawn list),
+		// the pawn list with its close button, the stage view's Everyplay toggle and the reward strip
+		// (Exp and Gold first).
 		static void ReadyPopup(HHReadyPopup popup)
 		{
 			Fill(popup);
 			Fill(popup, typeof(HHReadyPopup));
+			popup.CharScrollRoot.SetParent(popup.MyPawnListRoot.transform, false);
+			Button(popup.MyPawnListRoot, "btnCloseList", "OK", popup, "OnClicked_CloseList");
+			Toggle(Child(popup.StageInfoRoot, "RecordEveryplay"), "Toggle", popup, "onChangedRecordEveryplay");
 			popup.ReadyPawnObjs = new HHReadyPopup.ReadyPawnObject[3];
 			for (int i = 0; i < popup.ReadyPawnObjs.Length; ++i)
 			{
-				GameObject slot = Child(popup.StageInfoRoot, "ReadyPawn" + i);
+				GameObject slot = Button(popup.gameObject, "ReadyPawn" + i, "").gameObject;
+				var click = new EventDelegate(popup, "OnClciekd_ReadyPawn");
+				click.parameters[0].obj = slot;
+				click.parameters[0].field = "name";
+				slot.GetComponent<UIButton>().onClick.Add(click);
 				popup.ReadyPawnObjs[i] = new HHReadyPopup.ReadyPawnObject { Portrait = Child(slot, "Portrait").AddComponent<UITexture>(), GradeRoot = Child(slot, "Grade").transform };
 			}
 			foreach (string reward in new[] { "Exp", "Gold" })
@@ -626,8 +656,8 @@ namespace HiddenHeart.Start
 		}
 
 		// The scenario ready popup: its fields, the squad's three slots, the reward strip (Exp and
-		// Gold first), the difficulty toggles with their locks, the clear grade marks, the enter
-		// and close buttons.
+		// Gold first), the difficulty toggles with their locks, the clear grade marks, the entry
+		// items, the squad, help video, enter and close buttons.
 		static void ScenarioReadyPopup(GameObject go)
 		{
 			var popup = go.AddComponent<HHScenarioReadyPopup>();
@@ -644,6 +674,17 @@ namespace HiddenHeart.Start
 			}
 			GameObject grade = Child(popup.StageInfoRoot, "ClearGrade");
 			popup.ClearGrade = new[] { Child(grade, "Grade1"), Child(grade, "Grade2"), Child(grade, "Grade3") };
+			// The entry items: a toggle a consumable of the table, named by its code, with its icon and count.
+			GameObject items = Child(popup.StageInfoRoot, "InGameItems");
+			var consumables = JArray.Parse(Resources.Load<TextAsset>("GameData/PlayConsumableItemInfo").text);
+			popup.InGameItemObjs = new HHScenarioReadyPopup.InGameItemObject[consumables.Count];
+			for (int i = 0; i < consumables.Count; ++i)
+			{
+				UIToggle toggle = Toggle(items, (string)consumables[i]["ItemCode"], popup, "OnChanged_InGameItem");
+				popup.InGameItemObjs[i] = new HHScenarioReadyPopup.InGameItemObject { toggle = toggle, icon = Child(toggle.gameObject, "Icon").AddComponent<UITexture>(), count = Label(toggle.gameObject, "Count", "") };
+			}
+			Button(popup.StageInfoRoot, "btnSetSquad", "SQUAD", popup, "OnClicked_MyPawnList");
+			Button(popup.StageInfoRoot, "btnHelpVideo", "HELP", popup, "OnClicked_WatchHelpVideo");
 			popup.btnEnter.onClick.Add(new EventDelegate(popup, "OnClicked_EnterGame"));
 			Label(popup.btnEnter.gameObject, "Label", "START");
 			Button(go, "btnExit", "CLOSE", popup, "OnClicked_Exit");
@@ -663,9 +704,9 @@ namespace HiddenHeart.Start
 		}
 
 		// The co-op ready popup: its fields, the squad's three slots, the reward strip, the two
-		// chosen friends (three portraits each), the tabs of the squad and the friends, the friends'
-		// list (a row a friend: three pawns, name, level, battle power, select and clear), the enter
-		// and close buttons.
+		// chosen friends (three portraits each), the tabs of the squad and the friends (either may be
+		// off: the stage view), the friends' list (a row a friend: three pawns, name, level, battle
+		// power, select and clear) with its close button, the enter and close buttons.
 		static void COOPReadyPopup(GameObject go)
 		{
 			var popup = go.AddComponent<HHCOOPReadyPopup>();
@@ -706,11 +747,14 @@ namespace HiddenHeart.Start
 				chosen.lblBattlePower = Label(slot, "lblBattlePower", "");
 				popup.SelectFirendsObjs[i] = chosen;
 			}
+			popup.FriendScrollRoot.SetParent(popup.FriendsListRoot.transform, false);
+			Button(popup.FriendsListRoot, "btnCloseList", "OK", popup, "OnClicked_CloseList");
 			GameObject tabs = Child(go, "Tabs");
 			foreach (string tab in new[] { "PawnList", "FriendsList" })
 			{
 				UIToggle toggle = Toggle(tabs, tab);
 				toggle.group = popup.TapGroupIndex;
+				toggle.optionCanBeNone = true;
 				toggle.onChange.Add(new EventDelegate(popup, "OnChanged_Tap"));
 			}
 			Button(go, "btnEnter", "START", popup, "OnClicked_EnterGame");

@@ -1,11 +1,11 @@
-// Stand-in for the Everyplay SDK (Everyplay, global): gameplay recording, kept as state; nothing is recorded, uploaded or shown.
+// Stand-in for the Everyplay SDK (Everyplay, global): gameplay recording, kept as state and logged; nothing is recorded, uploaded or shown.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// Everyplay's recording: started, paused, resumed and stopped, with the metadata of the last
-/// recording. The sharing modal is only logged.
+/// recording. The start and stop of a recording and the sharing modal are only logged.
 /// </summary>
 public static class Everyplay
 {
@@ -34,6 +34,7 @@ public static class Everyplay
 		s_recording = true;
 		s_paused = false;
 		s_metadata.Clear();
+		Debug.Log("Everyplay: recording started");
 		RecordingStarted?.Invoke();
 	}
 
@@ -43,6 +44,7 @@ public static class Everyplay
 			return;
 		s_recording = false;
 		s_paused = false;
+		Debug.Log("Everyplay: recording stopped");
 		RecordingStopped?.Invoke();
 	}
 

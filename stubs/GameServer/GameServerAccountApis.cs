@@ -37,11 +37,13 @@ namespace HiddenHeartServer
 		/// <summary>
 		/// The account as a new guest finds it: the first three heroes of CharacterInfo in every
 		/// squad, two crests (and three for the refinery), a few items (and form change stones), the
-		/// welcome mails and three other players.
+		/// welcome mails and three other players; at level HH_PLAYER_LEVEL when that is set (a played
+		/// account, to which the modes of a higher level are open).
 		/// </summary>
 		GameServerState NewAccountState()
 		{
 			GameServerState s = new GameServerState();
+			s.PlayerLevel = int.Parse(Environment.GetEnvironmentVariable("HH_PLAYER_LEVEL") ?? "1");
 			List<JObject> heroes = Data.Rows("CharacterInfo").Where(r => GameServerData.Int(r, "Type") == 0).ToList();
 			foreach (JObject hero in heroes.Take(3))
 			{

@@ -13,15 +13,18 @@ namespace HiddenHeart.Tests
 		// is entered (NotifyEnterGame, EnterArenaGame, the rumble level with the loading screen of both
 		// players), the fighters enter by the bell, the score board counts the kills, and the goal score
 		// wins it: End/LeaveArenaGame, the result with the rank and arena points that the server granted,
-		// and Exit goes back to the arena screen with the points added.
+		// and Exit goes back to the arena screen with the points added. With its replay toggle on, the
+		// match is recorded through Everyplay and the result's share button opens the sharing modal; the
+		// screen shows the league, and its shop button opens the shop's arena tab.
 		[Fact]
 		public void AnArenaMatchIsPlayedToItsResult()
 		{
 			string printed = Player.RunStart(Player.ToLobby +
-				"click ARENA_READY\nwait 2\nclick btnSetSquad\nclick MyPawns/1001\nclick MyPawns/1002\nclick MyPawns/1003\n" +
+				"click ARENA_READY\nwait 2\nclick tglReplay\nclick btnSetSquad\nclick MyPawns/1001\nclick MyPawns/1002\nclick MyPawns/1003\n" +
 				"click btnCompleteSetSquad\nclick btnGameStart\nwait 1\nshow\nclick btnOK\n" +
 				"click CharInfo_1001\nclick CharInfo_1001\nclick CharInfo_1003\nclick CharInfo_1003\nclick btnCompleteSetSquad\nwait 1\n" +
-				"click btnGameStart\nwait 1\nclick btnOK\nwait 1\nshow\nwait 5\nshow\nwait 15\nshow\nwait 15\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
+				"click btnGameStart\nwait 1\nclick btnOK\nwait 1\nshow\nwait 5\nshow\nwait 15\nshow\nwait 15\nshow\nclick btnShareEveryplay\nclick btnExit\nwait 5\nshow\n" +
+				"click btnArenaShop\nwait 2\nshow\nquit\n");
 
 			string refused = printed.Substring(0, printed.IndexOf("API/OrganizePunitiveExpedition"));
 			Assert.Contains("lblMessage \"SELECT_SQUADMEMBER\"", refused);
@@ -34,6 +37,7 @@ namespace HiddenHeart.Tests
 			Assert.Contains("\n    EnterTimerRoot\n      EnterTimer1 [sprite Num_Type0_", level);
 			Assert.Contains("\n      OpponentPortrait1\n", level);
 			Assert.Contains("\n      BlueTeamScore [sprite Num_Type5_1]\n", level);
+			Assert.Contains("Everyplay: recording started\n", level);
 
 			string over = level.Substring(level.IndexOf("API/EndArenaMatch"));
 			Assert.Contains("MRT_Killed_All_Enemy", over);
@@ -41,11 +45,14 @@ namespace HiddenHeart.Tests
 			Assert.Contains("\n    Result_Success\n", over);
 			Assert.Contains("    lblArenaScore \"+10\"\n", over);
 			Assert.Contains("    lblArenaPoint \"+5\"\n", over);
+			Assert.Contains("Everyplay: sharing modal of the last recording (game_mode=Arena, Win_or_lose=victorious", over);
 			Assert.DoesNotContain("Exception", printed);
 
 			string back = over.Substring(over.IndexOf("scene 2 Frontend"));
 			Assert.Contains("\n  HHArenaScene\n", back);
 			Assert.Contains("lblArenaPoint \"5\"\n", back);
+			Assert.Contains("lblLeague \"브론즈\"\n", back);
+			Assert.Contains("\n    btnArenaShop [button]\n      Label \"ArenaShop\"\n      Active\n", back.Substring(back.LastIndexOf("HHShopScene")));
 		}
 
 		// The fighters cast their skills: Ari's mage, once the bell has brought it in, casts the meteor,

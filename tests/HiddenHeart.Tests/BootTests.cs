@@ -50,7 +50,7 @@ namespace HiddenHeart.Tests
 			string commands = "wait 2\nclick AgreeTerms\nclick AgreePrivacy\nclick btnGuestLogin\nwait 1\ntype NicknameInput Hero\nclick btnComplete\nwait 3\nclick btnExit\nwait 3\n";
 			foreach (string screen in screens)
 				commands += "click " + screen + "\nwait 1\nshow\nclick btnBack\nwait 1\n";
-			string printed = Player.RunStart(commands + "show\nquit\n");
+			string printed = Player.RunStart(commands + "show\nquit\n", level: 5);
 
 			Assert.DoesNotContain("Exception", printed);
 			foreach (string screen in new[] { "WorldMap", "Adventure", "Shop", "Arena", "Inventory", "SquadManagement", "FriendManagement", "Refinery", "Mission", "MessageBox", "COOPList" })

@@ -28,12 +28,13 @@ namespace HiddenHeart.Tests
 			Assert.DoesNotContain("Exception", printed);
 		}
 
-		// The adventure's modes: the co-op (open from level 5) is locked with its text and refuses the
-		// click; the world map's stages are open and their button opens the world map.
+		// The co-op (open from level 5) is locked in the lobby and refuses the click; the adventure's modes:
+		// the co-op is locked with its text and refuses the click; the world map's stages are open and
+		// their button opens the world map.
 		[Fact]
 		public void TheAdventureOpensItsOpenModeAndRefusesALockedOne()
 		{
-			string printed = Player.RunStart(Player.ToLobby + "click ADVENTURE\nwait 1\nshow\nclick ModeCOOP\nwait 1\nshow\nclick ModeScenario\nwait 1\nshow\nquit\n");
+			string printed = Player.RunStart(Player.ToLobby + "click COOP_LIST\nwait 1\nclick ADVENTURE\nwait 1\nshow\nclick ModeCOOP\nwait 1\nshow\nclick ModeScenario\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("    ModeCOOP [button, disabled]\n      Label \"COOP_LIST\"\n      Lock\n        lblLockDescription", printed);
 			string afterLocked = printed.Substring(printed.IndexOf("ModeCOOP [button, disabled]") + 1);

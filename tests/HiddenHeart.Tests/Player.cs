@@ -42,10 +42,10 @@ namespace HiddenHeart.Tests
 		/// <summary>
 		/// The start program run as a player runs it, in a process of its own (the game keeps state in
 		/// statics, as on a device), with the commands typed on its input, on the install whose saves are
-		/// in saveFolder (a new install when none), given the scene argument when there is one; what it
-		/// printed.
+		/// in saveFolder (a new install when none), given the scene argument when there is one, with a new
+		/// account of the server at that level when one is given; what it printed.
 		/// </summary>
-		public static string RunStart(string commands, string saveFolder = null, string scene = null)
+		public static string RunStart(string commands, string saveFolder = null, string scene = null, int level = 1)
 		{
 			var info = new ProcessStartInfo("dotnet", "\"" + typeof(Host).Assembly.Location + "\"" + (scene != null ? " " + scene : ""))
 			{
@@ -55,6 +55,7 @@ namespace HiddenHeart.Tests
 				UseShellExecute = false,
 			};
 			info.Environment["HH_PERSISTENT_DATA_PATH"] = saveFolder ?? NewSaveFolder();
+			info.Environment["HH_PLAYER_LEVEL"] = level.ToString();
 			using (Process start = Process.Start(info))
 			{
 				start.StandardInput.Write(commands);

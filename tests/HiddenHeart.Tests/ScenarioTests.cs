@@ -97,7 +97,7 @@ namespace HiddenHeart.Tests
 			Assert.Equal(30, printed.Split("MRT_Surrender").Length - 1);
 			string refused = printed.Substring(printed.LastIndexOf("API/LeaveScenarioGame"));
 			Assert.Contains("lblPlayTicketScenario \"0/30\"", refused);
-			Assert.Contains("lblMessage \"GAMESTART_PLAYTICKET_WARNING\"", refused);
+			Assert.Contains("lblMessage \"플레이 티켓이 부족합니다\"", refused);
 			Assert.DoesNotContain("API/EnterScenarioGame", refused);
 			// The tutorial's Enter and thirty plays of the stage.
 			Assert.Equal(31, printed.Split("API/EnterScenarioGame").Length - 1);
@@ -122,15 +122,22 @@ namespace HiddenHeart.Tests
 			Assert.DoesNotContain("Exception", level);
 		}
 
-		// KillSquad typed at the start fells the squad: the revival popup is made under the backend
-		// HUD root and, without the revival item, ends the match: the failed result.
+		// The ready popup's squad, changed in its pawn list (the archer taken out of its slot), is sent
+		// (OrganizePunitiveExpedition) and plays the match with the owned potion that it takes in. KillSquad
+		// typed at the start fells the squad: the revival popup is made under the backend HUD root and,
+		// without the revival item, ends the match: the failed result.
 		[Fact]
 		public void TheSquadFallsAndTheRevivalPopupEndsTheMatch()
 		{
-			string printed = Player.RunStart(Player.PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 6\nconsole KillSquad\nwait 5\nshow\nquit\n");
+			string printed = Player.RunStart(Player.PastTheTutorial + "click 1\nwait 1\nshow\nclick btnSetSquad\nwait 1\nclick 1003\nclick btnCloseList\nwait 1\n" +
+				"click btnEnter\nwait 1\nclick btnOK\nwait 5\nshow\nconsole KillSquad\nwait 5\nshow\nquit\n");
 
+			Assert.Contains("          CID0001I [toggle on]\n            Icon\n            Count \"4\"\n", printed);
 			string level = printed.Substring(printed.IndexOf("scene 4 Scenario"));
+			Assert.Contains("API/OrganizePunitiveExpedition", printed.Substring(0, printed.IndexOf("scene 4 Scenario")));
 			string over = level.Substring(level.IndexOf("RevivalPopup(Clone) under HHUIRoot\n"));
+			Assert.Equal(2, level.Substring(0, level.Length - over.Length).Split("\nHHAIPlayerPawn [").Length - 1);
+			Assert.Contains("    PlayConsumableItemInfoPrefab(Clone)\n      Icon0\n", level);
 			Assert.Contains("API/EndScenarioMatch", over);
 			Assert.Contains("MRT_KilledBySquadKill", over);
 			Assert.Contains("\n  BackendResult\n    Result_Fail\n      Label \"FAILED\"\n", over);

@@ -162,10 +162,10 @@ namespace HiddenHeart.Tests
 			string printed = Player.RunStart(Player.ToLobby + "spawn CouponPopup\nclick btnConfirm\nwait 1\nshow\nclick btnOK\nclick CouponPopup/btnExit\nwait 1\nshow\nquit\n");
 
 			string[] shows = printed.Split("\nHHUIRoot\n");
-			Assert.Contains("      lblMessage \"GAMESTART_PLAYTICKET_WARNING\"\n", shows[1]);
+			Assert.Contains("      lblMessage \"플레이 티켓이 부족합니다\"\n", shows[1]);
 			Assert.Contains("\nCouponPopup\n  inputSerial [input \"\"]\n", shows[1]);
 			Assert.DoesNotContain("CouponPopup", shows[2]);
-			Assert.DoesNotContain("GAMESTART_PLAYTICKET_WARNING", shows[2]);
+			Assert.DoesNotContain("플레이 티켓이 부족합니다", shows[2]);
 			Assert.DoesNotContain("Exception", printed);
 		}
 

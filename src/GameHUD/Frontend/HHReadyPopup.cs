@@ -155,7 +155,6 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
         protected virtual void Start()
         {
-            Telnolor.Helper.Singleton<HHPlayerSetting>.instance.UpdateRecordEveryplay(CurrentMatchType);
             Init();
             if (StageInfoRoot != null)
             {
@@ -179,6 +178,8 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
         protected virtual void Init()
         {
+            // The popup's Init has set its match type, whose recording setting this reads.
+            Telnolor.Helper.Singleton<HHPlayerSetting>.instance.UpdateRecordEveryplay(CurrentMatchType);
             InitDefaultReadyPawn();
             SetReadyPawnObject();
             SetBattlePower();
