@@ -49,6 +49,7 @@ namespace HiddenHeart.Start
 			"commands:\n" +
 			"  click NAME       click the active object of that name (or path a/b/c), else the open native dialog's\n" +
 			"                   button of that label or the immediate-mode GUI's button of that text, and run a frame\n" +
+			"  press NAME       press the active object of that name and hold it (release NAME lets it go), and run a frame\n" +
 			"  type NAME TEXT   type TEXT into the input of that name, press Return and run a frame\n" +
 			"  key KEYCODE      press a key (Escape, Space, A, Mouse0, ...) and run a frame\n" +
 			"  wait SECONDS     let that much game time pass\n" +
@@ -136,6 +137,8 @@ namespace HiddenHeart.Start
 			switch (words[0].ToLowerInvariant())
 			{
 				case "click": Click(arg); break;
+				case "press":
+				case "release": Press(arg, words[0] == "press"); break;
 				case "type": Type(arg); break;
 				case "key":
 					Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
@@ -184,6 +187,14 @@ namespace HiddenHeart.Start
 			}
 			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			PlayerLoop.RunFrame();
+		}
+
+		// A press on an object (NGUI's OnPress message), held until its release.
+		void Press(string name, bool pressed)
+		{
+			GameObject target = GameObject.Find(name);
+			if (target == null) m_out.WriteLine("nothing active is named " + name);
+			else { target.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver); PlayerLoop.RunFrame(); }
 		}
 
 		// A console command, as typed into the game's console: the local player controller runs it
@@ -238,7 +249,7 @@ namespace HiddenHeart.Start
 				else if (c is UIButton button) sb.Append(button.isEnabled ? " [button]" : " [button, disabled]");
 				else if (c is UIToggle toggle) sb.Append(toggle.value ? " [toggle on]" : " [toggle off]");
 				else if (c is UISprite sprite && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append(" [sprite ").Append(sprite.spriteName).Append(']');
-				else if (c is UISprite tinted && tinted.color != Color.white) sb.AppendFormat(CultureInfo.InvariantCulture, " [color {0:0.00} {1:0.00} {2:0.00}]", tinted.color.r, tinted.color.g, tinted.color.b);
+				else if (c is UISprite tinted && tinted.color != Color.white) sb.AppendFormat(CultureInfo.InvariantCulture, tinted.color.a < 1f ? " [color {0:0.00} {1:0.00} {2:0.00}, alpha {3:0.00}]" : " [color {0:0.00} {1:0.00} {2:0.00}]", tinted.color.r, tinted.color.g, tinted.color.b, tinted.color.a);
 				else if (c is UIInput input) sb.Append(" [input \"").Append(input.value).Append("\"]");
 				else if (c is UnityEngine.UI.Text text && text.text.Length > 0) sb.Append(" \"").Append(text.text).Append('"');
 				else if (c is PlayMakerFSM fsm && fsm.Fsm.ActiveState != null) sb.Append(" [fsm ").Append(fsm.Fsm.ActiveState.Name).Append(']');

@@ -85,6 +85,8 @@ namespace HiddenHeart.Start
 			Camera();
 			WorldInfo();
 			var hud = HudRoot<HHFrontendController>();
+			// The frontend's UI camera, whose view the character info's viewport takes.
+			hud.GetComponentInChildren<Camera>().tag = "UICamera";
 			hud.gameObject.AddComponent<HHPlayerInfoMgr>();
 			hud.QuickMenuIconInfos = QuickMenuIcons();
 			hud.WebViewPrefab = WebViewPopup;
@@ -433,18 +435,37 @@ namespace HiddenHeart.Start
 
 		// The lobby: a button a screen, named after it (the lobby opens the screen its name says); the
 		// world map's button is a mode with its lock (open from the level of its constraint); the daily
-		// ad's button with its tooltip, which a first tap shows and a tap while it shows plays the ad.
+		// ad's button with its tooltip, which a first tap shows and a tap while it shows plays the ad;
+		// the background blur that fades out on entering and in before another screen, the alerts of
+		// the squad, mail and refinery buttons, and the popup that shows an ad's crest or item.
 		static void LobbyScene(GameObject go)
 		{
 			var lobby = go.AddComponent<HHLobbyScene>();
+			lobby.sprBackgroundBlur = Child(go, "BackgroundBlur").AddComponent<UISprite>();
 			foreach (GAMEHUD_SCENE scene in MainScreens.Keys)
 				Button(go, scene.ToString(), scene.ToString());
+			lobby.CharacterAlertObj = Child(go.transform.Find(GAMEHUD_SCENE.SQUAD_MANAGEMENT.ToString()).gameObject, "Alert");
+			lobby.MailAlertObj = Child(go.transform.Find(GAMEHUD_SCENE.MESSAGE_BOX.ToString()).gameObject, "Alert");
+			lobby.RefineryAlertObj = Child(go.transform.Find(GAMEHUD_SCENE.REFINERY.ToString()).gameObject, "Alert");
+			lobby.MailAlertObj.SetActive(false);
+			lobby.RefineryAlertObj.SetActive(false);
+			lobby.ItemPopupPrefab = Prefab("ItemPopup", ItemPopup);
 			GameObject map = go.transform.Find(GAMEHUD_SCENE.WORLD_MAP.ToString()).gameObject;
 			lobby.ModeObjects = new[] { new HHLobbyScene.ModeObject { Type = MatchType.SCENARIO, Root = map, LockObj = Child(map, "Lock") } };
 			Button(go, "btnUnityAds", "AD", lobby, "OnClicked_UnityAds");
 			lobby.tpAdTooltip = Child(go, "AdTooltip").AddComponent<TweenPosition>();
 			lobby.tpAdTooltip.enabled = false;
 			lobby.lblAdTooltip = (HHUILabel)Label<HHUILabel>(lobby.tpAdTooltip.gameObject, "lblAdTooltip", "");
+		}
+
+		// The popup of a got item or crest: its fields (the root shown once it has the item, title,
+		// icon, name, text) and the OK button that closes it.
+		static void ItemPopup(GameObject go)
+		{
+			var popup = go.AddComponent<HHItemPopup>();
+			Fill(popup);
+			popup.root.SetActive(false);
+			popup.btnOK.onClick.Add(new EventDelegate(popup, "OnClicked_OK"));
 		}
 
 		// A main screen: its class with its fields filled, and the objects its code looks up.
@@ -520,26 +541,34 @@ namespace HiddenHeart.Start
 			Child(effect.gameObject, "Skeleton").AddComponent<HHSkeletonAnimation>().skeletonDataAsset = asset;
 		}
 
-		// The world map: one theme (the first, Normal; the stage data has no other) whose stage slots
-		// are named by their number, each a button with its label and its Deactive mark, the buttons
-		// to the theme before and after, the tween that slides the themes' root, and the scenario
-		// ready popup.
+		// The world map: two themes (Normal and Theme2) whose stage slots are named by their number,
+		// each a button with its label and its Deactive mark, and whose scale tween plays as it
+		// leaves and enters; the buttons to the theme before and after, the tween that slides the
+		// themes' root, and the scenario ready popup.
 		static void WorldMapScene(GameObject go)
 		{
 			var map = go.GetComponent<HHWorldMapScene>();
-			var theme = Child(map.trMapObjRoot.gameObject, "Theme1").AddComponent<HHWorldMapSceneTheme>();
-			theme.type = StageType.Normal;
-			theme.ActiveTweeners = new UITweener[0];
-			for (int i = 1; i <= 3; ++i)
+			foreach (StageType type in new[] { StageType.Normal, StageType.Theme2 })
 			{
-				UIButton stage = Button(theme.gameObject, i.ToString(), "");
-				Label(stage.gameObject, "Label", "");
-				Child(stage.gameObject, "Deactive");
-				var click = new EventDelegate(theme, "OnClickedStage");
-				click.parameters[0].obj = stage.gameObject;
-				stage.onClick.Add(click);
+				var theme = Child(map.trMapObjRoot.gameObject, "Theme" + (int)type).AddComponent<HHWorldMapSceneTheme>();
+				theme.type = type;
+				var tween = theme.gameObject.AddComponent<TweenScale>();
+				tween.from = new Vector3(0.5f, 0.5f, 1f);
+				tween.duration = 0.2f;
+				tween.enabled = false;
+				tween.onFinished.Add(new EventDelegate(theme, "OnFinishedTweeners"));
+				theme.ActiveTweeners = new UITweener[] { tween };
+				for (int i = 1; i <= 3; ++i)
+				{
+					UIButton stage = Button(theme.gameObject, i.ToString(), "");
+					Label(stage.gameObject, "Label", "");
+					Child(stage.gameObject, "Deactive");
+					var click = new EventDelegate(theme, "OnClickedStage");
+					click.parameters[0].obj = stage.gameObject;
+					stage.onClick.Add(click);
+				}
+				map.ThemeObjects.Add(new HHWorldMapScene.ThemeObject { root = theme.transform, theme = theme });
 			}
-			map.ThemeObjects.Add(new HHWorldMapScene.ThemeObject { root = theme.transform, theme = theme });
 			map.ThemeMovingTween = map.trMapObjRoot.gameObject.AddComponent<TweenPosition>();
 			map.ThemeMovingTween.enabled = false;
 			map.ThemeMovingTween.onFinished.Add(new EventDelegate(map, "OnFinished_TweenMove"));
@@ -837,8 +866,11 @@ namespace HiddenHeart.Start
 		}
 
 		// The character info popup: its fields (name, grade, stats, the soul stone gauge under the
-		// promotion root with its button), the crest root in which the character's crest frame is
-		// made (a tap on a slot opens the crest popup), and the close button.
+		// promotion root with its button, the view camera with its viewport and the root where the
+		// hero's model stands), the crest root in which the character's crest frame is made (a tap
+		// on a slot opens the crest popup), the detail view that slides in from its open button (a
+		// row a stat: its value and bonus mark; a slot a skill: icon, name, text) with its background
+		// and close button, and the close button.
 		static void CharacterInfoPopup(GameObject go)
 		{
 			var popup = go.AddComponent<HHCharacterInfoPopup>();
@@ -846,8 +878,31 @@ namespace HiddenHeart.Start
 			popup.PopupRoot = Child(go, "PopupRoot");
 			popup.PromotionRoot = Child(go, "Promotion");
 			Button(popup.PromotionRoot, "btnSoulStone", "SOUL STONE");
+			popup.tpDetailInfo = Child(go, "DetailInfo").AddComponent<TweenPosition>();
+			popup.tpDetailInfo.duration = 0.3f;
+			popup.tpDetailInfo.enabled = false;
+			popup.DetailInfo_Stat = Child(popup.tpDetailInfo.gameObject, "Stat").transform;
+			foreach (string stat in new[] { "STR", "DEX", "WIS", "HP", "ATK", "PDEF", "MDEF", "CRI", "CDMG", "AGI", "HPA", "HPR" })
+			{
+				GameObject row = Child(popup.DetailInfo_Stat.gameObject, stat);
+				Label<HHUILabel>(row, "Value", "");
+				Child(row, "Mark").AddComponent<UISprite>();
+			}
+			popup.DetailInfo_Skill = Child(popup.tpDetailInfo.gameObject, "Skill").transform;
+			for (int i = 0; i < 4; ++i)
+			{
+				GameObject slot = Child(popup.DetailInfo_Skill.gameObject, "Skill" + i);
+				Child(slot, "Icon").AddComponent<UITexture>();
+				Label<HHUILabel>(slot, "Name", "");
+				Label<HHUILabel>(slot, "Description", "");
+			}
+			popup.DetailInfoBackground = Child(go, "DetailInfoBackground");
+			popup.DetailInfoBackground.SetActive(false);
+			popup.btnDetailInfoOpen = Button(go, "btnDetailInfoOpen", "DETAIL", popup, "OnClicked_DetailInfoOpen");
+			popup.btnDetailInfoClose = Button(go, "btnDetailInfoClose", "CLOSE", popup, "OnClicked_DetailInfoClose");
+			popup.btnDetailInfoClose.gameObject.SetActive(false);
 			Fill(popup);
-			popup._viewCamera = null;
+			popup._viewCamera.gameObject.AddComponent<UIViewport>();
 			popup.CrestPopupPrefab = Prefab("EquipCrestPopup", EquipCrestPopup);
 			popup.SoulStonePopupPrefab = Prefab("SoulStonePopup", SoulStonePopup);
 			Label(popup._exp.gameObject, "lblExp", "");
@@ -1111,7 +1166,8 @@ namespace HiddenHeart.Start
 			Button(go, "btnExit", "CLOSE", popup, "OnClicked_Exit");
 		}
 
-		// The header over the frontend's screens: the player's name, level, tickets, gold, crystal.
+		// The header over the frontend's screens: the player's name, level, tickets, gold, crystal,
+		// and their tooltips.
 		static void WealthInfo(GameObject go)
 		{
 			var wealth = go.AddComponent<HHWealthInfo>();
@@ -1129,6 +1185,15 @@ namespace HiddenHeart.Start
 			wealth.texUserPortrait.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(wealth, "OnClicked_UserPortrait"));
 			foreach (string charge in new[] { "btnSinglePlayTicket", "btnGoldCharge", "btnCrystalCharge", "btnMessageBox", "btnChating" })
 				Button(go, charge, "");
+			// The tooltips: an icon a wealth, whose tooltip shows while it is pressed.
+			wealth.TooltipRoot = Child(go, "Tooltip");
+			Label<HHUILabel>(wealth.TooltipRoot, "lblTooltip", "");
+			foreach (string wealthName in new[] { "SinglePlayTicket", "ArenaPlayTicket", "Gold", "Crystal", "Friendship" })
+			{
+				GameObject icon = Child(Child(go, wealthName), "Icon");
+				icon.AddComponent<BoxCollider>();
+				icon.AddComponent<HHUIButtonPress>();
+			}
 			wealth.goShopPrefab = Prefab("PopupShop", PopupShop);
 			wealth.UserPortraitPrefab = Prefab("UserPortraitPopup", UserPortraitPopup);
 		}
@@ -1182,7 +1247,7 @@ namespace HiddenHeart.Start
 			Button(go, "btnExit", "CLOSE");
 		}
 
-		// The player's portrait popup: the portrait and border tabs (one group), a grid of choices (a
+		// The player's portrait popup: the portrait and border tabs (one group: TabPortrait, TabBorder), a grid of choices (a
 		// cell a portrait: its picture and its Select mark; a click chooses it), OK and cancel.
 		static void UserPortraitPopup(GameObject go)
 		{
@@ -1190,7 +1255,8 @@ namespace HiddenHeart.Start
 			GameObject tabs = Child(go, "Tabs");
 			foreach (UserPortraitType type in new[] { UserPortraitType.Portrait, UserPortraitType.PortraitBorder })
 			{
-				UIToggle toggle = Toggle(tabs, "Tab" + type, popup, "OnChanged_Tap");
+				// The popup takes a tab whose name holds "Portrait" for the portraits, so the border tab is "TabBorder".
+				UIToggle toggle = Toggle(tabs, type == UserPortraitType.Portrait ? "TabPortrait" : "TabBorder", popup, "OnChanged_Tap");
 				toggle.group = 31;
 				toggle.startsActive = type == UserPortraitType.Portrait;
 			}

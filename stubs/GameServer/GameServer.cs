@@ -428,14 +428,25 @@ namespace HiddenHeartServer
 				new JProperty("ArenaPoint", s.ArenaPoint));
 		}
 
-		/// <summary>A character's stats at its level: the table's base plus AddHP/AddATK per level.</summary>
+		/// <summary>
+		/// A character's stats at its level and grade, as the client counts them: the table's base plus
+		/// the AddHP/AddATK of each level passed (CharacterLevelGrowthStat's row, else the character's
+		/// own), and 10% for each grade above the table's.
+		/// </summary>
 		JObject CharStats(GameServerState.OwnedChar c)
 		{
 			JObject info = Data.Character(c.CID);
-			int levels = Math.Max(0, c.Level - 1);
-			int gradeBonus = Math.Max(0, c.Grade - GameServerData.Int(info, "Grade", c.Grade));
-			float hp = GameServerData.Int(info, "HP", 1000) + GameServerData.Int(info, "AddHP") * (levels + gradeBonus * 5);
-			float atk = GameServerData.Float(info, "ATK", 100f) + GameServerData.Float(info, "AddATK") * (levels + gradeBonus * 5);
+			float hp = GameServerData.Int(info, "HP", 1000);
+			float atk = GameServerData.Float(info, "ATK", 100f);
+			for (int level = Math.Max(1, GameServerData.Int(info, "Level", 1)) + 1; level <= c.Level; level++)
+			{
+				JObject growth = Data.Rows("CharacterLevelGrowthStat").Find(r => GameServerData.Int(r, "CID") == c.CID && GameServerData.Int(r, "Level") == level) ?? info;
+				hp += GameServerData.Int(growth, "AddHP");
+				atk += GameServerData.Float(growth, "AddATK");
+			}
+			float gradeRate = 1f + 0.1f * Math.Max(0, c.Grade - GameServerData.Int(info, "Grade", c.Grade));
+			hp = (float)Math.Round(hp * gradeRate);
+			atk = (float)Math.Round(atk * gradeRate);
 			return new JObject(
 				new JProperty("HP", (int)hp),
 				new JProperty("HPA", 0),

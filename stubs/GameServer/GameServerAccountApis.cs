@@ -41,7 +41,7 @@ namespace HiddenHeartServer
 		/// </summary>
 		GameServerState NewAccountState()
 		{
-			GameServerState s = new GameServerState();
+			GameServerState s = new GameServerState() { RemainingDailyAD = Data.Fixed("DailyADCount", 5) };
 			List<JObject> heroes = Data.Rows("CharacterInfo").Where(r => GameServerData.Int(r, "Type") == 0).ToList();
 			foreach (JObject hero in heroes.Take(3))
 			{

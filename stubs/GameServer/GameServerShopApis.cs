@@ -147,7 +147,7 @@ namespace HiddenHeartServer
 			return reply;
 		}
 
-		/// <summary>Removes a crest that is not worn and returns its price in gold (100 per grade and enchant level).</summary>
+		/// <summary>Removes a crest that is not worn and returns its price in gold (the SellPrice of CrestEnchantMiscInfo's row of its grade and enchant level).</summary>
 		int SellCrest(GameServerState.OwnedCrest crest)
 		{
 			if (crest.EquippedOn != 0 || crest.InFormChange)
@@ -156,7 +156,8 @@ namespace HiddenHeartServer
 			}
 			State.Crests.Remove(crest);
 			int grade = GameServerData.Int(Data.Crest(crest.ItemCode), "ItemGrade", 1);
-			return 100 * grade * (1 + crest.EnchantLv);
+			JObject misc = Data.Rows("CrestEnchantMiscInfo").FirstOrDefault(r => GameServerData.Int(r, "ItemGrade") == grade && GameServerData.Int(r, "EnchantLv") == crest.EnchantLv);
+			return GameServerData.Int(misc, "SellPrice");
 		}
 
 		JObject ShopInventoryPurchase(JObject request)
@@ -223,7 +224,9 @@ namespace HiddenHeartServer
 			s.PendingAds.Add(token);
 			JObject reply = Ok();
 			reply["PreviewAdsToken"] = token;
-			reply["NextPlaybackTime"] = Iso(DateTime.UtcNow);
+			// When the next ad may play once this one is watched.
+			s.NextAdTime = DateTime.UtcNow.AddMinutes(1);
+			reply["NextPlaybackTime"] = Iso(s.NextAdTime);
 			// The ads left once this one is watched.
 			reply["RemainingCount"] = s.RemainingDailyAD - 1;
 			return reply;
@@ -238,8 +241,11 @@ namespace HiddenHeartServer
 				throw new ApiFault(FaultCode.NotOwned, "No ad was shown with this token.");
 			}
 			s.RemainingDailyAD = Math.Max(0, s.RemainingDailyAD - 1);
-			s.NextAdTime = DateTime.UtcNow.AddMinutes(1);
-			return GrantReply(Grant(2, "CRYSTAL", Data.Fixed("ADPurchaseCrystalItemCount", 5)));
+			// The day's n-th ad pays DailyADReward{n} of GameFixedData: IntValue of the StringValue's
+			// gold, crystals, item or crest.
+			string key = "DailyADReward" + (Data.Fixed("DailyADCount", 5) - s.RemainingDailyAD);
+			string code = Data.FixedString(key, "CRYSTAL");
+			return GrantReply(Grant(code == "GOLD" ? 1 : code == "CRYSTAL" ? 2 : 0, code, Data.Fixed(key, 1)));
 		}
 	}
 }

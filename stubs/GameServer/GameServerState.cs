@@ -161,7 +161,7 @@ namespace HiddenHeartServer
 		public bool IsDailyFirstLogin;
 
 		// Ads
-		public int RemainingDailyAD = 5;
+		public int RemainingDailyAD;
 		public int RemainingPurchaseAD = 5;
 		public DateTime NextAdTime = DateTime.MinValue;
 

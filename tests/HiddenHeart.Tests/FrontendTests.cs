@@ -8,13 +8,14 @@ namespace HiddenHeart.Tests
 	{
 		// The lobby's daily ad: a first tap shows the tooltip, a second plays the ad (PreviewAds, the ad
 		// stand-in plays it to its end, ReceiptAdsItem) and the reward popup and the header show the
-		// server's crystals; after the day's five ads the tooltip says so and a tap sends nothing.
+		// server's crystals, the item popup the crest and the item of the data's second and third
+		// rewards; after the day's five ads (DailyADCount) the tooltip says so and a tap sends nothing.
 		[Fact]
 		public void TheDailyAdsRewardReachesTheCurrenciesUntilNoneIsLeft()
 		{
 			string ad = "click btnUnityAds\nclick btnUnityAds\nwait 2\n";
-			string printed = Player.RunStart(Player.ToLobby + "click btnUnityAds\nshow\nclick btnUnityAds\nwait 1\nshow\n" + ad + ad + ad + ad +
-				"click btnUnityAds\nclick btnUnityAds\nwait 1\nshow\nquit\n");
+			string printed = Player.RunStart(Player.ToLobby + "click btnUnityAds\nshow\nclick btnUnityAds\nwait 1\nshow\n" + ad + "show\nclick ItemPopup(Clone)/btnOK\n" +
+				ad + "show\nclick ItemPopup(Clone)/btnOK\n" + ad + ad + "click btnUnityAds\nclick btnUnityAds\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("lblAdTooltip \"Watch an ad for a reward (5/5 left today)\"", printed);
 			Assert.Contains("UnityAds: ad of zone dailyAd shown and finished", printed);
@@ -22,7 +23,10 @@ namespace HiddenHeart.Tests
 			Assert.Contains("lblCrystal \"105\"", printed);
 			string last = printed.Substring(printed.LastIndexOf("API/ReceiptAdsItem"));
 			Assert.Contains("lblAdTooltip \"No more ads today\"", last);
-			Assert.Contains("lblCrystal \"125\"", last);
+			Assert.Contains("lblCrystal \"120\"", last);
+			string[] popups = printed.Split("    ItemPopup(Clone)\n");
+			Assert.Contains("      lblName \"매의 문장\"\n", popups[1]);
+			Assert.Contains("      lblTitle \"물약\"\n", popups[2]);
 			Assert.DoesNotContain("API/PreviewAds", last);
 			Assert.Equal(5, printed.Split("API/ReceiptAdsItem").Length - 1);
 			Assert.DoesNotContain("Exception", printed);
@@ -52,8 +56,8 @@ namespace HiddenHeart.Tests
 		{
 			string printed = Player.RunStart(Player.ToLobby + "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick CrestFrame/0\nwait 1\n" +
 				"click 1005/btnEquip\nshow\nclick 1004/btnEquip\nclick btnSave\nclick btnOK\nwait 1\nclick EquipCrestPopup(Clone)/btnExit\nwait 1\n" +
-				"click CharacterInfoPopup(Clone)/btnExit\nwait 1\nclick CharInfo_1001\nwait 1\nshow\n" +
-				"click CrestFrame/0\nwait 1\nclick MgrButton/btnWithdraw\nclick btnOK\nwait 1\nshow\nclick 1005/btnSell\nclick btnOK\nwait 1\nshow\nquit\n");
+				"click CharacterInfoPopup(Clone)/btnExit\nwait 1\nclick CharInfo_1001\nwait 1\nshow\nclick btnDetailInfoOpen\nwait 1\nshow\n" +
+				"click CrestFrame/0\nwait 1\nclick MgrButton/btnWithdraw\nclick btnOK\nwait 1\nshow\nclick 1005/btnSell\nshow\nclick btnOK\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("                btnEquip [button, disabled]\n", printed);
 			int equipped = printed.IndexOf("API/EquipItem");
@@ -63,11 +67,21 @@ namespace HiddenHeart.Tests
 			Assert.Contains("    CharacterInfoPopup(Clone)\n      Crest\n        CrestFrame\n", reopened);
 			Assert.Contains("          CrestForm(Clone)\n", reopened);
 			Assert.Contains("_attackPower \"333\"", reopened);
+			// The hero's model stands in its view and the loading indicator is gone; the detail view
+			// opens with the stats (the crest's bonus beside its own) and the skills.
+			string[] shown = reopened.Split("\nMain Camera\n");
+			Assert.Contains("      _viewRoot\n        Spine_C1001\n", shown[1]);
+			Assert.DoesNotContain("FBLoadingIndicator", shown[0]);
+			Assert.Contains("          STR\n            Value \"20 [00FF00](11)[-]\"\n            Mark [color 0.00 1.00 0.00]\n", shown[2]);
+			Assert.Contains("            Name \"돌진\"\n", shown[2]);
+			Assert.Contains("      btnDetailInfoClose [button]\n", shown[2]);
+			Assert.DoesNotContain("btnDetailInfoOpen", shown[2]);
 			string withdrawn = printed.Substring(printed.IndexOf("API/UnEquipItem"));
 			Assert.Contains("              1004\n", withdrawn.Substring(0, withdrawn.IndexOf("API/SellOwnedCrestItem")));
 			string sold = printed.Substring(printed.IndexOf("API/SellOwnedCrestItem"));
-			Assert.Contains(" sold for 200 gold\"", sold);
-			Assert.Contains("lblGold \"5,200\"", sold);
+			Assert.Contains(" for 100 gold?\"", printed);
+			Assert.Contains(" sold for 100 gold\"", sold);
+			Assert.Contains("lblGold \"5,100\"", sold);
 			Assert.DoesNotContain("              1005\n", sold);
 			Assert.DoesNotContain("Exception", printed);
 		}
@@ -79,7 +93,8 @@ namespace HiddenHeart.Tests
 		public void AHeroIsPromotedWithItsSoulStonesOnceAndThenRefused()
 		{
 			string printed = Player.RunStart(Player.ToLobby + "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick btnSoulStone\nwait 1\nshow\n" +
-				"click btnPromotion\nwait 1\nshow\nclick btnSoulStone\nwait 1\nclick btnPromotion\nwait 1\nshow\nquit\n");
+				"click btnPromotion\nwait 1\nshow\nclick btnSoulStone\nwait 1\nclick btnPromotion\nwait 1\nshow\n" +
+				"click btnOK\nclick SoulStonePopup(Clone)/btnExit\nwait 1\nclick CrestFrame/0\nwait 1\nclick 1004/btnEquip\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("            lblPrice \"2,000\"\n", printed);
 			Assert.Contains("              0 [button]\n                Label \"MOVE\"\n", printed);
@@ -89,24 +104,32 @@ namespace HiddenHeart.Tests
 			Assert.Contains("lblSoulStoneCurrent \"0\"", promoted);
 			Assert.Contains("lblMessage \"Not enough soul stones\"", promoted);
 			Assert.Equal(1, printed.Split("API/UpgradeOwnedCharacter").Length - 1);
+			// The promoted hero's attack (10% a grade) is the one its crest preview counts from.
+			Assert.Contains("_attackPower \"330\"", promoted);
+			Assert.Contains("lblATK \"330\"", promoted);
+			Assert.Contains("lblAfterATK \"366\"", promoted);
 			Assert.DoesNotContain("Exception", printed);
 		}
 
 		// The world map of a player who reached level 15 at a match's result (saved as RateMyApp View):
 		// the first theme's stages (the first open, the others locked, which a click does not open),
-		// no theme before or after, and the rate-my-app dialog, asked once: its OK opens the store page.
+		// the slide to the second theme and back, and the rate-my-app dialog, asked once: its OK opens
+		// the store page.
 		[Fact]
 		public void TheWorldMapShowsItsStagesAndAsksForARatingOnce()
 		{
 			string saves = Player.NewSaveFolder();
 			Directory.CreateDirectory(saves);
 			File.WriteAllText(Path.Combine(saves, "PlayerPrefs.txt"), "RateMyApp-Hero\t1\n");
-			string printed = Player.RunStart(Player.ToLobby + "click WORLD_MAP\nwait 1\nshow\nclick 2\nclick btnNext\nwait 1\nshow\nclick Rate app ok\nwait 1\n" +
+			string printed = Player.RunStart(Player.ToLobby + "click WORLD_MAP\nwait 1\nshow\nclick 2\nclick btnNext\nwait 1\nshow\nclick btnBefore\nwait 1\nshow\nclick Rate app ok\nwait 1\n" +
 				"click btnBack\nwait 1\nclick WORLD_MAP\nwait 1\nquit\n", saves);
 
 			Assert.Contains("NativePlugins: dialog \"Rate app title\": Rate app description [Rate app later | Rate app no | Rate app ok]", printed);
-			Assert.Contains("    btnBefore [button, disabled]\n    btnNext [button, disabled]\n", printed);
-			Assert.Contains("      Theme1\n        1 [button]\n          Label \"1-1\"\n        2 [button]\n          Label \"1-2\"\n          Deactive\n", printed);
+			string[] shown = printed.Split("\n  HHWorldMapScene\n");
+			Assert.Contains("    btnBefore [button, disabled]\n    btnNext [button]\n    trMapObjRoot\n      Theme1\n        1 [button]\n          Label \"1-1\"\n        2 [button]\n          Label \"1-2\"\n          Deactive\n", shown[1]);
+			Assert.Contains("    btnBefore [button]\n    btnNext [button, disabled]\n    trMapObjRoot\n      Theme2\n        1 [button]\n          Label \"2-1\"\n", shown[2]);
+			Assert.Contains("    btnNext [button]\n    trMapObjRoot\n      Theme1\n", shown[3]);
+			Assert.DoesNotContain("Theme2", shown[3]);
 			Assert.DoesNotContain("ScenarioReadyPopup(Clone)", printed);
 			Assert.Contains("NativePlugins: store page of", printed);
 			Assert.Equal(1, printed.Split("NativePlugins: dialog").Length - 1);
@@ -117,14 +140,18 @@ namespace HiddenHeart.Tests
 		// The header: the gold charge opens the popup shop on its gold tab, whose item is bought with
 		// crystals (ShopItemPurchase) and the header shows the server's gold and crystal; a second buy
 		// without crystals is refused before it reaches the server; the mail button opens the mailbox;
-		// the chat button opens the broadcast's list of notices, and its close button closes it.
+		// the chat button opens the broadcast's list of notices, and its close button closes it; a
+		// pressed wealth shows its tooltip until a while after its release.
 		[Fact]
 		public void TheHeadersChargeOpensThePopupShopAndItsMailTheMailbox()
 		{
-			string printed = Player.RunStart(Player.ToLobby + "click btnGoldCharge\nwait 1\nshow\nclick IID0020/btnBuy\nwait 1\nclick btnOK\nwait 2\nclick btnOK\nwait 1\n" +
+			string printed = Player.RunStart(Player.ToLobby + "press Gold/Icon\nshow\nrelease Gold/Icon\nwait 4\nclick btnGoldCharge\nwait 1\nshow\nclick IID0020/btnBuy\nwait 1\nclick btnOK\nwait 2\nclick btnOK\nwait 1\n" +
 				"click IID0020/btnBuy\nwait 1\nshow\nclick btnOK\nclick PopupShop(Clone)/btnExit\nwait 1\nclick btnMessageBox\nwait 1\nshow\n" +
 				"click btnChating\nshow\nclick All/btnExit\nshow\nquit\n");
 
+			string[] tooltips = printed.Split("\n    Tooltip\n");
+			Assert.Equal(2, tooltips.Length);
+			Assert.StartsWith("      lblTooltip \"골드: 최대 99,999,999\"\n", tooltips[1]);
 			Assert.Contains("        TabGOLD [toggle on]\n", printed);
 			Assert.Contains("        IID0020\n", printed);
 			Assert.Equal(1, printed.Split("API/ShopItemPurchase").Length - 1);
@@ -142,17 +169,19 @@ namespace HiddenHeart.Tests
 		}
 
 		// The player's portrait: the popup offers the owned heroes' portraits with the worn one marked;
-		// a cancelled choice is dropped, and a chosen one (OK) is the player's, marked when it opens again.
+		// a cancelled choice is dropped, and a chosen one (OK) is the player's, marked when it opens again;
+		// the border tab offers the borders, of which one is chosen alike.
 		[Fact]
 		public void ThePlayersPortraitIsChangedAndACancelledChoiceIsDropped()
 		{
 			string printed = Player.RunStart(Player.ToLobby + "click UserPortrait\nwait 1\nshow\nclick 1003\nclick btnCancel\nwait 1\nclick UserPortrait\nwait 1\nshow\n" +
-				"click 1002\nclick btnOK\nwait 1\nclick UserPortrait\nwait 1\nshow\nquit\n");
+				"click 1002\nclick btnOK\nwait 1\nclick UserPortrait\nwait 1\nshow\nclick TabBorder\nclick 103\nclick btnOK\nwait 1\nclick UserPortrait\nwait 1\nclick TabBorder\nshow\nquit\n");
 
 			string[] shown = printed.Split("UserPortraitPopup(Clone)");
 			Assert.Contains("            1001 [button]\n              Select\n            1002 [button]\n            1003 [button]\n", shown[1]);
 			Assert.Contains("            1001 [button]\n              Select\n            1002 [button]\n            1003 [button]\n", shown[2]);
 			Assert.Contains("            1001 [button]\n            1002 [button]\n              Select\n", shown[3]);
+			Assert.Contains("            102 [button]\n            103 [button]\n              Select\n", shown[4]);
 			Assert.DoesNotContain("Exception", printed);
 		}
 

@@ -464,6 +464,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
             {
                 HHItemPopup.instance.ShopItemName = HHLocalizedTextDataManager.instance.GetGameDataLocalizedText("DAILY_ADS_REWARD");
                 HHItemPopup.instance.CrestItemInfo = CrestItemInfo;
+                HHItemPopup.instance.ItemCode = CrestItemInfo.ItemCode;
             }
         }
 
