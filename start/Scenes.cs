@@ -857,12 +857,14 @@ namespace HiddenHeart.Start
 		}
 
 		// The squad: the character info popup of an owned hero and the soul stone popup of one not
-		// owned yet.
+		// owned yet (which opens the info of a hero it acquires).
 		static void SquadManagementScene(GameObject go)
 		{
 			var squad = go.GetComponent<HHSquadManagementScene>();
 			squad._CharInfoPopupPrefab = Prefab("CharacterInfoPopup", CharacterInfoPopup);
 			squad.SoulStonePopupPrefab = Prefab("SoulStonePopup", SoulStonePopup);
+			// An acquired hero's info opens from the soul stone popup.
+			squad.SoulStonePopupPrefab.GetComponent<HHSoulStonePopup>().CharacterInfoPopupPrefab = squad._CharInfoPopupPrefab;
 		}
 
 		// The character info popup: its fields (name, grade, stats, the soul stone gauge under the

@@ -144,8 +144,8 @@ namespace HiddenHeartServer
 				throw new ApiFault(FaultCode.UnknownData, "No such hero.");
 			}
 			GameServerState.OwnedChar owned = State.CharByCID(cid);
-			// The promotion row of the grade to reach (an owned hero's next grade).
-			int grade = owned != null ? owned.Grade + 1 : GameServerData.Int(info, "Grade", 1);
+			// The promotion row of the grade to reach (an owned hero's next grade; grade 1's row acquires one, as the client shows).
+			int grade = owned != null ? owned.Grade + 1 : 1;
 			JObject promotion = Data.Rows("CharacterPromotionInfo").FirstOrDefault(r => GameServerData.Int(r, "CID") == cid && GameServerData.Int(r, "Grade") == grade);
 			if (promotion == null)
 			{

@@ -7,8 +7,8 @@ namespace VoxelBusters.NativePlugins
 
 		public class ApplicationSettings
 		{
-			/// <summary>The app's identifier in the store; the stand-in's settings leave it empty.</summary>
-			public string StoreIdentifier { get; set; } = string.Empty;
+			/// <summary>The app's identifier in the store, as the plug-in's settings asset holds it.</summary>
+			public string StoreIdentifier { get; set; } = "HiddenHeart";
 		}
 	}
 }

@@ -8,7 +8,7 @@ namespace HiddenHeart.Tests
 	{
 		// The lobby's daily ad: a first tap shows the tooltip, a second plays the ad (PreviewAds, the ad
 		// stand-in plays it to its end, ReceiptAdsItem) and the reward popup and the header show the
-		// server's crystals, the item popup the crest and the item of the data's second and third
+		// server's crystals, the item popup the crest and the soul stones of the data's second and third
 		// rewards; after the day's five ads (DailyADCount) the tooltip says so and a tap sends nothing.
 		[Fact]
 		public void TheDailyAdsRewardReachesTheCurrenciesUntilNoneIsLeft()
@@ -21,12 +21,13 @@ namespace HiddenHeart.Tests
 			Assert.Contains("UnityAds: ad of zone dailyAd shown and finished", printed);
 			Assert.Contains("lblMessage \"Daily ad reward: 5 crystals\"", printed);
 			Assert.Contains("lblCrystal \"105\"", printed);
+			Assert.Contains(" min (4/5 left today)\"", printed.Substring(printed.IndexOf("lblAdTooltip \"Next ad in ")));
 			string last = printed.Substring(printed.LastIndexOf("API/ReceiptAdsItem"));
 			Assert.Contains("lblAdTooltip \"No more ads today\"", last);
-			Assert.Contains("lblCrystal \"120\"", last);
+			Assert.Contains("lblCrystal \"115\"", last);
 			string[] popups = printed.Split("    ItemPopup(Clone)\n");
 			Assert.Contains("      lblName \"매의 문장\"\n", popups[1]);
-			Assert.Contains("      lblTitle \"물약\"\n", popups[2]);
+			Assert.Contains("      lblTitle \"유나의 영혼석\"\n", popups[2]);
 			Assert.DoesNotContain("API/PreviewAds", last);
 			Assert.Equal(5, printed.Split("API/ReceiptAdsItem").Length - 1);
 			Assert.DoesNotContain("Exception", printed);
@@ -88,13 +89,18 @@ namespace HiddenHeart.Tests
 
 		// The hero's soul stones: the soul stone popup shows where they are found (Move buttons) and
 		// the price, the promotion goes to the server (UpgradeOwnedCharacter) and takes its gold;
-		// with the stones spent, the next promotion is refused.
+		// with the stones spent, the next promotion is refused. A second hero is promoted with its own
+		// stones and a hero not owned is acquired with its stones (both of the daily ads' rewards), whose
+		// info then opens.
 		[Fact]
 		public void AHeroIsPromotedWithItsSoulStonesOnceAndThenRefused()
 		{
-			string printed = Player.RunStart(Player.ToLobby + "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick btnSoulStone\nwait 1\nshow\n" +
+			string ads = string.Concat(Enumerable.Repeat("click btnUnityAds\nclick btnUnityAds\nwait 2\n", 4));
+			string printed = Player.RunStart(Player.ToLobby + ads + "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick btnSoulStone\nwait 1\nshow\n" +
 				"click btnPromotion\nwait 1\nshow\nclick btnSoulStone\nwait 1\nclick btnPromotion\nwait 1\nshow\n" +
-				"click btnOK\nclick SoulStonePopup(Clone)/btnExit\nwait 1\nclick CrestFrame/0\nwait 1\nclick 1004/btnEquip\nwait 1\nshow\nquit\n");
+				"click btnOK\nclick SoulStonePopup(Clone)/btnExit\nwait 1\nclick CrestFrame/0\nwait 1\nclick 1004/btnEquip\nwait 1\nshow\n" +
+				"click EquipCrestPopup(Clone)/btnExit\nwait 1\nclick CharacterInfoPopup(Clone)/btnExit\nwait 1\nclick CharInfo_1003\nwait 1\nclick btnSoulStone\nwait 1\nshow\n" +
+				"click btnPromotion\nwait 1\nclick btnOK\nclick SoulStonePopup(Clone)/btnExit\nwait 1\nclick CharacterInfoPopup(Clone)/btnExit\nwait 1\nclick CharInfo_1004\nwait 1\nclick btnPromotion\nwait 2\nshow\nquit\n");
 
 			Assert.Contains("            lblPrice \"2,000\"\n", printed);
 			Assert.Contains("              0 [button]\n                Label \"MOVE\"\n", printed);
@@ -103,7 +109,13 @@ namespace HiddenHeart.Tests
 			Assert.Contains("lblGold \"3,000\"", promoted);
 			Assert.Contains("lblSoulStoneCurrent \"0\"", promoted);
 			Assert.Contains("lblMessage \"Not enough soul stones\"", promoted);
-			Assert.Equal(1, printed.Split("API/UpgradeOwnedCharacter").Length - 1);
+			Assert.Equal(3, printed.Split("API/UpgradeOwnedCharacter").Length - 1);
+			string second = promoted.Substring(promoted.IndexOf("lblAfterATK"));
+			Assert.Contains("          lblName \"유나의 영혼석\"\n          lblCount \"20/20\"\n", second);
+			string acquired = second.Substring(second.LastIndexOf("API/UpgradeOwnedCharacter"));
+			Assert.Contains("lblMessage \"영웅을 얻었습니다\"", acquired);
+			Assert.Contains("lblGold \"0\"", acquired);
+			Assert.Contains("      _nameLabel \"레인저, 카이\"\n", acquired);
 			// The promoted hero's attack (10% a grade) is the one its crest preview counts from.
 			Assert.Contains("_attackPower \"330\"", promoted);
 			Assert.Contains("lblATK \"330\"", promoted);
@@ -111,22 +123,25 @@ namespace HiddenHeart.Tests
 			Assert.DoesNotContain("Exception", printed);
 		}
 
-		// The world map of a player who reached level 15 at a match's result (saved as RateMyApp View):
-		// the first theme's stages (the first open, the others locked, which a click does not open),
-		// the slide to the second theme and back, and the rate-my-app dialog, asked once: its OK opens
-		// the store page.
+		// A player levels by play (ten exp a level): seven wins of stage 1-1 take it to level 15, and the
+		// result asks the world map to ask for a rating. The world map shows the first theme's stages (a
+		// locked one, which a click does not open), slides to the second theme and back, and asks for the
+		// rating once: its OK opens the store page.
 		[Fact]
-		public void TheWorldMapShowsItsStagesAndAsksForARatingOnce()
+		public void APlayerLevelsTo15ByPlayAndTheWorldMapAsksForARatingOnce()
 		{
 			string saves = Player.NewSaveFolder();
 			Directory.CreateDirectory(saves);
-			File.WriteAllText(Path.Combine(saves, "PlayerPrefs.txt"), "RateMyApp-Hero\t1\n");
-			string printed = Player.RunStart(Player.ToLobby + "click WORLD_MAP\nwait 1\nshow\nclick 2\nclick btnNext\nwait 1\nshow\nclick btnBefore\nwait 1\nshow\nclick Rate app ok\nwait 1\n" +
+			string win = "click 1\nwait 1\nclick btnEnter\nwait 96\nclick btnExit\nwait 5\n";
+			string printed = Player.RunStart(Player.PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 6\nclick AutoSkillButtonPrefab(Clone)\nwait 90\nclick btnExit\nwait 5\n" +
+				string.Concat(Enumerable.Repeat(win, 6)) + "show\nclick 3\nclick btnNext\nwait 1\nshow\nclick btnBefore\nwait 1\nshow\nclick Rate app ok\nwait 1\n" +
 				"click btnBack\nwait 1\nclick WORLD_MAP\nwait 1\nquit\n", saves);
 
+			Assert.Equal(7, printed.Split("API/EndScenarioMatch").Length - 1);
+			Assert.Contains("    lblUserLevel \"Lv.15\"\n", printed);
 			Assert.Contains("NativePlugins: dialog \"Rate app title\": Rate app description [Rate app later | Rate app no | Rate app ok]", printed);
 			string[] shown = printed.Split("\n  HHWorldMapScene\n");
-			Assert.Contains("    btnBefore [button, disabled]\n    btnNext [button]\n    trMapObjRoot\n      Theme1\n        1 [button]\n          Label \"1-1\"\n        2 [button]\n          Label \"1-2\"\n          Deactive\n", shown[1]);
+			Assert.Contains("    btnBefore [button, disabled]\n    btnNext [button]\n    trMapObjRoot\n      Theme1\n        1 [button]\n          Label\n        2 [button]\n          Label \"1-2\"\n        3 [button]\n          Label \"1-3\"\n          Deactive\n", shown[1]);
 			Assert.Contains("    btnBefore [button]\n    btnNext [button, disabled]\n    trMapObjRoot\n      Theme2\n        1 [button]\n          Label \"2-1\"\n", shown[2]);
 			Assert.Contains("    btnNext [button]\n    trMapObjRoot\n      Theme1\n", shown[3]);
 			Assert.DoesNotContain("Theme2", shown[3]);
