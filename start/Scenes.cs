@@ -441,7 +441,6 @@ namespace HiddenHeart.Start
 		static void LobbyScene(GameObject go)
 		{
 			var lobby = go.AddComponent<HHLobbyScene>();
-			lobby.sprBackgroundBlur = Child(go, "BackgroundBlur").AddComponent<UISprite>();
 			foreach (GAMEHUD_SCENE scene in MainScreens.Keys)
 				Button(go, scene.ToString(), scene.ToString());
 			lobby.CharacterAlertObj = Child(go.transform.Find(GAMEHUD_SCENE.SQUAD_MANAGEMENT.ToString()).gameObject, "Alert");
@@ -456,6 +455,7 @@ namespace HiddenHeart.Start
 			lobby.tpAdTooltip = Child(go, "AdTooltip").AddComponent<TweenPosition>();
 			lobby.tpAdTooltip.enabled = false;
 			lobby.lblAdTooltip = (HHUILabel)Label<HHUILabel>(lobby.tpAdTooltip.gameObject, "lblAdTooltip", "");
+			lobby.sprBackgroundBlur = Child(go, "BackgroundBlur").AddComponent<UISprite>();
 		}
 
 		// The popup of a got item or crest: its fields (the root shown once it has the item, title,
