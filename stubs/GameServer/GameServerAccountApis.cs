@@ -42,7 +42,7 @@ namespace HiddenHeartServer
 		/// </summary>
 		GameServerState NewAccountState()
 		{
-			GameServerState s = new GameServerState();
+			GameServerState s = new GameServerState() { RemainingDailyAD = Data.Fixed("DailyADCount", 5) };
 			s.PlayerLevel = int.Parse(Environment.GetEnvironmentVariable("HH_PLAYER_LEVEL") ?? "1");
 			List<JObject> heroes = Data.Rows("CharacterInfo").Where(r => GameServerData.Int(r, "Type") == 0).ToList();
 			foreach (JObject hero in heroes.Take(3))

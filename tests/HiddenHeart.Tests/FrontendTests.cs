@@ -8,21 +8,26 @@ namespace HiddenHeart.Tests
 	{
 		// The lobby's daily ad: a first tap shows the tooltip, a second plays the ad (PreviewAds, the ad
 		// stand-in plays it to its end, ReceiptAdsItem) and the reward popup and the header show the
-		// server's crystals; after the day's five ads the tooltip says so and a tap sends nothing.
+		// server's crystals, the item popup the crest and the soul stones of the data's second and third
+		// rewards; after the day's five ads (DailyADCount) the tooltip says so and a tap sends nothing.
 		[Fact]
 		public void TheDailyAdsRewardReachesTheCurrenciesUntilNoneIsLeft()
 		{
 			string ad = "click btnUnityAds\nclick btnUnityAds\nwait 2\n";
-			string printed = Player.RunStart(Player.ToLobby + "click btnUnityAds\nshow\nclick btnUnityAds\nwait 1\nshow\n" + ad + ad + ad + ad +
-				"click btnUnityAds\nclick btnUnityAds\nwait 1\nshow\nquit\n");
+			string printed = Player.RunStart(Player.ToLobby + "click btnUnityAds\nshow\nclick btnUnityAds\nwait 1\nshow\n" + ad + "show\nclick ItemPopup(Clone)/btnOK\n" +
+				ad + "show\nclick ItemPopup(Clone)/btnOK\n" + ad + ad + "click btnUnityAds\nclick btnUnityAds\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("lblAdTooltip \"Watch an ad for a reward (5/5 left today)\"", printed);
 			Assert.Contains("UnityAds: ad of zone dailyAd shown and finished", printed);
 			Assert.Contains("lblMessage \"Daily ad reward: 5 crystals\"", printed);
 			Assert.Contains("lblCrystal \"105\"", printed);
+			Assert.Contains(" min (4/5 left today)\"", printed.Substring(printed.IndexOf("lblAdTooltip \"Next ad in ")));
 			string last = printed.Substring(printed.LastIndexOf("API/ReceiptAdsItem"));
 			Assert.Contains("lblAdTooltip \"No more ads today\"", last);
-			Assert.Contains("lblCrystal \"125\"", last);
+			Assert.Contains("lblCrystal \"115\"", last);
+			string[] popups = printed.Split("    ItemPopup(Clone)\n");
+			Assert.Contains("      lblName \"매의 문장\"\n", popups[1]);
+			Assert.Contains("      lblTitle \"유나의 영혼석\"\n", popups[2]);
 			Assert.DoesNotContain("API/PreviewAds", last);
 			Assert.Equal(5, printed.Split("API/ReceiptAdsItem").Length - 1);
 			Assert.DoesNotContain("Exception", printed);
@@ -53,8 +58,8 @@ namespace HiddenHeart.Tests
 		{
 			string printed = Player.RunStart(Player.ToLobby + "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick CrestFrame/0\nwait 1\n" +
 				"click 1005/btnEquip\nshow\nclick 1004/btnEquip\nclick btnSave\nclick btnOK\nwait 1\nclick EquipCrestPopup(Clone)/btnExit\nwait 1\n" +
-				"click CharacterInfoPopup(Clone)/btnExit\nwait 1\nclick CharInfo_1001\nwait 1\nshow\n" +
-				"click CrestFrame/0\nwait 1\nclick MgrButton/btnWithdraw\nclick btnOK\nwait 1\nshow\nclick 1005/btnSell\nclick btnOK\nwait 1\nshow\nquit\n");
+				"click CharacterInfoPopup(Clone)/btnExit\nwait 1\nclick CharInfo_1001\nwait 1\nshow\nclick btnDetailInfoOpen\nwait 1\nshow\n" +
+				"click CrestFrame/0\nwait 1\nclick MgrButton/btnWithdraw\nclick btnOK\nwait 1\nshow\nclick 1005/btnSell\nshow\nclick btnOK\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("                btnEquip [button, disabled]\n", printed);
 			int equipped = printed.IndexOf("API/EquipItem");
@@ -64,23 +69,39 @@ namespace HiddenHeart.Tests
 			Assert.Contains("    CharacterInfoPopup(Clone)\n      Crest\n        CrestFrame\n", reopened);
 			Assert.Contains("          CrestForm(Clone)\n", reopened);
 			Assert.Contains("_attackPower \"333\"", reopened);
+			// The hero's model stands in its view and the loading indicator is gone; the detail view
+			// opens with the stats (the crest's bonus beside its own) and the skills.
+			string[] shown = reopened.Split("\nMain Camera\n");
+			Assert.Contains("      _viewRoot\n        Spine_C1001\n", shown[1]);
+			Assert.DoesNotContain("FBLoadingIndicator", shown[0]);
+			Assert.Contains("          STR\n            Value \"20 [00FF00](11)[-]\"\n            Mark [color 0.00 1.00 0.00]\n", shown[2]);
+			Assert.Contains("            Name \"돌진\"\n", shown[2]);
+			Assert.Contains("      btnDetailInfoClose [button]\n", shown[2]);
+			Assert.DoesNotContain("btnDetailInfoOpen", shown[2]);
 			string withdrawn = printed.Substring(printed.IndexOf("API/UnEquipItem"));
 			Assert.Contains("              1004\n", withdrawn.Substring(0, withdrawn.IndexOf("API/SellOwnedCrestItem")));
 			string sold = printed.Substring(printed.IndexOf("API/SellOwnedCrestItem"));
-			Assert.Contains(" sold for 200 gold\"", sold);
-			Assert.Contains("lblGold \"5,200\"", sold);
+			Assert.Contains(" for 100 gold?\"", printed);
+			Assert.Contains(" sold for 100 gold\"", sold);
+			Assert.Contains("lblGold \"5,100\"", sold);
 			Assert.DoesNotContain("              1005\n", sold);
 			Assert.DoesNotContain("Exception", printed);
 		}
 
 		// The hero's soul stones: the soul stone popup shows where they are found (Move buttons) and
 		// the price, the promotion goes to the server (UpgradeOwnedCharacter) and takes its gold;
-		// with the stones spent, the next promotion is refused.
+		// with the stones spent, the next promotion is refused. A second hero is promoted with its own
+		// stones and a hero not owned is acquired with its stones (both of the daily ads' rewards), whose
+		// info then opens.
 		[Fact]
 		public void AHeroIsPromotedWithItsSoulStonesOnceAndThenRefused()
 		{
-			string printed = Player.RunStart(Player.ToLobby + "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick btnSoulStone\nwait 1\nshow\n" +
-				"click btnPromotion\nwait 1\nshow\nclick btnSoulStone\nwait 1\nclick btnPromotion\nwait 1\nshow\nquit\n");
+			string ads = string.Concat(Enumerable.Repeat("click btnUnityAds\nclick btnUnityAds\nwait 2\n", 4));
+			string printed = Player.RunStart(Player.ToLobby + ads + "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick btnSoulStone\nwait 1\nshow\n" +
+				"click btnPromotion\nwait 1\nshow\nclick btnSoulStone\nwait 1\nclick btnPromotion\nwait 1\nshow\n" +
+				"click btnOK\nclick SoulStonePopup(Clone)/btnExit\nwait 1\nclick CrestFrame/0\nwait 1\nclick 1004/btnEquip\nwait 1\nshow\n" +
+				"click EquipCrestPopup(Clone)/btnExit\nwait 1\nclick CharacterInfoPopup(Clone)/btnExit\nwait 1\nclick CharInfo_1003\nwait 1\nclick btnSoulStone\nwait 1\nshow\n" +
+				"click btnPromotion\nwait 1\nclick btnOK\nclick SoulStonePopup(Clone)/btnExit\nwait 1\nclick CharacterInfoPopup(Clone)/btnExit\nwait 1\nclick CharInfo_1004\nwait 1\nclick btnPromotion\nwait 2\nshow\nquit\n");
 
 			Assert.Contains("            lblPrice \"2,000\"\n", printed);
 			Assert.Contains("              0 [button]\n                Label \"MOVE\"\n", printed);
@@ -89,25 +110,42 @@ namespace HiddenHeart.Tests
 			Assert.Contains("lblGold \"3,000\"", promoted);
 			Assert.Contains("lblSoulStoneCurrent \"0\"", promoted);
 			Assert.Contains("lblMessage \"Not enough soul stones\"", promoted);
-			Assert.Equal(1, printed.Split("API/UpgradeOwnedCharacter").Length - 1);
+			Assert.Equal(3, printed.Split("API/UpgradeOwnedCharacter").Length - 1);
+			string second = promoted.Substring(promoted.IndexOf("lblAfterATK"));
+			Assert.Contains("          lblName \"유나의 영혼석\"\n          lblCount \"20/20\"\n", second);
+			string acquired = second.Substring(second.LastIndexOf("API/UpgradeOwnedCharacter"));
+			Assert.Contains("lblMessage \"영웅을 얻었습니다\"", acquired);
+			Assert.Contains("lblGold \"0\"", acquired);
+			Assert.Contains("      _nameLabel \"레인저, 카이\"\n", acquired);
+			// The promoted hero's attack (10% a grade) is the one its crest preview counts from.
+			Assert.Contains("_attackPower \"330\"", promoted);
+			Assert.Contains("lblATK \"330\"", promoted);
+			Assert.Contains("lblAfterATK \"366\"", promoted);
 			Assert.DoesNotContain("Exception", printed);
 		}
 
-		// The world map of a player who reached level 15 at a match's result (saved as RateMyApp View):
-		// the first theme's stages (the first open, the others locked, which a click does not open),
-		// no theme before or after, and the rate-my-app dialog, asked once: its OK opens the store page.
+		// A player levels by play (ten exp a level): seven wins of stage 1-1 take it to level 15, and the
+		// result asks the world map to ask for a rating. The world map shows the first theme's stages (a
+		// locked one, which a click does not open), slides to the second theme and back, and asks for the
+		// rating once: its OK opens the store page.
 		[Fact]
-		public void TheWorldMapShowsItsStagesAndAsksForARatingOnce()
+		public void APlayerLevelsTo15ByPlayAndTheWorldMapAsksForARatingOnce()
 		{
 			string saves = Player.NewSaveFolder();
 			Directory.CreateDirectory(saves);
-			File.WriteAllText(Path.Combine(saves, "PlayerPrefs.txt"), "RateMyApp-Hero\t1\n");
-			string printed = Player.RunStart(Player.ToLobby + "click WORLD_MAP\nwait 1\nshow\nclick 2\nclick btnNext\nwait 1\nshow\nclick Rate app ok\nwait 1\n" +
+			string win = "click 1\nwait 1\nclick btnEnter\nwait 96\nclick btnExit\nwait 5\n";
+			string printed = Player.RunStart(Player.PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 6\nclick AutoSkillButtonPrefab(Clone)\nwait 90\nclick btnExit\nwait 5\n" +
+				string.Concat(Enumerable.Repeat(win, 6)) + "show\nclick 3\nclick btnNext\nwait 1\nshow\nclick btnBefore\nwait 1\nshow\nclick Rate app ok\nwait 1\n" +
 				"click btnBack\nwait 1\nclick WORLD_MAP\nwait 1\nquit\n", saves);
 
+			Assert.Equal(7, printed.Split("API/EndScenarioMatch").Length - 1);
+			Assert.Contains("    lblUserLevel \"Lv.15\"\n", printed);
 			Assert.Contains("NativePlugins: dialog \"Rate app title\": Rate app description [Rate app later | Rate app no | Rate app ok]", printed);
-			Assert.Contains("    btnBefore [button, disabled]\n    btnNext [button, disabled]\n", printed);
-			Assert.Contains("      Theme1\n        1 [button]\n          Label \"1-1\"\n        2 [button]\n          Label \"1-2\"\n          Deactive\n", printed);
+			string[] shown = printed.Split("\n  HHWorldMapScene\n");
+			Assert.Contains("    btnBefore [button, disabled]\n    btnNext [button]\n    trMapObjRoot\n      Theme1\n        1 [button]\n          Label\n        2 [button]\n          Label \"1-2\"\n        3 [button]\n          Label \"1-3\"\n          Deactive\n", shown[1]);
+			Assert.Contains("    btnBefore [button]\n    btnNext [button, disabled]\n    trMapObjRoot\n      Theme2\n        1 [button]\n          Label \"2-1\"\n", shown[2]);
+			Assert.Contains("    btnNext [button]\n    trMapObjRoot\n      Theme1\n", shown[3]);
+			Assert.DoesNotContain("Theme2", shown[3]);
 			Assert.DoesNotContain("ScenarioReadyPopup(Clone)", printed);
 			Assert.Contains("NativePlugins: store page of", printed);
 			Assert.Equal(1, printed.Split("NativePlugins: dialog").Length - 1);
@@ -118,14 +156,18 @@ namespace HiddenHeart.Tests
 		// The header: the gold charge opens the popup shop on its gold tab, whose item is bought with
 		// crystals (ShopItemPurchase) and the header shows the server's gold and crystal; a second buy
 		// without crystals is refused before it reaches the server; the mail button opens the mailbox;
-		// the chat button opens the broadcast's list of notices, and its close button closes it.
+		// the chat button opens the broadcast's list of notices, and its close button closes it; a
+		// pressed wealth shows its tooltip until a while after its release.
 		[Fact]
 		public void TheHeadersChargeOpensThePopupShopAndItsMailTheMailbox()
 		{
-			string printed = Player.RunStart(Player.ToLobby + "click btnGoldCharge\nwait 1\nshow\nclick IID0020/btnBuy\nwait 1\nclick btnOK\nwait 2\nclick btnOK\nwait 1\n" +
+			string printed = Player.RunStart(Player.ToLobby + "press Gold/Icon\nshow\nrelease Gold/Icon\nwait 4\nclick btnGoldCharge\nwait 1\nshow\nclick IID0020/btnBuy\nwait 1\nclick btnOK\nwait 2\nclick btnOK\nwait 1\n" +
 				"click IID0020/btnBuy\nwait 1\nshow\nclick btnOK\nclick PopupShop(Clone)/btnExit\nwait 1\nclick btnMessageBox\nwait 1\nshow\n" +
 				"click btnChating\nshow\nclick All/btnExit\nshow\nquit\n");
 
+			string[] tooltips = printed.Split("\n    Tooltip\n");
+			Assert.Equal(2, tooltips.Length);
+			Assert.StartsWith("      lblTooltip \"골드: 최대 99,999,999\"\n", tooltips[1]);
 			Assert.Contains("        TabGOLD [toggle on]\n", printed);
 			Assert.Contains("        IID0020\n", printed);
 			Assert.Equal(1, printed.Split("API/ShopItemPurchase").Length - 1);
@@ -143,17 +185,19 @@ namespace HiddenHeart.Tests
 		}
 
 		// The player's portrait: the popup offers the owned heroes' portraits with the worn one marked;
-		// a cancelled choice is dropped, and a chosen one (OK) is the player's, marked when it opens again.
+		// a cancelled choice is dropped, and a chosen one (OK) is the player's, marked when it opens again;
+		// the border tab offers the borders, of which one is chosen alike.
 		[Fact]
 		public void ThePlayersPortraitIsChangedAndACancelledChoiceIsDropped()
 		{
 			string printed = Player.RunStart(Player.ToLobby + "click UserPortrait\nwait 1\nshow\nclick 1003\nclick btnCancel\nwait 1\nclick UserPortrait\nwait 1\nshow\n" +
-				"click 1002\nclick btnOK\nwait 1\nclick UserPortrait\nwait 1\nshow\nquit\n");
+				"click 1002\nclick btnOK\nwait 1\nclick UserPortrait\nwait 1\nshow\nclick TabBorder\nclick 103\nclick btnOK\nwait 1\nclick UserPortrait\nwait 1\nclick TabBorder\nshow\nquit\n");
 
 			string[] shown = printed.Split("UserPortraitPopup(Clone)");
 			Assert.Contains("            1001 [button]\n              Select\n            1002 [button]\n            1003 [button]\n", shown[1]);
 			Assert.Contains("            1001 [button]\n              Select\n            1002 [button]\n            1003 [button]\n", shown[2]);
 			Assert.Contains("            1001 [button]\n            1002 [button]\n              Select\n", shown[3]);
+			Assert.Contains("            102 [button]\n            103 [button]\n              Select\n", shown[4]);
 			Assert.DoesNotContain("Exception", printed);
 		}
 
