@@ -217,7 +217,7 @@ namespace HiddenHeart.Start
 		/// What the screen shows: the active objects, indented by depth, each with what its widgets
 		/// show: a label's text, a button (and whether it can be clicked), a toggle's state, a sprite's
 		/// name (a blank sprite's colour when it is not white), an input's value, a pawn's health (and its speed when an effect changed it), the match's state, the HUD's messages, a healing
-		/// shrine's pool, the shaken camera's offset, where it views and how wide (what the player controller frames) and the camera's effects (grayscale, flash, warning).
+		/// shrine's pool, the shaken camera's offset, where it views and how wide (what the player controller frames), the camera's effects (grayscale, flash, warning) and what each audio source plays.
 		/// </summary>
 		public static string Show()
 		{
@@ -234,6 +234,7 @@ namespace HiddenHeart.Start
 			{
 				if (c is Telnolor.HiddenHeart.Level.HHHealingShrine shrine) sb.Append(" [pool ").Append(shrine.Health).Append(shrine.enabled ? "]" : ", off]");
 				if (c is Behaviour b && !b.enabled) continue;
+				if (c is AudioSource audio && audio.isPlaying) sb.Append(" [plays ").Append(audio.clip.name).Append(']');
 				if (c is UILabel label && label.text.Length > 0) sb.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
 				else if (c is UIButton button) sb.Append(button.isEnabled ? " [button]" : " [button, disabled]");
 				else if (c is UIToggle toggle) sb.Append(toggle.value ? " [toggle on]" : " [toggle off]");

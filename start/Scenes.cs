@@ -30,7 +30,7 @@ namespace HiddenHeart.Start
 			PlayerLoop.RegisterScene(Boot, "Boot", BuildBoot);
 			PlayerLoop.RegisterScene((int)LEVEL.ENTRY, "Entry", BuildEntry);
 			PlayerLoop.RegisterScene((int)LEVEL.FRONTEND, "Frontend", BuildFrontend);
-			PlayerLoop.RegisterScene((int)EScene.LoadMaterial, "Tutorial", () => BuildMatch(typeof(HHTutorialGame), "ScenarioLoading", Loading<HHScenarioLoadingScene>));
+			PlayerLoop.RegisterScene((int)EScene.LoadMaterial, "Tutorial", () => BuildMatch(typeof(HHTutorialGame), "TutorialLoading", Loading<HHTutorialLoadingScene>));
 			PlayerLoop.RegisterScene((int)EScene.LoadParticle, "COOP", () => BuildMatch(typeof(HHCOOPSkirmishGame), "COOPLoading", COOPLoading));
 			PlayerLoop.RegisterScene((int)NxWorldInfo.GameLevel.ELVL_HHRUMBLEGAME, "Arena", () => BuildMatch(typeof(HHArenaGame), "ArenaLoading", ArenaLoading));
 			Match(EScene.LoadCloth, "Scenario", typeof(HHScenarioGame), "ScenarioLoading", Loading<HHScenarioLoadingScene>);
@@ -121,12 +121,13 @@ namespace HiddenHeart.Start
 			typeof(Telnolor.HiddenHeart.CameraExtend.HHCamera).GetField("_UICamera", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(camera, hud.GetComponentInChildren<Camera>());
 			hud._scenePrefabs = new[]
 			{
-				Screen(GAMEHUD_SCENE.SCENARIO_HUD, Prefab("ScenarioHUD", go => Fill(go.AddComponent<HHScenarioHUD>(), typeof(HHBackendHudBase)))),
+				Screen(GAMEHUD_SCENE.SCENARIO_HUD, Prefab("ScenarioHUD", ScenarioHUD)),
 				Screen(GAMEHUD_SCENE.COOP_HUD, Prefab("COOPHUD", go => Fill(go.AddComponent<Telnolor.HiddenHeart.GameHUD.Backend.HHCOOPHUD>(), typeof(HHBackendHudBase)))),
 				Screen(GAMEHUD_SCENE.ARENA_HUD, Prefab("ArenaHUD", ArenaHUD)),
 				Screen(GAMEHUD_SCENE.INGAME_RESULT, Prefab("BackendResult", BackendResult)),
 			};
 			hud._InGamePausePrefab = Prefab("GamePausePopup", GamePausePopup);
+			hud._InGameSettingPrefab = Prefab("InGameSettingPopup", OptionPopup);
 			// Without the revival item the popup ends the match in its Awake and is gone in that frame,
 			// so the start says where it was held.
 			hud._InGameRevivalPrefab = Prefab("RevivalPopup", go => { go.AddComponent<Shown>(); Fill(go.AddComponent<HHRevivalPopup>()); });
@@ -160,6 +161,18 @@ namespace HiddenHeart.Start
 			for (int i = 0; i < digits.SpriteCollection.Length; ++i)
 				digits.SpriteCollection[i] = Sprite.Create(new Texture2D(16, 16), new Rect(0f, 0f, 16f, 16f), new Vector2(0.5f, 0.5f));
 			Resources.Register("DamageSpriteAssets", digits);
+		}
+
+		// The scenario's HUD and the parts that the game shows and hides by name: the boss's name
+		// (shown when the boss enters) and the wave, each with its label, the pause button, the
+		// squad's and the ally's portraits and the minimap.
+		static void ScenarioHUD(GameObject go)
+		{
+			Fill(go.AddComponent<HHScenarioHUD>(), typeof(HHBackendHudBase));
+			Label(go, "BossName", "").gameObject.SetActive(false);
+			Label(go, "Wave", "");
+			foreach (string part in new[] { "PauseButton", "MyPawn", "AliancePawn", "Minimap" })
+				Child(go, part);
 		}
 
 		// A part of the team HUD: its class with its fields filled, and the foreground of each gauge.
@@ -237,15 +250,36 @@ namespace HiddenHeart.Start
 		static void BackendResult(GameObject go)
 		{
 			var result = go.AddComponent<HHBackendResult>();
-			// The success banners under one root, which a loss hides; the failed banner with its text.
+			// The success banners and grade marks under one root, which a loss hides; the failed banner
+			// with its label (the game gives it its text).
 			GameObject success = Child(go, "Result_Success");
-			result.Result_Success_Stronghold = Child(success, "Result_Success_Stronghold");
-			result.Result_Success_Common = Child(success, "Result_Success_Common");
+			foreach (string banner in new[] { "Result_Success_Stronghold", "Result_Success_Common", "Reuslt_Success_GradeSilver", "Reuslt_Success_GradeGold" })
+				typeof(HHBackendResult).GetField(banner).SetValue(result, Child(success, banner));
 			result.Result_Fail = Child(go, "Result_Fail");
-			Label<HHUILabel>(result.Result_Fail, "Label", "FAILED");
+			Label<HHUILabel>(result.Result_Fail, "Label", "");
+			// A hero's card (portrait, level, level-up mark, exp bar with its texts, grade), copied for each hero.
+			result.CharacterRoot = Child(go, "CharacterRoot");
+			GameObject card = Child(result.CharacterRoot, "Char0");
+			card.AddComponent<UITexture>();
+			Label(card, "lblLevel", "");
+			Child(card, "LevelUp");
+			GameObject exp = Child(card, "CharExp");
+			exp.AddComponent<UIProgressBar>();
+			foreach (string text in new[] { "lblExp", "lblExpValue", "lblExpPercent" })
+				Label(exp, text, text == "lblExp" ? "EXP" : "");
+			Child(card, "Rank");
+			// A reward slot (the closed box and what it opens to), copied for each box opened.
+			result.trRewardRoot = Child(go, "trRewardRoot").transform;
+			GameObject slot = Child(result.trRewardRoot.gameObject, "Reward0");
+			slot.AddComponent<UIEventTrigger>();
+			Child(slot, "Background").AddComponent<UISprite>();
+			Child(slot, "Texture").AddComponent<UITexture>();
+			foreach (string part in new[] { "Box", "Grade", "Gold", "Crystal" })
+				Child(slot, part);
 			Fill(result);
 			Child(go, "UserInfo");
-			result.btnExit.onClick.Add(new EventDelegate(result, "OnClicked_Exit"));
+			foreach (string button in new[] { "Exit", "NextStage", "Retry" })
+				((UIButton)typeof(HHBackendResult).GetField("btn" + button).GetValue(result)).onClick.Add(new EventDelegate(result, "OnClicked_" + button));
 		}
 
 		// The pause popup: its title and the buttons that it wires by name when it starts.
@@ -277,6 +311,9 @@ namespace HiddenHeart.Start
 			{ "BossApearPrefab", typeof(Telnolor.HiddenHeart.HUD.HHAnimatorHelper) },
 			{ "GoSignPrefab", typeof(Telnolor.HiddenHeart.HUD.HHAnimatorHelper) },
 			{ "TreasureBoxPrefab", typeof(Telnolor.HiddenHeart.HUD.HHDroppedTreasureBoxHelper) },
+			{ "BossSignPrefab", typeof(HHBossIndicatorHelper) },
+			{ "EarnedTreasureBoxPrefab", typeof(Telnolor.HiddenHeart.HUD.HHEarnedTreasureBoxHelper) },
+			{ "GameTimePrefab", typeof(Telnolor.HiddenHeart.HUD.HHDisplayGameTimeHelper) },
 		};
 
 		// A mode's loading screen: its progress bar, step and tip, the featured character.

@@ -6,7 +6,7 @@ namespace Telnolor.HiddenHeart.CustomUI
 {
 	/// <summary>
 	/// A label whose text comes from the localized texts: it shows the text of LocalizedTextKey when
-	/// it starts and whenever SetLocalizedText is called (HHLocalizedTextDataManager calls it on
+	/// it starts, when the key changes and whenever SetLocalizedText is called (HHLocalizedTextDataManager calls it on
 	/// every label of the HUD when the language changes). With UsedLocalDataColor the text's own
 	/// colours (normal, gradient, outline or shadow) are applied too.
 	/// </summary>
@@ -17,9 +17,20 @@ namespace Telnolor.HiddenHeart.CustomUI
 		/// <summary>Whether the colours of the localized text are applied with it.</summary>
 		public bool UsedLocalDataColor = true;
 
+		string m_ShownKey;
+
 		protected virtual void Start()
 		{
 			if (!string.IsNullOrEmpty(LocalizedTextKey))
+			{
+				SetLocalizedText();
+			}
+		}
+
+		// A key given after the label started (the result screen gives its failed banner one) shows at the next frame.
+		protected virtual void Update()
+		{
+			if (!string.IsNullOrEmpty(LocalizedTextKey) && LocalizedTextKey != m_ShownKey)
 			{
 				SetLocalizedText();
 			}
@@ -32,6 +43,7 @@ namespace Telnolor.HiddenHeart.CustomUI
 			{
 				return;
 			}
+			m_ShownKey = LocalizedTextKey;
 			HHUILabel label = this;
 			NxSingleton<HHLocalizedTextDataManager>.instance.SetLabelLocalizedText(ref label, LocalizedTextKey);
 		}
@@ -55,7 +67,7 @@ namespace Telnolor.HiddenHeart.CustomUI
 			{
 				return;
 			}
-			LocalizedTextKey = localizedText.TextKey ?? string.Empty;
+			LocalizedTextKey = m_ShownKey = localizedText.TextKey ?? string.Empty;
 			HHUILabel label = this;
 			NxSingleton<HHLocalizedTextDataManager>.instance.SetLabelLocalizedText(ref label, localizedText);
 		}

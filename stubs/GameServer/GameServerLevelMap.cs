@@ -71,7 +71,8 @@ namespace HiddenHeartServer
 				{
 					match.TreasureBoxes.Add(uid);
 				}
-				return PawnJson(match.Token * 100 + index, cid, isBoss, level, withBox ? 1 : 0, uid, index, match.Mode == "Arena" ? ArenaEnemyTeam : EnemyTeam);
+				// A carrier's box is a treasure box (TreasureBox_Fire); the game makes the trapped monster's carrier a Pawn box.
+				return PawnJson(match.Token * 100 + index, cid, isBoss, level, withBox ? 2 : 0, uid, index, match.Mode == "Arena" ? ArenaEnemyTeam : EnemyTeam);
 			};
 
 			switch (match.Mode)
@@ -123,7 +124,7 @@ namespace HiddenHeartServer
 			{
 				zoneArray.Add(new JObject(
 					new JProperty("ZonePrefabName", string.Format("BattleZone_{0}_{1}", stageType, i + 1)),
-					new JProperty("AmbientSoundPackge", string.Empty),
+					new JProperty("AmbientSoundPackge", string.Format("Sounds.Sounds.AMB_BattleZone_{0}_{1}", stageType, i + 1)),
 					new JProperty("AmbientSoundVolume", 1.0),
 					new JProperty("GamePawns", new JArray(zones[i])),
 					new JProperty("playMakerObjects", new JArray(string.Format("LevelScript.Stage{0}.Zone{1}", GameServerData.Int(stage, "Idx"), i + 1))),

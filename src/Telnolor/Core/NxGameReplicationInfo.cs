@@ -47,15 +47,16 @@ namespace Telnolor.Core
 
 		/// <summary>
 		/// Once a second: counts the time of a begun match and, while the count down runs, the
-		/// time left of its limit.
+		/// time left of its limit. The first second's tick leaves the limit whole, so that the game,
+		/// which checks its marks after this, sees each of them (the limit itself first).
 		/// </summary>
 		protected virtual void OnTimer()
 		{
 			if (!bMatchHasBegun || bMatchIsOver)
 				return;
-			++ElapsedTime;
-			if (!bStopCountDown && TimeLimit > 0 && RemainingTime > 0)
+			if (!bStopCountDown && TimeLimit > 0 && RemainingTime > 0 && ElapsedTime > 0)
 				--RemainingTime;
+			++ElapsedTime;
 		}
 
 		/// <summary>The match starts: the clock starts from zero and the count down from the limit.</summary>
