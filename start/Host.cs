@@ -217,7 +217,7 @@ namespace HiddenHeart.Start
 		/// What the screen shows: the active objects, indented by depth, each with what its widgets
 		/// show: a label's text, a button (and whether it can be clicked), a toggle's state, a sprite's
 		/// name (a blank sprite's colour when it is not white), an input's value, a pawn's health (and its speed when an effect changed it), the match's state, the HUD's messages, a healing
-		/// shrine's pool, the shaken camera's offset, where it views and how wide (what the player controller frames), the camera's effects (grayscale, flash, warning) and what each audio source plays.
+		/// shrine's pool, the shaken camera's offset, where it views and how wide (what the player controller frames), the camera's effects (grayscale, flash, warning), the world's tint, flash and grayscale (a zone's sprite materials) and what each audio source plays.
 		/// </summary>
 		public static string Show()
 		{
@@ -235,6 +235,12 @@ namespace HiddenHeart.Start
 				if (c is Telnolor.HiddenHeart.Level.HHHealingShrine shrine) sb.Append(" [pool ").Append(shrine.Health).Append(shrine.enabled ? "]" : ", off]");
 				if (c is Behaviour b && !b.enabled) continue;
 				if (c is AudioSource audio && audio.isPlaying) sb.Append(" [plays ").Append(audio.clip.name).Append(']');
+				if (c is Telnolor.HiddenHeart.Level.HHLevelZoneCreator zone && zone.WorldSpriteMaterials[1] is Material world)
+				{
+					if (world.color != Color.white) sb.AppendFormat(CultureInfo.InvariantCulture, " [tint {0:0.00} {1:0.00} {2:0.00}]", world.color.r, world.color.g, world.color.b);
+					if (world.GetFloat("_FlashAmount") > 0f) sb.AppendFormat(CultureInfo.InvariantCulture, " [flash {0:0.00}]", world.GetFloat("_FlashAmount"));
+					if (world.IsKeywordEnabled("GRAYSCALE_FX_ON")) sb.Append(" [grayscale]");
+				}
 				if (c is UILabel label && label.text.Length > 0) sb.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
 				else if (c is UIButton button) sb.Append(button.isEnabled ? " [button]" : " [button, disabled]");
 				else if (c is UIToggle toggle) sb.Append(toggle.value ? " [toggle on]" : " [toggle off]");

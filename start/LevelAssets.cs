@@ -115,6 +115,8 @@ namespace HiddenHeart.Start
 			bool coop = matchType == Telnolor.HiddenHeart.MatchType.COOP;
 			var zone = go.AddComponent<HHLevelZoneCreator>();
 			zone.HeightOfActorScale = 6f;
+			// The world's sprite materials (the additive one, the flash one), which the game tints.
+			zone.WorldSpriteMaterials = new[] { new Material(Shader.Find("Sprites/Additive")), new Material(Shader.Find("Sprites/DiffuseFlash")) };
 			if (matchType == Telnolor.HiddenHeart.MatchType.Arena)
 				zone.CameraBoundary = new Rect(4f - 9.2f, -0.5f, 18.4f, 12f);
 			for (int team = 0; team < (coop ? 3 : 1); ++team)

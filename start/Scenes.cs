@@ -128,9 +128,17 @@ namespace HiddenHeart.Start
 			};
 			hud._InGamePausePrefab = Prefab("GamePausePopup", GamePausePopup);
 			hud._InGameSettingPrefab = Prefab("InGameSettingPopup", OptionPopup);
-			// Without the revival item the popup ends the match in its Awake and is gone in that frame,
-			// so the start says where it was held.
-			hud._InGameRevivalPrefab = Prefab("RevivalPopup", go => { go.AddComponent<Shown>(); Fill(go.AddComponent<HHRevivalPopup>()); });
+			// The revival popup: its message and its revive and end buttons. Without the revival item it
+			// ends the match in its Awake and is gone in that frame, so the start says where it was held.
+			hud._InGameRevivalPrefab = Prefab("RevivalPopup", go =>
+			{
+				go.AddComponent<Shown>();
+				var revival = go.AddComponent<HHRevivalPopup>();
+				revival.RevivalMsg = (HHUILabel)Label<HHUILabel>(go, "RevivalMsg", "");
+				revival.RevivalMsg.LocalizedTextKey = "REVIVAL_MSG";
+				Button(go, "btnRevival", "REVIVE", revival, "onClickedRevival");
+				Button(go, "btnEnd", "END", revival, "onClickedEnd");
+			});
 			foreach (var part in TeamHudParts)
 				Resources.Register(part.Key, Prefab(part.Key, go =>
 				{

@@ -5,8 +5,8 @@ using Telnolor.HiddenHeart.Archetype;
 namespace Telnolor.HiddenHeart.CustomUI
 {
 	/// <summary>
-	/// A label whose text comes from the localized texts: it shows the text of LocalizedTextKey when
-	/// it starts, when the key changes and whenever SetLocalizedText is called (HHLocalizedTextDataManager calls it on
+	/// A label whose text comes from the localized texts: it shows the text of LocalizedTextKey at its
+	/// first frame and when the key changes, and whenever SetLocalizedText is called (HHLocalizedTextDataManager calls it on
 	/// every label of the HUD when the language changes). With UsedLocalDataColor the text's own
 	/// colours (normal, gradient, outline or shadow) are applied too.
 	/// </summary>
@@ -19,15 +19,8 @@ namespace Telnolor.HiddenHeart.CustomUI
 
 		string m_ShownKey;
 
-		protected virtual void Start()
-		{
-			if (!string.IsNullOrEmpty(LocalizedTextKey))
-			{
-				SetLocalizedText();
-			}
-		}
-
-		// A key given after the label started (the result screen gives its failed banner one) shows at the next frame.
+		// The key's text shows at the label's first frame, unless its owner has shown it already, and
+		// a key given later (the result screen gives its failed banner one) at the next frame.
 		protected virtual void Update()
 		{
 			if (!string.IsNullOrEmpty(LocalizedTextKey) && LocalizedTextKey != m_ShownKey)

@@ -326,6 +326,15 @@ namespace HiddenHeartServer
 				reply["OpenendedVariable"] += "?TimeLimit=" + GameServerData.Int(stage, "TimeLimit");
 			}
 			reply["ExpeditionCharData"] = new JArray(squad.Select(p => ExpeditionCharJson(p.Value, p.Key)));
+			// The ruin's crew goes on with the HP that its last play ended with (the crew HP list that LeaveRuinGame kept).
+			JObject crewHP = mode == "Ruin" && !string.IsNullOrEmpty(State.RuinStateJson) ? JObject.Parse(State.RuinStateJson) : new JObject();
+			foreach (JObject member in reply["ExpeditionCharData"])
+			{
+				if (crewHP[member["OwnedCharInfoIdx"].ToString()] != null)
+				{
+					member["HP"] = crewHP[member["OwnedCharInfoIdx"].ToString()];
+				}
+			}
 			reply["EnterPurchaseItem"] = used;
 			if (mode == "COOPSkirmish" || mode == "Arena" || mode == "Tutorial" || mode == "Ruin")
 			{
@@ -403,10 +412,19 @@ namespace HiddenHeartServer
 			return reply;
 		}
 
-		/// <summary>Re-enters the current scenario stage after a defeat: its tickets are taken again.</summary>
+		/// <summary>
+		/// Re-enters the current scenario stage after a defeat (the revival popup's): one revival item
+		/// (PID2001, the item that the popup looks for) is used up and the stage's tickets are taken again.
+		/// </summary>
 		JObject RetryEnterScenarioGame(JObject request)
 		{
 			GameServerState.Match match = MatchOf(request, "Scenario");
+			GameServerState.OwnedItem revival = State.ItemByCode("PID2001");
+			if (revival == null || revival.Left <= 0)
+			{
+				throw new ApiFault(FaultCode.NotOwned, "You have no revival item.");
+			}
+			revival.Used++;
 			JObject stage = Data.Stage(match.StageIdx, match.StageType, match.StageSeq, match.Difficulty);
 			if (stage != null)
 			{

@@ -32,14 +32,15 @@ namespace HiddenHeart.Tests
 		// in (past the tutorial); the first zone's level script, told that the match is in progress, holds
 		// the game in its scene (InPlayMakerScene) until a pawn falls. With auto battle on, the goblin
 		// archers set their mouse traps, the squad clears the first zone, moves on, kills the boss of the
-		// last one and wins: End/LeaveScenarioGame go to the server, the result screen shows the gold
-		// and exp it granted, and Exit goes back to the world map with the gold added.
+		// last one, whose name shows as it roars, and wins: End/LeaveScenarioGame go to the server, the
+		// result screen shows the gold and exp it granted, each hero's exp and the opened boxes, and Exit
+		// goes back to the world map with the gold added (the stage's and its box's).
 		[Fact]
 		public void AScenarioStageIsPlayedToItsResult()
 		{
 			string printed = Player.RunStart(Player.PastTheTutorial +
 				"click 1\nwait 1\nshow\nclick btnEnter\nwait 6\nshow\n" +
-				"click AutoSkillButtonPrefab(Clone)\nwait 10\nshow\nwait 80\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
+				"click AutoSkillButtonPrefab(Clone)\nwait 10\nshow\n" + string.Concat(System.Linq.Enumerable.Repeat("wait 0.5\nshow\n", 160)) + "click btnExit\nwait 5\nshow\nquit\n");
 
 			Assert.Contains("        1 [button]\n          Label \"1-1\"\n", printed);
 			Assert.Contains("      lblUsePlayTicketCount \"x 1\"\n", printed);
@@ -58,6 +59,10 @@ namespace HiddenHeart.Tests
 			// A goblin archer's trap skill has left its trap where its shot landed.
 			string fighting = level.Substring(level.IndexOf("\nHHScenarioGame [state ", level.IndexOf("HHAIPlayerPawn")));
 			Assert.Contains("\nHHMouseTrapActor\n", fighting.Substring(0, fighting.IndexOf("API/EndScenarioMatch")));
+			// The boss's name shows on the HUD as it roars; the zones play their ambient sound and the match its music.
+			Assert.Matches("\n  ScenarioHUD\n    BossName \"[^\"]+\"\n", fighting);
+			Assert.Contains("\nHHZoneAmbientSoundPlayer [plays Sounds.Sounds.AMB_BattleZone_1_2]\n", fighting);
+			Assert.Matches("\nWorldInfo \\[plays BGM_Battle_0[12]\\]\n", fighting);
 
 			string over = level.Substring(level.IndexOf("API/EndScenarioMatch"));
 			Assert.Contains("API/LeaveScenarioGame", over);
@@ -66,11 +71,14 @@ namespace HiddenHeart.Tests
 			Assert.Contains("\n  BackendResult\n", over);
 			Assert.Contains("    lblAddGold \"+100\"\n", over);
 			Assert.Contains("    lblAddExp \"+20\"\n", over);
+			// Each hero's card with the exp it gained, and the slots of the two boxes opened: gold and the revival stone.
+			Assert.Contains("\n      Char0(Clone)\n        lblLevel \"Lv.1\"\n        CharExp\n          lblExp \"EXP\"\n          lblExpValue \"+30\"\n", over);
+			Assert.Matches("\n    trRewardRoot\n      \\d+\n        Gold\n      \\d+\n", over);
 			Assert.DoesNotContain("Exception", level);
 
 			string back = over.Substring(over.IndexOf("scene 2 Frontend"));
 			Assert.Contains("        1 [button]\n", back);
-			Assert.Contains("lblGold \"5,100\"\n", back);
+			Assert.Contains("lblGold \"5,150\"\n", back);
 		}
 
 		// The pause button opens the pause popup and its Surrender ends the match: the failed result,
@@ -90,7 +98,7 @@ namespace HiddenHeart.Tests
 			string over = level.Substring(level.IndexOf("API/EndScenarioMatch"));
 			Assert.Contains("MRT_Surrender", over);
 			Assert.Contains("\nHHScenarioGame [state MatchOver]\n", over);
-			Assert.Contains("\n  BackendResult\n    Result_Fail\n      Label \"FAILED\"\n", over);
+			Assert.Contains("\n  BackendResult\n    Result_Fail\n      Label \"무승부\"\n", over);
 			Assert.Contains("scene 2 Frontend", over);
 			Assert.DoesNotContain("Exception", printed);
 
@@ -133,7 +141,7 @@ namespace HiddenHeart.Tests
 			string over = level.Substring(level.IndexOf("RevivalPopup(Clone) under HHUIRoot\n"));
 			Assert.Contains("API/EndScenarioMatch", over);
 			Assert.Contains("MRT_KilledBySquadKill", over);
-			Assert.Contains("\n  BackendResult\n    Result_Fail\n      Label \"FAILED\"\n", over);
+			Assert.Contains("\n  BackendResult\n    Result_Fail\n      Label \"무승부\"\n", over);
 			Assert.Contains("\nHHScenarioGame [state MatchOver]\n", over);
 			Assert.DoesNotContain("Exception", level);
 		}
