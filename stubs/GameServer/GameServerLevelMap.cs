@@ -39,7 +39,7 @@ namespace HiddenHeartServer
 		/// data holds one), WaveGamePawns and AreaInfo (empty but in stage 2's first zone: Stage2Areas). Scenario, tutorial and ruin stages have two zones of
 		/// monsters (the stage's BossCID in the last); co-op one empty zone (its boss is the reply's
 		/// stageBossInfo); arena one empty zone (the opponents' squads are sent apart). Played as the wave
-		/// defense (ScenarioGameClass WaveGame), each zone has no boss and two waves of two more monsters,
+		/// defense (ScenarioGameClass WaveGame), each zone has two waves of two more monsters,
 		/// each of which comes at the zone's spawn points when the monsters before it are beaten. Every
 		/// second monster and every boss carries a treasure box, whose UID the match keeps; in stage 2's first
 		/// zone the box holds a trapped monster (TrappedPawnGUID), a pawn that the zone does not spawn.
@@ -89,7 +89,7 @@ namespace HiddenHeartServer
 				default:
 					zones.Add(new List<JObject>() { pawn(monsters[0], false, pawnLevel, false), pawn(monsters[monsters.Count - 1], false, pawnLevel, true), pawn(monsters[0], false, pawnLevel, false) });
 					List<JObject> last = new List<JObject>() { pawn(monsters[monsters.Count - 1], false, pawnLevel, false), pawn(monsters[0], false, pawnLevel, true) };
-					if (boss != 0 && !wave)
+					if (boss != 0)
 					{
 						last.Add(pawn(boss, true, pawnLevel + 2, true));
 					}

@@ -325,6 +325,11 @@ namespace HiddenHeartServer
 			{
 				reply["OpenendedVariable"] += "?TimeLimit=" + GameServerData.Int(stage, "TimeLimit");
 			}
+			// The wave defense is won on its goal score: every enemy of the map beaten.
+			if (gameClass == "WaveGame")
+			{
+				reply["OpenendedVariable"] += "?GoalScore=" + map["BattleZoneInfos"].Sum(zone => zone["GamePawns"].Count());
+			}
 			reply["ExpeditionCharData"] = new JArray(squad.Select(p => ExpeditionCharJson(p.Value, p.Key)));
 			// The ruin's crew goes on with the HP that its last play ended with (the crew HP list that LeaveRuinGame kept).
 			JObject crewHP = mode == "Ruin" && !string.IsNullOrEmpty(State.RuinStateJson) ? JObject.Parse(State.RuinStateJson) : new JObject();

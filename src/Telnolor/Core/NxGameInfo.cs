@@ -859,10 +859,18 @@ namespace Telnolor.Core
 				BaseMutator.ScoreKill(Killer, Other);
 		}
 
-		/// <summary>Ends the game when the scorer has reached the goal score; true when it did.</summary>
+		/// <summary>
+		/// Ends the game when the scorer has reached the goal score, on a team with the rest of its
+		/// team (a squad's kills together); true when it did.
+		/// </summary>
 		protected virtual bool CheckScore(NxPlayerReplicationInfo Scorer)
 		{
-			if (Scorer != null && GoalScore > 0 && Scorer.Score >= GoalScore)
+			float score = 0f;
+			foreach (NxPlayerReplicationInfo first in new[] { NxPlayerReplicationInfo.ActivePlayerReplicationInfos, NxPlayerReplicationInfo.InactivePlayerReplicationInfos })
+				for (NxPlayerReplicationInfo PRI = first; Scorer != null && Scorer.GetTeam() != null && PRI != null; PRI = PRI.NextPRI)
+					if (PRI.GetTeam() == Scorer.GetTeam())
+						score += PRI.Score;
+			if (Scorer != null && GoalScore > 0 && (Scorer.GetTeam() != null ? score : Scorer.Score) >= GoalScore)
 			{
 				EndGame(Scorer, "GoalScore");
 				return true;
