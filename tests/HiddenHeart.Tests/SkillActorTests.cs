@@ -138,5 +138,22 @@ namespace HiddenHeart.Tests
 			Assert.True(Vector3.Distance(point.position, spawned.Location) < 1.5f);
 			Assert.False(factory.IsActivate);
 		}
+
+		// The zone's world (its sprite materials): the timed tint that the game gives it (the bullet
+		// time's dark gray) and the flash of a skill (the dragon's breath's black) show and then wear off.
+		[Fact]
+		public void TheWorldTakesItsTintAndFlashAndTheyWearOff()
+		{
+			HHLevelManager level = NxSingleton<HHLevelManager>.instance;
+			level.SetWorldMatColor(HHTeamHUD.DarkGrayColor, 1f);
+			level.SetFlash(Color.black, 0.6f);
+			PlayerLoop.RunFrame();
+			Assert.Contains("\nBattleZone_1_1 [tint 0.33 0.33 0.33] [flash 1.00]\n", HiddenHeart.Start.Host.Show());
+			PlayerLoop.RunSeconds(2f);
+			string after = HiddenHeart.Start.Host.Show();
+			after = after.Substring(after.IndexOf("\nBattleZone_1_1"), 40);
+			Assert.DoesNotContain("[tint", after);
+			Assert.DoesNotContain("[flash 1.00]", after);
+		}
 	}
 }
