@@ -51,12 +51,12 @@ namespace HiddenHeart.Tests
 		public void TheMagesMeteorFallsAsDamageActorsAndFellsTheFighterUnderIt()
 		{
 			string printed = Player.RunStart(Player.ToLobby +
-				"click ARENA_READY\nwait 2\nclick btnGameStart\nwait 39.4\nshow\nwait 0.4\nshow\nquit\n");
+				"click ARENA_READY\nwait 2\nclick btnGameStart\nwait 39.2\nshow\nwait 0.4\nshow\nquit\n");
 
 			string[] shown = printed.Substring(printed.IndexOf("scene 7 Arena")).Split("\nHHArenaGame [state ");
 			Assert.Equal(2, Regex.Matches(shown[1], "(?<=\n)HHDamageActor\n  P_Proj_Meteor_SkeletonData\n").Count);
-			Assert.Contains("\nHHArenaPawn [hp 80/1000]\n", shown[1]);
-			Assert.DoesNotContain("\nHHArenaPawn [hp 80/1000]\n", shown[2]);
+			Assert.Contains("\nHHArenaPawn [hp 320/1000]\n", shown[1]);
+			Assert.DoesNotContain("\nHHArenaPawn [hp 320/1000]\n", shown[2]);
 		}
 	}
 }

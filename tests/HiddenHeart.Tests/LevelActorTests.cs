@@ -19,13 +19,13 @@ namespace HiddenHeart.Tests
 		// the first slot heals a hurt pawn from its pool of 100, which that empties, and then turns
 		// itself off; the felled box carrier drops its trap, out of which the monster trapped in it
 		// comes; the camera follows the squad into the next zone; the felled squad's loss turns the
-		// camera gray.
+		// camera gray (the revival stone that 1-1's box gave is not used: the revival popup's End).
 		[Fact]
 		public void TheAreasOfAZoneActOnTheSquadAndTheShrineStopsWhenItsPoolIsEmptyAndATrapOpens()
 		{
 			string printed = Player.RunStart(Player.PastTheTutorial +
 				"click 1\nwait 1\nclick btnEnter\nwait 6\nclick AutoSkillButtonPrefab(Clone)\nwait 90\nclick btnExit\nwait 5\n" +
-				"click 2\nwait 1\nclick btnEnter\nwait 5\nshow\nwait 8\nshow\nwait 15\nshow\nconsole KillSquad\nwait 5\nshow\nquit\n");
+				"click 2\nwait 1\nclick btnEnter\nwait 5\nshow\nwait 8\nshow\nwait 15\nshow\nconsole KillSquad\nwait 5\nclick btnEnd\nwait 1\nshow\nquit\n");
 
 			string[] shown = printed.Substring(printed.LastIndexOf("scene 4 Scenario")).Split("\nHHScenarioGame [state ");
 			Assert.Contains("\nHHHealingShrine(Clone) [pool 100]\n", shown[1]);
