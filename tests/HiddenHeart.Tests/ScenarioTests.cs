@@ -81,6 +81,25 @@ namespace HiddenHeart.Tests
 			Assert.Contains("lblGold \"5,150\"\n", back);
 		}
 
+		// Three won plays of stage 1-1 (30 exp each for the squad's heroes, 80 to the next level) level the
+		// squad up: the result copies what the server reflects into the owned heroes, so the squad's
+		// screen and a hero's card show the new level and stats.
+		[Fact]
+		public void WonStagesLevelTheSquadUp()
+		{
+			const string win = "click 1\nwait 1\nclick btnEnter\nwait 95\nclick btnExit\nwait 5\n";
+			string printed = Player.RunStart(Player.ToLobby + "click WORLD_MAP\nwait 1\nclick 1\nwait 1\nclick btnEnter\nwait 8\nclick AutoSkillButtonPrefab(Clone)\n" +
+				"click PauseButtonPrefab(Clone)\nclick btnSurrender\nwait 3\nclick btnExit\nwait 3\n" + win + win + win +
+				"click btnQuickMenu\nclick QuickMenuIcon2\nwait 2\nclick CharInfo_1001\nwait 1\nshow\nquit\n");
+
+			Assert.Equal(3, printed.Split("API/LeaveScenarioGame").Length - 1);
+			string squad = printed.Substring(printed.LastIndexOf("  HHSquadManagementScene\n"));
+			Assert.Equal(3, squad.Split("            Level \"Lv. 2\"\n").Length - 1);
+			Assert.Contains("      _level \"Lv.2\"\n", squad);
+			Assert.DoesNotContain("      _healthPower \"1,200\"\n", squad);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
 		// The pause button opens the pause popup and its Surrender ends the match: the failed result,
 		// and Exit goes back to the world map. Thirty such plays spend the thirty play tickets, and the
 		// ready popup then refuses the next play with its ticket warning, without asking the server.
