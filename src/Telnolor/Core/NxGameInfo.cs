@@ -865,12 +865,14 @@ namespace Telnolor.Core
 		/// </summary>
 		protected virtual bool CheckScore(NxPlayerReplicationInfo Scorer)
 		{
-			float score = 0f;
+			if (Scorer == null || GoalScore <= 0)
+				return false;
+			float score = Scorer.GetTeam() != null ? 0f : Scorer.Score;
 			foreach (NxPlayerReplicationInfo first in new[] { NxPlayerReplicationInfo.ActivePlayerReplicationInfos, NxPlayerReplicationInfo.InactivePlayerReplicationInfos })
-				for (NxPlayerReplicationInfo PRI = first; Scorer != null && Scorer.GetTeam() != null && PRI != null; PRI = PRI.NextPRI)
+				for (NxPlayerReplicationInfo PRI = first; Scorer.GetTeam() != null && PRI != null; PRI = PRI.NextPRI)
 					if (PRI.GetTeam() == Scorer.GetTeam())
 						score += PRI.Score;
-			if (Scorer != null && GoalScore > 0 && (Scorer.GetTeam() != null ? score : Scorer.Score) >= GoalScore)
+			if (score >= GoalScore)
 			{
 				EndGame(Scorer, "GoalScore");
 				return true;
