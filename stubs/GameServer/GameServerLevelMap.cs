@@ -39,7 +39,7 @@ namespace HiddenHeartServer
 		/// data holds one), WaveGamePawns and AreaInfo (empty but in stage 2's first zone: Stage2Areas). Scenario, tutorial and ruin stages have two zones of
 		/// monsters (the stage's BossCID in the last); co-op one empty zone (its boss is the reply's
 		/// stageBossInfo); arena one empty zone (the opponents' squads are sent apart). Played as the wave
-		/// defense (ScenarioGameClass WaveGame), each zone has no boss and two waves of two more monsters,
+		/// defense (ScenarioGameClass WaveGame), each zone has two waves of two more monsters,
 		/// each of which comes at the zone's spawn points when the monsters before it are beaten. Every
 		/// second monster and every boss carries a treasure box, whose UID the match keeps; in stage 2's first
 		/// zone the box holds a trapped monster (TrappedPawnGUID), a pawn that the zone does not spawn.
@@ -71,7 +71,8 @@ namespace HiddenHeartServer
 				{
 					match.TreasureBoxes.Add(uid);
 				}
-				return PawnJson(match.Token * 100 + index, cid, isBoss, level, withBox ? 1 : 0, uid, index, match.Mode == "Arena" ? ArenaEnemyTeam : EnemyTeam);
+				// A carrier's box is a treasure box (TreasureBox_Fire); the game makes the trapped monster's carrier a Pawn box.
+				return PawnJson(match.Token * 100 + index, cid, isBoss, level, withBox ? 2 : 0, uid, index, match.Mode == "Arena" ? ArenaEnemyTeam : EnemyTeam);
 			};
 
 			switch (match.Mode)
@@ -88,7 +89,7 @@ namespace HiddenHeartServer
 				default:
 					zones.Add(new List<JObject>() { pawn(monsters[0], false, pawnLevel, false), pawn(monsters[monsters.Count - 1], false, pawnLevel, true), pawn(monsters[0], false, pawnLevel, false) });
 					List<JObject> last = new List<JObject>() { pawn(monsters[monsters.Count - 1], false, pawnLevel, false), pawn(monsters[0], false, pawnLevel, true) };
-					if (boss != 0 && !wave)
+					if (boss != 0)
 					{
 						last.Add(pawn(boss, true, pawnLevel + 2, true));
 					}
@@ -123,7 +124,7 @@ namespace HiddenHeartServer
 			{
 				zoneArray.Add(new JObject(
 					new JProperty("ZonePrefabName", string.Format("BattleZone_{0}_{1}", stageType, i + 1)),
-					new JProperty("AmbientSoundPackge", string.Empty),
+					new JProperty("AmbientSoundPackge", string.Format("Sounds.Sounds.AMB_BattleZone_{0}_{1}", stageType, i + 1)),
 					new JProperty("AmbientSoundVolume", 1.0),
 					new JProperty("GamePawns", new JArray(zones[i])),
 					new JProperty("playMakerObjects", new JArray(string.Format("LevelScript.Stage{0}.Zone{1}", GameServerData.Int(stage, "Idx"), i + 1))),
