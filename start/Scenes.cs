@@ -445,6 +445,18 @@ namespace HiddenHeart.Start
 			lobby.tpAdTooltip = Child(go, "AdTooltip").AddComponent<TweenPosition>();
 			lobby.tpAdTooltip.enabled = false;
 			lobby.lblAdTooltip = (HHUILabel)Label<HHUILabel>(lobby.tpAdTooltip.gameObject, "lblAdTooltip", "");
+			lobby.ItemPopupPrefab = Prefab("ItemPopup", ItemPopup);
+		}
+
+		// The item popup that shows a received item: its root (shown once the item is known), the title,
+		// the icon with its back and grades, the name, the text and the OK button that closes it.
+		static void ItemPopup(GameObject go)
+		{
+			var popup = go.AddComponent<HHItemPopup>();
+			Fill(popup);
+			Label(popup.btnOK.gameObject, "Label", "OK");
+			popup.btnOK.onClick.Add(new EventDelegate(popup, "OnClicked_OK"));
+			popup.root.SetActive(false);
 		}
 
 		// A main screen: its class with its fields filled, and the objects its code looks up.
@@ -737,7 +749,8 @@ namespace HiddenHeart.Start
 
 		// The friends: a tab (toggle group 1; the game friends' first) a list, each list's panel with four rows. The game's and
 		// the Facebook app's friends (name, level, the send buttons), the Facebook friends to invite,
-		// and the follow tab: the invitations to accept or reject and the players to invite.
+		// and the follow tab: the invitations to accept or reject and the players to invite; the mini
+		// shop that Send crystal opens.
 		static void FriendManagementScene(GameObject go)
 		{
 			GameObject tabs = Child(go, "Tabs");
@@ -756,6 +769,9 @@ namespace HiddenHeart.Start
 			((HHUILabel)Label<HHUILabel>(follow, "lblAcceptCount", "")).LocalizedTextKey = "FRIEND_ACCEPT_WAIT_COUNT";
 			FriendRows(follow, "InviteFriendsList", "btnAccept", "btnReject");
 			FriendRows(follow, "RecommendFriendsList", "btnInvite");
+			var friends = go.GetComponent<HHFriendManagementScene>();
+			UnityEngine.Object.DestroyImmediate(friends.MiniShop);
+			friends.MiniShop = Prefab("MiniShop", PopupShop);
 		}
 
 		// A friend list's panel and its rows (a collider as high as a row, the buttons, the name,
@@ -781,8 +797,8 @@ namespace HiddenHeart.Start
 		}
 
 		// The mailbox: the category tabs (named after their category), the mail rows (named by their
-		// index; a tap opens the mail, Pickup receives it, Delete deletes it), the receive-all button
-		// and the mail's popup with its own Pickup, Delete and close buttons.
+		// index; a tap opens the mail, Pickup receives it, Delete deletes it), the receive-all button,
+		// the mail's popup with its own Pickup, Delete and close buttons, and the item popup of a received item.
 		static void MessageBoxScene(GameObject go)
 		{
 			var box = go.GetComponent<HHMessageBoxScene>();
@@ -825,6 +841,7 @@ namespace HiddenHeart.Start
 			box.btnPopup_Delete.onClick.AddDelegate(box, "OnClicked_Delete", box.MessagePopupRoot.transform, typeof(string), "name");
 			Button(box.MessagePopupRoot, "btnClose", "CLOSE", box, "OnClicked_ClosePopup");
 			box.MessagePopupRoot.SetActive(false);
+			box.ItemPopupPrefab = Prefab("ItemPopup", ItemPopup);
 		}
 
 		// The squad: the character info popup of an owned hero and the soul stone popup of one not
@@ -1162,7 +1179,7 @@ namespace HiddenHeart.Start
 			return widget;
 		}
 
-		// The popup shop that the header's charge buttons open: a tab a category (tickets, gold,
+		// The popup shop that the header's charge buttons open (and the friends' mini shop): a tab a category (tickets, gold,
 		// crystal; one group), the item slots (icon, name, price, currency icons, sold-out mark, buy)
 		// and the close button.
 		static void PopupShop(GameObject go)

@@ -66,7 +66,7 @@ namespace HiddenHeartServer
 			JObject soulStone = Data.Rows("PlayPersistentItemInfo").FirstOrDefault();
 			if (soulStone != null)
 			{
-				AddItem(s, 17, GameServerData.Str(soulStone, "ItemCode"), 20, false);
+				AddItem(s, 12, GameServerData.Str(soulStone, "ItemCode"), 20, false);
 			}
 
 			s.Mails.Add(new GameServerState.Mail() { Idx = s.NextIdx(), Sender = "CYRATIA", Category = 1, Title = "Welcome", Message = "A gift for your first steps.", ItemType = 2, ItemCode = "CRYSTAL", ItemCount = 100, ExpDate = DateTime.UtcNow.AddDays(30) });
@@ -116,6 +116,10 @@ namespace HiddenHeartServer
 			foreach (JObject stone in Data.Rows("PlayPersistentItemInfo").Where(r => GameServerData.Int(r, "EtcType") == 2))
 			{
 				AddItem(s, 13, GameServerData.Str(stone, "ItemCode"), 2, false);
+			}
+			if (soulStone != null)
+			{
+				s.Mails.Add(new GameServerState.Mail() { Idx = s.NextIdx(), Sender = "CYRATIA", Category = 3, Title = "Soul stones", Message = "Soul stones for a promotion.", ItemType = 12, ItemCode = GameServerData.Str(soulStone, "ItemCode"), ItemCount = 5, ExpDate = DateTime.UtcNow.AddDays(30) });
 			}
 			return s;
 		}
@@ -227,7 +231,7 @@ namespace HiddenHeartServer
 					break;
 				default:
 					bool consumable = Data.ConsumableItem(itemCode) != null;
-					GameServerState.OwnedItem item = AddItem(s, itemType != 0 ? itemType : (consumable ? 14 : 17), itemCode, amount, consumable);
+					GameServerState.OwnedItem item = AddItem(s, itemType != 0 ? itemType : (consumable ? 14 : GameServerData.Int(Data.PersistentItem(itemCode), "EtcType") == 1 ? 12 : 17), itemCode, amount, consumable);
 					granted.OwnedIdx = item.Idx;
 					itemType = item.ItemType;
 					break;
@@ -258,8 +262,11 @@ namespace HiddenHeartServer
 					if (s.ArenaPoint < price) throw new ApiFault(FaultCode.NotEnoughCurrency, "Not enough arena points.");
 					s.ArenaPoint -= (int)price;
 					break;
-				case 0:
 				case 6:
+					if (s.RemainingPurchaseAD <= 0) throw new ApiFault(FaultCode.NotAllowed, "No more ad purchases today.");
+					s.RemainingPurchaseAD--;
+					break;
+				case 0:
 					break;
 				default:
 					throw new ApiFault(FaultCode.NotAllowed, "This item is not sold for that currency here.");

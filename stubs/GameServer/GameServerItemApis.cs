@@ -106,14 +106,9 @@ namespace HiddenHeartServer
 		JObject ReceiveAllMailBoxItem(JObject request)
 		{
 			RequireSession(request);
-			JArray asked = request["ReceiveMailBoxItem"] as JArray;
-			List<long> ids = asked != null && asked.Count > 0 ? asked.OfType<JObject>().Select(m => L(m, "MailBoxIdx")).ToList() : State.Mails.Select(m => m.Idx).ToList();
+			JArray asked = request["ReceiveMailBoxItem"] as JArray ?? new JArray();
 			JObject reply = Ok();
-			reply["ReceiveMailBoxItem"] = new JArray(ids.Select(ReceiveMail));
-			// The client takes each received mail's reward from the reply's own ReceiveMailItem: the
-			// last mail received.
-			JToken last = reply["ReceiveMailBoxItem"].LastOrDefault(r => (bool)r["ReceiveStatus"]);
-			reply["ReceiveMailItem"] = last != null ? last["ReceiveMailItem"] : JValue.CreateNull();
+			reply["ReceiveMailBoxItem"] = new JArray(asked.OfType<JObject>().Select(m => ReceiveMail(L(m, "MailBoxIdx"))).ToList());
 			return reply;
 		}
 

@@ -85,7 +85,16 @@ namespace HiddenHeartServer
 			{
 				throw new ApiFault(FaultCode.NotAllowed, "This item is bought with real money.");
 			}
+			int? left = PurchasesLeft(row);
+			if (left <= 0)
+			{
+				throw new ApiFault(FaultCode.NotAllowed, "This item is sold out until the shop refreshes.");
+			}
 			Pay(currency, (long)Math.Ceiling(GameServerData.Float(row, "Price")));
+			if (left.HasValue)
+			{
+				State.ShopBought[GameServerData.Int(row, "ItemIdx")] = GameServerData.Int(row, "PurchasingLimit") - left.Value + 1;
+			}
 			return GrantReply(GrantShopRow(row));
 		}
 
@@ -147,7 +156,7 @@ namespace HiddenHeartServer
 			return reply;
 		}
 
-		/// <summary>Removes a crest that is not worn and returns its price in gold (100 per grade and enchant level).</summary>
+		/// <summary>Removes a crest that is not worn and returns its price in gold (the SellPrice of the CrestEnchantMiscInfo row of its grade and enchant level).</summary>
 		int SellCrest(GameServerState.OwnedCrest crest)
 		{
 			if (crest.EquippedOn != 0 || crest.InFormChange)
@@ -156,7 +165,7 @@ namespace HiddenHeartServer
 			}
 			State.Crests.Remove(crest);
 			int grade = GameServerData.Int(Data.Crest(crest.ItemCode), "ItemGrade", 1);
-			return 100 * grade * (1 + crest.EnchantLv);
+			return GameServerData.Int(Data.Rows("CrestEnchantMiscInfo").FirstOrDefault(r => GameServerData.Int(r, "ItemGrade") == grade && GameServerData.Int(r, "EnchantLv") == crest.EnchantLv), "SellPrice");
 		}
 
 		JObject ShopInventoryPurchase(JObject request)
@@ -181,8 +190,10 @@ namespace HiddenHeartServer
 		{
 			RequireSession(request);
 			JArray items = new JArray();
+			DateTime start = ShopPeriodStart(out int term);
 			foreach (JObject row in Data.Rows("ShopItemInfo"))
 			{
+				int? left = PurchasesLeft(row);
 				items.Add(new JObject(
 					new JProperty("ItemIdx", GameServerData.Int(row, "ItemIdx")),
 					new JProperty("ViewCategory", GameServerData.Int(row, "ViewCategory")),
@@ -193,22 +204,44 @@ namespace HiddenHeartServer
 					new JProperty("ItemName", GameServerData.Str(row, "ItemName")),
 					new JProperty("CurrencyType", GameServerData.Int(row, "CurrencyType")),
 					new JProperty("Price", GameServerData.Int(row, "Price")),
-					new JProperty("PurchasingLimit", JValue.CreateNull()),
+					new JProperty("PurchasingLimit", left),
 					new JProperty("PurchaseRewardItemType", GameServerData.Int(row, "PurchaseRewardItemType")),
 					new JProperty("RewardAmount", GameServerData.Int(row, "RewardAmount")),
 					new JProperty("ThumbImg", GameServerData.Str(row, "ThumbImg")),
 					new JProperty("Descriptions", GameServerData.Str(row, "Descriptions")),
-					new JProperty("IsPurchasable", true)));
+					new JProperty("IsPurchasable", !(left <= 0))));
 			}
-			// The period of the refresh term that holds now (terms of hours, as the client reads it, from midnight UTC).
-			int term = Math.Max(1, Data.Fixed("ItemShop_RefreshTerm", 3)) * 60;
-			DateTime now = DateTime.UtcNow;
-			DateTime start = now.Date.AddMinutes((int)(now.TimeOfDay.TotalMinutes / term) * term);
 			JObject reply = Ok();
 			reply["LimitedShopItemInfo"] = items;
 			reply["PeriodStartDate"] = Unix(start);
 			reply["PeriodEndDate"] = Unix(start.AddMinutes(term));
 			return reply;
+		}
+
+		/// <summary>The start of the refresh term that holds by the server's clock (terms of hours, as the client reads it, from midnight UTC); a new term forgets what was bought.</summary>
+		DateTime ShopPeriodStart(out int term)
+		{
+			term = Math.Max(1, Data.Fixed("ItemShop_RefreshTerm", 3)) * 60;
+			DateTime now = Clock();
+			DateTime start = now.Date.AddMinutes((int)(now.TimeOfDay.TotalMinutes / term) * term);
+			if (State.ShopPeriod != start)
+			{
+				State.ShopPeriod = start;
+				State.ShopBought.Clear();
+			}
+			return start;
+		}
+
+		/// <summary>How many more of a row can be bought in this term: null for a row without a PurchasingLimit.</summary>
+		int? PurchasesLeft(JObject row)
+		{
+			ShopPeriodStart(out int term);
+			if (row["PurchasingLimit"] == null || row["PurchasingLimit"].Type == JTokenType.Null)
+			{
+				return null;
+			}
+			State.ShopBought.TryGetValue(GameServerData.Int(row, "ItemIdx"), out int bought);
+			return GameServerData.Int(row, "PurchasingLimit") - bought;
 		}
 
 		JObject PreviewAds(JObject request)

@@ -165,6 +165,10 @@ namespace HiddenHeartServer
 		public int RemainingPurchaseAD = 5;
 		public DateTime NextAdTime = DateTime.MinValue;
 
+		// The shop: what was bought of each limited row (by ItemIdx) in the refresh period that starts at ShopPeriod.
+		public DateTime ShopPeriod = DateTime.MinValue;
+		public readonly Dictionary<int, int> ShopBought = new Dictionary<int, int>();
+
 		// Ruin
 		public int RuinProgressType;
 		public int RuinProgressSeq;

@@ -66,8 +66,8 @@ namespace HiddenHeart.Tests
 			string withdrawn = printed.Substring(printed.IndexOf("API/UnEquipItem"));
 			Assert.Contains("              1004\n", withdrawn.Substring(0, withdrawn.IndexOf("API/SellOwnedCrestItem")));
 			string sold = printed.Substring(printed.IndexOf("API/SellOwnedCrestItem"));
-			Assert.Contains(" sold for 200 gold\"", sold);
-			Assert.Contains("lblGold \"5,200\"", sold);
+			Assert.Contains(" sold for 100 gold\"", sold);
+			Assert.Contains("lblGold \"5,100\"", sold);
 			Assert.DoesNotContain("              1005\n", sold);
 			Assert.DoesNotContain("Exception", printed);
 		}
@@ -164,7 +164,7 @@ namespace HiddenHeart.Tests
 			string toStones = "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick btnSoulStone\nwait 1\n";
 			string printed = Player.RunStart(Player.ToLobby + toStones + "show\nclick Place/0\nwait 1\nshow\nclick btnBack\nwait 1\n" + toStones + "click Place(Clone)/2\nwait 1\nshow\nquit\n");
 
-			Assert.Contains("              Desc \"Item navigation scenario 1-2 (Easy)\"\n              Frame\n            Place(Clone)\n", printed);
+			Assert.Contains("              Desc \"시나리오 1-2 (Easy)\"\n              Frame\n            Place(Clone)\n", printed);
 			string shop = printed.Substring(printed.IndexOf("API/LimitedShopItemInfo"));
 			Assert.Contains("    btnGachaShop [button]\n      Label \"GachaShop\"\n      Active\n", shop);
 			Assert.Contains("\n  HHWorldMapScene\n", shop);

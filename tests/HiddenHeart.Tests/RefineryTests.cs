@@ -55,7 +55,7 @@ namespace HiddenHeart.Tests
 				"click btnChangeForm\nwait 1\nshow\nclick btnOK\nclick btnChangeForm\nwait 1\nshow\nclick btnOK\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("      lblPrice \"200\"\n      lblTime \"30분 단축\"\n", printed);
-			Assert.Contains("Description \"형태 변환석.\\n필요 1 (보유 2)\"", printed);
+			Assert.Contains("Description \"시간을 들여 문장의 형태를 바꾼다.\\n필요 1 (보유 2)\"", printed);
 			string started = printed.Substring(printed.IndexOf("API/StartFormChangeOwnedCrestItem"));
 			Assert.Contains("NativePlugins: local notification 10002 \"형태 변환 완료\" scheduled in 30 min", started);
 			Assert.Contains("lblMessage \"형태 변환을 시작했습니다\"", started);
@@ -63,7 +63,7 @@ namespace HiddenHeart.Tests
 			Assert.Contains("lblMessage \"형태 변환을 취소할까요? 변환석은 돌려받지 못합니다\"", started);
 			string cancelled = started.Substring(started.IndexOf("API/CancelFormChangeOwnedCrestItem"));
 			Assert.Contains("NativePlugins: local notification 10002 cancelled", cancelled);
-			Assert.Contains("      lblChangeForm \"Form change start\"\n", cancelled);
+			Assert.Contains("      lblChangeForm \"형태 변환\"\n", cancelled);
 			Assert.DoesNotContain("Exception", printed);
 		}
 
@@ -77,10 +77,10 @@ namespace HiddenHeart.Tests
 
 			Assert.Contains("      lblTime \"즉시 완료\"\n", printed);
 			string started = printed.Substring(printed.IndexOf("API/StartFormChangeOwnedCrestItem"));
-			Assert.Contains("      lblInfo \"Form change complete\"\n      Progress\n      btnChangeForm [button]\n      lblChangeForm \"Form change pick up\"\n", started);
+			Assert.Contains("      lblInfo \"형태 변환 완료\"\n      Progress\n      btnChangeForm [button]\n      lblChangeForm \"받기\"\n", started);
 			string received = started.Substring(started.IndexOf("API/ReceiptFormChangeOwnedCrestItem"));
 			Assert.Contains("        lblTitle \"형태 변환 성공\"\n        lblName \"푸른 거인 오크의 문장\"\n", received);
-			Assert.Contains("      lblInfo \"Form change waiting\"\n", received);
+			Assert.Contains("      lblInfo \"형태를 바꿀 문장을 고르세요\"\n", received);
 			Assert.DoesNotContain("Exception", printed);
 		}
 

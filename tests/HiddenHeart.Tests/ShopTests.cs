@@ -10,7 +10,7 @@ namespace HiddenHeart.Tests
 		public void AGoldPurchaseLowersTheGoldAndAddsTheItem()
 		{
 			string printed = Player.RunStart(Player.ToLobby + "click SHOP\nwait 2\nclick IID0030/btnBuy\nwait 1\nshow\nclick btnOK\nwait 4\nshow\n" +
-				"click GachaPopup(Clone)/btnOK\nclick btnBack\nwait 1\nclick INVENTORY\nwait 1\nclick TabEtc\nwait 1\nclick Line1/4\nshow\nquit\n");
+				"click GachaPopup(Clone)/btnOK\nclick btnBack\nwait 1\nclick INVENTORY\nwait 1\nclick TabEtc\nwait 1\nclick Line0/3\nshow\nquit\n");
 
 			Assert.Contains("lblMessage \"Buy Speed Scroll for 500 gold?\"", printed);
 			string bought = printed.Substring(printed.IndexOf("API/ShopItemPurchase"));
@@ -52,36 +52,70 @@ namespace HiddenHeart.Tests
 		}
 
 		// The gacha tab: a crest box bought with friendship points; the server draws the crest and the
-		// gacha popup shows it (its frame, name and stats) after the box's animations.
+		// gacha popup shows it (its frame, name and stats) after the box's animations. The box has a
+		// purchase limit, so the popup offers to draw again, and that draws a second crest (a grade-2 one).
 		[Fact]
 		public void AGachaDrawShowsTheCrestTheServerDrew()
 		{
-			string printed = Player.RunStart(Player.ToLobby + "click SHOP\nwait 2\nclick btnGachaShop\nwait 1\nshow\nclick IID0050/btnBuy\nwait 1\nclick btnOK\nframes 2\nshow\nwait 4\nshow\nquit\n");
+			string printed = Player.RunStart(Player.ToLobby + "click SHOP\nwait 2\nclick btnGachaShop\nwait 1\nshow\nclick IID0050/btnBuy\nwait 1\nclick btnOK\nframes 2\nshow\nwait 4\nshow\n" +
+				"click btnRePurchase\nwait 1\nclick PopupMessage(Clone)/btnOK\nwait 4\nshow\nquit\n");
 
 			string gacha = printed.Substring(printed.IndexOf("    ItemList_Gacha\n"));
 			Assert.Contains("\n      IID0050\n", gacha.Substring(0, gacha.IndexOf("API/ShopItemPurchase")));
 			string drawn = printed.Substring(printed.IndexOf("API/ShopItemPurchase"));
 			Assert.Contains("      btnOK [button, disabled]\n", drawn);
-			string shown = drawn.Substring(drawn.LastIndexOf("GachaPopup(Clone)"));
+			string again = drawn.Substring(drawn.LastIndexOf("API/ShopItemPurchase"));
+			string shown = drawn.Substring(0, drawn.Length - again.Length);
+			shown = shown.Substring(shown.LastIndexOf("GachaPopup(Clone)"));
 			Assert.Contains("      sprIconBack [sprite CrestFrame01]\n", shown);
-			Assert.Contains("      lblName \"문장 보석\"\n      lblDescription \"강화할 때 문장에 쓰인다.\\n힘 +14\\nLv. 1 이상 장착 가능\"\n      btnOK [button]\n", shown);
+			Assert.Contains("      lblName \"문장 보석\"\n      lblDescription \"강화할 때 문장에 쓰인다.\\n힘 +14\\nLv. 1 이상 장착 가능\"\n      btnOK [button]\n        Label \"OK\"\n      btnRePurchase [button]\n", shown);
 			Assert.Contains("lblFriendship \"50/9,999\"", drawn);
+			Assert.Contains("      sprIconBack [sprite CrestFrame02]\n      trGradeRoot\n      lblName \"샘의 문장\"\n", again);
+			Assert.Contains("lblFriendship \"0/9,999\"", again);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// The popup shop's ad-priced crystals: the purchase plays the ad (the ad stand-in plays it to
+		// its end), then the server takes one of the day's ad purchases and gives the crystals.
+		[Fact]
+		public void AnAdPricedItemIsBoughtByWatchingTheAd()
+		{
+			string printed = Player.RunStart(Player.ToLobby + "click btnCrystalCharge\nwait 1\nclick IID0012/btnBuy\nwait 1\nshow\nclick btnOK\nwait 2\nshow\nquit\n");
+
+			Assert.Contains("lblMessage \"광고를 보고 크리스탈 10개를 받으시겠습니까?\"", printed);
+			string bought = printed.Substring(printed.IndexOf("UnityAds: ad of zone shopPurchaseAD shown and finished\n"));
+			Assert.Contains("API/ShopItemPurchase", bought);
+			Assert.Contains("lblPrice \"4/5\"", bought);
+			Assert.Contains("lblCrystal \"110\"", bought);
 			Assert.DoesNotContain("Exception", printed);
 		}
 
 		// The inventory: a stack of potions chosen in the Etc tab is sold two at a time through the sell
-		// popup (SellOwnedItem), the message says for how much and the header has the gold.
+		// popup (SellOwnedItem), the message says for how much and the header has the gold; a grade-2
+		// crest shows its frame and sells for the price its popup offers; the soul stones' tab lists
+		// them, and Use goes to the squad with the stone's hero and its soul stone popup.
 		[Fact]
 		public void AnItemIsSoldFromTheInventory()
 		{
-			string printed = Player.RunStart(Player.ToLobby + "click INVENTORY\nwait 1\nclick TabEtc\nwait 1\nclick Line0/3\nclick HHInventoryScene/btnSell\nwait 1\nclick btnPlus\nshow\n" +
-				"click ItemSellPopup(Clone)/btnSell\nwait 1\nshow\nclick btnPopupClose\nwait 1\nshow\nquit\n");
+			string printed = Player.RunStart(Player.ToLobby + "click INVENTORY\nwait 1\nclick TabEtc\nwait 1\nclick Line0/2\nclick HHInventoryScene/btnSell\nwait 1\nclick btnPlus\nshow\n" +
+				"click ItemSellPopup(Clone)/btnSell\nwait 1\nshow\nclick btnPopupClose\nwait 1\nshow\nclick TabCrest\nwait 1\nclick Line0/0\nclick HHInventoryScene/btnSell\nwait 1\n" +
+				"click ItemSellPopup(Clone)/btnSell\nwait 1\nshow\nclick btnPopupClose\nclick TabSoulStone\nwait 1\nclick Line0/0\nshow\nclick HHInventoryScene/btnUse\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("lblSelectCount \"2\"\n      lblMaxCount \"/5\"\n      lblSellPrice \"10\"\n", printed);
 			string sold = printed.Substring(printed.IndexOf("API/SellOwnedItem"));
 			Assert.Contains("lblMessage \"물약 sold for 10 gold\"", sold);
 			Assert.Contains("lblGold \"5,010\"", sold);
-			Assert.Contains("    lblCount \"3\"\n", sold.Substring(sold.LastIndexOf("HHInventoryScene")));
+			Assert.Contains("    lblCount \"3\"\n", sold.Substring(sold.IndexOf("HHInventoryScene", sold.IndexOf("btnPopupClose"))));
+			string crest = sold.Substring(sold.LastIndexOf("API/SellOwnedItem"));
+			Assert.Contains("      sprCrestBack [sprite CrestFrame02]\n", crest);
+			Assert.Contains("      lblSellPrice \"100\"\n", crest);
+			Assert.Contains("lblMessage \"거인의 문장 sold for 100 gold\"", crest);
+			string stones = crest.Substring(crest.IndexOf("  HHInventoryScene\n", crest.IndexOf("btnPopupClose")));
+			Assert.Contains("    lblItemCount \"영혼석 1\"\n", stones);
+			Assert.Contains("    lblName \"레온의 영혼석\"\n", stones);
+			string used = stones.Substring(stones.IndexOf("screen: HHCharacterInfoPopup"));
+			Assert.Contains("        SoulStonePopup(Clone)\n", used);
+			Assert.Contains("      _nameLabel \"전사, 레온\"\n", used);
 			Assert.DoesNotContain("Exception", printed);
 		}
 	}

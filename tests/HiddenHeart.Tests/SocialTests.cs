@@ -28,18 +28,20 @@ namespace HiddenHeart.Tests
 
 		// A guest linked to Facebook (the options' game info) sees its platform friends: the two who
 		// play, with their game nicknames, and the three to invite, from one PlatformFriends reply;
-		// an invitation sends the app request to the friends who do not play.
+		// Send crystal opens the mini shop; an invitation sends the app request to the friends who do not play.
 		[Fact]
 		public void TheFacebookFriendsOfALinkedAccountAreListedAndInvited()
 		{
 			string printed = Player.RunStart(Player.ToLobby + "click btnQuickMenu\nclick QuickMenuIcon4\nclick TabGameInfo\nclick btnLinkageAccount\nwait 1\nclick btnOK\nclick btnExit\nwait 1\n" +
-				"click FRIEND_MANAGEMENT\nwait 2\nclick TabPlatformAppFriends\nwait 1\nshow\nclick TabPlatformFriends\nwait 1\nshow\nclick PlatformFriend_0/btnInvite\nwait 1\nquit\n");
+				"click FRIEND_MANAGEMENT\nwait 2\nclick TabPlatformAppFriends\nwait 1\nclick Row0/btnSendCrystal\nwait 1\nshow\nclick MiniShop(Clone)/btnExit\nclick TabPlatformFriends\nwait 1\nshow\n" +
+				"click PlatformFriend_0/btnInvite\nwait 1\nquit\n");
 
 			string listed = printed.Substring(printed.IndexOf("API/PlatformFriends"));
 			Assert.Equal(1, printed.Split("API/PlatformFriends").Length - 1);
 			Assert.Contains("    PlatformAppFriends\n", listed);
 			Assert.Contains("lblName \"Ari\"\n", listed);
 			Assert.Contains("lblName \"Bora\"\n", listed);
+			Assert.Contains("    MiniShop(Clone)\n      Tabs\n", listed);
 			Assert.Contains("          PlatformFriend_2\n", listed.Substring(listed.LastIndexOf("    PlatformFriends\n")));
 			Assert.Contains("FB.AppRequest \"Invite Popup\" (MonsterCrew) sent: {\"request\":\"1\",\"to\":[\"invite-100000000000004\",\"invite-100000000000005\",\"invite-100000000000006\"]}\n",
 				listed.Substring(listed.LastIndexOf("    PlatformFriends\n")));
@@ -47,13 +49,13 @@ namespace HiddenHeart.Tests
 		}
 
 		// The mailbox: a mail opened and received (ReceiveMailBoxItem: its crystals in the header),
-		// another deleted (DeleteMailBoxItem), the rest received at once (ReceiveAllMailBoxItem); with
-		// no mail left, receiving all is refused.
+		// another deleted (DeleteMailBoxItem), the rest received at once (ReceiveAllMailBoxItem: each
+		// mail's own reward, the play tickets in the header); with no mail left, receiving all is refused.
 		[Fact]
 		public void MailIsReceivedOneByOneAndAllAtOnce()
 		{
 			string printed = Player.RunStart(Player.ToLobby + "click MESSAGE_BOX\nwait 1\nshow\nclick Grid/0\nwait 1\nshow\nclick btnPopup_Pickup\nwait 1\nshow\n" +
-				"click btnOK\nclick 0/btnDelete\nwait 1\nshow\nclick btnOK\nclick btnPickupAll\nwait 1\nshow\nclick btnOK\nclick btnPickupAll\nwait 1\nshow\nquit\n");
+				"click btnOK\nclick 1/btnDelete\nwait 1\nshow\nclick btnOK\nclick btnPickupAll\nwait 1\nshow\nclick btnOK\nclick btnPickupAll\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("lblName \"Welcome\"\n          lblDescription \"A gift for your first steps.\"\n", printed);
 			Assert.Contains("    0\n      texIcon\n      sprFrame\n      Rank\n      lblSenderName \"CYRATIA\"\n      lblTitle \"Welcome\"\n", printed);
@@ -62,11 +64,29 @@ namespace HiddenHeart.Tests
 			Assert.Contains("lblCrystal \"200\"", one);
 			string deleted = one.Substring(one.IndexOf("API/DeleteMailBoxItem"));
 			Assert.Contains("lblMessage \"우편을 삭제했습니다\"", deleted);
-			Assert.DoesNotContain("lblName \"Play tickets\"", deleted);
+			Assert.DoesNotContain("lblName \"A crest\"", deleted);
 			string all = deleted.Substring(deleted.IndexOf("API/ReceiveAllMailBoxItem"));
 			Assert.Contains("lblMessage \"모든 우편을 받았습니다\"", all);
-			Assert.DoesNotContain("lblName \"A crest\"", all);
+			Assert.DoesNotContain("lblName \"Play tickets\"", all);
+			Assert.Contains("lblPlayTicketScenario \"35/30\"", all);
 			Assert.Contains("lblMessage \"받을 우편이 없습니다\"", all.Substring(all.LastIndexOf("API/ReceiveAllMailBoxItem")));
+			Assert.DoesNotContain("Exception", printed);
+		}
+
+		// A received crest mail and item mail each show their item in the item popup (the crest with
+		// its frame and stats, the soul stones with their count), whose OK closes it.
+		[Fact]
+		public void AReceivedMailShowsItsItemInThePopup()
+		{
+			string printed = Player.RunStart(Player.ToLobby + "click MESSAGE_BOX\nwait 1\nclick 2/btnPickup\nwait 1\nshow\nclick ItemPopup(Clone)/btnOK\nclick 2/btnPickup\nwait 1\nshow\n" +
+				"click ItemPopup(Clone)/btnOK\nwait 1\nshow\nquit\n");
+
+			string crest = printed.Substring(printed.IndexOf("API/ReceiveMailBoxItem"));
+			Assert.Contains("    ItemPopup(Clone)\n      root\n      sprShopItemIcon [sprite CrestIcon]\n      lblTitle \"매의 문장\"\n      texIcon\n      sprIconBack [sprite CrestFrame01]\n", crest);
+			Assert.Contains("      lblDescription \"눈을 밝게 하는 문장.\\n민첩 +14", crest);
+			string stones = crest.Substring(crest.LastIndexOf("API/ReceiveMailBoxItem"));
+			Assert.Contains("      lblName \"레온의 영혼석 x5\"\n      lblDescription \"레온을 부르거나 승급할 때 쓴다.\"\n", stones);
+			Assert.DoesNotContain("ItemPopup(Clone)", stones.Substring(stones.LastIndexOf("  HHMessageBoxScene\n")));
 			Assert.DoesNotContain("Exception", printed);
 		}
 

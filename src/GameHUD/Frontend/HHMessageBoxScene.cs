@@ -921,9 +921,7 @@ public class HHMessageBoxScene : HHFrontendBase
                     JSON jSON2 = list[i] as JSON;
                     if (jSON2.ToBoolean("ReceiveStatus"))
                     {
-                        // The reward is read from the top-level ReceiveMailItem key, not from the
-                        // per-message entry.
-                        PickupItem(jSON["ReceiveMailItem"] as JSON);
+                        PickupItem(jSON2["ReceiveMailItem"] as JSON);
                         DeleteList(jSON2.ToLong("MailBoxIdx"));
                         num++;
                     }
@@ -1068,6 +1066,7 @@ public class HHMessageBoxScene : HHFrontendBase
             if ((Object)(object)HHItemPopup.instance != (Object)null)
             {
                 HHItemPopup.instance.ShopItemName = NxSingleton<HHLocalizedTextDataManager>.instance.GetGameDataLocalizedText("SCENE_TITLE_MESSAGE_BOX");
+                HHItemPopup.instance.ItemCode = hHCrestItemInfo.ItemCode;
                 HHItemPopup.instance.CrestItemInfo = hHCrestItemInfo;
             }
         }
@@ -1085,6 +1084,7 @@ public class HHMessageBoxScene : HHFrontendBase
             if (isOpenResult && !((Object)(object)ItemPopupPrefab == (Object)null))
             {
                 NGUITools.AddChild(((Component)this).gameObject, ItemPopupPrefab);
+                HHItemPopup.instance.ShopItemName = NxSingleton<HHLocalizedTextDataManager>.instance.GetGameDataLocalizedText("SCENE_TITLE_MESSAGE_BOX");
                 HHItemPopup.instance.ItemCode = text;
                 HHItemPopup.instance.ItemCount = num2;
             }
