@@ -1192,7 +1192,8 @@ namespace HiddenHeart.Start
 			{
 				UIToggle toggle = Toggle(tabs, "Tab" + categories[i]);
 				toggle.group = 30;
-				shop.tapLists[i] = new HHPopupShop.PopupShopTap { toggle = toggle, category = categories[i], lblName = (HHUILabel)Label<HHUILabel>(toggle.gameObject, "Label", categories[i].ToString()) };
+				shop.tapLists[i] = new HHPopupShop.PopupShopTap { toggle = toggle, category = categories[i], lblName = (HHUILabel)Label<HHUILabel>(toggle.gameObject, "Label", "") };
+				shop.tapLists[i].lblName.LocalizedTextKey = categories[i].ToString();
 			}
 			Label<HHUILabel>(go, "lblTitle", "");
 			ShopItems(Child(go, "ItemList"), 4);

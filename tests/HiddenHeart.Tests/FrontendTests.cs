@@ -101,10 +101,10 @@ namespace HiddenHeart.Tests
 			string saves = Player.NewSaveFolder();
 			Directory.CreateDirectory(saves);
 			File.WriteAllText(Path.Combine(saves, "PlayerPrefs.txt"), "RateMyApp-Hero\t1\n");
-			string printed = Player.RunStart(Player.ToLobby + "click WORLD_MAP\nwait 1\nshow\nclick 2\nclick btnNext\nwait 1\nshow\nclick Rate app ok\nwait 1\n" +
+			string printed = Player.RunStart(Player.ToLobby + "click WORLD_MAP\nwait 1\nshow\nclick 2\nclick btnNext\nwait 1\nshow\nclick 평가하기\nwait 1\n" +
 				"click btnBack\nwait 1\nclick WORLD_MAP\nwait 1\nquit\n", saves);
 
-			Assert.Contains("NativePlugins: dialog \"Rate app title\": Rate app description [Rate app later | Rate app no | Rate app ok]", printed);
+			Assert.Contains("NativePlugins: dialog \"게임이 즐거우신가요?\": 스토어에서 평가해 주세요. [나중에 | 괜찮습니다 | 평가하기]", printed);
 			Assert.Contains("    btnBefore [button, disabled]\n    btnNext [button, disabled]\n", printed);
 			Assert.Contains("      Theme1\n        1 [button]\n          Label \"1-1\"\n        2 [button]\n          Label \"1-2\"\n          Deactive\n", printed);
 			Assert.DoesNotContain("ScenarioReadyPopup(Clone)", printed);
