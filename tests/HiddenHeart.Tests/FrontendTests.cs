@@ -135,12 +135,12 @@ namespace HiddenHeart.Tests
 			Directory.CreateDirectory(saves);
 			string win = "click 1\nwait 1\nclick btnEnter\nwait 96\nclick btnExit\nwait 5\n";
 			string printed = Player.RunStart(Player.PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 6\nclick AutoSkillButtonPrefab(Clone)\nwait 90\nclick btnExit\nwait 5\n" +
-				string.Concat(Enumerable.Repeat(win, 6)) + "show\nclick 3\nclick btnNext\nwait 1\nshow\nclick btnBefore\nwait 1\nshow\nclick Rate app ok\nwait 1\n" +
+				string.Concat(Enumerable.Repeat(win, 6)) + "show\nclick 3\nclick btnNext\nwait 1\nshow\nclick btnBefore\nwait 1\nshow\nclick 평가하기\nwait 1\n" +
 				"click btnBack\nwait 1\nclick WORLD_MAP\nwait 1\nquit\n", saves);
 
 			Assert.Equal(7, printed.Split("API/EndScenarioMatch").Length - 1);
 			Assert.Contains("    lblUserLevel \"Lv.15\"\n", printed);
-			Assert.Contains("NativePlugins: dialog \"Rate app title\": Rate app description [Rate app later | Rate app no | Rate app ok]", printed);
+			Assert.Contains("NativePlugins: dialog \"게임이 즐거우신가요?\": 스토어에서 평가해 주세요. [나중에 | 괜찮습니다 | 평가하기]", printed);
 			string[] shown = printed.Split("\n  HHWorldMapScene\n");
 			Assert.Contains("    btnBefore [button, disabled]\n    btnNext [button]\n    trMapObjRoot\n      Theme1\n        1 [button]\n          Label\n        2 [button]\n          Label \"1-2\"\n        3 [button]\n          Label \"1-3\"\n          Deactive\n", shown[1]);
 			Assert.Contains("    btnBefore [button]\n    btnNext [button, disabled]\n    trMapObjRoot\n      Theme2\n        1 [button]\n          Label \"2-1\"\n", shown[2]);
@@ -213,7 +213,7 @@ namespace HiddenHeart.Tests
 
 			Assert.Contains("\n  HHArenaScene\n", printed);
 
-			Assert.Contains("              Desc \"Item navigation scenario 1-2 (Easy)\"\n              Frame\n            Place(Clone)\n", printed);
+			Assert.Contains("              Desc \"시나리오 1-2 (Easy)\"\n              Frame\n            Place(Clone)\n", printed);
 			string shop = printed.Substring(printed.IndexOf("API/LimitedShopItemInfo"));
 			Assert.Contains("    btnGachaShop [button]\n      Label \"GachaShop\"\n      Active\n", shop);
 			Assert.Contains("\n  HHWorldMapScene\n", shop);
