@@ -97,6 +97,9 @@ namespace HiddenHeart.Start
 			m_out.WriteLine("server " + ServerUrl);
 			PlayerLoop.Reset();
 			PlayerLoop.BeforeFrame = WaitForRequests;
+			// The device's clock goes on by a thirtieth of a second a frame that the start runs (a wait
+			// moves it by its seconds), so a plain run keeps the game's clock with it.
+			CodeStage.AntiCheat.Detectors.SpeedHackDetector.DeviceClock = () => Time.frameCount / 30.0;
 			Scenes.Register();
 			m_out.WriteLine("level scripts: " + string.Join(", ", FsmLoader.RegisterLevelScripts()));
 			int index = SceneIndex(scene);
@@ -165,7 +168,9 @@ namespace HiddenHeart.Start
 			return !PlayerLoop.QuitRequested;
 		}
 
-		// A click reaches the object as the game's UI delivers it: the OnClick message; with no such
+		// A click is a tap where the object is: the mouse button goes down there for a frame, and the
+		// tap reaches the object as the game's UI delivers it, the OnClick message, unless a collider of
+		// a panel of a higher depth covers that place (the UI camera's ray hits that first); with no such
 		// object, the open native dialog's button of that label is pressed.
 		void Click(string name)
 		{
@@ -182,8 +187,39 @@ namespace HiddenHeart.Start
 				if (!GUI.Press(name) && !m_quiet) m_out.WriteLine("nothing active is named " + name);
 				return;
 			}
-			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			Vector3 at = target.transform.position;
+			UICamera.lastEventPosition = Input.mousePosition = new Vector3(Screen.width * 0.5f + at.x, Screen.height * 0.5f + at.y, 0f);
+			Input.Press(KeyCode.Mouse0);
+			GameObject cover = Cover(target, at);
+			if (cover != null && !m_quiet) m_out.WriteLine(name + " is covered by " + cover.name);
+			(cover ?? target).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			PlayerLoop.RunFrame();
+		}
+
+		// The object whose collider, in a panel above the target's, lies over that place; null when none does.
+		static GameObject Cover(GameObject target, Vector3 at)
+		{
+			int depth = PanelDepth(target);
+			foreach (Collider collider in UnityEngine.Object.FindObjectsOfType<Collider>())
+			{
+				Bounds bounds = collider.bounds;
+				if (collider.enabled && PanelDepth(collider.gameObject) > depth && !Within(target.transform, collider.transform)
+					&& at.x >= bounds.min.x && at.x <= bounds.max.x && at.y >= bounds.min.y && at.y <= bounds.max.y)
+					return collider.gameObject;
+			}
+			return null;
+		}
+
+		static int PanelDepth(GameObject go)
+		{
+			UIPanel panel = go.GetComponentInParent<UIPanel>();
+			return panel != null ? panel.depth : 0;
+		}
+
+		static bool Within(Transform t, Transform root)
+		{
+			for (; t != null; t = t.parent) if (t == root) return true;
+			return false;
 		}
 
 		// A console command, as typed into the game's console: the local player controller runs it
@@ -244,6 +280,7 @@ namespace HiddenHeart.Start
 				else if (c is PlayMakerFSM fsm && fsm.Fsm.ActiveState != null) sb.Append(" [fsm ").Append(fsm.Fsm.ActiveState.Name).Append(']');
 				else if (c is Telnolor.Core.NxGameInfo game && game.currentState != null && game.currentState.currentState != null) sb.Append(" [state ").Append(game.currentState.currentState).Append(']');
 				else if (c is Telnolor.Engine.NxGamePawn pawn) sb.Append(" [hp ").Append(pawn.Health).Append('/').Append(pawn.HealthMax).Append(']');
+				if (c is UIWidget faded && faded.alpha < 1f) sb.Append(" [alpha ").Append(faded.alpha.ToString("0.00", CultureInfo.InvariantCulture)).Append(']');
 				if (c is Telnolor.HiddenHeart.HHGamePawn speeded && speeded.SpeedRateMultiplier != 1f) sb.Append(" [speed x").Append(speeded.SpeedRateMultiplier.ToString("0.##", CultureInfo.InvariantCulture)).Append(']');
 				else if (c is Telnolor.HiddenHeart.CameraExtend.HHCameraShake) sb.AppendFormat(CultureInfo.InvariantCulture, " [at {0:0.00} {1:0.00}] [view {2:0.00} {3:0.00}, size {4:0.00}]", t.localPosition.x, t.localPosition.y, t.position.x, t.position.y, t.GetComponent<Camera>().orthographicSize);
 				else if (c is Telnolor.HiddenHeart.CameraExtend.HHPostProcess post)

@@ -367,6 +367,8 @@ namespace HiddenHeart.Start
 			Child(root, "PopupRoot");
 			var hud = root.AddComponent<T>();
 			hud._popupMessagePrefab = Prefab("PopupMessage", go => go.AddComponent<HHPopupMessage>());
+			// What the HUD makes as it starts: the localized texts, loaded before a screen asks for one.
+			hud._essentialObjects = new[] { new HHGameHUDControllerBase.EssentialObject { _objectName = "", _className = typeof(Telnolor.HiddenHeart.Archetype.HHLocalizedTextDataManager).Name } };
 			return hud;
 		}
 
@@ -380,16 +382,20 @@ namespace HiddenHeart.Start
 
 		// --- the screens ---
 
-		// One logo, shown for a second.
+		// One logo, faded in, shown for half a second and faded out.
 		static void LogoScene(GameObject go)
 		{
 			GameObject logo = Label(go, "Logo", "TELNOLOR").gameObject;
-			logo.AddComponent<HHLogoExposureController>()._exposureTime = 1f;
+			var exposure = logo.AddComponent<HHLogoExposureController>();
+			exposure._exposureTime = 0.5f;
+			exposure._fadeIn = exposure._fadeOut = true;
 			go.AddComponent<HHLogoScene>()._logoObjects = new[] { logo };
 		}
 
-		// The login: the guest and Facebook buttons, the terms to agree to on the first start, the
-		// curtain over the screen while a request runs, and the nickname form of a new player.
+		// The login: the guest and Facebook buttons, the terms to agree to on the first start (a panel
+		// over the screen with the terms' and the privacy policy's pages, each between its LeftTop and
+		// RightBottom corners, and their toggles), the curtain over the screen while a request runs, and
+		// the nickname form of a new player.
 		static void LoginScene(GameObject go)
 		{
 			var login = go.AddComponent<HHLoginScene>();
@@ -398,8 +404,17 @@ namespace HiddenHeart.Start
 			login.btnGuestLogin = Button(go, "btnGuestLogin", "GUEST");
 			login.btnFacebookLogin = Button(go, "btnFacebookLogin", "FACEBOOK");
 			login.TermsRoot = Child(go, "Terms");
-			Toggle(login.TermsRoot, "AgreeTerms");
-			Toggle(login.TermsRoot, "AgreePrivacy");
+			login.TermsRoot.AddComponent<UIPanel>().depth = 1;
+			login.TermsRoot.AddComponent<BoxCollider>().size = new Vector3(1280f, 720f, 0f);
+			foreach (string page in new[] { "Terms", "Privacy" })
+			{
+				GameObject view = Child(login.TermsRoot, page + "WebView");
+				view.AddComponent<UIWidget>();
+				float left = page == "Terms" ? -600f : 20f;
+				Child(view, "LeftTop").transform.localPosition = new Vector3(left, 300f, 0f);
+				Child(view, "RightBottom").transform.localPosition = new Vector3(left + 580f, -200f, 0f);
+				Toggle(login.TermsRoot, "Agree" + page).transform.localPosition = new Vector3(left + 290f, -250f, 0f);
+			}
 			login.TermsRoot.SetActive(false);
 			login.Curtain = Child(go, "Curtain");
 			login.Curtain.SetActive(false);
@@ -411,8 +426,8 @@ namespace HiddenHeart.Start
 			login.NicknameRoot.SetActive(false);
 		}
 
-		// The text notice: a page of notices (title, text, date), the "don't show again" toggle and
-		// the close button.
+		// The text notice: a page of notices (title, text, date), the page toggles (the first one, which
+		// the popup copies for each page), the "don't show again" toggle and the close button.
 		static void NoticePopup(GameObject go)
 		{
 			go.AddComponent<HHNoticePopup>();
@@ -426,9 +441,11 @@ namespace HiddenHeart.Start
 				Label(item, "Description", "");
 				Label(item, "Date", "");
 			}
+			UIToggle page = Toggle(Child(root, "PageArea"), "Page");
+			page.gameObject.AddComponent<UISprite>().width = 40;
+			page.group = 6;
 			Toggle(root, "DoNotShowAgain");
 			Button(root, "btnExit", "CLOSE");
-			root.SetActive(false);
 		}
 
 		// The lobby: a button a screen, named after it (the lobby opens the screen its name says); the
@@ -1285,7 +1302,8 @@ namespace HiddenHeart.Start
 
 		// The option popup: three tabs (settings, game info, language). A setting is a parent named
 		// after it with an On and an Off toggle (one group), or with one toggle; the game info has
-		// the version, the player, and the account buttons (link to Facebook, logout, withdrawal); the
+		// the version, the player, the account buttons (link to Facebook, logout, withdrawal), the help
+		// (the fan page) and the service (a mail to the support); the
 		// language tab a toggle a language, named with its number (English_10).
 		static void OptionPopup(GameObject go)
 		{
@@ -1316,6 +1334,8 @@ namespace HiddenHeart.Start
 			popup.btnLinkageAccount = Button(popup.GameInfo, "btnLinkageAccount", "LINK", popup, "onClickedLinkageAccount");
 			popup.btnLogout = Button(popup.GameInfo, "btnLogout", "LOGOUT", popup, "onClickedLogout");
 			popup.btnWithdrawal = Button(popup.GameInfo, "btnWithdrawal", "WITHDRAWAL", popup, "onClickedWithdrawal");
+			Button(popup.GameInfo, "btnHelp", "HELP", popup, "onClickedHelp");
+			Button(popup.GameInfo, "btnService", "SERVICE", popup, "onClickedService");
 			popup.LanguageSetting = Child(go, "LanguageSetting");
 			foreach (SystemLanguage language in new[] { SystemLanguage.English, SystemLanguage.Korean })
 			{
@@ -1403,7 +1423,8 @@ namespace HiddenHeart.Start
 			Button(bottom, "btnOK", "OK");
 		}
 
-		// The quit popup: its message, the quit button and the close button.
+		// The quit popup: its message, the quit button and the close button (under a parent of its own,
+		// which the popup hides when it may not be closed).
 		static void AppQuitPopup(GameObject go)
 		{
 			var popup = go.AddComponent<FBAppQuitPopup>();
@@ -1411,7 +1432,7 @@ namespace HiddenHeart.Start
 			popup.textAppQuitMsg = Label(go, "lblAppQuitMsg", "");
 			popup.btnAppQuit = Button(go, "btnAppQuit", "QUIT");
 			popup.btnAppQuit.onClick.Add(new EventDelegate(popup, "OnClicked_AppQuit"));
-			popup.btnClosePopup = Button(go, "btnClosePopup", "CLOSE");
+			popup.btnClosePopup = Button(Child(go, "Close"), "btnClosePopup", "CLOSE");
 			popup.btnClosePopup.onClick.Add(new EventDelegate(popup, "OnClicked_ClosePopup"));
 			popup.btnViewFBApp = Button(go, "btnViewFBApp", "");
 			popup.btnViewFBApp.gameObject.SetActive(false);

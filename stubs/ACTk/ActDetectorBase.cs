@@ -1,4 +1,4 @@
-// Stand-in for ACTk (Anti-Cheat Toolkit) detectors (CodeStage.AntiCheat.Detectors): what every detector does — one component on its own object that runs and never fires by itself.
+// Stand-in for ACTk (Anti-Cheat Toolkit) detectors (CodeStage.AntiCheat.Detectors): what every detector does — one component on its own object that runs and, on a detection, calls back once.
 using System;
 using UnityEngine;
 

@@ -6,11 +6,14 @@
 //   X-CYRATIA-Signature HMAC is checked (a wrong one: HTTP 403); an undecodable body: HTTP 400. The
 //   answer is the API's JSON with "Fault", encrypted with the secret that opened the request. An API
 //   name it does not know: the plain text "UnknownAction". A bad SessionID, a missing thing or too
-//   little currency/tickets: a Fault with HasError and a negative Code (see FaultCode).
+//   little currency/tickets: a Fault with HasError and a negative Code (see FaultCode). A session
+//   expires after an hour of Clock time without a request (Fault ExpiredSession, which the client
+//   answers by going back to its login).
 //   Account (GameServerAccountApis.cs): Auth (Diffie-Hellman, P=83 G=8: ServerExp, versions),
 //     JoinGuest (a new GuestID), LoginInternal / LoginExternal / LoginExternalGuest (a SessionID and
 //     the TutorialStatus: 0 until CreateNickName), CreateNickName (length/character checks, then
-//     TutorialStatus 1), Logout, RefreshSessionInternal/External, UnsuspendAccountInternal/External,
+//     TutorialStatus 1), Logout, RefreshSessionInternal/External, UnsuspendAccountInternal/External
+//     (withdraws the account: the next guest login makes a new one),
 //     DivertAccount (links the guest to the external ID), Notice, ConstData (every table file of the
 //     data folder under its name, plus LocalizedText_KO), UserInfo (user, player, characters, the
 //     three squads, crests, items, attendance, scenario and ruin progress, ad counts), PlayerInfo,
@@ -59,7 +62,7 @@ namespace HiddenHeartServer
 		/// <summary>The negative Fault codes the server answers with.</summary>
 		public static class FaultCode
 		{
-			public const int BadSession = -100;
+			public const int ExpiredSession = -998;
 			public const int NotEnoughCurrency = -101;
 			public const int NotEnoughTickets = -102;
 			public const int UnknownData = -103;
@@ -386,14 +389,17 @@ namespace HiddenHeartServer
 			return values;
 		}
 
-		/// <summary>Refuses a request whose SessionID is not the logged-in session.</summary>
+		static readonly TimeSpan SessionLifetime = TimeSpan.FromHours(1);
+
+		/// <summary>Refuses a request whose SessionID is not the logged-in session, or whose session has had no request for SessionLifetime.</summary>
 		void RequireSession(JObject request)
 		{
 			long session = L(request, "SessionID");
-			if (State.SessionID == 0 || session != State.SessionID)
+			if (State.SessionID == 0 || session != State.SessionID || Clock() - State.SessionUsed > SessionLifetime)
 			{
-				throw new ApiFault(FaultCode.BadSession, "The session has expired. Please log in again.");
+				throw new ApiFault(FaultCode.ExpiredSession, "The session has expired. Please log in again.");
 			}
+			State.SessionUsed = Clock();
 		}
 
 		static long Unix(DateTime utc)

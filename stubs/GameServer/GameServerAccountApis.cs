@@ -295,6 +295,7 @@ namespace HiddenHeartServer
 		{
 			GameServerState s = State;
 			s.SessionID = 1000000L + m_random.Next(1, int.MaxValue);
+			s.SessionUsed = Clock();
 			DateTime today = DateTime.UtcNow.Date;
 			s.IsDailyFirstLogin = s.LastAttendDay < today;
 		}
@@ -422,10 +423,10 @@ namespace HiddenHeartServer
 		JObject UnsuspendAccount(JObject request)
 		{
 			RequireSession(request);
-			bool wasSuspended = State.Suspended;
-			State.Suspended = false;
+			// The account is withdrawn: the player, its IDs and its session are gone.
+			State = NewAccountState();
 			JObject reply = Ok();
-			reply["Unsuspended"] = wasSuspended;
+			reply["Unsuspended"] = true;
 			return reply;
 		}
 
@@ -445,16 +446,28 @@ namespace HiddenHeartServer
 			return Ok();
 		}
 
+		// The notices: a title and a text each, the newest first, one a day.
+		static readonly string[][] s_notices =
+		{
+			new[] { "Welcome to CYRATIA", "This server runs on this computer; your progress lasts while it runs." },
+			new[] { "Daily attendance", "Check in every day in the mission room for a reward." },
+			new[] { "Arena season", "The arena's ranking is counted from your best score." },
+			new[] { "Play tickets", "A spent play ticket comes back after ten minutes." },
+		};
+
 		JObject Notice(JObject request)
 		{
-			JArray notices = new JArray(
-				new JObject(
-					new JProperty("Idx", 1),
+			JArray notices = new JArray();
+			for (int i = 0; i < s_notices.Length; i++)
+			{
+				notices.Add(new JObject(
+					new JProperty("Idx", i + 1),
 					new JProperty("NoticeType", 1),
-					new JProperty("Title", "Welcome to CYRATIA"),
-					new JProperty("Descriptions", "This server runs on this computer; your progress lasts while it runs."),
+					new JProperty("Title", s_notices[i][0]),
+					new JProperty("Descriptions", s_notices[i][1]),
 					new JProperty("URL", string.Empty),
-					new JProperty("RegDate", Unix(DateTime.UtcNow.Date))));
+					new JProperty("RegDate", Unix(DateTime.UtcNow.Date.AddDays(-i)))));
+			}
 			JObject reply = Ok();
 			reply["NoticeInfoData"] = new JObject(new JProperty("1", notices));
 			return reply;

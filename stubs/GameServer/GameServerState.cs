@@ -119,7 +119,7 @@ namespace HiddenHeartServer
 		public int SocialPlatformType;
 		public string DeviceUID = string.Empty;
 		public long SessionID;
-		public bool Suspended;
+		public DateTime SessionUsed;
 		public long UserInfoIdx = 100001;
 		public string NickName = string.Empty;
 		public int TutorialStatus;
