@@ -52,10 +52,12 @@ namespace HiddenHeart.Start
 			PlayerLoop.RegisterScene((int)level, name, () => BuildMatch(gameClass, loadingName, loading));
 		}
 
-		// Level 0: the boot scene: its camera, and the expansion-file check, which goes on to level 1.
+		// Level 0: the boot scene: its camera, the localized texts (which the expansion file's failure
+		// shows), and the expansion-file check, which goes on to level 1.
 		static void BuildBoot()
 		{
 			Camera();
+			new GameObject("HHLocalizedTextDataManager").AddComponent<Telnolor.HiddenHeart.Archetype.HHLocalizedTextDataManager>();
 
 			var downloader = new GameObject("HHGooglePlayObbDownloader").AddComponent<HHGooglePlayObbDownloader>();
 			downloader.goDownloadingRoot = Child(downloader.gameObject, "DownloadingRoot");

@@ -5,9 +5,9 @@ using UnityEngine;
 namespace CodeStage.AntiCheat.Detectors
 {
 	/// <summary>
-	/// The speed hack detector: while it runs, it compares each frame how far the game's clock
-	/// (Time.realtimeSinceStartup) and the device's clock (DeviceClock, in seconds) have gone since it
-	/// started; the game's clock ahead by more than a second is a speed hack.
+	/// The speed hack detector: while it runs, it compares over each second of the device's clock
+	/// (DeviceClock, in seconds) how far the game's clock (Time.realtimeSinceStartup) went; the game's
+	/// clock ahead by more than a fifth of a second in one such second is a speed hack.
 	/// </summary>
 	public class SpeedHackDetector : ActDetectorBase<SpeedHackDetector>
 	{
@@ -20,18 +20,19 @@ namespace CodeStage.AntiCheat.Detectors
 
 		void Update()
 		{
-			if (!isRunning)
+			double device = DeviceClock();
+			if (!isRunning || m_gameStart < 0)
 			{
-				m_gameStart = -1;
-				return;
+				m_gameStart = isRunning ? Time.realtimeSinceStartup : -1;
+				m_deviceStart = device;
 			}
-			if (m_gameStart < 0)
+			else if (device - m_deviceStart >= 1.0)
 			{
+				bool ahead = (Time.realtimeSinceStartup - m_gameStart) - (device - m_deviceStart) > 0.2;
 				m_gameStart = Time.realtimeSinceStartup;
-				m_deviceStart = DeviceClock();
+				m_deviceStart = device;
+				if (ahead) OnCheatingDetected();
 			}
-			else if ((Time.realtimeSinceStartup - m_gameStart) - (DeviceClock() - m_deviceStart) > 1.0)
-				OnCheatingDetected();
 		}
 	}
 }
