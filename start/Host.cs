@@ -47,8 +47,10 @@ namespace HiddenHeart.Start
 
 		public const string Help =
 			"commands:\n" +
-			"  click NAME       click the active object of that name (or path a/b/c), else the open native dialog's\n" +
-			"                   button of that label or the immediate-mode GUI's button of that text, and run a frame\n" +
+			"  click NAME       tap the active object of that name (or path a/b/c): Mouse0 goes down where it is and the\n" +
+			"                   tap reaches it, unless a collider of a panel of a higher depth covers that place; else the\n" +
+			"                   open native dialog's button of that label or the immediate-mode GUI's button of that text;\n" +
+			"                   and run a frame\n" +
 			"  type NAME TEXT   type TEXT into the input of that name, press Return and run a frame\n" +
 			"  key KEYCODE      press a key (Escape, Space, A, Mouse0, ...) and run a frame\n" +
 			"  wait SECONDS     let that much game time pass\n" +
@@ -252,7 +254,7 @@ namespace HiddenHeart.Start
 		/// <summary>
 		/// What the screen shows: the active objects, indented by depth, each with what its widgets
 		/// show: a label's text, a button (and whether it can be clicked), a toggle's state, a sprite's
-		/// name (a blank sprite's colour when it is not white), an input's value, a pawn's health (and its speed when an effect changed it), the match's state, the HUD's messages, a healing
+		/// name (a blank sprite's colour when it is not white), a faded widget's alpha, an input's value, a pawn's health (and its speed when an effect changed it), the match's state, the HUD's messages, a healing
 		/// shrine's pool, the shaken camera's offset, where it views and how wide (what the player controller frames) and the camera's effects (grayscale, flash, warning).
 		/// </summary>
 		public static string Show()

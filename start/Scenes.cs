@@ -384,12 +384,12 @@ namespace HiddenHeart.Start
 
 		// --- the screens ---
 
-		// One logo, faded in, shown for half a second and faded out.
+		// One logo, faded in, shown for a third of a second and faded out.
 		static void LogoScene(GameObject go)
 		{
 			GameObject logo = Label(go, "Logo", "TELNOLOR").gameObject;
 			var exposure = logo.AddComponent<HHLogoExposureController>();
-			exposure._exposureTime = 0.5f;
+			exposure._exposureTime = 0.3f;
 			exposure._fadeIn = exposure._fadeOut = true;
 			go.AddComponent<HHLogoScene>()._logoObjects = new[] { logo };
 		}
@@ -1425,10 +1425,11 @@ namespace HiddenHeart.Start
 			Button(bottom, "btnOK", "OK");
 		}
 
-		// The quit popup: its message, the quit button and the close button (under a parent of its own,
-		// which the popup hides when it may not be closed).
+		// The quit popup, a panel over every screen: its message, the quit button and the close button
+		// (under a parent of its own, which the popup hides when it may not be closed).
 		static void AppQuitPopup(GameObject go)
 		{
+			go.AddComponent<UIPanel>().depth = 10;
 			var popup = go.AddComponent<FBAppQuitPopup>();
 			popup.DynamicFont = new Font();
 			popup.textAppQuitMsg = Label(go, "lblAppQuitMsg", "");

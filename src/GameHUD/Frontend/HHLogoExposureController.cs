@@ -76,7 +76,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
                 foreach (UIWidget widget in widgets)
                     addFadeOut(widget);
             }
-            else
+            else if (_fadeOutEnd)
                 transform.parent.GetComponent<HHLogoScene>().NextLogo();
         }
 
