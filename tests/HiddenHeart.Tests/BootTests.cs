@@ -82,9 +82,9 @@ namespace HiddenHeart.Tests
 			string printed = Player.RunStart(Player.ToLobby + "click btnQuickMenu\nclick QuickMenuIcon4\nclick TabGameInfo\nclick btnLinkageAccount\nwait 1\nclick btnOK\n" +
 				"click btnWithdrawal\nwait 1\nclick btnOK\nwait 3\nshow\nquit\n");
 
-			string afterWithdrawal = printed.Substring(printed.IndexOf("API/UnsuspendAccount"));
-			Assert.Contains("scene 1 Entry\n", afterWithdrawal);
-			Assert.Contains("  LoginScene\n    btnGuestLogin [button]\n", afterWithdrawal);
+			int withdrawn = printed.IndexOf("API/UnsuspendAccount");
+			Assert.True(withdrawn > 0 && printed.IndexOf("scene 1 Entry\n", withdrawn) > withdrawn);
+			Assert.Contains("  LoginScene\n    btnGuestLogin [button]\n", printed.Substring(withdrawn));
 		}
 
 		// A session that has had no request for an hour (the test moves the server's clock on) has
