@@ -6,7 +6,7 @@ namespace HiddenHeart.Tests
 	public class ArenaTests
 	{
 		// The arena screen: a squad emptied in the squad view is refused at Start (SELECT_SQUADMEMBER).
-		// Slots 1 and 2 set again (OrganizePunitiveExpedition) and the short squad confirmed, the match
+		// Slots 1001 and 1002 set again (OrganizePunitiveExpedition) and the short squad confirmed, the match
 		// is entered (NotifyEnterGame, EnterArenaGame, the rumble level with the loading screen of both
 		// players), the fighters enter by the bell, the score board counts the kills, and the goal score
 		// wins it: End/LeaveArenaGame, the result with the rank and arena points that the server granted,
@@ -17,8 +17,8 @@ namespace HiddenHeart.Tests
 			string printed = Player.RunStart(Player.ToLobby +
 				"click ARENA_READY\nwait 2\nclick btnSetSquad\nclick MyPawns/1001\nclick MyPawns/1002\nclick MyPawns/1003\n" +
 				"click btnCompleteSetSquad\nclick btnGameStart\nwait 1\nshow\nclick btnOK\n" +
-				"click CharInfo_1001\nclick CharInfo_1001\nclick CharInfo_1003\nclick CharInfo_1003\nclick btnCompleteSetSquad\nwait 1\n" +
-				"click btnGameStart\nwait 1\nclick btnOK\nwait 1\nshow\nwait 5\nshow\nwait 15\nshow\nwait 15\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
+				"click CharInfo_1001\nclick CharInfo_1001\nclick CharInfo_1002\nclick CharInfo_1002\nclick btnCompleteSetSquad\nwait 1\n" +
+				"click btnGameStart\nwait 1\nclick btnOK\nwait 1\nshow\nwait 5\nshow\nwait 15\nshow\nwait 23\nshow\nwait 22\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
 
 			string refused = printed.Substring(0, printed.IndexOf("API/OrganizePunitiveExpedition"));
 			Assert.Contains("lblMessage \"SELECT_SQUADMEMBER\"", refused);
@@ -45,18 +45,21 @@ namespace HiddenHeart.Tests
 			Assert.Contains("lblArenaPoint \"5\"\n", back);
 		}
 
-		// The fighters cast their skills: Ari's mage, once the bell has brought it in, casts the meteor,
-		// whose damage actors fall in turn and whose effect's notify fells the player's fighter under it.
+		// The fighters cast their skills: Ari's hurt mage casts its cure on itself and is healed (30% of
+		// its health), and then its meteor, whose damage actors fall in turn and whose effect's notify
+		// fells the player's fighter under it.
 		[Fact]
 		public void TheMagesMeteorFallsAsDamageActorsAndFellsTheFighterUnderIt()
 		{
 			string printed = Player.RunStart(Player.ToLobby +
-				"click ARENA_READY\nwait 2\nclick btnGameStart\nwait 39.4\nshow\nwait 0.4\nshow\nquit\n");
+				"click ARENA_READY\nwait 2\nclick btnGameStart\nwait 37.6\nshow\nwait 0.4\nshow\nwait 1.6\nshow\nwait 0.8\nshow\nquit\n");
 
 			string[] shown = printed.Substring(printed.IndexOf("scene 7 Arena")).Split("\nHHArenaGame [state ");
-			Assert.Equal(2, Regex.Matches(shown[1], "(?<=\n)HHDamageActor\n  P_Proj_Meteor_SkeletonData\n").Count);
-			Assert.Contains("\nHHArenaPawn [hp 80/1000]\n", shown[1]);
-			Assert.DoesNotContain("\nHHArenaPawn [hp 80/1000]\n", shown[2]);
+			Assert.Contains("\nHHArenaPawn [hp 505/700]\n", shown[1]);
+			Assert.Contains("\nHHArenaPawn [hp 700/700]\n", shown[2]);
+			Assert.Equal(2, Regex.Matches(shown[3], "(?<=\n)HHDamageActor\n  P_Proj_Meteor_SkeletonData\n").Count);
+			Assert.Contains("\nHHArenaPawn [hp 70/1200]", shown[3]);
+			Assert.DoesNotContain("\nHHArenaPawn [hp 70/1200]", shown[4]);
 		}
 	}
 }

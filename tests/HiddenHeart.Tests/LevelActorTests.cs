@@ -25,7 +25,7 @@ namespace HiddenHeart.Tests
 		{
 			string printed = Player.RunStart(Player.PastTheTutorial +
 				"click 1\nwait 1\nclick btnEnter\nwait 6\nclick AutoSkillButtonPrefab(Clone)\nwait 90\nclick btnExit\nwait 5\n" +
-				"click 2\nwait 1\nclick btnEnter\nwait 5\nshow\nwait 8\nshow\nwait 15\nshow\nconsole KillSquad\nwait 5\nshow\nquit\n");
+				"click 2\nwait 1\nclick btnEnter\nwait 5\nshow\nwait 8\nshow\nwait 22\nshow\nconsole KillSquad\nwait 5\nshow\nquit\n");
 
 			string[] shown = printed.Substring(printed.LastIndexOf("scene 4 Scenario")).Split("\nHHScenarioGame [state ");
 			Assert.Contains("\nHHHealingShrine(Clone) [pool 100]\n", shown[1]);
@@ -38,7 +38,7 @@ namespace HiddenHeart.Tests
 			// and the next zone's two when that has begun.
 			Assert.DoesNotContain("\nHHDroppedTrap\n", shown[1]);
 			Assert.Contains("\nHHDroppedTrap\nHHAIPawn [hp ", shown[3]);
-			Assert.Contains(Regex.Matches(shown[3], @"\nHHAIPawn \[hp \d+/\d+\]\n").Count, new[] { 4, 6 });
+			Assert.Contains(Regex.Matches(shown[3], @"\nHHAIPawn \[hp \d+/\d+\][^\n]*\n").Count, new[] { 4, 6 });
 
 			// The player controller frames the squad: the view of the first zone, then of the next one.
 			Assert.Contains("\n  Main Camera [at 0.00 0.00] [view 7.00 4.00, size 4.50]\n", shown[1]);

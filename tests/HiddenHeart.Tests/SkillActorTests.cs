@@ -27,7 +27,7 @@ namespace HiddenHeart.Tests
 		}
 
 		/// <summary>
-		/// The squad's first pawn (with its controller) and an enemy that is still unhurt and not casting
+		/// The squad's first pawn (with its controller) and the last enemy that is still unhurt and not casting
 		/// a skill (a caster is not hurt), blinded so that it casts none and evading no hit.
 		/// </summary>
 		public void Pawns(out HHAIPlayerPawn caster, out HHAIPawn enemy)
@@ -39,7 +39,7 @@ namespace HiddenHeart.Tests
 				if (pawn is HHAIPlayerPawn)
 					caster = caster ?? (HHAIPlayerPawn)pawn;
 				else if (pawn.Health == pawn.HealthMax && !pawn.bIsInvulnerable)
-					enemy = enemy ?? pawn;
+					enemy = pawn;
 			}
 			enemy.bCanNotBeUsedSkill = Telnolor.CommonConstant.ECanNotBeUsedSkillType.ECanNotBeUsedSkillType_Blind;
 			enemy.AdjustEvasionRate = -1f;

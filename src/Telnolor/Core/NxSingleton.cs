@@ -32,6 +32,12 @@ namespace Telnolor.Core
 			}
 		}
 
+		/// <summary>Makes component the instance (a component that is not itself a singleton but is asked for as one).</summary>
+		public static void SetInstance(T component)
+		{
+			s_instance = component;
+		}
+
 		/// <summary>The level's world info.</summary>
 		protected NxWorldInfo WorldInfo { get { return NxWorldInfo.instance; } }
 

@@ -99,6 +99,8 @@ namespace Telnolor.Core
 				Destroy(s_current.gameObject);
 			}
 			s_current = this;
+			// The game's code asks NxSingleton<NxWorldInfo> too: it is this one from now on, not the one giving way.
+			NxSingleton<NxWorldInfo>.SetInstance(this);
 			SpawnGameInfo();
 		}
 
