@@ -216,7 +216,7 @@ namespace HiddenHeart.Start
 		/// <summary>
 		/// What the screen shows: the active objects, indented by depth, each with what its widgets
 		/// show: a label's text, a button (and whether it can be clicked), a toggle's state, a sprite's
-		/// name (a blank sprite's colour when it is not white), an input's value, a pawn's health (and its speed when an effect changed it), the match's state, the HUD's messages, a healing
+		/// name (a blank sprite's colour when it is not white), an input's value, a named sprite that a sprite renderer draws (the hit digits, lowest first, and their marks), a pawn's health (its hit reaction or knockback while it plays, and its speed when an effect changed it), the match's state, the HUD's messages, a healing
 		/// shrine's pool, the shaken camera's offset, where it views and how wide (what the player controller frames) and the camera's effects (grayscale, flash, warning).
 		/// </summary>
 		public static string Show()
@@ -238,12 +238,14 @@ namespace HiddenHeart.Start
 				else if (c is UIButton button) sb.Append(button.isEnabled ? " [button]" : " [button, disabled]");
 				else if (c is UIToggle toggle) sb.Append(toggle.value ? " [toggle on]" : " [toggle off]");
 				else if (c is UISprite sprite && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append(" [sprite ").Append(sprite.spriteName).Append(']');
+				else if (c is SpriteRenderer rendered && rendered.sprite != null && rendered.sprite.name.Length > 0) sb.Append(" [sprite ").Append(rendered.sprite.name).Append(']');
 				else if (c is UISprite tinted && tinted.color != Color.white) sb.AppendFormat(CultureInfo.InvariantCulture, " [color {0:0.00} {1:0.00} {2:0.00}]", tinted.color.r, tinted.color.g, tinted.color.b);
 				else if (c is UIInput input) sb.Append(" [input \"").Append(input.value).Append("\"]");
 				else if (c is UnityEngine.UI.Text text && text.text.Length > 0) sb.Append(" \"").Append(text.text).Append('"');
 				else if (c is PlayMakerFSM fsm && fsm.Fsm.ActiveState != null) sb.Append(" [fsm ").Append(fsm.Fsm.ActiveState.Name).Append(']');
 				else if (c is Telnolor.Core.NxGameInfo game && game.currentState != null && game.currentState.currentState != null) sb.Append(" [state ").Append(game.currentState.currentState).Append(']');
 				else if (c is Telnolor.Engine.NxGamePawn pawn) sb.Append(" [hp ").Append(pawn.Health).Append('/').Append(pawn.HealthMax).Append(']');
+				if (c is Telnolor.HiddenHeart.HHGamePawn hit && (hit.SpecialMove == Telnolor.HiddenHeart.HHGamePawn.ESpecialMove.SM_HitReaction || hit.SpecialMove == Telnolor.HiddenHeart.HHGamePawn.ESpecialMove.SM_Knockback)) sb.Append(" [").Append(hit.SpecialMove).Append(']');
 				if (c is Telnolor.HiddenHeart.HHGamePawn speeded && speeded.SpeedRateMultiplier != 1f) sb.Append(" [speed x").Append(speeded.SpeedRateMultiplier.ToString("0.##", CultureInfo.InvariantCulture)).Append(']');
 				else if (c is Telnolor.HiddenHeart.CameraExtend.HHCameraShake) sb.AppendFormat(CultureInfo.InvariantCulture, " [at {0:0.00} {1:0.00}] [view {2:0.00} {3:0.00}, size {4:0.00}]", t.localPosition.x, t.localPosition.y, t.position.x, t.position.y, t.GetComponent<Camera>().orthographicSize);
 				else if (c is Telnolor.HiddenHeart.CameraExtend.HHPostProcess post)

@@ -152,13 +152,16 @@ namespace HiddenHeart.Start
 				}));
 			Resources.Register("PortraitArenaPrefab", Prefab("PortraitArenaPrefab", PortraitArena));
 			// The sprites the team HUD pools (hit digits, selection circles) and the hit digits' art:
-			// 0 to 9, the miss and the critical marks (blank).
+			// 0 to 9, the evade, miss and critical marks (blank, named by what they show).
 			foreach (string name in new[] { "SpriteRendererPrefab", "SelectionCirclePrefab" })
 				Resources.Register(name, Prefab(name, go => go.AddComponent<SpriteRenderer>()));
 			var digits = ScriptableObject.CreateInstance<HHSpriteAssets>();
 			digits.SpriteCollection = new Sprite[13];
 			for (int i = 0; i < digits.SpriteCollection.Length; ++i)
+			{
 				digits.SpriteCollection[i] = Sprite.Create(new Texture2D(16, 16), new Rect(0f, 0f, 16f, 16f), new Vector2(0.5f, 0.5f));
+				digits.SpriteCollection[i].name = i < 10 ? i.ToString() : new[] { "Evade", "Miss", "Critical" }[i - 10];
+			}
 			Resources.Register("DamageSpriteAssets", digits);
 		}
 
@@ -244,6 +247,12 @@ namespace HiddenHeart.Start
 			result.Result_Fail = Child(go, "Result_Fail");
 			Label<HHUILabel>(result.Result_Fail, "Label", "FAILED");
 			Fill(result);
+			// The slot of a box's reward, which a won stage's boxes fill (clones beside it for more): the box and what it opens to.
+			GameObject reward = Child(result.trRewardRoot.gameObject, "Reward0");
+			Child(reward, "Background").AddComponent<UISprite>();
+			Child(reward, "Texture").AddComponent<UITexture>();
+			foreach (string name in new[] { "Box", "Grade", "Gold", "Crystal" })
+				Child(reward, name);
 			Child(go, "UserInfo");
 			result.btnExit.onClick.Add(new EventDelegate(result, "OnClicked_Exit"));
 		}
@@ -277,6 +286,7 @@ namespace HiddenHeart.Start
 			{ "BossApearPrefab", typeof(Telnolor.HiddenHeart.HUD.HHAnimatorHelper) },
 			{ "GoSignPrefab", typeof(Telnolor.HiddenHeart.HUD.HHAnimatorHelper) },
 			{ "TreasureBoxPrefab", typeof(Telnolor.HiddenHeart.HUD.HHDroppedTreasureBoxHelper) },
+			{ "EarnedTreasureBoxPrefab", typeof(Telnolor.HiddenHeart.HUD.HHEarnedTreasureBoxHelper) },
 		};
 
 		// A mode's loading screen: its progress bar, step and tip, the featured character.

@@ -16,6 +16,8 @@ namespace HiddenHeartServer
 		public static readonly int[] WaveSpawnPoints = { 1, 2 };
 		/// <summary>The waves of a zone of the wave defense, two monsters each.</summary>
 		public const int WavesPerZone = 2;
+		/// <summary>TreasureBoxType of a box that holds trapped pawns (TreasureBox_Trap) and of a box that holds a reward (TreasureBox_Fire).</summary>
+		public const int TreasureBoxTrap = 1, TreasureBoxReward = 2;
 		/// <summary>The enemy team's number (NxTeamInfo.ETeamGroup_Enemy: teams from 10 up are the other side of the player's).</summary>
 		public const int EnemyTeam = 10;
 		/// <summary>The arena's opponents' team (HHArenaGame's red team).</summary>
@@ -41,8 +43,8 @@ namespace HiddenHeartServer
 		/// stageBossInfo); arena one empty zone (the opponents' squads are sent apart). Played as the wave
 		/// defense (ScenarioGameClass WaveGame), each zone has no boss and two waves of two more monsters,
 		/// each of which comes at the zone's spawn points when the monsters before it are beaten. Every
-		/// second monster and every boss carries a treasure box, whose UID the match keeps; in stage 2's first
-		/// zone the box holds a trapped monster (TrappedPawnGUID), a pawn that the zone does not spawn.
+		/// second monster and every boss carries a treasure box (a reward box), whose UID the match keeps; in stage 2's first
+		/// zone the box is a trap box that holds a trapped monster (TrappedPawnGUID), a pawn that the zone does not spawn.
 		/// </summary>
 		JObject BuildLevelMap(GameServerState.Match match, JObject stage, List<GameServerState.OwnedChar> opponents)
 		{
@@ -71,7 +73,7 @@ namespace HiddenHeartServer
 				{
 					match.TreasureBoxes.Add(uid);
 				}
-				return PawnJson(match.Token * 100 + index, cid, isBoss, level, withBox ? 1 : 0, uid, index, match.Mode == "Arena" ? ArenaEnemyTeam : EnemyTeam);
+				return PawnJson(match.Token * 100 + index, cid, isBoss, level, withBox ? TreasureBoxReward : 0, uid, index, match.Mode == "Arena" ? ArenaEnemyTeam : EnemyTeam);
 			};
 
 			switch (match.Mode)
@@ -98,6 +100,7 @@ namespace HiddenHeartServer
 						// Stage 2's box carrier of the first zone holds a trapped monster, which comes out of its box.
 						JObject trapped = pawn(monsters[0], false, pawnLevel, false);
 						trapped["PawnType"] = PawnTypeWave;
+						zones[0][1]["HasTreasureBoxType"] = TreasureBoxTrap;
 						((JArray)zones[0][1]["TrappedPawnGUID"]).Add(trapped["GUID"]);
 						zones[0].Add(trapped);
 					}

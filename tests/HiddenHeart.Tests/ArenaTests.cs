@@ -45,21 +45,22 @@ namespace HiddenHeart.Tests
 			Assert.Contains("lblArenaPoint \"5\"\n", back);
 		}
 
-		// The fighters cast their skills: Ari's hurt mage casts its cure on itself and is healed (30% of
-		// its health), and then its meteor, whose damage actors fall in turn and whose effect's notify
+		// The fighters cast their skills: the knight's charge knocks Ari's mage back, the hurt mage casts
+		// its cure on itself and is healed (30% of its health), and then its meteor, whose damage actors fall in turn and whose effect's notify
 		// fells the player's fighter under it.
 		[Fact]
 		public void TheMagesMeteorFallsAsDamageActorsAndFellsTheFighterUnderIt()
 		{
 			string printed = Player.RunStart(Player.ToLobby +
-				"click ARENA_READY\nwait 2\nclick btnGameStart\nwait 37.6\nshow\nwait 0.4\nshow\nwait 1.6\nshow\nwait 0.8\nshow\nquit\n");
+				"click ARENA_READY\nwait 2\nclick btnGameStart\nwait 29\nshow\nwait 8.6\nshow\nwait 0.4\nshow\nwait 1.6\nshow\nwait 0.8\nshow\nquit\n");
 
 			string[] shown = printed.Substring(printed.IndexOf("scene 7 Arena")).Split("\nHHArenaGame [state ");
-			Assert.Contains("\nHHArenaPawn [hp 505/700]\n", shown[1]);
-			Assert.Contains("\nHHArenaPawn [hp 700/700]\n", shown[2]);
-			Assert.Equal(2, Regex.Matches(shown[3], "(?<=\n)HHDamageActor\n  P_Proj_Meteor_SkeletonData\n").Count);
-			Assert.Contains("\nHHArenaPawn [hp 70/1200]", shown[3]);
-			Assert.DoesNotContain("\nHHArenaPawn [hp 70/1200]", shown[4]);
+			Assert.Contains("\nHHArenaPawn [hp 505/700] [SM_Knockback]\n", shown[1]);
+			Assert.Contains("\nHHArenaPawn [hp 505/700]\n", shown[2]);
+			Assert.Contains("\nHHArenaPawn [hp 700/700]\n", shown[3]);
+			Assert.Equal(2, Regex.Matches(shown[4], "(?<=\n)HHDamageActor\n  P_Proj_Meteor_SkeletonData\n").Count);
+			Assert.Contains("\nHHArenaPawn [hp 70/1200]", shown[4]);
+			Assert.DoesNotContain("\nHHArenaPawn [hp 70/1200]", shown[5]);
 		}
 	}
 }

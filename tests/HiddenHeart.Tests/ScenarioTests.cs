@@ -31,15 +31,17 @@ namespace HiddenHeart.Tests
 		// level (EScene.LoadCloth) loads, its match starts with the map's enemies and the squad walks
 		// in (past the tutorial); the first zone's level script, told that the match is in progress, holds
 		// the game in its scene (InPlayMakerScene) until a pawn falls. With auto battle on, the goblin
-		// archers set their mouse traps, the squad clears the first zone, moves on, kills the boss of the
-		// last one and wins: End/LeaveScenarioGame go to the server, the result screen shows the gold
-		// and exp it granted, and Exit goes back to the world map with the gold added.
+		// archers set their mouse traps, the hits are lowered by defense and play their reactions, the
+		// squad picks up the felled carriers' boxes, clears the first zone, moves on, kills the boss of the
+		// last one and wins: End/LeaveScenarioGame go to the server with the boxes, the result screen shows
+		// the gold and exp it granted and the boxes' reward, and Exit goes back to the world map with the
+		// gold added.
 		[Fact]
 		public void AScenarioStageIsPlayedToItsResult()
 		{
 			string printed = Player.RunStart(Player.PastTheTutorial +
 				"click 1\nwait 1\nshow\nclick btnEnter\nwait 6\nshow\n" +
-				"click AutoSkillButtonPrefab(Clone)\nwait 10\nshow\nwait 80\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
+				"click AutoSkillButtonPrefab(Clone)\nwait 6.5\nshow\nwait 4\nshow\nwait 2\nshow\nwait 77.5\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
 
 			Assert.Contains("        1 [button]\n          Label \"1-1\"\n", printed);
 			Assert.Contains("      lblUsePlayTicketCount \"x 1\"\n", printed);
@@ -58,6 +60,14 @@ namespace HiddenHeart.Tests
 			// A goblin archer's trap skill has left its trap where its shot landed.
 			string fighting = level.Substring(level.IndexOf("\nHHScenarioGame [state ", level.IndexOf("HHAIPlayerPawn")));
 			Assert.Contains("\nHHMouseTrapActor\n", fighting.Substring(0, fighting.IndexOf("API/EndScenarioMatch")));
+			// The sword's hit, lowered by the goblin's defense (300 x 7.5 / 25: 90), plays its hit reaction;
+			// an arrow (70 against the knight's 50: 10, raised to the least hit of 20 to 30) takes little off
+			// the knight; a critical hit shows its higher figure (157, lowest digit first) and its mark.
+			Assert.Contains("\nHHAIPawn [hp 120/300] [SM_HitReaction]\n", fighting);
+			Assert.Contains("\nHHAIPlayerPawn [hp 1174/1200]\n", fighting);
+			Assert.Contains("\n    SpriteRendererPrefab [sprite 7]\n    SpriteRendererPrefab [sprite 5]\n    SpriteRendererPrefab [sprite 1]\n  SpriteRendererPrefab [sprite Critical]\n", fighting);
+			// A felled carrier's box is picked up and the HUD counts it.
+			Assert.Contains("\n      sprEarnedTreasureBoxCount [sprite 1]\n", fighting);
 
 			string over = level.Substring(level.IndexOf("API/EndScenarioMatch"));
 			Assert.Contains("API/LeaveScenarioGame", over);
@@ -66,11 +76,14 @@ namespace HiddenHeart.Tests
 			Assert.Contains("\n  BackendResult\n", over);
 			Assert.Contains("    lblAddGold \"+100\"\n", over);
 			Assert.Contains("    lblAddExp \"+20\"\n", over);
+			// LeaveScenarioGame sends the two boxes picked up, and the result opens the first one's gold.
+			Assert.Contains(" Treasure: 2 ", over);
+			Assert.Matches(@"\n    trRewardRoot\n      \d+\n        Gold\n", over);
 			Assert.DoesNotContain("Exception", level);
 
 			string back = over.Substring(over.IndexOf("scene 2 Frontend"));
 			Assert.Contains("        1 [button]\n", back);
-			Assert.Contains("lblGold \"5,100\"\n", back);
+			Assert.Contains("lblGold \"5,150\"\n", back);
 		}
 
 		// The pause button opens the pause popup and its Surrender ends the match: the failed result,
