@@ -25,7 +25,7 @@ namespace HiddenHeart.Tests
 		{
 			string printed = Player.RunStart(Player.PastTheTutorial +
 				"click 1\nwait 1\nclick btnEnter\nwait 6\nclick AutoSkillButtonPrefab(Clone)\nwait 90\nclick btnExit\nwait 5\n" +
-				"click 2\nwait 1\nclick btnEnter\nwait 5\nshow\nwait 8\nshow\nwait 22\nshow\nconsole KillSquad\nwait 5\nshow\nquit\n");
+				"click 2\nwait 1\nclick btnEnter\nwait 5\nshow\nwait 8\nshow\nwait 8\nshow\nconsole KillSquad\nwait 5\nshow\nquit\n");
 
 			string[] shown = printed.Substring(printed.LastIndexOf("scene 4 Scenario")).Split("\nHHScenarioGame [state ");
 			Assert.Contains("\nHHHealingShrine(Clone) [pool 100]\n", shown[1]);

@@ -41,7 +41,7 @@ namespace HiddenHeart.Tests
 		{
 			string printed = Player.RunStart(Player.PastTheTutorial +
 				"click 1\nwait 1\nshow\nclick btnEnter\nwait 6\nshow\n" +
-				"click AutoSkillButtonPrefab(Clone)\nwait 6.5\nshow\nwait 4\nshow\nwait 2\nshow\nwait 77.5\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
+				"click AutoSkillButtonPrefab(Clone)\nwait 8\nshow\nwait 2\nshow\nwait 80\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
 
 			Assert.Contains("        1 [button]\n          Label \"1-1\"\n", printed);
 			Assert.Contains("      lblUsePlayTicketCount \"x 1\"\n", printed);
@@ -61,11 +61,12 @@ namespace HiddenHeart.Tests
 			string fighting = level.Substring(level.IndexOf("\nHHScenarioGame [state ", level.IndexOf("HHAIPlayerPawn")));
 			Assert.Contains("\nHHMouseTrapActor\n", fighting.Substring(0, fighting.IndexOf("API/EndScenarioMatch")));
 			// The sword's hit, lowered by the goblin's defense (300 x 7.5 / 25: 90), plays its hit reaction;
-			// an arrow (70 against the knight's 50: 10, raised to the least hit of 20 to 30) takes little off
-			// the knight; a critical hit shows its higher figure (157, lowest digit first) and its mark.
-			Assert.Contains("\nHHAIPawn [hp 120/300] [SM_HitReaction]\n", fighting);
-			Assert.Contains("\nHHAIPlayerPawn [hp 1174/1200]\n", fighting);
-			Assert.Contains("\n    SpriteRendererPrefab [sprite 7]\n    SpriteRendererPrefab [sprite 5]\n    SpriteRendererPrefab [sprite 1]\n  SpriteRendererPrefab [sprite Critical]\n", fighting);
+			// the trap's hit on the berserk knight takes 90 (70 against its defense of 50: 10, raised to the
+			// least hit of 20 to 30, and the trap's 60); a critical hit shows its higher figure (135, lowest
+			// digit first) and its mark.
+			Assert.Contains("\nHHAIPawn [hp 210/300] [SM_HitReaction]\n", fighting);
+			Assert.Contains("\nHHAIPlayerPawn [hp 1110/1200] [speed x1.5]\n", fighting);
+			Assert.Contains("\n    SpriteRendererPrefab [sprite 5]\n    SpriteRendererPrefab [sprite 3]\n    SpriteRendererPrefab [sprite 1]\n  SpriteRendererPrefab [sprite Critical]\n", fighting);
 			// A felled carrier's box is picked up and the HUD counts it.
 			Assert.Contains("\n      sprEarnedTreasureBoxCount [sprite 1]\n", fighting);
 
@@ -133,6 +134,19 @@ namespace HiddenHeart.Tests
 			Assert.Contains("API/EndScenarioMatch", after);
 			Assert.Contains("\nHHAIBossPawn [hp 0/", after);
 			Assert.DoesNotContain("Exception", level);
+		}
+
+		// A tap on a squad member's portrait orders its manual skill (the skill of group 1, SkillType 3):
+		// the knight, not yet in berserk, casts it at once.
+		[Fact]
+		public void APortraitTapCastsItsHerosSkill()
+		{
+			string printed = Player.RunStart(Player.PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 8\nshow\nclick PortraitPrefab(Clone)\nwait 1\nshow\nquit\n");
+
+			string[] shown = printed.Substring(printed.IndexOf("scene 4 Scenario")).Split("\nHHScenarioGameHUD\n");
+			Assert.Contains("\nHHAIPlayerPawn [hp 1200/1200]\n", shown[1]);
+			Assert.Contains("\nHHAIPlayerPawn [hp 1200/1200] [speed x1.5]\n", shown[2]);
+			Assert.DoesNotContain("Exception", printed);
 		}
 
 		// KillSquad typed at the start fells the squad: the revival popup is made under the backend
