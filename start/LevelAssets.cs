@@ -158,7 +158,7 @@ namespace HiddenHeart.Start
 		}
 
 		// A character: the asset at the root, the skeleton on a child, the pelvis, hit and firing
-		// sockets, and the body's box (0.8 wide, 1.6 high, standing on the pawn's location).
+		// sockets, the blob shadow at its feet, and the body's box (0.8 wide, 1.6 high, standing on the pawn's location).
 		static void Character(GameObject go)
 		{
 			var asset = go.AddComponent<HHCharacterAsset>();
@@ -176,6 +176,7 @@ namespace HiddenHeart.Start
 			asset.PelvisSocket = Socket(go, "Pelvis", 0.8f);
 			asset.HitEffectSockets = new[] { Socket(go, "Hit", 1f) };
 			asset.WeaponFiringSockets = new[] { Socket(go, "Firing", 0.9f) };
+			asset.BlobShadow = Socket(go, "BlobShadow", 0f).gameObject.AddComponent<Telnolor.HiddenHeart.HHBlobShadow>();
 			asset.PawnCollider = go.AddComponent<BoxCollider2D>();
 			asset.PawnCollider.size = new Vector2(0.8f, 1.6f);
 			asset.PawnCollider.center = new Vector2(0f, 0.8f);

@@ -117,19 +117,23 @@ namespace HiddenHeart.Tests
 			Assert.Equal(31, printed.Split("API/EnterScenarioGame").Length - 1);
 		}
 
-		// A console command typed at the start acts on the running match: KillEnemy, while the squad
-		// still walks in, kills the enemies of the zone, and the zone ends; the squad then moves on, the
-		// boss enters, the squad fights it (not held in its first walk) and the match is won.
+		// A console command typed at the start acts on the running match: ToggleBlobShadow hides the
+		// shadow of the local player's pawn (the knight); KillEnemy, while the squad still walks in, kills
+		// the enemies of the zone, and the zone ends; the squad then moves on, the boss enters, the squad
+		// fights it (not held in its first walk) and the match is won.
 		[Fact]
 		public void AConsoleCommandActsOnTheMatch()
 		{
-			string printed = Player.RunStart(Player.PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 4\nshow\nconsole KillEnemy\nwait 1\nshow\n" +
+			string printed = Player.RunStart(Player.PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 4\nshow\nconsole ToggleBlobShadow false\nconsole KillEnemy\nwait 1\nshow\n" +
 				"click AutoSkillButtonPrefab(Clone)\nwait 60\nshow\nquit\n");
 
 			string level = printed.Substring(printed.IndexOf("scene 4 Scenario"));
 			Assert.Contains("\nHHScenarioGame [state InPlayMakerScene]\n", level);
 			Assert.Contains("\nHHAIPawn [hp 300/300]\n", level);
+			const string knight = "\nHHAIPlayerPawn [hp 1200/1200]\n  Spine_C1001\n    Skeleton\n    Pelvis\n    Hit\n    Firing\n";
 			string after = level.Substring(level.IndexOf("\nHHScenarioGame [state BattlezoneEnd]\n"));
+			Assert.Contains(knight + "    BlobShadow\n", level.Substring(0, level.IndexOf("\nHHScenarioGame [state BattlezoneEnd]\n")));
+			Assert.Contains(knight + "HHGameWeapon\n", after);
 			Assert.DoesNotContain("\nHHAIPawn [hp 300/300]\n", after);
 			Assert.Contains("API/EndScenarioMatch", after);
 			Assert.Contains("\nHHAIBossPawn [hp 0/", after);
