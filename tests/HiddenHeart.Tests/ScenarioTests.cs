@@ -41,7 +41,7 @@ namespace HiddenHeart.Tests
 		{
 			string printed = Player.RunStart(Player.PastTheTutorial +
 				"click 1\nwait 1\nshow\nclick btnEnter\nwait 6\nshow\n" +
-				"click AutoSkillButtonPrefab(Clone)\nwait 8\nshow\nwait 2\nshow\nwait 80\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
+				"click AutoSkillButtonPrefab(Clone)\nwait 8\nshow\nwait 2\nshow\nwait 15\nshow\nwait 65\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
 
 			Assert.Contains("        1 [button]\n          Label \"1-1\"\n", printed);
 			Assert.Contains("      lblUsePlayTicketCount \"x 1\"\n", printed);
@@ -63,9 +63,10 @@ namespace HiddenHeart.Tests
 			// The sword's hit, lowered by the goblin's defense (300 x 7.5 / 25: 90), plays its hit reaction;
 			// the trap's hit on the berserk knight takes 90 (70 against its defense of 50: 10, raised to the
 			// least hit of 20 to 30, and the trap's 60); a critical hit shows its higher figure (135, lowest
-			// digit first) and its mark.
+			// digit first) and its mark; the charge knocks back a goblin that it does not fell.
 			Assert.Contains("\nHHAIPawn [hp 210/300] [SM_HitReaction]\n", fighting);
 			Assert.Contains("\nHHAIPlayerPawn [hp 1110/1200] [speed x1.5]\n", fighting);
+			Assert.Contains("\nHHAIPawn [hp 60/300] [SM_Knockback]\n", fighting);
 			Assert.Contains("\n    SpriteRendererPrefab [sprite 5]\n    SpriteRendererPrefab [sprite 3]\n    SpriteRendererPrefab [sprite 1]\n  SpriteRendererPrefab [sprite Critical]\n", fighting);
 			// A felled carrier's box is picked up and the HUD counts it.
 			Assert.Contains("\n      sprEarnedTreasureBoxCount [sprite 1]\n", fighting);
