@@ -18,7 +18,7 @@ namespace HiddenHeart.Tests
 				"click ARENA_READY\nwait 2\nclick btnSetSquad\nclick MyPawns/1001\nclick MyPawns/1002\nclick MyPawns/1003\n" +
 				"click btnCompleteSetSquad\nclick btnGameStart\nwait 1\nshow\nclick btnOK\n" +
 				"click CharInfo_1001\nclick CharInfo_1001\nclick CharInfo_1002\nclick CharInfo_1002\nclick btnCompleteSetSquad\nwait 1\n" +
-				"click btnGameStart\nwait 1\nclick btnOK\nwait 1\nshow\nwait 5\nshow\nwait 15\nshow\nwait 23\nshow\nwait 30\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
+				"click btnGameStart\nwait 1\nclick btnOK\nwait 1\nshow\nwait 5\nshow\nwait 15\nshow\nwait 23\nshow\nwait 40\nshow\nclick btnExit\nwait 5\nshow\nquit\n");
 
 			string refused = printed.Substring(0, printed.IndexOf("API/OrganizePunitiveExpedition"));
 			Assert.Contains("lblMessage \"SELECT_SQUADMEMBER\"", refused);
@@ -45,21 +45,21 @@ namespace HiddenHeart.Tests
 			Assert.Contains("lblArenaPoint \"5\"\n", back);
 		}
 
-		// The fighters cast their skills: Ari's mage casts its meteor, whose damage actors fall in turn and
-		// whose effect's notify fells the player's fighter under it, and then, hurt, its cure on itself and
-		// is healed (30% of its health).
+		// The fighters cast their skills: Ari's hurt mage casts its cure on itself and is healed (30% of its
+		// health), and then its meteor, whose damage actors fall in turn and whose effect's notify fells the
+		// player's fighter under it.
 		[Fact]
 		public void TheMagesMeteorFallsAsDamageActorsAndFellsTheFighterUnderIt()
 		{
 			string printed = Player.RunStart(Player.ToLobby +
-				"click ARENA_READY\nwait 2\nclick btnGameStart\nwait 40\nshow\nwait 1.5\nshow\nwait 10\nshow\nwait 1\nshow\nquit\n");
+				"click ARENA_READY\nwait 2\nclick btnGameStart\nwait 51\nshow\nwait 0.5\nshow\nwait 6\nshow\nwait 1\nshow\nquit\n");
 
 			string[] shown = printed.Substring(printed.IndexOf("scene 7 Arena")).Split("\nHHArenaGame [state ");
-			Assert.Equal(2, Regex.Matches(shown[1], "(?<=\n)HHDamageActor\n  P_Proj_Meteor_SkeletonData\n").Count);
-			Assert.Contains("\nHHArenaPawn [hp 146/1200]", shown[1]);
-			Assert.DoesNotContain("\nHHArenaPawn [hp 146/1200]", shown[2]);
-			Assert.Contains("\nHHArenaPawn [hp 336/700]", shown[3]);
-			Assert.Contains("\nHHArenaPawn [hp 545/700]", shown[4]);
+			Assert.Contains("\nHHArenaPawn [hp 210/700]", shown[1]);
+			Assert.Contains("\nHHArenaPawn [hp 419/700]", shown[2]);
+			Assert.Equal(2, Regex.Matches(shown[3], "(?<=\n)HHDamageActor\n  P_Proj_Meteor_SkeletonData\n").Count);
+			Assert.Contains("\nHHArenaPawn [hp 148/1200]", shown[3]);
+			Assert.DoesNotContain("\nHHArenaPawn [hp 148/1200]", shown[4]);
 		}
 	}
 }
