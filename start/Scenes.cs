@@ -167,10 +167,13 @@ namespace HiddenHeart.Start
 				}));
 			Resources.Register("PortraitArenaPrefab", Prefab("PortraitArenaPrefab", PortraitArena));
 			// The sprites the team HUD pools (hit digits, selection circles) and the hit digits' art:
-			// 0 to 9, the miss and the critical marks (blank).
+			// 0 to 9, the evade, miss and critical marks (blank, named by what they show).
 			foreach (string name in new[] { "SpriteRendererPrefab", "SelectionCirclePrefab" })
 				Resources.Register(name, Prefab(name, go => go.AddComponent<SpriteRenderer>()));
-			Resources.Register("DamageSpriteAssets", BlankSprites(13));
+			HHSpriteAssets digits = BlankSprites(13);
+			for (int i = 0; i < digits.SpriteCollection.Length; ++i)
+				digits.SpriteCollection[i].name = i < 10 ? i.ToString() : new[] { "Evade", "Miss", "Critical" }[i - 10];
+			Resources.Register("DamageSpriteAssets", digits);
 			// The panel of the items taken into the match: an icon an entry item, and their art (blank).
 			Resources.Register("PlayConsumableItemInfoPrefab", Prefab("PlayConsumableItemInfoPrefab", go =>
 			{
@@ -304,6 +307,12 @@ namespace HiddenHeart.Start
 			foreach (string part in new[] { "Box", "Grade", "Gold", "Crystal" })
 				Child(slot, part);
 			Fill(result);
+			// The slot of a box's reward, which a won stage's boxes fill (clones beside it for more): the box and what it opens to.
+			GameObject reward = Child(result.trRewardRoot.gameObject, "Reward0");
+			Child(reward, "Background").AddComponent<UISprite>();
+			Child(reward, "Texture").AddComponent<UITexture>();
+			foreach (string name in new[] { "Box", "Grade", "Gold", "Crystal" })
+				Child(reward, name);
 			Child(go, "UserInfo");
 			foreach (string button in new[] { "Exit", "NextStage", "Retry" })
 				((UIButton)typeof(HHBackendResult).GetField("btn" + button).GetValue(result)).onClick.Add(new EventDelegate(result, "OnClicked_" + button));

@@ -31,16 +31,17 @@ namespace HiddenHeart.Tests
 		// level (EScene.LoadCloth) loads, its match starts with the map's enemies and the squad walks
 		// in (past the tutorial); the first zone's level script, told that the match is in progress, holds
 		// the game in its scene (InPlayMakerScene) until a pawn falls. With auto battle on, the goblin
-		// archers set their mouse traps, the squad clears the first zone, moves on, kills the boss of the
-		// last one, whose name shows as it roars, and wins: End/LeaveScenarioGame go to the server, the
-		// result screen shows the gold and exp it granted, each hero's exp and the opened boxes, and Exit
-		// goes back to the world map with the gold added (the stage's and its box's).
+		// archers set their mouse traps, the hits are lowered by defense and play their reactions, the
+		// squad picks up the felled carriers' boxes, clears the first zone, moves on, kills the boss of the
+		// last one, whose name shows as it roars, and wins: End/LeaveScenarioGame go to the server with the
+		// boxes, the result screen shows the gold and exp it granted, each hero's exp and the opened boxes,
+		// and Exit goes back to the world map with the gold added (the stage's and its boxes').
 		[Fact]
 		public void AScenarioStageIsPlayedToItsResult()
 		{
 			string printed = Player.RunStart(Player.PastTheTutorial +
 				"click 1\nwait 1\nshow\nclick btnEnter\nwait 6\nshow\n" +
-				"click AutoSkillButtonPrefab(Clone)\nwait 10\nshow\n" + string.Concat(System.Linq.Enumerable.Repeat("wait 0.5\nshow\n", 160)) + "click btnExit\nwait 5\nshow\nquit\n");
+				"click AutoSkillButtonPrefab(Clone)\nwait 8\nshow\nwait 2\nshow\n" + string.Concat(System.Linq.Enumerable.Repeat("wait 0.5\nshow\n", 160)) + "click btnExit\nwait 5\nshow\nquit\n");
 
 			Assert.Contains("        1 [button]\n          Label \"1-1\"\n", printed);
 			Assert.Contains("      lblUsePlayTicketCount \"x 1\"\n", printed);
@@ -63,6 +64,16 @@ namespace HiddenHeart.Tests
 			Assert.Matches("\n  ScenarioHUD\n    BossName \"[^\"]+\"\n", fighting);
 			Assert.Contains("\nHHZoneAmbientSoundPlayer [plays Sounds.Sounds.AMB_BattleZone_1_2]\n", fighting);
 			Assert.Matches("\nWorldInfo \\[plays BGM_Battle_0[12]\\]\n", fighting);
+			// The sword's hit, lowered by the goblin's defense (300 x 7.5 / 25: 90), plays its hit reaction;
+			// the trap's hit on the berserk knight takes 90 (70 against its defense of 50: 10, raised to the
+			// least hit of 20 to 30, and the trap's 60); a critical hit shows its higher figure (135, lowest
+			// digit first) and its mark; the charge knocks back a goblin that it does not fell.
+			Assert.Contains("\nHHAIPawn [hp 210/300] [SM_HitReaction]\n", fighting);
+			Assert.Contains("\nHHAIPlayerPawn [hp 1110/1200] [speed x1.5]\n", fighting);
+			Assert.Contains("\nHHAIPawn [hp 60/300] [SM_Knockback]\n", fighting);
+			Assert.Contains("\n    SpriteRendererPrefab [sprite 5]\n    SpriteRendererPrefab [sprite 3]\n    SpriteRendererPrefab [sprite 1]\n  SpriteRendererPrefab [sprite Critical]\n", fighting);
+			// A felled carrier's box is picked up and the HUD counts it.
+			Assert.Contains("\n      sprEarnedTreasureBoxCount [sprite 1]\n", fighting);
 
 			string over = level.Substring(level.IndexOf("API/EndScenarioMatch"));
 			Assert.Contains("API/LeaveScenarioGame", over);
@@ -74,6 +85,7 @@ namespace HiddenHeart.Tests
 			// Each hero's card with the exp it gained, and the slots of the two boxes opened: gold and the revival stone.
 			Assert.Contains("\n      Char0(Clone)\n        lblLevel \"Lv.1\"\n        CharExp\n          lblExp \"EXP\"\n          lblExpValue \"+30\"\n", over);
 			Assert.Matches("\n    trRewardRoot\n      \\d+\n        Gold\n      \\d+\n", over);
+			Assert.Contains(" Treasure: 2 ", over);
 			Assert.DoesNotContain("Exception", level);
 
 			string back = over.Substring(over.IndexOf("scene 2 Frontend"));
@@ -130,23 +142,40 @@ namespace HiddenHeart.Tests
 			Assert.Equal(31, printed.Split("API/EnterScenarioGame").Length - 1);
 		}
 
-		// A console command typed at the start acts on the running match: KillEnemy kills the enemies
-		// of the zone, and the zone ends; the squad then moves on, the boss enters and the match is
-		// won.
+		// A console command typed at the start acts on the running match: ToggleBlobShadow hides the
+		// shadow of the local player's pawn (the knight); KillEnemy, while the squad still walks in, kills
+		// the enemies of the zone, and the zone ends; the squad then moves on, the boss enters, the squad
+		// fights it (not held in its first walk) and the match is won.
 		[Fact]
 		public void AConsoleCommandActsOnTheMatch()
 		{
-			string printed = Player.RunStart(Player.PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 12\nshow\nconsole KillEnemy\nwait 1\nshow\n" +
+			string printed = Player.RunStart(Player.PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 4\nshow\nconsole ToggleBlobShadow false\nconsole KillEnemy\nwait 1\nshow\n" +
 				"click AutoSkillButtonPrefab(Clone)\nwait 60\nshow\nquit\n");
 
 			string level = printed.Substring(printed.IndexOf("scene 4 Scenario"));
-			Assert.Contains("\nHHScenarioGame [state MatchInProgress]\n", level);
+			Assert.Contains("\nHHScenarioGame [state InPlayMakerScene]\n", level);
 			Assert.Contains("\nHHAIPawn [hp 300/300]\n", level);
+			const string knight = "\nHHAIPlayerPawn [hp 1200/1200]\n  Spine_C1001\n    Skeleton\n    Pelvis\n    Hit\n    Firing\n";
 			string after = level.Substring(level.IndexOf("\nHHScenarioGame [state BattlezoneEnd]\n"));
+			Assert.Contains(knight + "    BlobShadow\n", level.Substring(0, level.IndexOf("\nHHScenarioGame [state BattlezoneEnd]\n")));
+			Assert.Contains(knight + "HHGameWeapon\n", after);
 			Assert.DoesNotContain("\nHHAIPawn [hp 300/300]\n", after);
 			Assert.Contains("API/EndScenarioMatch", after);
 			Assert.Contains("\nHHAIBossPawn [hp 0/", after);
 			Assert.DoesNotContain("Exception", level);
+		}
+
+		// A tap on a squad member's portrait orders its manual skill (the skill of group 1, SkillType 3):
+		// the knight, not yet in berserk, casts it at once.
+		[Fact]
+		public void APortraitTapCastsItsHerosSkill()
+		{
+			string printed = Player.RunStart(Player.PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 8\nshow\nclick PortraitPrefab(Clone)\nwait 1\nshow\nquit\n");
+
+			string[] shown = printed.Substring(printed.IndexOf("scene 4 Scenario")).Split("\nHHScenarioGameHUD\n");
+			Assert.Contains("\nHHAIPlayerPawn [hp 1200/1200]\n", shown[1]);
+			Assert.Contains("\nHHAIPlayerPawn [hp 1200/1200] [speed x1.5]\n", shown[2]);
+			Assert.DoesNotContain("Exception", printed);
 		}
 
 		// The ready popup's squad, changed in its pawn list (the archer taken out of its slot), is sent
