@@ -307,12 +307,6 @@ namespace HiddenHeart.Start
 			foreach (string part in new[] { "Box", "Grade", "Gold", "Crystal" })
 				Child(slot, part);
 			Fill(result);
-			// The slot of a box's reward, which a won stage's boxes fill (clones beside it for more): the box and what it opens to.
-			GameObject reward = Child(result.trRewardRoot.gameObject, "Reward0");
-			Child(reward, "Background").AddComponent<UISprite>();
-			Child(reward, "Texture").AddComponent<UITexture>();
-			foreach (string name in new[] { "Box", "Grade", "Gold", "Crystal" })
-				Child(reward, name);
 			Child(go, "UserInfo");
 			foreach (string button in new[] { "Exit", "NextStage", "Retry" })
 				((UIButton)typeof(HHBackendResult).GetField("btn" + button).GetValue(result)).onClick.Add(new EventDelegate(result, "OnClicked_" + button));

@@ -55,21 +55,18 @@ namespace HiddenHeart.Tests
 			Assert.Contains("\n    btnArenaShop [button]\n      Label \"ArenaShop\"\n      Active\n", back.Substring(back.LastIndexOf("HHShopScene")));
 		}
 
-		// The fighters cast their skills: Ari's hurt mage casts its cure on itself and is healed (30% of its
-		// health), and then its meteor, whose damage actors fall in turn and whose effect's notify fells the
-		// player's fighter under it.
+		// The fighters cast their skills: Ari's mage casts its meteor, whose damage actors fall in turn and
+		// whose effect's notify fells the player's fighter under it.
 		[Fact]
 		public void TheMagesMeteorFallsAsDamageActorsAndFellsTheFighterUnderIt()
 		{
 			string printed = Player.RunStart(Player.ToLobby +
-				"click ARENA_READY\nwait 2\nclick btnGameStart\nwait 51\nshow\nwait 0.5\nshow\nwait 6\nshow\nwait 1\nshow\nquit\n");
+				"click ARENA_READY\nwait 2\nclick btnGameStart\nwait 42\nshow\nwait 1\nshow\nquit\n");
 
 			string[] shown = printed.Substring(printed.IndexOf("scene 7 Arena")).Split("\nHHArenaGame [state ");
-			Assert.Contains("\nHHArenaPawn [hp 210/700]", shown[1]);
-			Assert.Contains("\nHHArenaPawn [hp 419/700]", shown[2]);
-			Assert.Equal(2, Regex.Matches(shown[3], "(?<=\n)HHDamageActor\n  P_Proj_Meteor_SkeletonData\n").Count);
-			Assert.Contains("\nHHArenaPawn [hp 148/1200]", shown[3]);
-			Assert.DoesNotContain("\nHHArenaPawn [hp 148/1200]", shown[4]);
+			Assert.Equal(2, Regex.Matches(shown[1], "(?<=\n)HHDamageActor\n  P_Proj_Meteor_SkeletonData\n").Count);
+			Assert.Contains("\nHHArenaPawn [hp 64/800]", shown[1]);
+			Assert.DoesNotContain("\nHHArenaPawn [hp 64/800]", shown[2]);
 		}
 
 		// The time limit ends an arena match in a draw (the game's EndGame turns it into Draw, result

@@ -38,7 +38,7 @@ namespace HiddenHeart.Tests
 			// and the next zone's two when that has begun.
 			Assert.DoesNotContain("\nHHDroppedTrap\n", shown[1]);
 			Assert.Contains("\nHHDroppedTrap\nHHAIPawn [hp ", shown[3]);
-			Assert.Contains(Regex.Matches(shown[3], @"\nHHAIPawn \[hp \d+/\d+\][^\n]*\n").Count, new[] { 4, 6 });
+			Assert.Contains(Regex.Matches(shown[3], @"\nHHAIPawn \[hp \d+/\d+\][^\n]*(?=\n)").Count, new[] { 4, 6 });
 
 			// The player controller frames the squad: the view of the first zone, then of the next one.
 			Assert.Contains("\n  Main Camera [at 0.00 0.00] [view 7.00 4.00, size 4.50]\n", shown[1]);

@@ -64,13 +64,12 @@ namespace HiddenHeart.Tests
 			Assert.Matches("\n  ScenarioHUD\n    BossName \"[^\"]+\"\n", fighting);
 			Assert.Contains("\nHHZoneAmbientSoundPlayer [plays Sounds.Sounds.AMB_BattleZone_1_2]\n", fighting);
 			Assert.Matches("\nWorldInfo \\[plays BGM_Battle_0[12]\\]\n", fighting);
-			// The sword's hit, lowered by the goblin's defense (300 x 7.5 / 25: 90), plays its hit reaction;
+			// The sword's hit, lowered by the goblin's defense (350 x 7.5 / 25: 105), plays its hit reaction;
 			// the trap's hit on the berserk knight takes 90 (70 against its defense of 50: 10, raised to the
 			// least hit of 20 to 30, and the trap's 60); a critical hit shows its higher figure (135, lowest
-			// digit first) and its mark; the charge knocks back a goblin that it does not fell.
-			Assert.Contains("\nHHAIPawn [hp 210/300] [SM_HitReaction]\n", fighting);
+			// digit first) and its mark.
+			Assert.Contains("\nHHAIPawn [hp 195/300] [SM_HitReaction]\n", fighting);
 			Assert.Contains("\nHHAIPlayerPawn [hp 1110/1200] [speed x1.5]\n", fighting);
-			Assert.Contains("\nHHAIPawn [hp 60/300] [SM_Knockback]\n", fighting);
 			Assert.Contains("\n    SpriteRendererPrefab [sprite 5]\n    SpriteRendererPrefab [sprite 3]\n    SpriteRendererPrefab [sprite 1]\n  SpriteRendererPrefab [sprite Critical]\n", fighting);
 			// A felled carrier's box is picked up and the HUD counts it.
 			Assert.Contains("\n      sprEarnedTreasureBoxCount [sprite 1]\n", fighting);

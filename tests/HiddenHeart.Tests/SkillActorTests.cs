@@ -28,7 +28,8 @@ namespace HiddenHeart.Tests
 
 		/// <summary>
 		/// The squad's first pawn (with its controller) and the last enemy that is still unhurt and not casting
-		/// a skill (a caster is not hurt), blinded so that it casts none and evading no hit.
+		/// a skill (a caster is not hurt), blinded so that it casts none and evading no hit; the squad's
+		/// controllers are put out of play, so that only the test's actor hurts it.
 		/// </summary>
 		public void Pawns(out HHAIPlayerPawn caster, out HHAIPawn enemy)
 		{
@@ -41,6 +42,8 @@ namespace HiddenHeart.Tests
 				else if (pawn.Health == pawn.HealthMax && !pawn.bIsInvulnerable)
 					enemy = pawn;
 			}
+			foreach (HHAIPlayerPawn squad in Object.FindObjectsOfType<HHAIPlayerPawn>())
+				squad.Controller.GotoState(Telnolor.Engine.Controller.NxControllerStateMachine.EControllerState.Inactive);
 			enemy.bCanNotBeUsedSkill = Telnolor.CommonConstant.ECanNotBeUsedSkillType.ECanNotBeUsedSkillType_Blind;
 			enemy.AdjustEvasionRate = -1f;
 		}
