@@ -1,4 +1,4 @@
-// Stand-in for ACTk (Anti-Cheat Toolkit) detectors (CodeStage.AntiCheat.Detectors): what every detector does — one component on its own object that runs and never fires by itself.
+// Stand-in for ACTk (Anti-Cheat Toolkit) detectors (CodeStage.AntiCheat.Detectors): what every detector does — one component on its own object that runs and never fires.
 using System;
 using UnityEngine;
 
@@ -6,13 +6,11 @@ namespace CodeStage.AntiCheat.Detectors
 {
 	/// <summary>
 	/// A detector of type T: one component on its own object, watching while running.
-	/// OnCheatingDetected is what a detection does.
 	/// </summary>
 	public abstract class ActDetectorBase<T> : MonoBehaviour where T : ActDetectorBase<T>
 	{
 		static T s_instance;
 
-		Action m_onDetected;
 		bool m_running;
 
 		/// <summary>The detector, made on an object of its own when there is none.</summary>
@@ -35,11 +33,10 @@ namespace CodeStage.AntiCheat.Detectors
 			get { return s_instance != null && s_instance.m_running; }
 		}
 
-		/// <summary>Starts watching; callback is called once, on a detection.</summary>
+		/// <summary>Starts watching; nothing is detected here, so callback is never called.</summary>
 		public static void StartDetection(Action callback)
 		{
 			T detector = Instance;
-			detector.m_onDetected = callback;
 			detector.m_running = true;
 		}
 
@@ -48,19 +45,6 @@ namespace CodeStage.AntiCheat.Detectors
 			if (s_instance == null)
 				return;
 			s_instance.m_running = false;
-			s_instance.m_onDetected = null;
-		}
-
-		/// <summary>A detection: while running, it stops watching and calls the callback.</summary>
-		public void OnCheatingDetected()
-		{
-			if (!m_running)
-				return;
-			Action onDetected = m_onDetected;
-			m_running = false;
-			m_onDetected = null;
-			if (onDetected != null)
-				onDetected();
 		}
 
 		void OnDestroy()

@@ -7,8 +7,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 	/// </summary>
 	public struct ObscuredLong
 	{
-		const long kDefaultKey = 0x2F5C_A61B_39D0_7E44;
-
 		long m_CryptoKey;
 		long m_HiddenValue;
 
@@ -20,14 +18,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static long Decrypt(long value, long key)
 		{
 			return value ^ key;
-		}
-
-		public static implicit operator ObscuredLong(long value)
-		{
-			ObscuredLong obscured = new ObscuredLong();
-			obscured.m_CryptoKey = kDefaultKey;
-			obscured.m_HiddenValue = Encrypt(value, kDefaultKey);
-			return obscured;
 		}
 
 		public static implicit operator long(ObscuredLong value)

@@ -93,18 +93,15 @@ namespace HiddenHeartServer
 		public GameServerState State { get; private set; }
 
 		/// <summary>The request signature key and service secret the client signs with.</summary>
-		public string HMacSecret { get; set; }
-		public string SvcSecret { get; set; }
-		public bool VerifySignature { get; set; }
-		/// <summary>Where each request is logged (null: nowhere).</summary>
-		public TextWriter Log { get; set; }
+		public string HMacSecret { get; }
+		public string SvcSecret { get; }
+		public bool VerifySignature { get; }
 		/// <summary>The server's clock for the play tickets' charge (default: the host's UTC clock).</summary>
 		public Func<DateTime> Clock { get; set; } = () => DateTime.UtcNow;
 
 		public int Port { get; private set; }
 		/// <summary>The URL to point the client at: http://127.0.0.1:{port}/API.</summary>
 		public string BaseUrl { get { return string.Format("http://127.0.0.1:{0}/{1}", Port, ApiPath); } }
-		public bool IsRunning { get { return m_running; } }
 
 		/// <summary>A server over the game tables of gameDataFolder (e.g. the program's Resources/GameData).</summary>
 		public GameServer(string gameDataFolder)
@@ -120,9 +117,6 @@ namespace HiddenHeartServer
 			RegisterItemApis();
 			RegisterFriendApis();
 		}
-
-		/// <summary>The names of the APIs it answers.</summary>
-		public IEnumerable<string> ApiNames { get { return m_apis.Keys; } }
 
 		/// <summary>
 		/// Starts listening on 127.0.0.1:port (0: a free port) and returns the base URL.
@@ -252,7 +246,6 @@ namespace HiddenHeartServer
 			if (!m_apis.TryGetValue(api ?? string.Empty, out handler))
 			{
 				status = 200;
-				WriteLog("{0}: UnknownAction", api);
 				return "UnknownAction";
 			}
 
@@ -260,13 +253,11 @@ namespace HiddenHeartServer
 			if (secret == null)
 			{
 				status = 401;
-				WriteLog("{0}: unknown session {1}", api, sessionHeader);
 				return "unknown session";
 			}
 			if (VerifySignature && !string.Equals(signature, GameServerCodec.Sign(HMacSecret, SvcSecret, api, pad ?? string.Empty, body), StringComparison.Ordinal))
 			{
 				status = 403;
-				WriteLog("{0}: bad signature", api);
 				return "bad signature";
 			}
 
@@ -282,7 +273,6 @@ namespace HiddenHeartServer
 			if (request == null)
 			{
 				status = 400;
-				WriteLog("{0}: undecodable body", api);
 				return "bad body";
 			}
 
@@ -309,21 +299,8 @@ namespace HiddenHeartServer
 			}
 
 			string text = response.ToString(Formatting.None);
-			WriteLog("{0} {1} -> {2}", api, json, text.Length > 400 ? text.Substring(0, 400) + "..." : text);
 			status = 200;
 			return GameServerCodec.EncodeBody(text, secret);
-		}
-
-		void WriteLog(string format, params object[] args)
-		{
-			TextWriter log = Log;
-			if (log != null)
-			{
-				lock (log)
-				{
-					log.WriteLine("[GameServer] " + string.Format(format, args));
-				}
-			}
 		}
 
 		#region Helpers of the APIs

@@ -16,8 +16,10 @@ namespace OnePF
 		public static event Action<string> billingNotSupportedEvent;
 		public static event Action<Inventory> queryInventorySucceededEvent;
 		public static event Action<string> queryInventoryFailedEvent;
+		/// <summary>Never raised here: the stand-in's store is never paid.</summary>
 		public static event Action<Purchase> purchaseSucceededEvent;
 		public static event Action<int, string> purchaseFailedEvent;
+		/// <summary>Never raised here: there is no purchase to consume.</summary>
 		public static event Action<Purchase> consumePurchaseSucceededEvent;
 		public static event Action<string> consumePurchaseFailedEvent;
 
@@ -36,19 +38,9 @@ namespace OnePF
 			Post(() => queryInventoryFailedEvent?.Invoke(error));
 		}
 
-		internal static void PostPurchaseSucceeded(Purchase purchase)
-		{
-			Post(() => purchaseSucceededEvent?.Invoke(purchase));
-		}
-
 		internal static void PostPurchaseFailed(int errorCode, string error)
 		{
 			Post(() => purchaseFailedEvent?.Invoke(errorCode, error));
-		}
-
-		internal static void PostConsumePurchaseSucceeded(Purchase purchase)
-		{
-			Post(() => consumePurchaseSucceededEvent?.Invoke(purchase));
 		}
 
 		internal static void PostConsumePurchaseFailed(string error)

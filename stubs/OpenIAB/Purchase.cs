@@ -8,17 +8,17 @@ namespace OnePF
 		}
 
 		/// <summary>"inapp" for a product bought once and consumed.</summary>
-		public string ItemType { get; internal set; }
+		public string ItemType { get; }
 
-		public string PackageName { get; internal set; }
+		public string PackageName { get; }
 
-		public string Sku { get; internal set; }
+		public string Sku { get; }
 
 		/// <summary>The store's own JSON of the purchase, as the game server verifies it.</summary>
-		public string OriginalJson { get; internal set; }
+		public string OriginalJson { get; }
 
-		public string Signature { get; internal set; }
+		public string Signature { get; }
 
-		public string AppstoreName { get; internal set; }
+		public string AppstoreName { get; }
 	}
 }
