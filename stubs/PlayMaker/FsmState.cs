@@ -48,11 +48,6 @@ namespace HutongGames.PlayMaker
 			return action;
 		}
 
-		public T AddAction<T>() where T : FsmStateAction
-		{
-			return (T)AddAction(typeof(T));
-		}
-
 		/// <summary>Adds a transition: while this state is active, the event eventName goes to the state toState.</summary>
 		public void AddTransition(string eventName, string toState)
 		{

@@ -37,19 +37,7 @@ public class PlayMakerFSM : MonoBehaviour
 		}
 	}
 
-	public string FsmName
-	{
-		get { return Fsm.Name; }
-		set { Fsm.Name = value; }
-	}
-
 	public FsmState[] FsmStates { get { return Fsm.States; } }
-
-	/// <summary>Sends the event to this FSM.</summary>
-	public void SendEvent(string eventName)
-	{
-		Fsm.Event(eventName);
-	}
 
 	void Awake()
 	{

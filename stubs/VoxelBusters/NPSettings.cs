@@ -8,7 +8,7 @@ namespace VoxelBusters.NativePlugins
 		public class ApplicationSettings
 		{
 			/// <summary>The app's identifier in the store; the stand-in's settings leave it empty.</summary>
-			public string StoreIdentifier { get; set; } = string.Empty;
+			public string StoreIdentifier { get; } = string.Empty;
 		}
 	}
 }

@@ -15,12 +15,6 @@ namespace VoxelBusters.NativePlugins
 		readonly List<CrossPlatformNotification> m_scheduled = new List<CrossPlatformNotification>();
 		int m_generatedIDs;
 
-		/// <summary>The notifications scheduled now, in the order they were scheduled.</summary>
-		public ReadOnlyCollection<CrossPlatformNotification> ScheduledNotifications
-		{
-			get { return m_scheduled.AsReadOnly(); }
-		}
-
 		/// <summary>Schedules a notification and returns its ID.</summary>
 		public string ScheduleLocalNotification(CrossPlatformNotification notification)
 		{
