@@ -38,33 +38,8 @@ namespace Spine
 		}
 
 		public string Name { get { return name; } }
-		public float Duration { get { return duration; } set { duration = value; } }
+		public float Duration { get { return duration; } }
 		public List<Timeline> Timelines { get { return timelines; } }
-
-		/// <summary>The events of this animation, by time (empty when it has none).</summary>
-		public List<Event> Events { get { return m_eventTimeline != null ? m_eventTimeline.Events : new List<Event>(); } }
-
-		/// <summary>
-		/// Adds an event that fires when the animation's time passes the given time. The event kind is
-		/// the skeleton data's of that name (added to it when missing), or a new one when this animation
-		/// belongs to no skeleton data. Returns this animation, so events can be chained.
-		/// </summary>
-		public Animation AddEvent(float time, string eventName)
-		{
-			EventData data = SkeletonData != null ? SkeletonData.FindOrAddEvent(eventName) : new EventData(eventName);
-			return AddEvent(time, data);
-		}
-
-		public Animation AddEvent(float time, EventData data)
-		{
-			if (m_eventTimeline == null)
-			{
-				m_eventTimeline = new EventTimeline();
-				timelines.Add(m_eventTimeline);
-			}
-			m_eventTimeline.AddEvent(new Event(time, data));
-			return this;
-		}
 
 		/// <summary>Poses the skeleton at time (lastTime is the previous time; events in between go to events).</summary>
 		public void Apply(Skeleton skeleton, float lastTime, float time, bool loop, List<Event> events)
@@ -106,11 +81,6 @@ namespace Spine
 					high = mid;
 			}
 			return low * step;
-		}
-
-		public static int binarySearch(float[] values, float target)
-		{
-			return binarySearch(values, target, 1);
 		}
 
 		public override string ToString()

@@ -41,7 +41,6 @@ namespace Spine
 		}
 
 		public AnimationStateData Data { get { return data; } }
-		public float TimeScale { get { return timeScale; } set { timeScale = value; } }
 
 		/// <summary>
 		/// Advances every track by delta seconds (times the state's and the entry's time scale):

@@ -3,14 +3,7 @@ namespace Spine
 {
 	public class Attachment
 	{
-		public string Name { get; private set; }
-
-		public Attachment(string name)
-		{
-			if (name == null)
-				throw new System.ArgumentNullException("name");
-			Name = name;
-		}
+		public string Name { get; }
 
 		public override string ToString()
 		{

@@ -23,9 +23,8 @@ namespace Spine
 			SetToSetupPose();
 		}
 
-		public BoneData Data { get { return data; } }
 		public float X { get { return x; } set { x = value; } }
-		public float Y { get { return y; } set { y = value; } }
+		public float Y { get { return y; } }
 		public float WorldX { get { return worldX; } }
 		public float WorldY { get { return worldY; } }
 		/// <summary>Degrees, counter-clockwise, in the skeleton's space.</summary>

@@ -19,12 +19,6 @@ public class BoneFollower : MonoBehaviour
 	private Transform cachedTransform;
 	private Transform skeletonTransform;
 
-	public SkeletonRenderer SkeletonRenderer
-	{
-		get { return skeletonRenderer; }
-		set { skeletonRenderer = value; Reset(); }
-	}
-
 	/// <summary>Finds the bone again when the skeleton is made again.</summary>
 	public void HandleResetRenderer(SkeletonRenderer renderer)
 	{

@@ -3,23 +3,9 @@ namespace Spine
 {
 	public class Event
 	{
-		public EventData Data { get; private set; }
+		public EventData Data { get; }
 		/// <summary>The time within its animation at which the event fires.</summary>
-		public float Time { get; private set; }
-		public int Int;
-		public float Float;
-		public string String;
-
-		public Event(float time, EventData data)
-		{
-			if (data == null)
-				throw new System.ArgumentNullException("data");
-			Time = time;
-			Data = data;
-			Int = data.Int;
-			Float = data.Float;
-			String = data.String;
-		}
+		public float Time { get; }
 
 		public override string ToString()
 		{

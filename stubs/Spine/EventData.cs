@@ -1,19 +1,9 @@
-// Stands in for Spine.EventData (spine-csharp): the named kind of an animation event, with its default values.
+// Stands in for Spine.EventData (spine-csharp): the named kind of an animation event.
 namespace Spine
 {
 	public class EventData
 	{
-		public string Name { get; private set; }
-		public int Int;
-		public float Float;
-		public string String;
-
-		public EventData(string name)
-		{
-			if (name == null)
-				throw new System.ArgumentNullException("name");
-			Name = name;
-		}
+		public string Name { get; }
 
 		public override string ToString()
 		{

@@ -7,18 +7,6 @@ namespace Spine
 	{
 		private readonly List<Event> m_events = new List<Event>();
 
-		/// <summary>The events by ascending time.</summary>
-		public List<Event> Events { get { return m_events; } }
-
-		/// <summary>Adds an event, kept in time order (events at the same time keep the order they were added in).</summary>
-		public void AddEvent(Event e)
-		{
-			int index = m_events.Count;
-			while (index > 0 && m_events[index - 1].Time > e.Time)
-				index--;
-			m_events.Insert(index, e);
-		}
-
 		/// <summary>
 		/// Fires the events in (lastTime, time]. A step that went round the end of a loop (lastTime
 		/// greater than time) fires those after lastTime, then those from the start up to time.

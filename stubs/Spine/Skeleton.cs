@@ -34,35 +34,19 @@ namespace Spine
 
 		public SkeletonData Data { get { return data; } }
 		public List<Bone> Bones { get { return bones; } }
-		public List<Slot> Slots { get { return slots; } }
-		public Skin Skin { get { return skin; } set { SetSkin(value); } }
 		public Bone RootBone { get { return bones.Count == 0 ? null : bones[0]; } }
 		public float R { get { return r; } set { r = value; } }
 		public float G { get { return g; } set { g = value; } }
 		public float B { get { return b; } set { b = value; } }
 		public float A { get { return a; } set { a = value; } }
-		/// <summary>Seconds this skeleton has been updated for.</summary>
-		public float Time { get { return time; } set { time = value; } }
-		public bool FlipX { get { return flipX; } set { flipX = value; } }
-		public bool FlipY { get { return flipY; } set { flipY = value; } }
+		public bool FlipX { get { return flipX; } }
+		public bool FlipY { get { return flipY; } }
 
 		/// <summary>Places every bone (parents first) from the current local pose.</summary>
 		public void UpdateWorldTransform()
 		{
 			for (int i = 0; i < bones.Count; i++)
 				bones[i].UpdateWorldTransform();
-		}
-
-		public void SetToSetupPose()
-		{
-			SetBonesToSetupPose();
-			SetSlotsToSetupPose();
-		}
-
-		public void SetBonesToSetupPose()
-		{
-			for (int i = 0; i < bones.Count; i++)
-				bones[i].SetToSetupPose();
 		}
 
 		public void SetSlotsToSetupPose()

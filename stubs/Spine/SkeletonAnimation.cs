@@ -30,18 +30,6 @@ public class SkeletonAnimation : SkeletonRenderer
 			TrackEntry entry = state == null ? null : state.GetCurrent(0);
 			return entry == null ? null : entry.Animation.Name;
 		}
-		set
-		{
-			if (_animationName == value)
-				return;
-			_animationName = value;
-			if (state == null)
-				return;
-			if (string.IsNullOrEmpty(value))
-				state.ClearTrack(0);
-			else
-				state.SetAnimation(0, value, loop);
-		}
 	}
 
 	/// <summary>Makes the skeleton and a new state again, and plays the starting animation (if one is set).</summary>

@@ -1,4 +1,4 @@
-// Stands in for Spine.SkeletonData (spine-csharp): a character's bones, slots, skins, event kinds and animations, shared by its skeletons. Made in code (no JSON here).
+// Stands in for Spine.SkeletonData (spine-csharp): a character's bones, slots, skins and animations, shared by its skeletons. Made in code (no JSON here).
 using System;
 using System.Collections.Generic;
 
@@ -11,7 +11,6 @@ namespace Spine
 		public List<SlotData> slots = new List<SlotData>();
 		public List<Skin> skins = new List<Skin>();
 		public Skin defaultSkin;
-		public List<EventData> events = new List<EventData>();
 		public List<Animation> animations = new List<Animation>();
 
 		/// <summary>A skeleton made in code: a name and a root bone "root" (more bones, slots and animations are added after).</summary>
@@ -24,7 +23,7 @@ namespace Spine
 		}
 
 		public string Name { get { return name; } }
-		public Skin DefaultSkin { get { return defaultSkin; } set { defaultSkin = value; } }
+		public Skin DefaultSkin { get { return defaultSkin; } }
 		public List<Animation> Animations { get { return animations; } }
 
 		// --- building ---
@@ -41,26 +40,7 @@ namespace Spine
 			return bone;
 		}
 
-		/// <summary>Adds a slot on a bone, showing the named attachment of the skin in the setup pose (null: nothing).</summary>
-		public SlotData AddSlot(string slotName, string boneName, string attachmentName)
-		{
-			BoneData bone = FindBone(boneName);
-			if (bone == null)
-				throw new ArgumentException("Bone not found: " + boneName);
-			SlotData slot = new SlotData(slotName, bone);
-			slot.attachmentName = attachmentName;
-			slots.Add(slot);
-			return slot;
-		}
-
-		public void AddSkin(Skin skin)
-		{
-			if (skin == null)
-				throw new ArgumentNullException("skin");
-			skins.Add(skin);
-		}
-
-		/// <summary>Adds an animation of that name and length (seconds); events are added on the animation it returns.</summary>
+		/// <summary>Adds an animation of that name and length (seconds).</summary>
 		public Animation AddAnimation(string animationName, float duration)
 		{
 			return AddAnimation(new Animation(animationName, duration));
@@ -73,18 +53,6 @@ namespace Spine
 			animation.SkeletonData = this;
 			animations.Add(animation);
 			return animation;
-		}
-
-		/// <summary>The event kind of that name, added when there is none yet.</summary>
-		public EventData FindOrAddEvent(string eventName)
-		{
-			EventData data = FindEvent(eventName);
-			if (data == null)
-			{
-				data = new EventData(eventName);
-				events.Add(data);
-			}
-			return data;
 		}
 
 		// --- finding ---
@@ -110,16 +78,6 @@ namespace Spine
 			{
 				if (skins[i].Name == skinName)
 					return skins[i];
-			}
-			return null;
-		}
-
-		public EventData FindEvent(string eventName)
-		{
-			for (int i = 0; i < events.Count; i++)
-			{
-				if (events[i].Name == eventName)
-					return events[i];
 			}
 			return null;
 		}

@@ -23,12 +23,6 @@ public class SkeletonDataAsset : ScriptableObject
 		stateData = null;
 	}
 
-	/// <summary>Forgets the made mix data (it is made again from the asset's fields).</summary>
-	public virtual void Reset()
-	{
-		stateData = null;
-	}
-
 	/// <summary>The skeleton data, or null (logged unless quiet) when none was set.</summary>
 	public SkeletonData GetSkeletonData(bool quiet)
 	{

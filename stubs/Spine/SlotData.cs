@@ -8,14 +8,6 @@ namespace Spine
 		/// <summary>The name (skin key) of the attachment shown in the setup pose; null shows nothing.</summary>
 		public string attachmentName;
 
-		public SlotData(string name, BoneData boneData)
-		{
-			if (name == null)
-				throw new System.ArgumentNullException("name");
-			this.name = name;
-			this.boneData = boneData;
-		}
-
 
 		public override string ToString()
 		{

@@ -16,19 +16,14 @@ namespace Spine
 		public event AnimationState.CompleteDelegate Complete;
 
 		public Animation Animation { get { return animation; } }
-		/// <summary>The entry queued after this one on its track.</summary>
-		public TrackEntry Next { get { return next; } set { next = value; } }
-		/// <summary>Seconds after the previous entry's start (queued entries) at which this one starts.</summary>
-		public float Delay { get { return delay; } set { delay = value; } }
 		/// <summary>Seconds played, counting every loop (so Time / EndTime is the loop count).</summary>
-		public float Time { get { return time; } set { time = value; } }
+		public float Time { get { return time; } }
 		/// <summary>Time when the entry was last applied (-1 before the first time).</summary>
-		public float LastTime { get { return lastTime; } set { lastTime = value; } }
+		public float LastTime { get { return lastTime; } }
 		/// <summary>Length of one run (the animation's duration).</summary>
-		public float EndTime { get { return endTime; } set { endTime = value; } }
-		public float TimeScale { get { return timeScale; } set { timeScale = value; } }
+		public float EndTime { get { return endTime; } }
 		/// <summary>How much of the pose this entry sets (1: all of it).</summary>
-		public bool Loop { get { return loop; } set { loop = value; } }
+		public bool Loop { get { return loop; } }
 
 		internal void OnStart(AnimationState state, int index)
 		{

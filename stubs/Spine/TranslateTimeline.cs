@@ -12,20 +12,6 @@ namespace Spine
 		/// <summary>(time, x, y) triples, by ascending time.</summary>
 		public float[] frames;
 
-		public TranslateTimeline(int frameCount)
-			: base(frameCount)
-		{
-			frames = new float[frameCount * ENTRIES];
-		}
-
-		public void SetFrame(int frameIndex, float time, float x, float y)
-		{
-			frameIndex *= ENTRIES;
-			frames[frameIndex] = time;
-			frames[frameIndex + 1] = x;
-			frames[frameIndex + 2] = y;
-		}
-
 		public override void Apply(Skeleton skeleton, float lastTime, float time, List<Event> firedEvents, float alpha)
 		{
 			if (frames.Length == 0 || time < frames[0])
