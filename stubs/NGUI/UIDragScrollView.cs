@@ -9,9 +9,4 @@ public class UIDragScrollView : MonoBehaviour
 	{
 		if (scrollView == null) scrollView = NGUITools.FindInParents<UIScrollView>(gameObject);
 	}
-
-	void OnScroll(float delta)
-	{
-		if (scrollView != null && enabled && gameObject.activeInHierarchy) scrollView.Scroll(delta);
-	}
 }

@@ -8,6 +8,5 @@ public class UIFont : MonoBehaviour
 	public Material material
 	{
 		get { return mMat; }
-		set { mMat = value; }
 	}
 }

@@ -4,7 +4,6 @@ using UnityEngine;
 public class UIPanel : MonoBehaviour
 {
 	[SerializeField] float mAlpha = 1f;
-	[SerializeField] int mDepth;
 	[SerializeField] Vector4 mClipRange = Vector4.zero;
 	[SerializeField] Vector2 mClipOffset = Vector2.zero;
 
@@ -12,12 +11,6 @@ public class UIPanel : MonoBehaviour
 	{
 		get { return mAlpha; }
 		set { mAlpha = Mathf.Clamp01(value); }
-	}
-
-	public int depth
-	{
-		get { return mDepth; }
-		set { mDepth = value; }
 	}
 
 	/// <summary>The clip rectangle before the offset: centre (x, y) and size (z = width, w = height). A zero size means the panel does not clip.</summary>

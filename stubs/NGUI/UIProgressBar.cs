@@ -37,9 +37,6 @@ public class UIProgressBar : MonoBehaviour
 		}
 	}
 
-	/// <summary>The fill the bar shows now.</summary>
-	internal float shownValue { get { return mShown; } }
-
 	void Start()
 	{
 		mStarted = true;

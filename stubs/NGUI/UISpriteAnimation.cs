@@ -5,7 +5,6 @@ using UnityEngine;
 public class UISpriteAnimation : MonoBehaviour
 {
 	public int framesPerSecond = 30;
-	public string namePrefix = "";
 	public bool loop = true;
 	/// <summary>The frames, in order (what NGUI reads from the atlas by namePrefix).</summary>
 	public List<string> spriteNames = new List<string>();
