@@ -31,13 +31,9 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isMobilePlatform { get { return true; } }
-		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.Korean;
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static string version { get; set; } = "1.0";
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
+		public static RuntimePlatform platform { get; } = RuntimePlatform.Android;
+		public static SystemLanguage systemLanguage { get; } = SystemLanguage.Korean;
+		public static NetworkReachability internetReachability { get; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		/// <summary>The player's data: the folder of the program, where the shipped data is copied.</summary>
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
@@ -58,16 +54,11 @@ namespace UnityEngine
 			}
 			set { s_persistentDataPath = value; Directory.CreateDirectory(value); }
 		}
-		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
 
-		public static int loadedLevel { get { return PlayerLoop.loadedLevel; } }
 		public static string loadedLevelName { get { return PlayerLoop.loadedLevelName; } }
 		public static bool isLoadingLevel { get { return PlayerLoop.isLoadingLevel; } }
-		public static int levelCount { get { return PlayerLoop.levelCount; } }
 		public static void LoadLevel(int index) { PlayerLoop.RequestLoad(index); }
-		public static void LoadLevel(string name) { PlayerLoop.RequestLoad(name); }
 		public static AsyncOperation LoadLevelAsync(int index) { return PlayerLoop.RequestLoad(index); }
-		public static AsyncOperation LoadLevelAsync(string name) { return PlayerLoop.RequestLoad(name); }
 
 		public static void Quit() { PlayerLoop.RequestQuit(); }
 

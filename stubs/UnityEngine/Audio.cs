@@ -5,7 +5,7 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		public float length { get; set; }
+		public float length { get; }
 		public bool isReadyToPlay { get { return true; } }
 	}
 
@@ -17,9 +17,8 @@ namespace UnityEngine
 		float m_simulated;
 		public bool isPlaying { get; private set; }
 		public bool isPaused { get; private set; }
-		public bool playOnAwake { get; set; } = true;
 		public bool loop { get; set; } = true;
-		public float duration { get; set; } = 5f;
+		public float duration { get; } = 5f;
 		public float playbackSpeed { get; set; } = 1f;
 		public float startRotation { get; set; }
 		public float time { get { return isPlaying ? m_simulated + (Time.time - m_startTime) * playbackSpeed : m_simulated; } }
@@ -32,14 +31,12 @@ namespace UnityEngine
 			isPaused = false;
 			if (withChildren) foreach (ParticleSystem child in Children()) child.Play(false);
 		}
-		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren)
 		{
 			isPlaying = isPaused = false;
 			m_simulated = 0f;
 			if (withChildren) foreach (ParticleSystem child in Children()) child.Stop(false);
 		}
-		public void Pause() { Pause(true); }
 		public void Pause(bool withChildren)
 		{
 			if (isPlaying) m_simulated = time;
@@ -56,8 +53,6 @@ namespace UnityEngine
 			m_startTime = Time.time;
 			if (withChildren) foreach (ParticleSystem child in Children()) child.Simulate(t, false, restart);
 		}
-		/// <summary>Playing (or paused), and for a system that does not loop, not yet past its duration.</summary>
-		public bool IsAlive() { return IsAlive(true); }
 		public bool IsAlive(bool withChildren)
 		{
 			bool alive = (isPlaying || isPaused) && (loop || time < duration);
@@ -75,20 +70,15 @@ namespace UnityEngine
 	{
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public AudioRolloffMode rolloffMode { get; set; }
-		public float minDistance { get; set; } = 1f;
 		public float maxDistance { get; set; } = 500f;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = clip != null; }
 		public void Stop() { isPlaying = false; }
 		public void Pause() { isPlaying = false; }
-		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
 	}
 }

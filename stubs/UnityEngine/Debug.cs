@@ -16,24 +16,10 @@ namespace UnityEngine
 			else Console.Error.WriteLine(kind + ": " + text);
 		}
 
-		public static bool isDebugBuild { get { return false; } }
 		public static void Log(object message) { Write("Log", message); }
 		public static void Log(object message, Object context) { Write("Log", message); }
-		public static void LogFormat(string format, params object[] args) { Write("Log", string.Format(format, args)); }
 		public static void LogWarning(object message) { Write("Warning", message); }
-		public static void LogWarning(object message, Object context) { Write("Warning", message); }
-		public static void LogWarningFormat(string format, params object[] args) { Write("Warning", string.Format(format, args)); }
 		public static void LogError(object message) { Write("Error", message); }
-		public static void LogError(object message, Object context) { Write("Error", message); }
-		public static void LogErrorFormat(string format, params object[] args) { Write("Error", string.Format(format, args)); }
 		public static void LogException(Exception exception) { Write("Exception", exception); }
-		public static void LogException(Exception exception, Object context) { Write("Exception", exception); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void Break() { }
 	}
 }

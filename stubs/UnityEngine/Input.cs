@@ -19,7 +19,7 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> s_down = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_up = new HashSet<KeyCode>();
 
-		public static Vector3 mousePosition { get; set; }
+		public static Vector3 mousePosition { get; }
 
 		/// <summary>A press: down in the next frame, up in the one after it.</summary>
 		public static void Press(KeyCode key)
@@ -41,7 +41,6 @@ namespace UnityEngine
 			s_up.Clear();
 		}
 
-		public static bool anyKey { get { return s_held.Count > 0; } }
 		public static bool anyKeyDown { get { return s_down.Count > 0; } }
 		public static bool GetKey(KeyCode key) { return s_held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key); }

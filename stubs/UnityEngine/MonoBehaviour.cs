@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.MonoBehaviour and its yield instructions: coroutines (run by
-// PlayerLoop), Invoke / InvokeRepeating, and the message methods that PlayerLoop calls by name.
+// PlayerLoop) and the message methods that PlayerLoop calls by name.
 using System;
 using System.Collections;
 
@@ -15,20 +15,9 @@ namespace UnityEngine
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 	}
 
 	// A running coroutine: a stack of iterators, the innermost on top, and what it waits for.
@@ -59,8 +48,6 @@ namespace UnityEngine
 
 		public bool useGUILayout { get; set; } = true;
 
-		public static void print(object message) { Debug.Log(message); }
-
 		// --- coroutines ---
 		public Coroutine StartCoroutine(IEnumerator routine) { return PlayerLoop.StartCoroutine(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -69,19 +56,9 @@ namespace UnityEngine
 			object result = PlayerLoop.Call(this, methodName, value);
 			return result is IEnumerator routine ? PlayerLoop.StartCoroutine(this, routine, methodName) : null;
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
-		public void StopCoroutine(IEnumerator routine) { PlayerLoop.StopCoroutines(this, c => c.routine == routine); }
 		public void StopCoroutine(Coroutine routine) { PlayerLoop.StopCoroutines(this, c => c == routine); }
 		public void StopCoroutine(string methodName) { PlayerLoop.StopCoroutines(this, c => c.methodName == methodName); }
 		public void StopAllCoroutines() { PlayerLoop.StopCoroutines(this, c => true); }
-
-		// --- delayed calls ---
-		public void Invoke(string methodName, float time) { PlayerLoop.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { PlayerLoop.CancelInvoke(this, null); }
-		public void CancelInvoke(string methodName) { PlayerLoop.CancelInvoke(this, methodName); }
-		public bool IsInvoking() { return PlayerLoop.IsInvoking(this, null); }
-		public bool IsInvoking(string methodName) { return PlayerLoop.IsInvoking(this, methodName); }
 	}
 
 	public class ScriptableObject : Object

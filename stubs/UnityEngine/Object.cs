@@ -103,14 +103,8 @@ namespace UnityEngine
 		}
 
 		// --- instantiation ---
-		public static Object Instantiate(Object original) { return Clone(original, null, null, null, false); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation, null, false); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, position, rotation, parent, false); }
-		public static Object Instantiate(Object original, Transform parent) { return Clone(original, null, null, parent, false); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Clone(original, null, null, parent, instantiateInWorldSpace); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null, null, false); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, position, rotation, null, false); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, null, null, parent, false); }
 
 		static Object Clone(Object original, Vector3? position, Quaternion? rotation, Transform parent, bool worldSpace)
 		{

@@ -58,7 +58,7 @@ namespace UnityEngine
 
 	public class CircleCollider2D : Collider2D
 	{
-		public float radius { get; set; } = 0.5f;
+		public float radius { get; } = 0.5f;
 	}
 
 	public struct RaycastHit2D
@@ -68,15 +68,13 @@ namespace UnityEngine
 		public Vector2 normal { get; internal set; }
 		public float distance { get; internal set; }
 		public float fraction { get; internal set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public static class Physics2D
 	{
 		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
-		public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
+		public static Vector2 gravity { get; } = new Vector2(0f, -9.81f);
 
 		static IEnumerable<Collider2D> Colliders(int layerMask, float minDepth, float maxDepth)
 		{
@@ -169,8 +167,6 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in pair.Value.GetComponents<MonoBehaviour>()) PlayerLoop.Message(mb, message, pair.Key, false);
 		}
 
-		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) { return OverlapCircleAll(point, radius, DefaultRaycastLayers); }
-		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask) { return OverlapCircleAll(point, radius, layerMask, float.NegativeInfinity, float.PositiveInfinity); }
 		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask, float minDepth, float maxDepth)
 		{
 			var hits = new List<Collider2D>();
@@ -180,7 +176,6 @@ namespace UnityEngine
 		}
 
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers); }
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) { return Raycast(origin, direction, distance, DefaultRaycastLayers); }
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
 		{
 			Vector2 dir = direction.normalized;
@@ -216,14 +211,10 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
-		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = Vector3.one;
-		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Transform.Mul(size, transform.lossyScale)); } }
 	}
 }

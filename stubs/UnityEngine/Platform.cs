@@ -23,10 +23,7 @@ namespace UnityEngine
 		protected AndroidJavaObject(string className, bool isClass) { m_className = className; }
 		protected Exception NoVm() { return new AndroidJavaException("no Java VM: " + m_className + " is only on the device"); }
 		public T Call<T>(string methodName, params object[] args) { throw NoVm(); }
-		public void Call(string methodName, params object[] args) { throw NoVm(); }
 		public T CallStatic<T>(string methodName, params object[] args) { throw NoVm(); }
-		public void CallStatic(string methodName, params object[] args) { throw NoVm(); }
-		public T Get<T>(string fieldName) { throw NoVm(); }
 		public T GetStatic<T>(string fieldName) { throw NoVm(); }
 		public void Dispose() { }
 	}
@@ -41,7 +38,6 @@ namespace UnityEngine
 		static readonly List<CrashReport> s_reports = new List<CrashReport>();
 		public readonly DateTime time;
 		public readonly string text;
-		CrashReport(DateTime time, string text) { this.time = time; this.text = text; }
 		public static CrashReport[] reports { get { return s_reports.ToArray(); } }
 		public static void RemoveAll() { s_reports.Clear(); }
 	}
@@ -50,8 +46,6 @@ namespace UnityEngine
 	{
 		int m_id;
 		public static NetworkViewID unassigned { get { return new NetworkViewID(); } }
-		public static bool operator ==(NetworkViewID a, NetworkViewID b) { return a.m_id == b.m_id; }
-		public static bool operator !=(NetworkViewID a, NetworkViewID b) { return a.m_id != b.m_id; }
 		public override bool Equals(object other) { return other is NetworkViewID id && id.m_id == m_id; }
 		public override int GetHashCode() { return m_id; }
 		public override string ToString() { return "ViewID " + m_id; }
@@ -61,9 +55,7 @@ namespace UnityEngine
 	{
 		internal int m_hash;
 		internal float m_normalizedTime;
-		public float normalizedTime { get { return m_normalizedTime; } }
 		public float length { get { return Animator.StateLength; } }
-		public bool IsName(string name) { return name.GetHashCode() == m_hash; }
 	}
 
 	// No animation clips are here: a state that is played counts as finished after one second.
@@ -72,7 +64,7 @@ namespace UnityEngine
 		internal const float StateLength = 1f;
 		string m_state;
 		float m_startTime;
-		public float speed { get; set; } = 1f;
+		public float speed { get; } = 1f;
 		public void Play(string stateName) { Play(stateName, -1, 0f); }
 		public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
 		public void Play(string stateName, int layer, float normalizedTime)
@@ -91,10 +83,8 @@ namespace UnityEngine
 		readonly byte[] m_data;
 		AssetBundle(byte[] data) { m_data = data; }
 		public static AssetBundle LoadFromMemory(byte[] binary) { return new AssetBundle(binary); }
-		public Object mainAsset { get { return null; } }
 		// Art is blank; a prefab is the one registered under its name (Resources), if any.
 		public Object LoadAsset(string name, Type type) { return Placeholder.IsArt(type) ? Placeholder.Make(type, name) : Resources.Load(name, type); }
-		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
 		public Object Load(string name, Type type) { return LoadAsset(name, type); }
 		public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest { asset = LoadAsset(name, type), isDone = true }; }
 		public void Unload(bool unloadAllLoadedObjects) { }
@@ -108,14 +98,12 @@ namespace UnityEngine
 	public class GUIStyle
 	{
 		public GUIStyle() { }
-		public GUIStyle(GUIStyle other) { fontSize = other.fontSize; }
 		public int fontSize { get; set; }
 	}
 
 	public class GUISkin
 	{
-		public GUIStyle button { get; set; } = new GUIStyle();
-		public GUIStyle label { get; set; } = new GUIStyle();
+		public GUIStyle button { get; } = new GUIStyle();
 	}
 
 	public static class GUI
@@ -123,7 +111,7 @@ namespace UnityEngine
 		static string s_pressed;
 		static readonly HashSet<string> s_drawn = new HashSet<string>();
 
-		public static GUISkin skin { get; set; } = new GUISkin();
+		public static GUISkin skin { get; } = new GUISkin();
 		public static bool Button(Rect position, string text) { return Button(position, text, skin.button); }
 
 		/// <summary>True once, in the frame's OnGUI, for the button whose text the player clicked.</summary>
@@ -157,7 +145,6 @@ namespace UnityEngine.UI
 {
 	public class Text : Behaviour
 	{
-		public string text { get; set; } = "";
-		public Color color { get; set; } = Color.white;
+		public string text { get; } = "";
 	}
 }

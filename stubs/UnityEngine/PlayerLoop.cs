@@ -1,6 +1,6 @@
 // The stand-in's own engine loop (no such class in Unity's public API): what the Unity player does
 // for the game. It keeps the live objects, calls the behaviours' messages in Unity's order, runs
-// coroutines and Invoke timers, destroys objects at the end of the frame, and loads scenes by build
+// coroutines, destroys objects at the end of the frame, and loads scenes by build
 // index from the builders that the start program registers.
 using System;
 using System.Collections;
@@ -12,13 +12,11 @@ namespace UnityEngine
 	public static class PlayerLoop
 	{
 		sealed class SceneEntry { public string name; public Action build; }
-		sealed class InvokeEntry { public MonoBehaviour owner; public string method; public float due; public float repeat; }
 		sealed class DestroyEntry { public Object target; public float due; }
 
 		static readonly List<GameObject> s_objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
 		static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
-		static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
 		static readonly List<DestroyEntry> s_destroys = new List<DestroyEntry>();
 		static readonly List<Component> s_pendingAwake = new List<Component>();
 		static readonly List<Action> s_nextFrame = new List<Action>();
@@ -37,7 +35,6 @@ namespace UnityEngine
 		public static string loadedLevelName { get; private set; } = "";
 		public static bool isLoadingLevel { get { return s_pendingLevel >= 0; } }
 		public static bool QuitRequested { get; private set; }
-		public static int levelCount { get { return s_scenes.Count; } }
 
 		// --- scenes ---
 		public static void RegisterScene(int buildIndex, string name, Action build)
@@ -62,16 +59,6 @@ namespace UnityEngine
 			s_pendingLevel = buildIndex;
 			s_pendingOps.Add(op);
 			return op;
-		}
-		internal static AsyncOperation RequestLoad(string name)
-		{
-			int index = SceneIndex(name);
-			if (index < 0)
-			{
-				Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings.");
-				return new AsyncOperation { isDone = true };
-			}
-			return RequestLoad(index);
 		}
 
 		/// <summary>Loads a scene now: destroys what is not kept across loads, builds the scene, wakes it.</summary>
@@ -192,7 +179,6 @@ namespace UnityEngine
 					Message(mb, "OnDestroy", null, false);
 				}
 				StopCoroutines(mb, co => true);
-				CancelInvoke(mb, null);
 				s_behaviours.Remove(mb);
 			}
 			c.m_destroyed = true;
@@ -318,31 +304,6 @@ namespace UnityEngine
 				if (!co.done && Alive(co.owner) && Ready(co, phase)) Advance(co);
 		}
 
-		// --- invoke ---
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-		{
-			s_invokes.Add(new InvokeEntry { owner = owner, method = method, due = Time.time + time, repeat = repeat });
-		}
-		internal static void CancelInvoke(MonoBehaviour owner, string method)
-		{
-			s_invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return s_invokes.Exists(i => i.owner == (object)owner && (method == null || i.method == method));
-		}
-		static void RunInvokes()
-		{
-			foreach (InvokeEntry entry in s_invokes.ToArray())
-			{
-				if (!Alive(entry.owner)) { s_invokes.Remove(entry); continue; }
-				if (Time.time < entry.due || !s_invokes.Contains(entry)) continue;
-				if (entry.repeat > 0f) entry.due += entry.repeat;
-				else s_invokes.Remove(entry);
-				if (entry.owner.gameObject.activeInHierarchy) Call(entry.owner, entry.method, null);
-			}
-		}
-
 		/// <summary>
 		/// Runs an answer of a plug-in's native side on the next frame, before the Updates (a native
 		/// answer never arrives inside the call that asked for it).
@@ -400,7 +361,6 @@ namespace UnityEngine
 
 			Broadcast("Update", mb => mb.m_started);
 			RunCoroutines(Phase.Update);
-			RunInvokes();
 			Broadcast("LateUpdate", mb => mb.m_started);
 			// Rendering: the scripts on each enabled camera hear OnPreCull before it culls.
 			foreach (Camera camera in Camera.allCameras)
@@ -471,7 +431,6 @@ namespace UnityEngine
 			s_objects.Clear();
 			s_behaviours.Clear();
 			s_coroutines.Clear();
-			s_invokes.Clear();
 			s_destroys.Clear();
 			s_pendingAwake.Clear();
 			s_nextFrame.Clear();

@@ -17,7 +17,6 @@ namespace UnityEngine
 		public static void SetGlobalTexture(string propertyName, Texture tex) { s_globalTextures[propertyName] = tex; }
 		public static Vector4 GetGlobalVector(string propertyName) { return s_globalVectors.TryGetValue(propertyName, out Vector4 vec) ? vec : Vector4.zero; }
 		public static Texture GetGlobalTexture(string propertyName) { return s_globalTextures.TryGetValue(propertyName, out Texture tex) ? tex : null; }
-		public static int PropertyToID(string name) { return name.GetHashCode(); }
 	}
 
 	public class Material : Object
@@ -37,18 +36,13 @@ namespace UnityEngine
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public int renderQueue { get; set; } = 2000;
 		T Get<T>(string name, T fallback) { return m_properties.TryGetValue(name, out object v) && v is T t ? t : fallback; }
-		public bool HasProperty(string name) { return m_properties.ContainsKey(name); }
 		public void SetColor(string name, Color value) { m_properties[name] = value; }
 		public Color GetColor(string name) { return Get(name, Color.white); }
 		public void SetFloat(string name, float value) { m_properties[name] = value; }
-		public float GetFloat(string name) { return Get(name, 0f); }
-		public void SetVector(string name, Vector4 value) { m_properties[name] = value; }
-		public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
 		public void SetTexture(string name, Texture value) { m_properties[name] = value; }
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
 		public void EnableKeyword(string keyword) { m_properties["#" + keyword] = true; }
 		public void DisableKeyword(string keyword) { m_properties.Remove("#" + keyword); }
-		public bool IsKeywordEnabled(string keyword) { return m_properties.ContainsKey("#" + keyword); }
 		public void SetTextureOffset(string name, Vector2 offset) { m_properties[name + "_ST_offset"] = offset; }
 		public Vector2 GetTextureOffset(string name) { return Get(name + "_ST_offset", Vector2.zero); }
 	}
@@ -59,10 +53,7 @@ namespace UnityEngine
 		public void Clear() { m_properties.Clear(); }
 		public void SetColor(string name, Color value) { m_properties[name] = value; }
 		public void SetFloat(string name, float value) { m_properties[name] = value; }
-		public void SetVector(string name, Vector4 value) { m_properties[name] = value; }
 		public void SetTexture(string name, Texture value) { m_properties[name] = value; }
-		public Color GetColor(string name) { return m_properties.TryGetValue(name, out object v) && v is Color c ? c : Color.white; }
-		public float GetFloat(string name) { return m_properties.TryGetValue(name, out object v) && v is float f ? f : 0f; }
 	}
 
 	public class Texture : Object
@@ -78,8 +69,6 @@ namespace UnityEngine
 		byte[] m_data = new byte[0];
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 		public bool LoadImage(byte[] data) { m_data = data ?? new byte[0]; return m_data.Length > 0; }
-		public byte[] EncodeToPNG() { return m_data; }
-		public void Apply() { }
 	}
 
 	public class RenderTexture : Texture
@@ -105,7 +94,7 @@ namespace UnityEngine
 		public Texture2D texture { get; internal set; }
 		public Rect rect { get; internal set; }
 		public Rect textureRect { get { return rect; } }
-		public Vector4 border { get; internal set; }
+		public Vector4 border { get; }
 		public Bounds bounds { get; internal set; }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
@@ -129,23 +118,20 @@ namespace UnityEngine
 			foreach (Vector3 v in vertices) b.Encapsulate(v);
 			bounds = b;
 		}
-		public void RecalculateNormals() { }
 		public void MarkDynamic() { }
 	}
 
 	public class Font : Object
 	{
-		public Material material { get; set; } = new Material((Shader)null);
+		public Material material { get; } = new Material((Shader)null);
 	}
 
 	public class Renderer : Component
 	{
 		Material[] m_materials = new Material[0];
 		public bool enabled { get; set; } = true;
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get; set; }
 		public Material sharedMaterial { get { return m_materials.Length > 0 ? m_materials[0] : null; } set { m_materials = new[] { value }; } }
 		public Material material
 		{
@@ -160,15 +146,12 @@ namespace UnityEngine
 		public Material[] materials { get { return m_materials; } set { m_materials = value ?? new Material[0]; } }
 		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 		public void SetPropertyBlock(MaterialPropertyBlock properties) { }
-		public void GetPropertyBlock(MaterialPropertyBlock dest) { }
 	}
 
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -182,14 +165,8 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		Vector3[] m_positions = new Vector3[0];
-		public int positionCount { get { return m_positions.Length; } set { System.Array.Resize(ref m_positions, value); } }
-		public void SetVertexCount(int count) { positionCount = count; }
 		public void SetPosition(int index, Vector3 position) { m_positions[index] = position; }
-		public Vector3 GetPosition(int index) { return m_positions[index]; }
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
 		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
-		public float startWidth { get; set; }
-		public float endWidth { get; set; }
 		public Color startColor { get; set; }
 		public Color endColor { get; set; }
 		public bool useWorldSpace { get; set; } = true;

@@ -63,9 +63,7 @@ namespace UnityEngine
 	{
 		readonly byte[] m_bytes;
 		public TextAsset() : this(new byte[0]) { }
-		public TextAsset(string text) : this(System.Text.Encoding.UTF8.GetBytes(text ?? "")) { }
 		internal TextAsset(byte[] bytes) { m_bytes = bytes; }
-		public byte[] bytes { get { return m_bytes; } }
 		public string text
 		{
 			get

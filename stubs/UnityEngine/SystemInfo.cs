@@ -8,10 +8,8 @@ namespace UnityEngine
 	{
 		public static string deviceUniqueIdentifier { get { return Environment.MachineName; } }
 		public static string deviceModel { get { return "StandIn"; } }
-		public static string deviceName { get { return Environment.MachineName; } }
 		public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
 		public static string processorType { get { return RuntimeInformation.ProcessArchitecture.ToString(); } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 		public static int systemMemorySize { get { return 2048; } }
 		public static int graphicsMemorySize { get { return 0; } }
 		public static string graphicsDeviceName { get { return "none"; } }

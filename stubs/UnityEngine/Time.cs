@@ -10,12 +10,9 @@ namespace UnityEngine
 		public static float unscaledTime { get; internal set; }
 		public static float unscaledDeltaTime { get; internal set; }
 		public static float fixedTime { get; internal set; }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float fixedDeltaTime { get; } = 0.02f;
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return time - PlayerLoop.s_levelLoadTime; } }
 		public static int frameCount { get; internal set; }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		public static float timeScale
 		{
 			get { return s_timeScale; }

@@ -70,7 +70,6 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 		public bool isDone { get { return m_task.IsCompleted; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public ThreadPriority threadPriority { get; set; }
 		public string error { get { Wait(); return m_error; } }
 		public byte[] bytes { get { Wait(); return m_bytes; } }
@@ -97,6 +96,5 @@ namespace UnityEngine
 		public void Dispose() { }
 
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? "").Replace("%20", "+"); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? "").Replace("+", " ")); }
 	}
 }

@@ -13,30 +13,6 @@ namespace UnityEngine
 		{
 		}
 
-		public AnimationCurve(params Keyframe[] keys)
-		{
-			this.keys = keys;
-		}
-
-		/// <summary>A copy of the keys, sorted by time. Setting replaces them all.</summary>
-		public Keyframe[] keys
-		{
-			get { return m_Keys.ToArray(); }
-			set
-			{
-				m_Keys.Clear();
-				if (value != null)
-				{
-					m_Keys.AddRange(value);
-					m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
-				}
-			}
-		}
-
-		public int length { get { return m_Keys.Count; } }
-
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
-
 		/// <summary>
 		/// Inserts a key in time order and returns its index, or -1 when a key already has that
 		/// time. The new key gets smooth tangents: the mean of the slopes to its neighbours

@@ -84,22 +84,11 @@ namespace UnityEngine
 				new Vector3(Math.Max(hi.x, point.x), Math.Max(hi.y, point.y), Math.Max(hi.z, point.z)));
 		}
 
-		public void Encapsulate(Bounds bounds)
-		{
-			Encapsulate(bounds.center - bounds.extents);
-			Encapsulate(bounds.center + bounds.extents);
-		}
-
 		/// <summary>Grows the size by amount on every axis (the extents by half of it).</summary>
 		public void Expand(float amount)
 		{
 			amount *= 0.5f;
 			m_Extents += new Vector3(amount, amount, amount);
-		}
-
-		public void Expand(Vector3 amount)
-		{
-			m_Extents += amount * 0.5f;
 		}
 
 		/// <summary>Squared distance from the point to the nearest point of the box; 0 inside.</summary>
@@ -111,16 +100,6 @@ namespace UnityEngine
 			float dy = point.y < lo.y ? lo.y - point.y : (point.y > hi.y ? point.y - hi.y : 0f);
 			float dz = point.z < lo.z ? lo.z - point.z : (point.z > hi.z ? point.z - hi.z : 0f);
 			return dx * dx + dy * dy + dz * dz;
-		}
-
-		public static bool operator ==(Bounds lhs, Bounds rhs)
-		{
-			return lhs.center == rhs.center && lhs.extents == rhs.extents;
-		}
-
-		public static bool operator !=(Bounds lhs, Bounds rhs)
-		{
-			return !(lhs == rhs);
 		}
 
 		public override bool Equals(object other)

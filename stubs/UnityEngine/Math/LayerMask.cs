@@ -22,12 +22,6 @@ namespace UnityEngine
 		public int value
 		{
 			get { return m_Mask; }
-			set { m_Mask = value; }
-		}
-
-		public static implicit operator int(LayerMask mask)
-		{
-			return mask.m_Mask;
 		}
 
 		public static implicit operator LayerMask(int intVal)

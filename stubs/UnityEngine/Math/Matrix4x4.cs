@@ -24,18 +24,9 @@ namespace UnityEngine
 		public float m23;
 		public float m33;
 
-		public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-		{
-			m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
-			m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
-			m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
-			m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
-		}
-
 		public float this[int row, int column]
 		{
 			get { return this[row + column * 4]; }
-			set { this[row + column * 4] = value; }
 		}
 
 		/// <summary>Column-major index: row + column * 4.</summary>
@@ -64,32 +55,7 @@ namespace UnityEngine
 					default: throw new IndexOutOfRangeException("Invalid matrix index!");
 				}
 			}
-			set
-			{
-				switch (index)
-				{
-					case 0: m00 = value; break;
-					case 1: m10 = value; break;
-					case 2: m20 = value; break;
-					case 3: m30 = value; break;
-					case 4: m01 = value; break;
-					case 5: m11 = value; break;
-					case 6: m21 = value; break;
-					case 7: m31 = value; break;
-					case 8: m02 = value; break;
-					case 9: m12 = value; break;
-					case 10: m22 = value; break;
-					case 11: m32 = value; break;
-					case 12: m03 = value; break;
-					case 13: m13 = value; break;
-					case 14: m23 = value; break;
-					case 15: m33 = value; break;
-					default: throw new IndexOutOfRangeException("Invalid matrix index!");
-				}
-			}
 		}
-
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 
 		public static Matrix4x4 identity
 		{
@@ -130,128 +96,9 @@ namespace UnityEngine
 			return m;
 		}
 
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
-		{
-			this = TRS(pos, q, s);
-		}
-
 		public Vector4 GetColumn(int index)
 		{
 			return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-		}
-
-		public Vector4 GetRow(int index)
-		{
-			return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-		}
-
-		public void SetColumn(int index, Vector4 column)
-		{
-			this[0, index] = column.x;
-			this[1, index] = column.y;
-			this[2, index] = column.z;
-			this[3, index] = column.w;
-		}
-
-		public void SetRow(int index, Vector4 row)
-		{
-			this[index, 0] = row.x;
-			this[index, 1] = row.y;
-			this[index, 2] = row.z;
-			this[index, 3] = row.w;
-		}
-
-		/// <summary>Transforms a position, with the perspective divide by w.</summary>
-		public Vector3 MultiplyPoint(Vector3 point)
-		{
-			float x = m00 * point.x + m01 * point.y + m02 * point.z + m03;
-			float y = m10 * point.x + m11 * point.y + m12 * point.z + m13;
-			float z = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-			float w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-			w = 1f / w;
-			return new Vector3(x * w, y * w, z * w);
-		}
-
-		/// <summary>Transforms a position by the affine part only (no projection).</summary>
-		public Vector3 MultiplyPoint3x4(Vector3 point)
-		{
-			return new Vector3(
-				m00 * point.x + m01 * point.y + m02 * point.z + m03,
-				m10 * point.x + m11 * point.y + m12 * point.z + m13,
-				m20 * point.x + m21 * point.y + m22 * point.z + m23);
-		}
-
-		/// <summary>Transforms a direction: no translation.</summary>
-		public Vector3 MultiplyVector(Vector3 vector)
-		{
-			return new Vector3(
-				m00 * vector.x + m01 * vector.y + m02 * vector.z,
-				m10 * vector.x + m11 * vector.y + m12 * vector.z,
-				m20 * vector.x + m21 * vector.y + m22 * vector.z);
-		}
-
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 t;
-				t.m00 = m00; t.m01 = m10; t.m02 = m20; t.m03 = m30;
-				t.m10 = m01; t.m11 = m11; t.m12 = m21; t.m13 = m31;
-				t.m20 = m02; t.m21 = m12; t.m22 = m22; t.m23 = m32;
-				t.m30 = m03; t.m31 = m13; t.m32 = m23; t.m33 = m33;
-				return t;
-			}
-		}
-
-		/// <summary>The general inverse; a singular matrix gives the zero matrix, as in Unity.</summary>
-		public Matrix4x4 inverse
-		{
-			get
-			{
-				double a00 = m00, a01 = m01, a02 = m02, a03 = m03;
-				double a10 = m10, a11 = m11, a12 = m12, a13 = m13;
-				double a20 = m20, a21 = m21, a22 = m22, a23 = m23;
-				double a30 = m30, a31 = m31, a32 = m32, a33 = m33;
-
-				double b00 = a00 * a11 - a01 * a10;
-				double b01 = a00 * a12 - a02 * a10;
-				double b02 = a00 * a13 - a03 * a10;
-				double b03 = a01 * a12 - a02 * a11;
-				double b04 = a01 * a13 - a03 * a11;
-				double b05 = a02 * a13 - a03 * a12;
-				double b06 = a20 * a31 - a21 * a30;
-				double b07 = a20 * a32 - a22 * a30;
-				double b08 = a20 * a33 - a23 * a30;
-				double b09 = a21 * a32 - a22 * a31;
-				double b10 = a21 * a33 - a23 * a31;
-				double b11 = a22 * a33 - a23 * a32;
-
-				double det = b00 * b11 - b01 * b10 + b02 * b09 + b03 * b08 - b04 * b07 + b05 * b06;
-				if (det == 0.0 || double.IsNaN(det) || double.IsInfinity(det))
-				{
-					return zero;
-				}
-				double inv = 1.0 / det;
-
-				Matrix4x4 r;
-				r.m00 = (float)((a11 * b11 - a12 * b10 + a13 * b09) * inv);
-				r.m01 = (float)((-a01 * b11 + a02 * b10 - a03 * b09) * inv);
-				r.m02 = (float)((a31 * b05 - a32 * b04 + a33 * b03) * inv);
-				r.m03 = (float)((-a21 * b05 + a22 * b04 - a23 * b03) * inv);
-				r.m10 = (float)((-a10 * b11 + a12 * b08 - a13 * b07) * inv);
-				r.m11 = (float)((a00 * b11 - a02 * b08 + a03 * b07) * inv);
-				r.m12 = (float)((-a30 * b05 + a32 * b02 - a33 * b01) * inv);
-				r.m13 = (float)((a20 * b05 - a22 * b02 + a23 * b01) * inv);
-				r.m20 = (float)((a10 * b10 - a11 * b08 + a13 * b06) * inv);
-				r.m21 = (float)((-a00 * b10 + a01 * b08 - a03 * b06) * inv);
-				r.m22 = (float)((a30 * b04 - a31 * b02 + a33 * b00) * inv);
-				r.m23 = (float)((-a20 * b04 + a21 * b02 - a23 * b00) * inv);
-				r.m30 = (float)((-a10 * b09 + a11 * b07 - a12 * b06) * inv);
-				r.m31 = (float)((a00 * b09 - a01 * b07 + a02 * b06) * inv);
-				r.m32 = (float)((-a30 * b03 + a31 * b01 - a32 * b00) * inv);
-				r.m33 = (float)((a20 * b03 - a21 * b01 + a22 * b00) * inv);
-				return r;
-			}
 		}
 
 		public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
@@ -277,28 +124,6 @@ namespace UnityEngine
 			r.m32 = lhs.m30 * rhs.m02 + lhs.m31 * rhs.m12 + lhs.m32 * rhs.m22 + lhs.m33 * rhs.m32;
 			r.m33 = lhs.m30 * rhs.m03 + lhs.m31 * rhs.m13 + lhs.m32 * rhs.m23 + lhs.m33 * rhs.m33;
 			return r;
-		}
-
-		public static Vector4 operator *(Matrix4x4 lhs, Vector4 v)
-		{
-			return new Vector4(
-				lhs.m00 * v.x + lhs.m01 * v.y + lhs.m02 * v.z + lhs.m03 * v.w,
-				lhs.m10 * v.x + lhs.m11 * v.y + lhs.m12 * v.z + lhs.m13 * v.w,
-				lhs.m20 * v.x + lhs.m21 * v.y + lhs.m22 * v.z + lhs.m23 * v.w,
-				lhs.m30 * v.x + lhs.m31 * v.y + lhs.m32 * v.z + lhs.m33 * v.w);
-		}
-
-		public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs)
-		{
-			return lhs.GetColumn(0) == rhs.GetColumn(0)
-				&& lhs.GetColumn(1) == rhs.GetColumn(1)
-				&& lhs.GetColumn(2) == rhs.GetColumn(2)
-				&& lhs.GetColumn(3) == rhs.GetColumn(3);
-		}
-
-		public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs)
-		{
-			return !(lhs == rhs);
 		}
 
 		public override bool Equals(object other)

@@ -30,7 +30,6 @@ namespace UnityEngine
 		public Vector3 eulerAngles
 		{
 			get { return ToEulerDegrees(this); }
-			set { this = Euler(value); }
 		}
 
 		/// <summary>Rotation by z degrees about forward, then x about right, then y about up.</summary>
@@ -60,11 +59,6 @@ namespace UnityEngine
 			float half = angle * Mathf.Deg2Rad * 0.5f;
 			float s = (float)Math.Sin(half);
 			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
-		}
-
-		public static Quaternion LookRotation(Vector3 forward)
-		{
-			return LookRotation(forward, Vector3.up);
 		}
 
 		/// <summary>
@@ -130,13 +124,6 @@ namespace UnityEngine
 			return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 		}
 
-		/// <summary>Angle in degrees of the rotation that takes a to b.</summary>
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			return dot > 1f - kEpsilon ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
-		}
-
 		public static Quaternion Normalize(Quaternion q)
 		{
 			float mag = (float)Math.Sqrt(Dot(q, q));
@@ -145,50 +132,6 @@ namespace UnityEngine
 				return identity;
 			}
 			return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
-		}
-
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			if (Dot(a, b) < 0f)
-			{
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			}
-			return Normalize(new Quaternion(
-				a.x + (b.x - a.x) * t,
-				a.y + (b.y - a.y) * t,
-				a.z + (b.z - a.z) * t,
-				a.w + (b.w - a.w) * t));
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float dot = Dot(a, b);
-			if (dot < 0f)
-			{
-				dot = -dot;
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			}
-			float wa;
-			float wb;
-			if (dot > 1f - kEpsilon)
-			{
-				wa = 1f - t;
-				wb = t;
-			}
-			else
-			{
-				double theta = Math.Acos(Math.Min(dot, 1f));
-				double sinTheta = Math.Sin(theta);
-				wa = (float)(Math.Sin((1.0 - t) * theta) / sinTheta);
-				wb = (float)(Math.Sin(t * theta) / sinTheta);
-			}
-			return Normalize(new Quaternion(
-				a.x * wa + b.x * wb,
-				a.y * wa + b.y * wb,
-				a.z * wa + b.z * wb,
-				a.w * wa + b.w * wb));
 		}
 
 		public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
@@ -211,16 +154,6 @@ namespace UnityEngine
 				point.x + rotation.w * tx + (rotation.y * tz - rotation.z * ty),
 				point.y + rotation.w * ty + (rotation.z * tx - rotation.x * tz),
 				point.z + rotation.w * tz + (rotation.x * ty - rotation.y * tx));
-		}
-
-		public static bool operator ==(Quaternion lhs, Quaternion rhs)
-		{
-			return Dot(lhs, rhs) > 1f - kEpsilon;
-		}
-
-		public static bool operator !=(Quaternion lhs, Quaternion rhs)
-		{
-			return !(lhs == rhs);
 		}
 
 		/// <summary>Rotation whose matrix has the given unit columns (right, up, forward).</summary>

@@ -7,22 +7,10 @@ namespace UnityEngine
 	{
 		public const int DefaultSeed = 12345;
 
-		private static int s_Seed = DefaultSeed;
 		private static System.Random s_Generator = new System.Random(DefaultSeed);
 
 		private Random()
 		{
-		}
-
-		/// <summary>Setting the seed restarts the sequence.</summary>
-		public static int seed
-		{
-			get { return s_Seed; }
-			set
-			{
-				s_Seed = value;
-				s_Generator = new System.Random(value);
-			}
 		}
 
 		/// <summary>A float in [0, 1].</summary>
