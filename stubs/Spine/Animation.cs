@@ -1,4 +1,4 @@
-// Stands in for Spine.Animation (spine-csharp): a named animation of a skeleton, its duration and its timelines (bone keys, events).
+// Stands in for Spine.Animation (spine-csharp): a named animation of a skeleton, its duration and its timelines (bone keys).
 using System;
 using System.Collections.Generic;
 
@@ -9,10 +9,6 @@ namespace Spine
 		public string name;
 		private float duration;
 		private readonly List<Timeline> timelines;
-		private EventTimeline m_eventTimeline;
-
-		/// <summary>The skeleton data this animation was added to (where its event kinds are looked up), if any.</summary>
-		public SkeletonData SkeletonData { get; internal set; }
 
 		public Animation(string name, List<Timeline> timelines, float duration)
 		{
@@ -21,17 +17,9 @@ namespace Spine
 			this.name = name;
 			this.timelines = timelines ?? new List<Timeline>();
 			this.duration = duration;
-			for (int i = 0; i < this.timelines.Count; i++)
-			{
-				if (this.timelines[i] is EventTimeline)
-				{
-					m_eventTimeline = (EventTimeline)this.timelines[i];
-					break;
-				}
-			}
 		}
 
-		/// <summary>An animation made in code: a name and a length in seconds; events and keys are added after.</summary>
+		/// <summary>An animation made in code: a name and a length in seconds; keys are added after.</summary>
 		public Animation(string name, float duration)
 			: this(name, new List<Timeline>(), duration)
 		{

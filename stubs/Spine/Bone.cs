@@ -24,7 +24,6 @@ namespace Spine
 		}
 
 		public float X { get { return x; } set { x = value; } }
-		public float Y { get { return y; } }
 		public float WorldX { get { return worldX; } }
 		public float WorldY { get { return worldY; } }
 		/// <summary>Degrees, counter-clockwise, in the skeleton's space.</summary>

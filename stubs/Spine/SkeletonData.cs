@@ -22,7 +22,6 @@ namespace Spine
 			skins.Add(defaultSkin);
 		}
 
-		public string Name { get { return name; } }
 		public Skin DefaultSkin { get { return defaultSkin; } }
 		public List<Animation> Animations { get { return animations; } }
 
@@ -50,7 +49,6 @@ namespace Spine
 		{
 			if (animation == null)
 				throw new ArgumentNullException("animation");
-			animation.SkeletonData = this;
 			animations.Add(animation);
 			return animation;
 		}
