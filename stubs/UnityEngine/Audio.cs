@@ -44,7 +44,6 @@ namespace UnityEngine
 			isPaused = true;
 			if (withChildren) foreach (ParticleSystem child in Children()) child.Pause(false);
 		}
-		public void Clear() { Clear(true); }
 		public void Clear(bool withChildren) { }
 		public void Simulate(float t, bool withChildren, bool restart)
 		{

@@ -53,29 +53,16 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
-		internal int m_hash;
-		internal float m_normalizedTime;
 		public float length { get { return Animator.StateLength; } }
 	}
 
-	// No animation clips are here: a state that is played counts as finished after one second.
+	// No animation clips are here: a state that is played lasts one second.
 	public class Animator : Behaviour
 	{
 		internal const float StateLength = 1f;
-		string m_state;
-		float m_startTime;
-		public float speed { get; } = 1f;
 		public void Play(string stateName) { Play(stateName, -1, 0f); }
-		public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
-		public void Play(string stateName, int layer, float normalizedTime)
-		{
-			m_state = stateName;
-			m_startTime = Time.time - normalizedTime * StateLength;
-		}
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-		{
-			return new AnimatorStateInfo { m_hash = (m_state ?? "").GetHashCode(), m_normalizedTime = (Time.time - m_startTime) * speed / StateLength };
-		}
+		public void Play(string stateName, int layer, float normalizedTime) { }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 	}
 
 	public class AssetBundle : Object

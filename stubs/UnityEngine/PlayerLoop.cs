@@ -27,7 +27,6 @@ namespace UnityEngine
 		static float s_fixedAccumulator;
 		static int s_pendingLevel = -1;
 		static readonly List<AsyncOperation> s_pendingOps = new List<AsyncOperation>();
-		internal static float s_levelLoadTime;
 
 		/// <summary>Seconds of game time that one frame takes (before Time.timeScale).</summary>
 		public static float FrameStep = 1f / 30f;
@@ -70,7 +69,6 @@ namespace UnityEngine
 				if (go.transform.parent == null && !go.m_dontDestroyOnLoad) go.DestroyNow();
 			loadedLevel = buildIndex;
 			loadedLevelName = scene.name;
-			s_levelLoadTime = Time.time;
 			using (DeferAwake()) scene.build?.Invoke();
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
 				if (Alive(mb) && mb.gameObject.activeInHierarchy) Message(mb, "OnLevelWasLoaded", buildIndex, false);
@@ -439,7 +437,6 @@ namespace UnityEngine
 			s_deferDepth = s_assetDepth = 0;
 			s_fixedAccumulator = 0f;
 			s_pendingLevel = -1;
-			s_levelLoadTime = 0f;
 			loadedLevel = -1;
 			loadedLevelName = "";
 			QuitRequested = false;

@@ -50,7 +50,6 @@ namespace UnityEngine
 	public class MaterialPropertyBlock
 	{
 		readonly Dictionary<string, object> m_properties = new Dictionary<string, object>();
-		public void Clear() { m_properties.Clear(); }
 		public void SetColor(string name, Color value) { m_properties[name] = value; }
 		public void SetFloat(string name, float value) { m_properties[name] = value; }
 		public void SetTexture(string name, Texture value) { m_properties[name] = value; }

@@ -43,11 +43,6 @@ namespace UnityEngine
 			set { m_Height = value; }
 		}
 
-		public Vector2 position
-		{
-			get { return new Vector2(m_XMin, m_YMin); }
-		}
-
 		public Vector2 min
 		{
 			get { return new Vector2(xMin, yMin); }
