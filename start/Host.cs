@@ -47,8 +47,11 @@ namespace HiddenHeart.Start
 
 		public const string Help =
 			"commands:\n" +
-			"  click NAME       click the active object of that name (or path a/b/c), else the open native dialog's\n" +
-			"                   button of that label or the immediate-mode GUI's button of that text, and run a frame\n" +
+			"  click NAME       tap the active object of that name (or path a/b/c): Mouse0 goes down where it is and the\n" +
+			"                   tap reaches it, unless a collider of a panel of a higher depth covers that place; else the\n" +
+			"                   open native dialog's button of that label or the immediate-mode GUI's button of that text;\n" +
+			"                   and run a frame\n" +
+			"  press NAME       press the active object of that name and hold it (release NAME lets it go), and run a frame\n" +
 			"  type NAME TEXT   type TEXT into the input of that name, press Return and run a frame\n" +
 			"  key KEYCODE      press a key (Escape, Space, A, Mouse0, ...) and run a frame\n" +
 			"  wait SECONDS     let that much game time pass\n" +
@@ -97,6 +100,9 @@ namespace HiddenHeart.Start
 			m_out.WriteLine("server " + ServerUrl);
 			PlayerLoop.Reset();
 			PlayerLoop.BeforeFrame = WaitForRequests;
+			// The device's clock goes on by a thirtieth of a second a frame that the start runs (a wait
+			// moves it by its seconds), so a plain run keeps the game's clock with it.
+			CodeStage.AntiCheat.Detectors.SpeedHackDetector.DeviceClock = () => Time.frameCount / 30.0;
 			Scenes.Register();
 			m_out.WriteLine("level scripts: " + string.Join(", ", FsmLoader.RegisterLevelScripts()));
 			int index = SceneIndex(scene);
@@ -136,6 +142,8 @@ namespace HiddenHeart.Start
 			switch (words[0].ToLowerInvariant())
 			{
 				case "click": Click(arg); break;
+				case "press":
+				case "release": Press(arg, words[0] == "press"); break;
 				case "type": Type(arg); break;
 				case "key":
 					Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
@@ -165,7 +173,9 @@ namespace HiddenHeart.Start
 			return !PlayerLoop.QuitRequested;
 		}
 
-		// A click reaches the object as the game's UI delivers it: the OnClick message; with no such
+		// A click is a tap where the object is: the mouse button goes down there for a frame, and the
+		// tap reaches the object as the game's UI delivers it, the OnClick message, unless a collider of
+		// a panel of a higher depth covers that place (the UI camera's ray hits that first); with no such
 		// object, the open native dialog's button of that label is pressed.
 		void Click(string name)
 		{
@@ -182,8 +192,47 @@ namespace HiddenHeart.Start
 				if (!GUI.Press(name) && !m_quiet) m_out.WriteLine("nothing active is named " + name);
 				return;
 			}
-			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			Vector3 at = target.transform.position;
+			UICamera.lastEventPosition = Input.mousePosition = new Vector3(Screen.width * 0.5f + at.x, Screen.height * 0.5f + at.y, 0f);
+			Input.Press(KeyCode.Mouse0);
+			GameObject cover = Cover(target, at);
+			if (cover != null && !m_quiet) m_out.WriteLine(name + " is covered by " + cover.name);
+			(cover ?? target).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			PlayerLoop.RunFrame();
+		}
+
+		// A press on an object (NGUI's OnPress message), held until its release.
+		void Press(string name, bool pressed)
+		{
+			GameObject target = GameObject.Find(name);
+			if (target == null) m_out.WriteLine("nothing active is named " + name);
+			else { target.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver); PlayerLoop.RunFrame(); }
+		}
+
+		// The object whose collider, in a panel above the target's, lies over that place; null when none does.
+		static GameObject Cover(GameObject target, Vector3 at)
+		{
+			int depth = PanelDepth(target);
+			foreach (Collider collider in UnityEngine.Object.FindObjectsOfType<Collider>())
+			{
+				Bounds bounds = collider.bounds;
+				if (collider.enabled && PanelDepth(collider.gameObject) > depth && !Within(target.transform, collider.transform)
+					&& at.x >= bounds.min.x && at.x <= bounds.max.x && at.y >= bounds.min.y && at.y <= bounds.max.y)
+					return collider.gameObject;
+			}
+			return null;
+		}
+
+		static int PanelDepth(GameObject go)
+		{
+			UIPanel panel = go.GetComponentInParent<UIPanel>();
+			return panel != null ? panel.depth : 0;
+		}
+
+		static bool Within(Transform t, Transform root)
+		{
+			for (; t != null; t = t.parent) if (t == root) return true;
+			return false;
 		}
 
 		// A console command, as typed into the game's console: the local player controller runs it
@@ -216,8 +265,8 @@ namespace HiddenHeart.Start
 		/// <summary>
 		/// What the screen shows: the active objects, indented by depth, each with what its widgets
 		/// show: a label's text, a button (and whether it can be clicked), a toggle's state, a sprite's
-		/// name (a blank sprite's colour when it is not white), an input's value, a pawn's health (and its speed when an effect changed it), the match's state, the HUD's messages, a healing
-		/// shrine's pool, the shaken camera's offset, where it views and how wide (what the player controller frames) and the camera's effects (grayscale, flash, warning).
+		/// name (a blank sprite's colour when it is not white), a faded widget's alpha, an input's value, a named sprite that a sprite renderer draws (the hit digits, lowest first, and their marks), a pawn's health (its hit reaction or knockback while it plays, and its speed when an effect changed it), the match's state, the HUD's messages, a healing
+		/// shrine's pool, the shaken camera's offset, where it views and how wide (what the player controller frames), the camera's effects (grayscale, flash, warning), the world's tint, flash and grayscale (a zone's sprite materials) and what each audio source plays.
 		/// </summary>
 		public static string Show()
 		{
@@ -234,16 +283,26 @@ namespace HiddenHeart.Start
 			{
 				if (c is Telnolor.HiddenHeart.Level.HHHealingShrine shrine) sb.Append(" [pool ").Append(shrine.Health).Append(shrine.enabled ? "]" : ", off]");
 				if (c is Behaviour b && !b.enabled) continue;
+				if (c is AudioSource audio && audio.isPlaying) sb.Append(" [plays ").Append(audio.clip.name).Append(']');
+				if (c is Telnolor.HiddenHeart.Level.HHLevelZoneCreator zone && zone.WorldSpriteMaterials[1] is Material world)
+				{
+					if (world.color != Color.white) sb.AppendFormat(CultureInfo.InvariantCulture, " [tint {0:0.00} {1:0.00} {2:0.00}]", world.color.r, world.color.g, world.color.b);
+					if (world.GetFloat("_FlashAmount") > 0f) sb.AppendFormat(CultureInfo.InvariantCulture, " [flash {0:0.00}]", world.GetFloat("_FlashAmount"));
+					if (world.IsKeywordEnabled("GRAYSCALE_FX_ON")) sb.Append(" [grayscale]");
+				}
 				if (c is UILabel label && label.text.Length > 0) sb.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
 				else if (c is UIButton button) sb.Append(button.isEnabled ? " [button]" : " [button, disabled]");
 				else if (c is UIToggle toggle) sb.Append(toggle.value ? " [toggle on]" : " [toggle off]");
 				else if (c is UISprite sprite && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append(" [sprite ").Append(sprite.spriteName).Append(']');
+				else if (c is SpriteRenderer rendered && rendered.sprite != null && rendered.sprite.name.Length > 0) sb.Append(" [sprite ").Append(rendered.sprite.name).Append(']');
 				else if (c is UISprite tinted && tinted.color != Color.white) sb.AppendFormat(CultureInfo.InvariantCulture, " [color {0:0.00} {1:0.00} {2:0.00}]", tinted.color.r, tinted.color.g, tinted.color.b);
 				else if (c is UIInput input) sb.Append(" [input \"").Append(input.value).Append("\"]");
 				else if (c is UnityEngine.UI.Text text && text.text.Length > 0) sb.Append(" \"").Append(text.text).Append('"');
 				else if (c is PlayMakerFSM fsm && fsm.Fsm.ActiveState != null) sb.Append(" [fsm ").Append(fsm.Fsm.ActiveState.Name).Append(']');
 				else if (c is Telnolor.Core.NxGameInfo game && game.currentState != null && game.currentState.currentState != null) sb.Append(" [state ").Append(game.currentState.currentState).Append(']');
 				else if (c is Telnolor.Engine.NxGamePawn pawn) sb.Append(" [hp ").Append(pawn.Health).Append('/').Append(pawn.HealthMax).Append(']');
+				if (c is UIWidget faded && faded.alpha < 1f) sb.Append(" [alpha ").Append(faded.alpha.ToString("0.00", CultureInfo.InvariantCulture)).Append(']');
+				if (c is Telnolor.HiddenHeart.HHGamePawn hit && (hit.SpecialMove == Telnolor.HiddenHeart.HHGamePawn.ESpecialMove.SM_HitReaction || hit.SpecialMove == Telnolor.HiddenHeart.HHGamePawn.ESpecialMove.SM_Knockback)) sb.Append(" [").Append(hit.SpecialMove).Append(']');
 				if (c is Telnolor.HiddenHeart.HHGamePawn speeded && speeded.SpeedRateMultiplier != 1f) sb.Append(" [speed x").Append(speeded.SpeedRateMultiplier.ToString("0.##", CultureInfo.InvariantCulture)).Append(']');
 				else if (c is Telnolor.HiddenHeart.CameraExtend.HHCameraShake) sb.AppendFormat(CultureInfo.InvariantCulture, " [at {0:0.00} {1:0.00}] [view {2:0.00} {3:0.00}, size {4:0.00}]", t.localPosition.x, t.localPosition.y, t.position.x, t.position.y, t.GetComponent<Camera>().orthographicSize);
 				else if (c is Telnolor.HiddenHeart.CameraExtend.HHPostProcess post)

@@ -30,7 +30,7 @@ namespace HiddenHeart.Start
 			PlayerLoop.RegisterScene(Boot, "Boot", BuildBoot);
 			PlayerLoop.RegisterScene((int)LEVEL.ENTRY, "Entry", BuildEntry);
 			PlayerLoop.RegisterScene((int)LEVEL.FRONTEND, "Frontend", BuildFrontend);
-			PlayerLoop.RegisterScene((int)EScene.LoadMaterial, "Tutorial", () => BuildMatch(typeof(HHTutorialGame), "ScenarioLoading", Loading<HHScenarioLoadingScene>));
+			PlayerLoop.RegisterScene((int)EScene.LoadMaterial, "Tutorial", () => BuildMatch(typeof(HHTutorialGame), "TutorialLoading", Loading<HHTutorialLoadingScene>));
 			PlayerLoop.RegisterScene((int)EScene.LoadParticle, "COOP", () => BuildMatch(typeof(HHCOOPSkirmishGame), "COOPLoading", COOPLoading));
 			PlayerLoop.RegisterScene((int)NxWorldInfo.GameLevel.ELVL_HHRUMBLEGAME, "Arena", () => BuildMatch(typeof(HHArenaGame), "ArenaLoading", ArenaLoading));
 			Match(EScene.LoadCloth, "Scenario", typeof(HHScenarioGame), "ScenarioLoading", Loading<HHScenarioLoadingScene>);
@@ -52,10 +52,12 @@ namespace HiddenHeart.Start
 			PlayerLoop.RegisterScene((int)level, name, () => BuildMatch(gameClass, loadingName, loading));
 		}
 
-		// Level 0: the boot scene: its camera, and the expansion-file check, which goes on to level 1.
+		// Level 0: the boot scene: its camera, the localized texts (which the expansion file's failure
+		// shows), and the expansion-file check, which goes on to level 1.
 		static void BuildBoot()
 		{
 			Camera();
+			new GameObject("HHLocalizedTextDataManager").AddComponent<Telnolor.HiddenHeart.Archetype.HHLocalizedTextDataManager>();
 
 			var downloader = new GameObject("HHGooglePlayObbDownloader").AddComponent<HHGooglePlayObbDownloader>();
 			downloader.goDownloadingRoot = Child(downloader.gameObject, "DownloadingRoot");
@@ -85,6 +87,8 @@ namespace HiddenHeart.Start
 			Camera();
 			WorldInfo();
 			var hud = HudRoot<HHFrontendController>();
+			// The frontend's UI camera, whose view the character info's viewport takes.
+			hud.GetComponentInChildren<Camera>().tag = "UICamera";
 			hud.gameObject.AddComponent<HHPlayerInfoMgr>();
 			hud.QuickMenuIconInfos = QuickMenuIcons();
 			hud.WebViewPrefab = WebViewPopup;
@@ -115,21 +119,32 @@ namespace HiddenHeart.Start
 			LevelAssets.Navigation();
 			// What tells the level scripts of the match (its events: match in progress, pawn dead, boss ...).
 			new GameObject("playMakerEventBroadcaster").AddComponent<Telnolor.HiddenHeart.PlayMaker.playMakerEventBroadcaster>();
+			// What records the match with Everyplay when the player turned recording on.
+			new GameObject("EveryplayHelper").AddComponent<Telnolor.HiddenHeart.HHEveryplayHelper>();
 			var hud = HudRoot<HHBackendController>();
 			GameObject.Find("Main Camera").AddComponent<Telnolor.HiddenHeart.CameraExtend.HHCameraShake>();
 			var camera = GameObject.Find("Main Camera").AddComponent<Telnolor.HiddenHeart.CameraExtend.HHCamera>();
 			typeof(Telnolor.HiddenHeart.CameraExtend.HHCamera).GetField("_UICamera", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(camera, hud.GetComponentInChildren<Camera>());
 			hud._scenePrefabs = new[]
 			{
-				Screen(GAMEHUD_SCENE.SCENARIO_HUD, Prefab("ScenarioHUD", go => Fill(go.AddComponent<HHScenarioHUD>(), typeof(HHBackendHudBase)))),
+				Screen(GAMEHUD_SCENE.SCENARIO_HUD, Prefab("ScenarioHUD", ScenarioHUD)),
 				Screen(GAMEHUD_SCENE.COOP_HUD, Prefab("COOPHUD", go => Fill(go.AddComponent<Telnolor.HiddenHeart.GameHUD.Backend.HHCOOPHUD>(), typeof(HHBackendHudBase)))),
 				Screen(GAMEHUD_SCENE.ARENA_HUD, Prefab("ArenaHUD", ArenaHUD)),
 				Screen(GAMEHUD_SCENE.INGAME_RESULT, Prefab("BackendResult", BackendResult)),
 			};
 			hud._InGamePausePrefab = Prefab("GamePausePopup", GamePausePopup);
-			// Without the revival item the popup ends the match in its Awake and is gone in that frame,
-			// so the start says where it was held.
-			hud._InGameRevivalPrefab = Prefab("RevivalPopup", go => { go.AddComponent<Shown>(); Fill(go.AddComponent<HHRevivalPopup>()); });
+			hud._InGameSettingPrefab = Prefab("InGameSettingPopup", OptionPopup);
+			// The revival popup: its message and its revive and end buttons. Without the revival item it
+			// ends the match in its Awake and is gone in that frame, so the start says where it was held.
+			hud._InGameRevivalPrefab = Prefab("RevivalPopup", go =>
+			{
+				go.AddComponent<Shown>();
+				var revival = go.AddComponent<HHRevivalPopup>();
+				revival.RevivalMsg = (HHUILabel)Label<HHUILabel>(go, "RevivalMsg", "");
+				revival.RevivalMsg.LocalizedTextKey = "REVIVAL_MSG";
+				Button(go, "btnRevival", "REVIVE", revival, "onClickedRevival");
+				Button(go, "btnEnd", "END", revival, "onClickedEnd");
+			});
 			foreach (var part in TeamHudParts)
 				Resources.Register(part.Key, Prefab(part.Key, go =>
 				{
@@ -152,14 +167,42 @@ namespace HiddenHeart.Start
 				}));
 			Resources.Register("PortraitArenaPrefab", Prefab("PortraitArenaPrefab", PortraitArena));
 			// The sprites the team HUD pools (hit digits, selection circles) and the hit digits' art:
-			// 0 to 9, the miss and the critical marks (blank).
+			// 0 to 9, the evade, miss and critical marks (blank, named by what they show).
 			foreach (string name in new[] { "SpriteRendererPrefab", "SelectionCirclePrefab" })
 				Resources.Register(name, Prefab(name, go => go.AddComponent<SpriteRenderer>()));
-			var digits = ScriptableObject.CreateInstance<HHSpriteAssets>();
-			digits.SpriteCollection = new Sprite[13];
+			HHSpriteAssets digits = BlankSprites(13);
 			for (int i = 0; i < digits.SpriteCollection.Length; ++i)
-				digits.SpriteCollection[i] = Sprite.Create(new Texture2D(16, 16), new Rect(0f, 0f, 16f, 16f), new Vector2(0.5f, 0.5f));
+				digits.SpriteCollection[i].name = i < 10 ? i.ToString() : new[] { "Evade", "Miss", "Critical" }[i - 10];
 			Resources.Register("DamageSpriteAssets", digits);
+			// The panel of the items taken into the match: an icon an entry item, and their art (blank).
+			Resources.Register("PlayConsumableItemInfoPrefab", Prefab("PlayConsumableItemInfoPrefab", go =>
+			{
+				for (int i = 0; i < 2; ++i)
+					Child(go, "Icon" + i).AddComponent<SpriteRenderer>();
+				TeamHudPart(go, typeof(Telnolor.HiddenHeart.HUD.HHUIPlayConsumableItemInfo));
+			}));
+			Resources.Register("PlayConsumableItemSpriteAssets", BlankSprites(2));
+		}
+
+		static HHSpriteAssets BlankSprites(int count)
+		{
+			var sprites = ScriptableObject.CreateInstance<HHSpriteAssets>();
+			sprites.SpriteCollection = new Sprite[count];
+			for (int i = 0; i < count; ++i)
+				sprites.SpriteCollection[i] = Sprite.Create(new Texture2D(16, 16), new Rect(0f, 0f, 16f, 16f), new Vector2(0.5f, 0.5f));
+			return sprites;
+		}
+
+		// The scenario's HUD and the parts that the game shows and hides by name: the boss's name
+		// (shown when the boss enters) and the wave, each with its label, the pause button, the
+		// squad's and the ally's portraits and the minimap.
+		static void ScenarioHUD(GameObject go)
+		{
+			Fill(go.AddComponent<HHScenarioHUD>(), typeof(HHBackendHudBase));
+			Label(go, "BossName", "").gameObject.SetActive(false);
+			Label(go, "Wave", "");
+			foreach (string part in new[] { "PauseButton", "MyPawn", "AliancePawn", "Minimap" })
+				Child(go, part);
 		}
 
 		// A part of the team HUD: its class with its fields filled, and the foreground of each gauge.
@@ -237,15 +280,43 @@ namespace HiddenHeart.Start
 		static void BackendResult(GameObject go)
 		{
 			var result = go.AddComponent<HHBackendResult>();
-			// The success banners under one root, which a loss hides; the failed banner with its text.
+			// The success banners and grade marks under one root, which a loss hides; the failed banner
+			// with its label (the game gives it its text).
 			GameObject success = Child(go, "Result_Success");
-			result.Result_Success_Stronghold = Child(success, "Result_Success_Stronghold");
-			result.Result_Success_Common = Child(success, "Result_Success_Common");
+			foreach (string banner in new[] { "Result_Success_Stronghold", "Result_Success_Common", "Reuslt_Success_GradeSilver", "Reuslt_Success_GradeGold" })
+				typeof(HHBackendResult).GetField(banner).SetValue(result, Child(success, banner));
 			result.Result_Fail = Child(go, "Result_Fail");
-			Label<HHUILabel>(result.Result_Fail, "Label", "FAILED");
+			Label<HHUILabel>(result.Result_Fail, "Label", "");
+			// A hero's card (portrait, level, level-up mark, exp bar with its texts, grade), copied for each hero.
+			result.CharacterRoot = Child(go, "CharacterRoot");
+			GameObject card = Child(result.CharacterRoot, "Char0");
+			card.AddComponent<UITexture>();
+			Label(card, "lblLevel", "");
+			Child(card, "LevelUp");
+			GameObject exp = Child(card, "CharExp");
+			exp.AddComponent<UIProgressBar>();
+			foreach (string text in new[] { "lblExp", "lblExpValue", "lblExpPercent" })
+				Label(exp, text, text == "lblExp" ? "EXP" : "");
+			Child(card, "Rank");
+			// A reward slot (the closed box and what it opens to), copied for each box opened.
+			result.trRewardRoot = Child(go, "trRewardRoot").transform;
+			GameObject slot = Child(result.trRewardRoot.gameObject, "Reward0");
+			slot.AddComponent<UIEventTrigger>();
+			Child(slot, "Background").AddComponent<UISprite>();
+			Child(slot, "Texture").AddComponent<UITexture>();
+			foreach (string part in new[] { "Box", "Grade", "Gold", "Crystal" })
+				Child(slot, part);
 			Fill(result);
+			// The slot of a box's reward, which a won stage's boxes fill (clones beside it for more): the box and what it opens to.
+			GameObject reward = Child(result.trRewardRoot.gameObject, "Reward0");
+			Child(reward, "Background").AddComponent<UISprite>();
+			Child(reward, "Texture").AddComponent<UITexture>();
+			foreach (string name in new[] { "Box", "Grade", "Gold", "Crystal" })
+				Child(reward, name);
 			Child(go, "UserInfo");
-			result.btnExit.onClick.Add(new EventDelegate(result, "OnClicked_Exit"));
+			foreach (string button in new[] { "Exit", "NextStage", "Retry" })
+				((UIButton)typeof(HHBackendResult).GetField("btn" + button).GetValue(result)).onClick.Add(new EventDelegate(result, "OnClicked_" + button));
+			Button(result.ShareEveryPlayRoot, "btnShareEveryplay", "SHARE", result, "OnClicked_ShowEveryplay");
 		}
 
 		// The pause popup: its title and the buttons that it wires by name when it starts.
@@ -277,6 +348,9 @@ namespace HiddenHeart.Start
 			{ "BossApearPrefab", typeof(Telnolor.HiddenHeart.HUD.HHAnimatorHelper) },
 			{ "GoSignPrefab", typeof(Telnolor.HiddenHeart.HUD.HHAnimatorHelper) },
 			{ "TreasureBoxPrefab", typeof(Telnolor.HiddenHeart.HUD.HHDroppedTreasureBoxHelper) },
+			{ "BossSignPrefab", typeof(HHBossIndicatorHelper) },
+			{ "EarnedTreasureBoxPrefab", typeof(Telnolor.HiddenHeart.HUD.HHEarnedTreasureBoxHelper) },
+			{ "GameTimePrefab", typeof(Telnolor.HiddenHeart.HUD.HHDisplayGameTimeHelper) },
 		};
 
 		// A mode's loading screen: its progress bar, step and tip, the featured character.
@@ -367,6 +441,8 @@ namespace HiddenHeart.Start
 			Child(root, "PopupRoot");
 			var hud = root.AddComponent<T>();
 			hud._popupMessagePrefab = Prefab("PopupMessage", go => go.AddComponent<HHPopupMessage>());
+			// What the HUD makes as it starts: the localized texts, loaded before a screen asks for one.
+			hud._essentialObjects = new[] { new HHGameHUDControllerBase.EssentialObject { _objectName = "", _className = typeof(Telnolor.HiddenHeart.Archetype.HHLocalizedTextDataManager).Name } };
 			return hud;
 		}
 
@@ -380,16 +456,20 @@ namespace HiddenHeart.Start
 
 		// --- the screens ---
 
-		// One logo, shown for a second.
+		// One logo, faded in, shown for a third of a second and faded out.
 		static void LogoScene(GameObject go)
 		{
 			GameObject logo = Label(go, "Logo", "TELNOLOR").gameObject;
-			logo.AddComponent<HHLogoExposureController>()._exposureTime = 1f;
+			var exposure = logo.AddComponent<HHLogoExposureController>();
+			exposure._exposureTime = 0.3f;
+			exposure._fadeIn = exposure._fadeOut = true;
 			go.AddComponent<HHLogoScene>()._logoObjects = new[] { logo };
 		}
 
-		// The login: the guest and Facebook buttons, the terms to agree to on the first start, the
-		// curtain over the screen while a request runs, and the nickname form of a new player.
+		// The login: the guest and Facebook buttons, the terms to agree to on the first start (a panel
+		// over the screen with the terms' and the privacy policy's pages, each between its LeftTop and
+		// RightBottom corners, and their toggles), the curtain over the screen while a request runs, and
+		// the nickname form of a new player.
 		static void LoginScene(GameObject go)
 		{
 			var login = go.AddComponent<HHLoginScene>();
@@ -398,8 +478,17 @@ namespace HiddenHeart.Start
 			login.btnGuestLogin = Button(go, "btnGuestLogin", "GUEST");
 			login.btnFacebookLogin = Button(go, "btnFacebookLogin", "FACEBOOK");
 			login.TermsRoot = Child(go, "Terms");
-			Toggle(login.TermsRoot, "AgreeTerms");
-			Toggle(login.TermsRoot, "AgreePrivacy");
+			login.TermsRoot.AddComponent<UIPanel>().depth = 1;
+			login.TermsRoot.AddComponent<BoxCollider>().size = new Vector3(1280f, 720f, 0f);
+			foreach (string page in new[] { "Terms", "Privacy" })
+			{
+				GameObject view = Child(login.TermsRoot, page + "WebView");
+				view.AddComponent<UIWidget>();
+				float left = page == "Terms" ? -600f : 20f;
+				Child(view, "LeftTop").transform.localPosition = new Vector3(left, 300f, 0f);
+				Child(view, "RightBottom").transform.localPosition = new Vector3(left + 580f, -200f, 0f);
+				Toggle(login.TermsRoot, "Agree" + page).transform.localPosition = new Vector3(left + 290f, -250f, 0f);
+			}
 			login.TermsRoot.SetActive(false);
 			login.Curtain = Child(go, "Curtain");
 			login.Curtain.SetActive(false);
@@ -411,8 +500,8 @@ namespace HiddenHeart.Start
 			login.NicknameRoot.SetActive(false);
 		}
 
-		// The text notice: a page of notices (title, text, date), the "don't show again" toggle and
-		// the close button.
+		// The text notice: a page of notices (title, text, date), the page toggles (the first one, which
+		// the popup copies for each page), the "don't show again" toggle and the close button.
 		static void NoticePopup(GameObject go)
 		{
 			go.AddComponent<HHNoticePopup>();
@@ -426,25 +515,47 @@ namespace HiddenHeart.Start
 				Label(item, "Description", "");
 				Label(item, "Date", "");
 			}
+			UIToggle page = Toggle(Child(root, "PageArea"), "Page");
+			page.gameObject.AddComponent<UISprite>().width = 40;
+			page.group = 6;
 			Toggle(root, "DoNotShowAgain");
 			Button(root, "btnExit", "CLOSE");
-			root.SetActive(false);
 		}
 
 		// The lobby: a button a screen, named after it (the lobby opens the screen its name says); the
-		// world map's button is a mode with its lock (open from the level of its constraint); the daily
-		// ad's button with its tooltip, which a first tap shows and a tap while it shows plays the ad.
+		// world map's and the co-op list's buttons are modes with their locks (open from the level of its constraint); the daily
+		// ad's button with its tooltip, which a first tap shows and a tap while it shows plays the ad;
+		// the background blur that fades out on entering and in before another screen, the alerts of
+		// the squad, mail and refinery buttons, and the popup that shows an ad's crest or item.
 		static void LobbyScene(GameObject go)
 		{
 			var lobby = go.AddComponent<HHLobbyScene>();
 			foreach (GAMEHUD_SCENE scene in MainScreens.Keys)
 				Button(go, scene.ToString(), scene.ToString());
-			GameObject map = go.transform.Find(GAMEHUD_SCENE.WORLD_MAP.ToString()).gameObject;
-			lobby.ModeObjects = new[] { new HHLobbyScene.ModeObject { Type = MatchType.SCENARIO, Root = map, LockObj = Child(map, "Lock") } };
+			lobby.CharacterAlertObj = Child(go.transform.Find(GAMEHUD_SCENE.SQUAD_MANAGEMENT.ToString()).gameObject, "Alert");
+			lobby.MailAlertObj = Child(go.transform.Find(GAMEHUD_SCENE.MESSAGE_BOX.ToString()).gameObject, "Alert");
+			lobby.RefineryAlertObj = Child(go.transform.Find(GAMEHUD_SCENE.REFINERY.ToString()).gameObject, "Alert");
+			lobby.MailAlertObj.SetActive(false);
+			lobby.RefineryAlertObj.SetActive(false);
+			lobby.ItemPopupPrefab = Prefab("ItemPopup", ItemPopup);
+			GameObject map = go.transform.Find(GAMEHUD_SCENE.WORLD_MAP.ToString()).gameObject, coop = go.transform.Find(GAMEHUD_SCENE.COOP_LIST.ToString()).gameObject;
+			lobby.ModeObjects = new[] { new HHLobbyScene.ModeObject { Type = MatchType.SCENARIO, Root = map, LockObj = Child(map, "Lock") }, new HHLobbyScene.ModeObject { Type = MatchType.COOP, Root = coop, LockObj = Child(coop, "Lock") } };
 			Button(go, "btnUnityAds", "AD", lobby, "OnClicked_UnityAds");
 			lobby.tpAdTooltip = Child(go, "AdTooltip").AddComponent<TweenPosition>();
 			lobby.tpAdTooltip.enabled = false;
 			lobby.lblAdTooltip = (HHUILabel)Label<HHUILabel>(lobby.tpAdTooltip.gameObject, "lblAdTooltip", "");
+			lobby.sprBackgroundBlur = Child(go, "BackgroundBlur").AddComponent<UISprite>();
+		}
+
+		// The item popup that shows a received item or crest: its root (shown once the item is known), the title,
+		// the icon with its back and grades, the name, the text and the OK button that closes it.
+		static void ItemPopup(GameObject go)
+		{
+			var popup = go.AddComponent<HHItemPopup>();
+			Fill(popup);
+			Label(popup.btnOK.gameObject, "Label", "OK");
+			popup.btnOK.onClick.Add(new EventDelegate(popup, "OnClicked_OK"));
+			popup.root.SetActive(false);
 		}
 
 		// A main screen: its class with its fields filled, and the objects its code looks up.
@@ -520,26 +631,34 @@ namespace HiddenHeart.Start
 			Child(effect.gameObject, "Skeleton").AddComponent<HHSkeletonAnimation>().skeletonDataAsset = asset;
 		}
 
-		// The world map: one theme (the first, Normal; the stage data has no other) whose stage slots
-		// are named by their number, each a button with its label and its Deactive mark, the buttons
-		// to the theme before and after, the tween that slides the themes' root, and the scenario
-		// ready popup.
+		// The world map: two themes (Normal and Theme2) whose stage slots are named by their number,
+		// each a button with its label and its Deactive mark, and whose scale tween plays as it
+		// leaves and enters; the buttons to the theme before and after, the tween that slides the
+		// themes' root, and the scenario ready popup.
 		static void WorldMapScene(GameObject go)
 		{
 			var map = go.GetComponent<HHWorldMapScene>();
-			var theme = Child(map.trMapObjRoot.gameObject, "Theme1").AddComponent<HHWorldMapSceneTheme>();
-			theme.type = StageType.Normal;
-			theme.ActiveTweeners = new UITweener[0];
-			for (int i = 1; i <= 3; ++i)
+			foreach (StageType type in new[] { StageType.Normal, StageType.Theme2 })
 			{
-				UIButton stage = Button(theme.gameObject, i.ToString(), "");
-				Label(stage.gameObject, "Label", "");
-				Child(stage.gameObject, "Deactive");
-				var click = new EventDelegate(theme, "OnClickedStage");
-				click.parameters[0].obj = stage.gameObject;
-				stage.onClick.Add(click);
+				var theme = Child(map.trMapObjRoot.gameObject, "Theme" + (int)type).AddComponent<HHWorldMapSceneTheme>();
+				theme.type = type;
+				var tween = theme.gameObject.AddComponent<TweenScale>();
+				tween.from = new Vector3(0.5f, 0.5f, 1f);
+				tween.duration = 0.2f;
+				tween.enabled = false;
+				tween.onFinished.Add(new EventDelegate(theme, "OnFinishedTweeners"));
+				theme.ActiveTweeners = new UITweener[] { tween };
+				for (int i = 1; i <= 3; ++i)
+				{
+					UIButton stage = Button(theme.gameObject, i.ToString(), "");
+					Label(stage.gameObject, "Label", "");
+					Child(stage.gameObject, "Deactive");
+					var click = new EventDelegate(theme, "OnClickedStage");
+					click.parameters[0].obj = stage.gameObject;
+					stage.onClick.Add(click);
+				}
+				map.ThemeObjects.Add(new HHWorldMapScene.ThemeObject { root = theme.transform, theme = theme });
 			}
-			map.ThemeObjects.Add(new HHWorldMapScene.ThemeObject { root = theme.transform, theme = theme });
 			map.ThemeMovingTween = map.trMapObjRoot.gameObject.AddComponent<TweenPosition>();
 			map.ThemeMovingTween.enabled = false;
 			map.ThemeMovingTween.onFinished.Add(new EventDelegate(map, "OnFinished_TweenMove"));
@@ -550,8 +669,8 @@ namespace HiddenHeart.Start
 
 		// The arena: the ranking (its League and Total tabs and a list of ranks) in the default view and
 		// the pawn list in the squad view; the squad's three slots (a click shows the pawn's tooltip, or
-		// takes the pawn out of the squad while the squad is set), the squad, start, reward and rule
-		// buttons, and the reward popup (a label a league's rank, named after its first rank).
+		// takes the pawn out of the squad while the squad is set), the squad, start, reward, rule and
+		// shop buttons, the Everyplay toggle, and the reward popup (a label a league's rank, named after its first rank).
 		static void ArenaScene(GameObject go)
 		{
 			var arena = go.GetComponent<HHArenaScene>();
@@ -594,6 +713,10 @@ namespace HiddenHeart.Start
 			Button(go, "btnGameStart", "START", arena, "OnClicked_GameStart");
 			Button(go, "btnArenaReward", "REWARD", arena, "OnClicked_ArenaReward");
 			Button(go, "btnArenaRule", "RULE", arena, "OnClicked_ArenaRule");
+			Button(go, "btnArenaShop", "SHOP", arena, "OnClicked_ArenaShop");
+			var replay = new EventDelegate(arena, "onChangedRecordEveryplay");
+			replay.parameters[0].obj = arena.tglReplay;
+			arena.tglReplay.onChange.Add(replay);
 
 			var reward = arena.AremaRewardRoot.AddComponent<HHArenaRewardPopup>();
 			Fill(reward);
@@ -605,16 +728,25 @@ namespace HiddenHeart.Start
 			arena.AremaRewardRoot.SetActive(false);
 		}
 
-		// What every ready popup has: its fields (its own and the base's), the squad's three slots and
-		// the reward strip (Exp and Gold first).
+		// What every ready popup has: its fields (its own and the base's), the squad's three slots
+		// (buttons named by their pawn: its stats on the stage view, out of the squad in the pawn list),
+		// the pawn list with its close button, the stage view's Everyplay toggle and the reward strip
+		// (Exp and Gold first).
 		static void ReadyPopup(HHReadyPopup popup)
 		{
 			Fill(popup);
 			Fill(popup, typeof(HHReadyPopup));
+			popup.CharScrollRoot.SetParent(popup.MyPawnListRoot.transform, false);
+			Button(popup.MyPawnListRoot, "btnCloseList", "OK", popup, "OnClicked_CloseList");
+			Toggle(Child(popup.StageInfoRoot, "RecordEveryplay"), "Toggle", popup, "onChangedRecordEveryplay");
 			popup.ReadyPawnObjs = new HHReadyPopup.ReadyPawnObject[3];
 			for (int i = 0; i < popup.ReadyPawnObjs.Length; ++i)
 			{
-				GameObject slot = Child(popup.StageInfoRoot, "ReadyPawn" + i);
+				GameObject slot = Button(popup.gameObject, "ReadyPawn" + i, "").gameObject;
+				var click = new EventDelegate(popup, "OnClciekd_ReadyPawn");
+				click.parameters[0].obj = slot;
+				click.parameters[0].field = "name";
+				slot.GetComponent<UIButton>().onClick.Add(click);
 				popup.ReadyPawnObjs[i] = new HHReadyPopup.ReadyPawnObject { Portrait = Child(slot, "Portrait").AddComponent<UITexture>(), GradeRoot = Child(slot, "Grade").transform };
 			}
 			foreach (string reward in new[] { "Exp", "Gold" })
@@ -626,8 +758,8 @@ namespace HiddenHeart.Start
 		}
 
 		// The scenario ready popup: its fields, the squad's three slots, the reward strip (Exp and
-		// Gold first), the difficulty toggles with their locks, the clear grade marks, the enter
-		// and close buttons.
+		// Gold first), the difficulty toggles with their locks, the clear grade marks, the entry
+		// items, the squad, help video, enter and close buttons.
 		static void ScenarioReadyPopup(GameObject go)
 		{
 			var popup = go.AddComponent<HHScenarioReadyPopup>();
@@ -644,6 +776,17 @@ namespace HiddenHeart.Start
 			}
 			GameObject grade = Child(popup.StageInfoRoot, "ClearGrade");
 			popup.ClearGrade = new[] { Child(grade, "Grade1"), Child(grade, "Grade2"), Child(grade, "Grade3") };
+			// The entry items: a toggle a consumable of the table, named by its code, with its icon and count.
+			GameObject items = Child(popup.StageInfoRoot, "InGameItems");
+			var consumables = JArray.Parse(Resources.Load<TextAsset>("GameData/PlayConsumableItemInfo").text);
+			popup.InGameItemObjs = new HHScenarioReadyPopup.InGameItemObject[consumables.Count];
+			for (int i = 0; i < consumables.Count; ++i)
+			{
+				UIToggle toggle = Toggle(items, (string)consumables[i]["ItemCode"], popup, "OnChanged_InGameItem");
+				popup.InGameItemObjs[i] = new HHScenarioReadyPopup.InGameItemObject { toggle = toggle, icon = Child(toggle.gameObject, "Icon").AddComponent<UITexture>(), count = Label(toggle.gameObject, "Count", "") };
+			}
+			Button(popup.StageInfoRoot, "btnSetSquad", "SQUAD", popup, "OnClicked_MyPawnList");
+			Button(popup.StageInfoRoot, "btnHelpVideo", "HELP", popup, "OnClicked_WatchHelpVideo");
 			popup.btnEnter.onClick.Add(new EventDelegate(popup, "OnClicked_EnterGame"));
 			Label(popup.btnEnter.gameObject, "Label", "START");
 			Button(go, "btnExit", "CLOSE", popup, "OnClicked_Exit");
@@ -663,9 +806,9 @@ namespace HiddenHeart.Start
 		}
 
 		// The co-op ready popup: its fields, the squad's three slots, the reward strip, the two
-		// chosen friends (three portraits each), the tabs of the squad and the friends, the friends'
-		// list (a row a friend: three pawns, name, level, battle power, select and clear), the enter
-		// and close buttons.
+		// chosen friends (three portraits each), the tabs of the squad and the friends (either may be
+		// off: the stage view), the friends' list (a row a friend: three pawns, name, level, battle
+		// power, select and clear) with its close button, the enter and close buttons.
 		static void COOPReadyPopup(GameObject go)
 		{
 			var popup = go.AddComponent<HHCOOPReadyPopup>();
@@ -706,11 +849,14 @@ namespace HiddenHeart.Start
 				chosen.lblBattlePower = Label(slot, "lblBattlePower", "");
 				popup.SelectFirendsObjs[i] = chosen;
 			}
+			popup.FriendScrollRoot.SetParent(popup.FriendsListRoot.transform, false);
+			Button(popup.FriendsListRoot, "btnCloseList", "OK", popup, "OnClicked_CloseList");
 			GameObject tabs = Child(go, "Tabs");
 			foreach (string tab in new[] { "PawnList", "FriendsList" })
 			{
 				UIToggle toggle = Toggle(tabs, tab);
 				toggle.group = popup.TapGroupIndex;
+				toggle.optionCanBeNone = true;
 				toggle.onChange.Add(new EventDelegate(popup, "OnChanged_Tap"));
 			}
 			Button(go, "btnEnter", "START", popup, "OnClicked_EnterGame");
@@ -736,8 +882,9 @@ namespace HiddenHeart.Start
 		}
 
 		// The friends: a tab (toggle group 1; the game friends' first) a list, each list's panel with four rows. The game's and
-		// the Facebook app's friends (name, level, the send buttons), the Facebook friends to invite,
-		// and the follow tab: the invitations to accept or reject and the players to invite.
+		// the Facebook app's friends (name, level, the send buttons), the Facebook friends to invite (the
+		// invite buttons wired to the list's InviteFriend, as the scene wires them), and the follow tab: the
+		// invitations to accept or reject and the players to invite; the mini shop that Send crystal opens.
 		static void FriendManagementScene(GameObject go)
 		{
 			GameObject tabs = Child(go, "Tabs");
@@ -748,7 +895,10 @@ namespace HiddenHeart.Start
 				toggle.startsActive = tab == "GameFriends";
 			}
 			FriendRows(Child(go, "PlatformAppFriends").AddComponent<HHFriendMgr_PlatformAppFriends>().gameObject, "ScrollList", "btnSendPlayTicket", "btnSendCrystal");
-			FriendRows(Child(go, "PlatformFriends").AddComponent<HHFriendMgr_PlatformFriends>().gameObject, "ScrollList", "btnInvite");
+			var platformFriends = Child(go, "PlatformFriends").AddComponent<HHFriendMgr_PlatformFriends>();
+			FriendRows(platformFriends.gameObject, "ScrollList", "btnInvite");
+			foreach (UIButton invite in platformFriends.GetComponentsInChildren<UIButton>(true))
+				invite.onClick.Add(new EventDelegate(platformFriends, "InviteFriend"));
 			FriendRows(Child(go, "GameFriends").AddComponent<HHFriendMgr_GameFriends>().gameObject, "ScrollList", "btnSendPlayTicket", "btnSendCrystal", "btnDeleteFriend");
 			GameObject follow = Child(go, "FollowFriends");
 			follow.AddComponent<HHFriendMgr_InviteList>();
@@ -756,6 +906,9 @@ namespace HiddenHeart.Start
 			((HHUILabel)Label<HHUILabel>(follow, "lblAcceptCount", "")).LocalizedTextKey = "FRIEND_ACCEPT_WAIT_COUNT";
 			FriendRows(follow, "InviteFriendsList", "btnAccept", "btnReject");
 			FriendRows(follow, "RecommendFriendsList", "btnInvite");
+			var friends = go.GetComponent<HHFriendManagementScene>();
+			UnityEngine.Object.DestroyImmediate(friends.MiniShop);
+			friends.MiniShop = Prefab("MiniShop", PopupShop);
 		}
 
 		// A friend list's panel and its rows (a collider as high as a row, the buttons, the name,
@@ -781,8 +934,8 @@ namespace HiddenHeart.Start
 		}
 
 		// The mailbox: the category tabs (named after their category), the mail rows (named by their
-		// index; a tap opens the mail, Pickup receives it, Delete deletes it), the receive-all button
-		// and the mail's popup with its own Pickup, Delete and close buttons.
+		// index; a tap opens the mail, Pickup receives it, Delete deletes it), the receive-all button,
+		// the mail's popup with its own Pickup, Delete and close buttons, and the item popup of a received item.
 		static void MessageBoxScene(GameObject go)
 		{
 			var box = go.GetComponent<HHMessageBoxScene>();
@@ -825,20 +978,26 @@ namespace HiddenHeart.Start
 			box.btnPopup_Delete.onClick.AddDelegate(box, "OnClicked_Delete", box.MessagePopupRoot.transform, typeof(string), "name");
 			Button(box.MessagePopupRoot, "btnClose", "CLOSE", box, "OnClicked_ClosePopup");
 			box.MessagePopupRoot.SetActive(false);
+			box.ItemPopupPrefab = Prefab("ItemPopup", ItemPopup);
 		}
 
 		// The squad: the character info popup of an owned hero and the soul stone popup of one not
-		// owned yet.
+		// owned yet (which opens the info of a hero it acquires).
 		static void SquadManagementScene(GameObject go)
 		{
 			var squad = go.GetComponent<HHSquadManagementScene>();
 			squad._CharInfoPopupPrefab = Prefab("CharacterInfoPopup", CharacterInfoPopup);
 			squad.SoulStonePopupPrefab = Prefab("SoulStonePopup", SoulStonePopup);
+			// An acquired hero's info opens from the soul stone popup.
+			squad.SoulStonePopupPrefab.GetComponent<HHSoulStonePopup>().CharacterInfoPopupPrefab = squad._CharInfoPopupPrefab;
 		}
 
 		// The character info popup: its fields (name, grade, stats, the soul stone gauge under the
-		// promotion root with its button), the crest root in which the character's crest frame is
-		// made (a tap on a slot opens the crest popup), and the close button.
+		// promotion root with its button, the view camera with its viewport and the root where the
+		// hero's model stands), the crest root in which the character's crest frame is made (a tap
+		// on a slot opens the crest popup), the detail view that slides in from its open button (a
+		// row a stat: its value and bonus mark; a slot a skill: icon, name, text) with its background
+		// and close button, and the close button.
 		static void CharacterInfoPopup(GameObject go)
 		{
 			var popup = go.AddComponent<HHCharacterInfoPopup>();
@@ -846,8 +1005,31 @@ namespace HiddenHeart.Start
 			popup.PopupRoot = Child(go, "PopupRoot");
 			popup.PromotionRoot = Child(go, "Promotion");
 			Button(popup.PromotionRoot, "btnSoulStone", "SOUL STONE");
+			popup.tpDetailInfo = Child(go, "DetailInfo").AddComponent<TweenPosition>();
+			popup.tpDetailInfo.duration = 0.3f;
+			popup.tpDetailInfo.enabled = false;
+			popup.DetailInfo_Stat = Child(popup.tpDetailInfo.gameObject, "Stat").transform;
+			foreach (string stat in new[] { "STR", "DEX", "WIS", "HP", "ATK", "PDEF", "MDEF", "CRI", "CDMG", "AGI", "HPA", "HPR" })
+			{
+				GameObject row = Child(popup.DetailInfo_Stat.gameObject, stat);
+				Label<HHUILabel>(row, "Value", "");
+				Child(row, "Mark").AddComponent<UISprite>();
+			}
+			popup.DetailInfo_Skill = Child(popup.tpDetailInfo.gameObject, "Skill").transform;
+			for (int i = 0; i < 4; ++i)
+			{
+				GameObject slot = Child(popup.DetailInfo_Skill.gameObject, "Skill" + i);
+				Child(slot, "Icon").AddComponent<UITexture>();
+				Label<HHUILabel>(slot, "Name", "");
+				Label<HHUILabel>(slot, "Description", "");
+			}
+			popup.DetailInfoBackground = Child(go, "DetailInfoBackground");
+			popup.DetailInfoBackground.SetActive(false);
+			popup.btnDetailInfoOpen = Button(go, "btnDetailInfoOpen", "DETAIL", popup, "OnClicked_DetailInfoOpen");
+			popup.btnDetailInfoClose = Button(go, "btnDetailInfoClose", "CLOSE", popup, "OnClicked_DetailInfoClose");
+			popup.btnDetailInfoClose.gameObject.SetActive(false);
 			Fill(popup);
-			popup._viewCamera = null;
+			popup._viewCamera.gameObject.AddComponent<UIViewport>();
 			popup.CrestPopupPrefab = Prefab("EquipCrestPopup", EquipCrestPopup);
 			popup.SoulStonePopupPrefab = Prefab("SoulStonePopup", SoulStonePopup);
 			Label(popup._exp.gameObject, "lblExp", "");
@@ -1111,7 +1293,8 @@ namespace HiddenHeart.Start
 			Button(go, "btnExit", "CLOSE", popup, "OnClicked_Exit");
 		}
 
-		// The header over the frontend's screens: the player's name, level, tickets, gold, crystal.
+		// The header over the frontend's screens: the player's name, level, tickets, gold, crystal,
+		// and their tooltips.
 		static void WealthInfo(GameObject go)
 		{
 			var wealth = go.AddComponent<HHWealthInfo>();
@@ -1129,6 +1312,15 @@ namespace HiddenHeart.Start
 			wealth.texUserPortrait.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(wealth, "OnClicked_UserPortrait"));
 			foreach (string charge in new[] { "btnSinglePlayTicket", "btnGoldCharge", "btnCrystalCharge", "btnMessageBox", "btnChating" })
 				Button(go, charge, "");
+			// The tooltips: an icon a wealth, whose tooltip shows while it is pressed.
+			wealth.TooltipRoot = Child(go, "Tooltip");
+			Label<HHUILabel>(wealth.TooltipRoot, "lblTooltip", "");
+			foreach (string wealthName in new[] { "SinglePlayTicket", "ArenaPlayTicket", "Gold", "Crystal", "Friendship" })
+			{
+				GameObject icon = Child(Child(go, wealthName), "Icon");
+				icon.AddComponent<BoxCollider>();
+				icon.AddComponent<HHUIButtonPress>();
+			}
 			wealth.goShopPrefab = Prefab("PopupShop", PopupShop);
 			wealth.UserPortraitPrefab = Prefab("UserPortraitPopup", UserPortraitPopup);
 		}
@@ -1162,7 +1354,7 @@ namespace HiddenHeart.Start
 			return widget;
 		}
 
-		// The popup shop that the header's charge buttons open: a tab a category (tickets, gold,
+		// The popup shop that the header's charge buttons open (and the friends' mini shop): a tab a category (tickets, gold,
 		// crystal; one group), the item slots (icon, name, price, currency icons, sold-out mark, buy)
 		// and the close button.
 		static void PopupShop(GameObject go)
@@ -1175,14 +1367,15 @@ namespace HiddenHeart.Start
 			{
 				UIToggle toggle = Toggle(tabs, "Tab" + categories[i]);
 				toggle.group = 30;
-				shop.tapLists[i] = new HHPopupShop.PopupShopTap { toggle = toggle, category = categories[i], lblName = (HHUILabel)Label<HHUILabel>(toggle.gameObject, "Label", categories[i].ToString()) };
+				shop.tapLists[i] = new HHPopupShop.PopupShopTap { toggle = toggle, category = categories[i], lblName = (HHUILabel)Label<HHUILabel>(toggle.gameObject, "Label", "") };
+				shop.tapLists[i].lblName.LocalizedTextKey = categories[i].ToString();
 			}
 			Label<HHUILabel>(go, "lblTitle", "");
 			ShopItems(Child(go, "ItemList"), 4);
 			Button(go, "btnExit", "CLOSE");
 		}
 
-		// The player's portrait popup: the portrait and border tabs (one group), a grid of choices (a
+		// The player's portrait popup: the portrait and border tabs (one group: TabPortrait, TabBorder), a grid of choices (a
 		// cell a portrait: its picture and its Select mark; a click chooses it), OK and cancel.
 		static void UserPortraitPopup(GameObject go)
 		{
@@ -1190,7 +1383,8 @@ namespace HiddenHeart.Start
 			GameObject tabs = Child(go, "Tabs");
 			foreach (UserPortraitType type in new[] { UserPortraitType.Portrait, UserPortraitType.PortraitBorder })
 			{
-				UIToggle toggle = Toggle(tabs, "Tab" + type, popup, "OnChanged_Tap");
+				// The popup takes a tab whose name holds "Portrait" for the portraits, so the border tab is "TabBorder".
+				UIToggle toggle = Toggle(tabs, type == UserPortraitType.Portrait ? "TabPortrait" : "TabBorder", popup, "OnChanged_Tap");
 				toggle.group = 31;
 				toggle.startsActive = type == UserPortraitType.Portrait;
 			}
@@ -1285,7 +1479,8 @@ namespace HiddenHeart.Start
 
 		// The option popup: three tabs (settings, game info, language). A setting is a parent named
 		// after it with an On and an Off toggle (one group), or with one toggle; the game info has
-		// the version, the player, and the account buttons (link to Facebook, logout, withdrawal); the
+		// the version, the player, the account buttons (link to Facebook, logout, withdrawal), the help
+		// (the fan page) and the service (a mail to the support); the
 		// language tab a toggle a language, named with its number (English_10).
 		static void OptionPopup(GameObject go)
 		{
@@ -1316,6 +1511,8 @@ namespace HiddenHeart.Start
 			popup.btnLinkageAccount = Button(popup.GameInfo, "btnLinkageAccount", "LINK", popup, "onClickedLinkageAccount");
 			popup.btnLogout = Button(popup.GameInfo, "btnLogout", "LOGOUT", popup, "onClickedLogout");
 			popup.btnWithdrawal = Button(popup.GameInfo, "btnWithdrawal", "WITHDRAWAL", popup, "onClickedWithdrawal");
+			Button(popup.GameInfo, "btnHelp", "HELP", popup, "onClickedHelp");
+			Button(popup.GameInfo, "btnService", "SERVICE", popup, "onClickedService");
 			popup.LanguageSetting = Child(go, "LanguageSetting");
 			foreach (SystemLanguage language in new[] { SystemLanguage.English, SystemLanguage.Korean })
 			{
@@ -1403,15 +1600,17 @@ namespace HiddenHeart.Start
 			Button(bottom, "btnOK", "OK");
 		}
 
-		// The quit popup: its message, the quit button and the close button.
+		// The quit popup, a panel over every screen: its message, the quit button and the close button
+		// (under a parent of its own, which the popup hides when it may not be closed).
 		static void AppQuitPopup(GameObject go)
 		{
+			go.AddComponent<UIPanel>().depth = 10;
 			var popup = go.AddComponent<FBAppQuitPopup>();
 			popup.DynamicFont = new Font();
 			popup.textAppQuitMsg = Label(go, "lblAppQuitMsg", "");
 			popup.btnAppQuit = Button(go, "btnAppQuit", "QUIT");
 			popup.btnAppQuit.onClick.Add(new EventDelegate(popup, "OnClicked_AppQuit"));
-			popup.btnClosePopup = Button(go, "btnClosePopup", "CLOSE");
+			popup.btnClosePopup = Button(Child(go, "Close"), "btnClosePopup", "CLOSE");
 			popup.btnClosePopup.onClick.Add(new EventDelegate(popup, "OnClicked_ClosePopup"));
 			popup.btnViewFBApp = Button(go, "btnViewFBApp", "");
 			popup.btnViewFBApp.gameObject.SetActive(false);

@@ -37,11 +37,13 @@ namespace HiddenHeartServer
 		/// <summary>
 		/// The account as a new guest finds it: the first three heroes of CharacterInfo in every
 		/// squad, two crests (and three for the refinery), a few items (and form change stones), the
-		/// welcome mails and three other players.
+		/// welcome mails and three other players; at level HH_PLAYER_LEVEL when that is set (a played
+		/// account, to which the modes of a higher level are open).
 		/// </summary>
 		GameServerState NewAccountState()
 		{
-			GameServerState s = new GameServerState();
+			GameServerState s = new GameServerState() { RemainingDailyAD = Data.Fixed("DailyADCount", 5) };
+			s.PlayerLevel = int.Parse(Environment.GetEnvironmentVariable("HH_PLAYER_LEVEL") ?? "1");
 			List<JObject> heroes = Data.Rows("CharacterInfo").Where(r => GameServerData.Int(r, "Type") == 0).ToList();
 			foreach (JObject hero in heroes.Take(3))
 			{
@@ -66,7 +68,7 @@ namespace HiddenHeartServer
 			JObject soulStone = Data.Rows("PlayPersistentItemInfo").FirstOrDefault();
 			if (soulStone != null)
 			{
-				AddItem(s, 17, GameServerData.Str(soulStone, "ItemCode"), 20, false);
+				AddItem(s, 12, GameServerData.Str(soulStone, "ItemCode"), 20, false);
 			}
 
 			s.Mails.Add(new GameServerState.Mail() { Idx = s.NextIdx(), Sender = "CYRATIA", Category = 1, Title = "Welcome", Message = "A gift for your first steps.", ItemType = 2, ItemCode = "CRYSTAL", ItemCount = 100, ExpDate = DateTime.UtcNow.AddDays(30) });
@@ -116,6 +118,10 @@ namespace HiddenHeartServer
 			foreach (JObject stone in Data.Rows("PlayPersistentItemInfo").Where(r => GameServerData.Int(r, "EtcType") == 2))
 			{
 				AddItem(s, 13, GameServerData.Str(stone, "ItemCode"), 2, false);
+			}
+			if (soulStone != null)
+			{
+				s.Mails.Add(new GameServerState.Mail() { Idx = s.NextIdx(), Sender = "CYRATIA", Category = 3, Title = "Soul stones", Message = "Soul stones for a promotion.", ItemType = 12, ItemCode = GameServerData.Str(soulStone, "ItemCode"), ItemCount = 5, ExpDate = DateTime.UtcNow.AddDays(30) });
 			}
 			return s;
 		}
@@ -227,7 +233,7 @@ namespace HiddenHeartServer
 					break;
 				default:
 					bool consumable = Data.ConsumableItem(itemCode) != null;
-					GameServerState.OwnedItem item = AddItem(s, itemType != 0 ? itemType : (consumable ? 14 : 17), itemCode, amount, consumable);
+					GameServerState.OwnedItem item = AddItem(s, itemType != 0 ? itemType : (consumable ? 14 : GameServerData.Int(Data.PersistentItem(itemCode), "EtcType") == 1 ? 12 : 17), itemCode, amount, consumable);
 					granted.OwnedIdx = item.Idx;
 					itemType = item.ItemType;
 					break;
@@ -258,8 +264,11 @@ namespace HiddenHeartServer
 					if (s.ArenaPoint < price) throw new ApiFault(FaultCode.NotEnoughCurrency, "Not enough arena points.");
 					s.ArenaPoint -= (int)price;
 					break;
-				case 0:
 				case 6:
+					if (s.RemainingPurchaseAD <= 0) throw new ApiFault(FaultCode.NotAllowed, "No more ad purchases today.");
+					s.RemainingPurchaseAD--;
+					break;
+				case 0:
 					break;
 				default:
 					throw new ApiFault(FaultCode.NotAllowed, "This item is not sold for that currency here.");
@@ -295,6 +304,7 @@ namespace HiddenHeartServer
 		{
 			GameServerState s = State;
 			s.SessionID = 1000000L + m_random.Next(1, int.MaxValue);
+			s.SessionUsed = Clock();
 			DateTime today = DateTime.UtcNow.Date;
 			s.IsDailyFirstLogin = s.LastAttendDay < today;
 		}
@@ -422,10 +432,10 @@ namespace HiddenHeartServer
 		JObject UnsuspendAccount(JObject request)
 		{
 			RequireSession(request);
-			bool wasSuspended = State.Suspended;
-			State.Suspended = false;
+			// The account is withdrawn: the player, its IDs and its session are gone.
+			State = NewAccountState();
 			JObject reply = Ok();
-			reply["Unsuspended"] = wasSuspended;
+			reply["Unsuspended"] = true;
 			return reply;
 		}
 
@@ -445,16 +455,28 @@ namespace HiddenHeartServer
 			return Ok();
 		}
 
+		// The notices: a title and a text each, the newest first, one a day.
+		static readonly string[][] s_notices =
+		{
+			new[] { "Welcome to CYRATIA", "This server runs on this computer; your progress lasts while it runs." },
+			new[] { "Daily attendance", "Check in every day in the mission room for a reward." },
+			new[] { "Arena season", "The arena's ranking is counted from your best score." },
+			new[] { "Play tickets", "A spent play ticket comes back after ten minutes." },
+		};
+
 		JObject Notice(JObject request)
 		{
-			JArray notices = new JArray(
-				new JObject(
-					new JProperty("Idx", 1),
+			JArray notices = new JArray();
+			for (int i = 0; i < s_notices.Length; i++)
+			{
+				notices.Add(new JObject(
+					new JProperty("Idx", i + 1),
 					new JProperty("NoticeType", 1),
-					new JProperty("Title", "Welcome to CYRATIA"),
-					new JProperty("Descriptions", "This server runs on this computer; your progress lasts while it runs."),
+					new JProperty("Title", s_notices[i][0]),
+					new JProperty("Descriptions", s_notices[i][1]),
 					new JProperty("URL", string.Empty),
-					new JProperty("RegDate", Unix(DateTime.UtcNow.Date))));
+					new JProperty("RegDate", Unix(DateTime.UtcNow.Date.AddDays(-i)))));
+			}
 			JObject reply = Ok();
 			reply["NoticeInfoData"] = new JObject(new JProperty("1", notices));
 			return reply;

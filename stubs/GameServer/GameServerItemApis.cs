@@ -106,14 +106,9 @@ namespace HiddenHeartServer
 		JObject ReceiveAllMailBoxItem(JObject request)
 		{
 			RequireSession(request);
-			JArray asked = request["ReceiveMailBoxItem"] as JArray;
-			List<long> ids = asked != null && asked.Count > 0 ? asked.OfType<JObject>().Select(m => L(m, "MailBoxIdx")).ToList() : State.Mails.Select(m => m.Idx).ToList();
+			JArray asked = request["ReceiveMailBoxItem"] as JArray ?? new JArray();
 			JObject reply = Ok();
-			reply["ReceiveMailBoxItem"] = new JArray(ids.Select(ReceiveMail));
-			// The client takes each received mail's reward from the reply's own ReceiveMailItem: the
-			// last mail received.
-			JToken last = reply["ReceiveMailBoxItem"].LastOrDefault(r => (bool)r["ReceiveStatus"]);
-			reply["ReceiveMailItem"] = last != null ? last["ReceiveMailItem"] : JValue.CreateNull();
+			reply["ReceiveMailBoxItem"] = new JArray(asked.OfType<JObject>().Select(m => ReceiveMail(L(m, "MailBoxIdx"))).ToList());
 			return reply;
 		}
 
@@ -144,8 +139,8 @@ namespace HiddenHeartServer
 				throw new ApiFault(FaultCode.UnknownData, "No such hero.");
 			}
 			GameServerState.OwnedChar owned = State.CharByCID(cid);
-			// The promotion row of the grade to reach (an owned hero's next grade).
-			int grade = owned != null ? owned.Grade + 1 : GameServerData.Int(info, "Grade", 1);
+			// The promotion row of the grade to reach (an owned hero's next grade; grade 1's row acquires one, as the client shows).
+			int grade = owned != null ? owned.Grade + 1 : 1;
 			JObject promotion = Data.Rows("CharacterPromotionInfo").FirstOrDefault(r => GameServerData.Int(r, "CID") == cid && GameServerData.Int(r, "Grade") == grade);
 			if (promotion == null)
 			{

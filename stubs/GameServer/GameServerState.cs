@@ -119,7 +119,7 @@ namespace HiddenHeartServer
 		public int SocialPlatformType;
 		public string DeviceUID = string.Empty;
 		public long SessionID;
-		public bool Suspended;
+		public DateTime SessionUsed;
 		public long UserInfoIdx = 100001;
 		public string NickName = string.Empty;
 		public int TutorialStatus;
@@ -161,9 +161,13 @@ namespace HiddenHeartServer
 		public bool IsDailyFirstLogin;
 
 		// Ads
-		public int RemainingDailyAD = 5;
+		public int RemainingDailyAD;
 		public int RemainingPurchaseAD = 5;
 		public DateTime NextAdTime = DateTime.MinValue;
+
+		// The shop: what was bought of each limited row (by ItemIdx) in the refresh period that starts at ShopPeriod.
+		public DateTime ShopPeriod = DateTime.MinValue;
+		public readonly Dictionary<int, int> ShopBought = new Dictionary<int, int>();
 
 		// Ruin
 		public int RuinProgressType;

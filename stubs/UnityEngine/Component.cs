@@ -10,7 +10,7 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return gameObjectInternal; } }
 		public Transform transform { get { return gameObjectInternal?.transform; } }
-		public string tag { get { return gameObject.tag; } }
+		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public bool CompareTag(string tag) { return gameObject.tag == tag; }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }

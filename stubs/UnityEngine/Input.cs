@@ -19,7 +19,7 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> s_down = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_up = new HashSet<KeyCode>();
 
-		public static Vector3 mousePosition { get; }
+		public static Vector3 mousePosition { get; set; }
 
 		/// <summary>A press: down in the next frame, up in the one after it.</summary>
 		public static void Press(KeyCode key)

@@ -211,10 +211,13 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
+		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 
 	public class BoxCollider : Collider
 	{
+		public Vector3 center { get; }
 		public Vector3 size { get; set; } = Vector3.one;
+		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Transform.Mul(size, transform.lossyScale)); } }
 	}
 }

@@ -39,10 +39,12 @@ namespace UnityEngine
 		public void SetColor(string name, Color value) { m_properties[name] = value; }
 		public Color GetColor(string name) { return Get(name, Color.white); }
 		public void SetFloat(string name, float value) { m_properties[name] = value; }
+		public float GetFloat(string name) { return Get(name, 0f); }
 		public void SetTexture(string name, Texture value) { m_properties[name] = value; }
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
 		public void EnableKeyword(string keyword) { m_properties["#" + keyword] = true; }
 		public void DisableKeyword(string keyword) { m_properties.Remove("#" + keyword); }
+		public bool IsKeywordEnabled(string keyword) { return m_properties.ContainsKey("#" + keyword); }
 		public void SetTextureOffset(string name, Vector2 offset) { m_properties[name + "_ST_offset"] = offset; }
 		public Vector2 GetTextureOffset(string name) { return Get(name + "_ST_offset", Vector2.zero); }
 	}
