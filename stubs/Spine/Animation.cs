@@ -1,4 +1,4 @@
-// Stands in for Spine.Animation (spine-csharp): a named animation of a skeleton, its duration and its timelines (bone keys, events).
+// Stands in for Spine.Animation (spine-csharp): a named animation of a skeleton, its duration and its timelines (bone keys).
 using System;
 using System.Collections.Generic;
 
@@ -9,10 +9,6 @@ namespace Spine
 		public string name;
 		private float duration;
 		private readonly List<Timeline> timelines;
-		private EventTimeline m_eventTimeline;
-
-		/// <summary>The skeleton data this animation was added to (where its event kinds are looked up), if any.</summary>
-		public SkeletonData SkeletonData { get; internal set; }
 
 		public Animation(string name, List<Timeline> timelines, float duration)
 		{
@@ -21,50 +17,17 @@ namespace Spine
 			this.name = name;
 			this.timelines = timelines ?? new List<Timeline>();
 			this.duration = duration;
-			for (int i = 0; i < this.timelines.Count; i++)
-			{
-				if (this.timelines[i] is EventTimeline)
-				{
-					m_eventTimeline = (EventTimeline)this.timelines[i];
-					break;
-				}
-			}
 		}
 
-		/// <summary>An animation made in code: a name and a length in seconds; events and keys are added after.</summary>
+		/// <summary>An animation made in code: a name and a length in seconds; keys are added after.</summary>
 		public Animation(string name, float duration)
 			: this(name, new List<Timeline>(), duration)
 		{
 		}
 
 		public string Name { get { return name; } }
-		public float Duration { get { return duration; } set { duration = value; } }
+		public float Duration { get { return duration; } }
 		public List<Timeline> Timelines { get { return timelines; } }
-
-		/// <summary>The events of this animation, by time (empty when it has none).</summary>
-		public List<Event> Events { get { return m_eventTimeline != null ? m_eventTimeline.Events : new List<Event>(); } }
-
-		/// <summary>
-		/// Adds an event that fires when the animation's time passes the given time. The event kind is
-		/// the skeleton data's of that name (added to it when missing), or a new one when this animation
-		/// belongs to no skeleton data. Returns this animation, so events can be chained.
-		/// </summary>
-		public Animation AddEvent(float time, string eventName)
-		{
-			EventData data = SkeletonData != null ? SkeletonData.FindOrAddEvent(eventName) : new EventData(eventName);
-			return AddEvent(time, data);
-		}
-
-		public Animation AddEvent(float time, EventData data)
-		{
-			if (m_eventTimeline == null)
-			{
-				m_eventTimeline = new EventTimeline();
-				timelines.Add(m_eventTimeline);
-			}
-			m_eventTimeline.AddEvent(new Event(time, data));
-			return this;
-		}
 
 		/// <summary>Poses the skeleton at time (lastTime is the previous time; events in between go to events).</summary>
 		public void Apply(Skeleton skeleton, float lastTime, float time, bool loop, List<Event> events)
@@ -106,11 +69,6 @@ namespace Spine
 					high = mid;
 			}
 			return low * step;
-		}
-
-		public static int binarySearch(float[] values, float target)
-		{
-			return binarySearch(values, target, 1);
 		}
 
 		public override string ToString()
