@@ -55,18 +55,22 @@ namespace HiddenHeart.Tests
 			Assert.Contains("\n    btnArenaShop [button]\n      Label \"ArenaShop\"\n      Active\n", back.Substring(back.LastIndexOf("HHShopScene")));
 		}
 
-		// The fighters cast their skills: Ari's mage casts its meteor, whose damage actors fall in turn and
-		// whose effect's notify fells the player's fighter under it.
+		// The fighters cast their skills: Ari's mage cures its hurt gunner (SK_0302 heals the squad in view by
+		// 30% of its health), then casts its meteor, whose damage actors fall in turn and whose effect's
+		// notifies hurt the player's fighters under it.
 		[Fact]
-		public void TheMagesMeteorFallsAsDamageActorsAndFellsTheFighterUnderIt()
+		public void TheMageCuresItsSquadAndItsMeteorFallsAsDamageActorsOnTheFightersUnderIt()
 		{
 			string printed = Player.RunStart(Player.ToLobby +
-				"click ARENA_READY\nwait 2\nclick btnGameStart\nwait 42\nshow\nwait 1\nshow\nquit\n");
+				"click ARENA_READY\nwait 2\nclick btnGameStart\nwait 35\nshow\nwait 1\nshow\nwait 6.5\nshow\nwait 0.5\nshow\nquit\n");
 
 			string[] shown = printed.Substring(printed.IndexOf("scene 7 Arena")).Split("\nHHArenaGame [state ");
-			Assert.Equal(2, Regex.Matches(shown[1], "(?<=\n)HHDamageActor\n  P_Proj_Meteor_SkeletonData\n").Count);
-			Assert.Contains("\nHHArenaPawn [hp 64/800]", shown[1]);
-			Assert.DoesNotContain("\nHHArenaPawn [hp 64/800]", shown[2]);
+			Assert.Contains("\nHHArenaPawn [hp 581/850]", shown[1]);
+			Assert.Contains("\nHHArenaPawn [hp 835/850]", shown[2]);
+			Assert.Contains("\nHHArenaPawn [hp 1000/1000]", shown[2]);
+			Assert.Equal(2, Regex.Matches(shown[3], "(?<=\n)HHDamageActor\n  P_Proj_Meteor_SkeletonData\n").Count);
+			Assert.Contains("\nHHArenaPawn [hp 752/1000]", shown[3]);
+			Assert.Contains("\nHHArenaPawn [hp 520/1000]", shown[4]);
 		}
 
 		// The time limit ends an arena match in a draw (the game's EndGame turns it into Draw, result
