@@ -8,7 +8,7 @@ namespace HiddenHeart.Tests
 {
 	public class ArenaTests
 	{
-		// The arena screen: a squad emptied in the squad view is refused at Start (SELECT_SQUADMEMBER).
+		// The arena screen: a squad emptied in the squad view is refused at Start ("부대원을 선택하세요").
 		// Slots 1001 and 1002 set again (OrganizePunitiveExpedition) and the short squad confirmed, the match
 		// is entered (NotifyEnterGame, EnterArenaGame, the rumble level with the loading screen of both
 		// players), the fighters enter by the bell, the score board counts the kills, and the goal score
@@ -27,7 +27,7 @@ namespace HiddenHeart.Tests
 				"click btnArenaShop\nwait 2\nshow\nquit\n");
 
 			string refused = printed.Substring(0, printed.IndexOf("API/OrganizePunitiveExpedition"));
-			Assert.Contains("lblMessage \"SELECT_SQUADMEMBER\"", refused);
+			Assert.Contains("lblMessage \"부대원을 선택하세요\"", refused);
 			Assert.DoesNotContain("API/NotifyEnterGame", refused);
 
 			string level = printed.Substring(printed.IndexOf("API/EnterArenaGame"));

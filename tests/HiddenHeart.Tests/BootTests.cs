@@ -31,7 +31,7 @@ namespace HiddenHeart.Tests
 			Assert.Contains("      Label \"GUEST\"\n", printed);
 			Assert.Contains("              Title \"Welcome to CYRATIA\"\n", printed);
 			Assert.Contains("              Title \"Play tickets\"\n", printed);
-			Assert.Contains("lblMessage \"NICKNAME_LIMIT_WARNING\"", printed);
+			Assert.Contains("lblMessage \"닉네임은 2자 이상이어야 합니다\"", printed);
 			Assert.Contains("scene 2 Frontend\n", printed);
 			Assert.Contains("  LobbyScene\n    WORLD_MAP [button]\n", printed);
 			Assert.Contains("    SHOP [button]\n", printed);
@@ -128,7 +128,7 @@ namespace HiddenHeart.Tests
 				host.Execute("wait 1");
 
 				string shown = Host.Show();
-				Assert.Contains("FBAppQuitPopup(Clone)\n  lblAppQuitMsg \"Failed obb download\"\n  btnAppQuit [button]\n", shown);
+				Assert.Contains("FBAppQuitPopup(Clone)\n  lblAppQuitMsg \"게임 데이터 파일을 읽지 못했습니다. 게임을 다시 설치해 주세요\"\n  btnAppQuit [button]\n", shown);
 				Assert.DoesNotContain("btnClosePopup", shown);
 				Assert.False(host.Execute("click btnAppQuit"));
 			}

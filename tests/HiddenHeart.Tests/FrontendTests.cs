@@ -114,7 +114,7 @@ namespace HiddenHeart.Tests
 			string second = promoted.Substring(promoted.IndexOf("lblAfterATK"));
 			Assert.Contains("          lblName \"유나의 영혼석\"\n          lblCount \"20/20\"\n", second);
 			string acquired = second.Substring(second.LastIndexOf("API/UpgradeOwnedCharacter"));
-			Assert.Contains("lblMessage \"영웅을 얻었습니다\"", acquired);
+			Assert.Contains("lblMessage \"영웅 획득: 카이\"", acquired);
 			Assert.Contains("lblGold \"0\"", acquired);
 			Assert.Contains("      _nameLabel \"레인저, 카이\"\n", acquired);
 			// The promoted hero's attack (10% a grade) is the one its crest preview counts from.

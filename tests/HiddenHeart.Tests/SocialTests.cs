@@ -121,7 +121,7 @@ namespace HiddenHeart.Tests
 				"click English_10\nwait 2\nshow\nquit\n");
 
 			Assert.Contains("btnWithdrawal [button, disabled]", printed);
-			Assert.DoesNotContain("WITHDRAWAL_WARNING", printed);
+			Assert.DoesNotContain("탈퇴하면 계정의 모든 기록이 지워집니다", printed);
 			string korean = printed.Substring(0, printed.IndexOf("English_10 [toggle on]"));
 			Assert.Contains("        TabLanguage [toggle on]\n          Label \"언어\"\n", korean);
 			Assert.Contains("        Label \"닫기\"\n", korean);
