@@ -5,7 +5,7 @@ namespace HiddenHeart.Tests
 	public class ShopTests
 	{
 		// The item shop: a gold item is bought (ShopItemPurchase) and the gacha popup shows it, the header
-		// the gold left, and the inventory's Etc tab has the item.
+		// the gold left, and the inventory's Etc tab has the item; the header's title names each screen.
 		[Fact]
 		public void AGoldPurchaseLowersTheGoldAndAddsTheItem()
 		{
@@ -19,6 +19,8 @@ namespace HiddenHeart.Tests
 			Assert.Contains("lblGold \"4,500\"", bought);
 			string inventory = printed.Substring(printed.LastIndexOf("  HHInventoryScene\n"));
 			Assert.Contains("    lblName \"신속의 주문서\"\n    lblCount \"1\"\n", inventory);
+			Assert.Contains("  WealthInfo\n    Title \"상점\"\n", printed.Substring(0, printed.IndexOf("API/ShopItemPurchase")));
+			Assert.Contains("  WealthInfo\n    Title \"인벤토리\"\n", printed.Substring(printed.LastIndexOf("  WealthInfo\n")));
 			Assert.DoesNotContain("Exception", printed);
 		}
 
