@@ -185,6 +185,13 @@ namespace Telnolor.HiddenHeart.GameHUD
 			Init(string.IsNullOrEmpty(localized) ? textOrKey : localized, (int)eButtonType.OK);
 		}
 
+		/// <summary>A message of a popup message type (its buttons): the text is a key when one of that name exists.</summary>
+		public void Init(string textOrKey, byte messageType)
+		{
+			string localized = LocalizedValue(textOrKey);
+			Init(string.IsNullOrEmpty(localized) ? textOrKey : localized, (int)messageType);
+		}
+
 		public void Init(HHLocalizedTextArchetype localizedText, int buttonMask)
 		{
 			Init(localizedText != null ? localizedText.TextValue : string.Empty, buttonMask);
