@@ -216,7 +216,7 @@ namespace HiddenHeart.Start
 			foreach (Collider collider in UnityEngine.Object.FindObjectsOfType<Collider>())
 			{
 				Bounds bounds = collider.bounds;
-				if (collider.enabled && PanelDepth(collider.gameObject) > depth && !Within(target.transform, collider.transform)
+				if (collider.enabled && PanelDepth(collider.gameObject) > depth && !target.transform.IsChildOf(collider.transform)
 					&& at.x >= bounds.min.x && at.x <= bounds.max.x && at.y >= bounds.min.y && at.y <= bounds.max.y)
 					return collider.gameObject;
 			}
@@ -227,12 +227,6 @@ namespace HiddenHeart.Start
 		{
 			UIPanel panel = go.GetComponentInParent<UIPanel>();
 			return panel != null ? panel.depth : 0;
-		}
-
-		static bool Within(Transform t, Transform root)
-		{
-			for (; t != null; t = t.parent) if (t == root) return true;
-			return false;
 		}
 
 		// A console command, as typed into the game's console: the local player controller runs it

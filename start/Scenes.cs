@@ -708,9 +708,7 @@ namespace HiddenHeart.Start
 			Button(go, "btnArenaReward", "REWARD", arena, "OnClicked_ArenaReward");
 			Button(go, "btnArenaRule", "RULE", arena, "OnClicked_ArenaRule");
 			Button(go, "btnArenaShop", "SHOP", arena, "OnClicked_ArenaShop");
-			var replay = new EventDelegate(arena, "onChangedRecordEveryplay");
-			replay.parameters[0].obj = arena.tglReplay;
-			arena.tglReplay.onChange.Add(replay);
+			OnChange(arena.tglReplay, arena, "onChangedRecordEveryplay");
 
 			var reward = arena.AremaRewardRoot.AddComponent<HHArenaRewardPopup>();
 			Fill(reward);
@@ -940,9 +938,7 @@ namespace HiddenHeart.Start
 				tab.Tab.name = "Tap_" + tab.Category;
 				tab.Tab.group = 3;
 				tab.Tab.startsActive = tab.Category == MailCategory.MAIL_CATEGORY_ALL;
-				var change = new EventDelegate(box, "OnChanged_Tap");
-				change.parameters[0].obj = tab.Tab;
-				tab.Tab.onChange.Add(change);
+				OnChange(tab.Tab, box, "OnChanged_Tap");
 			}
 			UnityEngine.Object.DestroyImmediate(box.ScrollRoot.gameObject);
 			GameObject list = Child(go, "ScrollRoot");
@@ -1777,7 +1773,12 @@ namespace HiddenHeart.Start
 		// A toggle whose change calls the method of the target with the toggle.
 		static UIToggle Toggle(GameObject parent, string name, MonoBehaviour target, string method)
 		{
-			UIToggle toggle = Toggle(parent, name);
+			return OnChange(Toggle(parent, name), target, method);
+		}
+
+		// The toggle's change calls the method of the target with the toggle.
+		static UIToggle OnChange(UIToggle toggle, MonoBehaviour target, string method)
+		{
 			var change = new EventDelegate(target, method);
 			change.parameters[0].obj = toggle;
 			toggle.onChange.Add(change);

@@ -104,6 +104,13 @@ namespace HiddenHeartServer
 		public JObject PersistentItem(string itemCode) { return Find("PlayPersistentItemInfo", "ItemCode", itemCode); }
 		public JObject ConsumableItem(string itemCode) { return Find("PlayConsumableItemInfo", "ItemCode", itemCode); }
 
+		/// <summary>The CrestEnchantMiscInfo row of a crest's grade (1 when the crest has none) and enchant level.</summary>
+		public JObject CrestEnchantMisc(string itemCode, int enchantLv)
+		{
+			int grade = Int(Crest(itemCode), "ItemGrade", 1);
+			return Rows("CrestEnchantMiscInfo").FirstOrDefault(r => Int(r, "ItemGrade") == grade && Int(r, "EnchantLv") == enchantLv);
+		}
+
 		/// <summary>IntValue of a GameFixedData key, or fallback.</summary>
 		public int Fixed(string key, int fallback)
 		{

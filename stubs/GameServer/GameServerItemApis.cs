@@ -231,8 +231,7 @@ namespace HiddenHeartServer
 			int charge = 0, points = 0;
 			foreach (GameServerState.OwnedCrest material in materials)
 			{
-				int grade = GameServerData.Int(Data.Crest(material.ItemCode), "ItemGrade", 1);
-				JObject misc = Data.Rows("CrestEnchantMiscInfo").FirstOrDefault(r => GameServerData.Int(r, "ItemGrade") == grade && GameServerData.Int(r, "EnchantLv") == material.EnchantLv);
+				JObject misc = Data.CrestEnchantMisc(material.ItemCode, material.EnchantLv);
 				charge += GameServerData.Int(misc, "Charge");
 				points += GameServerData.Int(misc, "EnchantPoint");
 			}

@@ -164,9 +164,7 @@ namespace HiddenHeartServer
 				throw new ApiFault(FaultCode.NotAllowed, "A crest in use cannot be sold.");
 			}
 			State.Crests.Remove(crest);
-			int grade = GameServerData.Int(Data.Crest(crest.ItemCode), "ItemGrade", 1);
-			JObject misc = Data.Rows("CrestEnchantMiscInfo").FirstOrDefault(r => GameServerData.Int(r, "ItemGrade") == grade && GameServerData.Int(r, "EnchantLv") == crest.EnchantLv);
-			return GameServerData.Int(misc, "SellPrice");
+			return GameServerData.Int(Data.CrestEnchantMisc(crest.ItemCode, crest.EnchantLv), "SellPrice");
 		}
 
 		JObject ShopInventoryPurchase(JObject request)

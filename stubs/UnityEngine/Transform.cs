@@ -60,6 +60,12 @@ namespace UnityEngine
 		}
 		public int childCount { get { return m_children.Count; } }
 		public Transform GetChild(int index) { return m_children[index]; }
+		public bool IsChildOf(Transform parent)
+		{
+			for (Transform t = this; t != null; t = t.m_parent)
+				if (t == parent) return true;
+			return false;
+		}
 		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
 
 		// A path of child names, "a/b/c", below this transform.

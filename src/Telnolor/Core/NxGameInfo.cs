@@ -867,11 +867,13 @@ namespace Telnolor.Core
 		{
 			if (Scorer == null || GoalScore <= 0)
 				return false;
-			float score = Scorer.GetTeam() != null ? 0f : Scorer.Score;
-			foreach (NxPlayerReplicationInfo first in new[] { NxPlayerReplicationInfo.ActivePlayerReplicationInfos, NxPlayerReplicationInfo.InactivePlayerReplicationInfos })
-				for (NxPlayerReplicationInfo PRI = first; Scorer.GetTeam() != null && PRI != null; PRI = PRI.NextPRI)
-					if (PRI.GetTeam() == Scorer.GetTeam())
-						score += PRI.Score;
+			NxTeamInfo team = Scorer.GetTeam();
+			float score = team == null ? Scorer.Score : 0f;
+			if (team != null)
+				foreach (NxPlayerReplicationInfo first in new[] { NxPlayerReplicationInfo.ActivePlayerReplicationInfos, NxPlayerReplicationInfo.InactivePlayerReplicationInfos })
+					for (NxPlayerReplicationInfo PRI = first; PRI != null; PRI = PRI.NextPRI)
+						if (PRI.GetTeam() == team)
+							score += PRI.Score;
 			if (score >= GoalScore)
 			{
 				EndGame(Scorer, "GoalScore");
