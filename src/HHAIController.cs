@@ -50,7 +50,7 @@ namespace Telnolor.HiddenHeart
         public HHGamePawn myGamePawn { get; protected set; }
 
         //! PlayerReplicationInfo
-        public HHPlayerReplicationInfo myPRI { get { return PlayerReplicationInfo as HHPlayerReplicationInfo; } set { PlayerReplicationInfo = value; } }
+        public HHPlayerReplicationInfo myPRI { get; set; }
 
         //! 현재 스쿼드
         public HHSquadAI mySquadAI { get { return Squad as HHSquadAI; } }

@@ -516,7 +516,7 @@ namespace HiddenHeart.Start
 			Button(root, "btnExit", "CLOSE");
 		}
 
-		// The lobby: a button a screen, named after it (the lobby opens the screen its name says); the
+		// The lobby: a button a screen, named after it (the lobby opens the screen its name says) and captioned with its title; the
 		// world map's and the co-op list's buttons are modes with their locks (open from the level of its constraint); the daily
 		// ad's button with its tooltip, which a first tap shows and a tap while it shows plays the ad;
 		// the background blur that fades out on entering and in before another screen, the alerts of
@@ -525,7 +525,7 @@ namespace HiddenHeart.Start
 		{
 			var lobby = go.AddComponent<HHLobbyScene>();
 			foreach (GAMEHUD_SCENE scene in MainScreens.Keys)
-				Button(go, scene.ToString(), scene.ToString());
+				((HHUILabel)Label<HHUILabel>(Button(go, scene.ToString(), "").gameObject, "Label", "")).LocalizedTextKey = "SCENE_TITLE_" + scene;
 			lobby.CharacterAlertObj = Child(go.transform.Find(GAMEHUD_SCENE.SQUAD_MANAGEMENT.ToString()).gameObject, "Alert");
 			lobby.MailAlertObj = Child(go.transform.Find(GAMEHUD_SCENE.MESSAGE_BOX.ToString()).gameObject, "Alert");
 			lobby.RefineryAlertObj = Child(go.transform.Find(GAMEHUD_SCENE.REFINERY.ToString()).gameObject, "Alert");
@@ -855,8 +855,8 @@ namespace HiddenHeart.Start
 			Button(go, "btnExit", "CLOSE", popup, "OnClicked_Exit");
 		}
 
-		// The adventure: a mode a button (the world map's stages, the co-op list), each with its
-		// image, its lock and the lock's text.
+		// The adventure: a mode a button (the world map's stages, the co-op list) captioned with its screen's
+		// title, each with its image, its lock and the lock's text.
 		static void AdventureScene(GameObject go)
 		{
 			var adventure = go.GetComponent<HHAdventureScene>();
@@ -864,7 +864,8 @@ namespace HiddenHeart.Start
 			adventure.ModeObjects = new HHAdventureScene.ModeObject[modes.Length];
 			for (int i = 0; i < modes.Length; ++i)
 			{
-				UIButton button = Button(go, modes[i].Name, modes[i].Scene.ToString());
+				UIButton button = Button(go, modes[i].Name, "");
+				((HHUILabel)Label<HHUILabel>(button.gameObject, "Label", "")).LocalizedTextKey = "SCENE_TITLE_" + modes[i].Scene;
 				var click = new EventDelegate(adventure, "OnClicked");
 				click.parameters[0].obj = button;
 				button.onClick.Add(click);

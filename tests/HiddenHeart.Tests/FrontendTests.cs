@@ -17,13 +17,13 @@ namespace HiddenHeart.Tests
 			string printed = Player.RunStart(Player.ToLobby + "click btnUnityAds\nshow\nclick btnUnityAds\nwait 1\nshow\n" + ad + "show\nclick ItemPopup(Clone)/btnOK\n" +
 				ad + "show\nclick ItemPopup(Clone)/btnOK\n" + ad + ad + "click btnUnityAds\nclick btnUnityAds\nwait 1\nshow\nquit\n");
 
-			Assert.Contains("lblAdTooltip \"Watch an ad for a reward (5/5 left today)\"", printed);
+			Assert.Contains("lblAdTooltip \"광고를 보고 보상 받기 (오늘 5/5 남음)\"", printed);
 			Assert.Contains("UnityAds: ad of zone dailyAd shown and finished", printed);
-			Assert.Contains("lblMessage \"Daily ad reward: 5 crystals\"", printed);
+			Assert.Contains("lblMessage \"일일 광고 보상: 크리스탈 5개\"", printed);
 			Assert.Contains("lblCrystal \"105\"", printed);
-			Assert.Contains(" min (4/5 left today)\"", printed.Substring(printed.IndexOf("lblAdTooltip \"Next ad in ")));
+			Assert.Contains("분 후 다음 광고 (오늘 4/5 남음)\"", printed.Substring(printed.IndexOf("lblAdTooltip \"")));
 			string last = printed.Substring(printed.LastIndexOf("API/ReceiptAdsItem"));
-			Assert.Contains("lblAdTooltip \"No more ads today\"", last);
+			Assert.Contains("lblAdTooltip \"오늘은 더 볼 수 있는 광고가 없습니다\"", last);
 			Assert.Contains("lblCrystal \"115\"", last);
 			string[] popups = printed.Split("    ItemPopup(Clone)\n");
 			Assert.Contains("      lblName \"매의 문장\"\n", popups[1]);
@@ -41,7 +41,7 @@ namespace HiddenHeart.Tests
 		{
 			string printed = Player.RunStart(Player.ToLobby + "click COOP_LIST\nwait 1\nclick ADVENTURE\nwait 1\nshow\nclick ModeCOOP\nwait 1\nshow\nclick ModeScenario\nwait 1\nshow\nquit\n");
 
-			Assert.Contains("    ModeCOOP [button, disabled]\n      Label \"COOP_LIST\"\n      Lock\n        lblLockDescription", printed);
+			Assert.Contains("    ModeCOOP [button, disabled]\n      Label \"협동\"\n      Lock\n        lblLockDescription", printed);
 			string afterLocked = printed.Substring(printed.IndexOf("ModeCOOP [button, disabled]") + 1);
 			Assert.Contains("\n  HHAdventureScene\n", afterLocked);
 			Assert.DoesNotContain("HHCOOPListScene", printed);
@@ -65,7 +65,7 @@ namespace HiddenHeart.Tests
 			int equipped = printed.IndexOf("API/EquipItem");
 			Assert.True(equipped > printed.IndexOf("btnEquip [button, disabled]"));
 			string reopened = printed.Substring(equipped);
-			Assert.Contains("lblMessage \"The crest is worn\"", reopened);
+			Assert.Contains("lblMessage \"문장을 장착했습니다\"", reopened);
 			Assert.Contains("    CharacterInfoPopup(Clone)\n      Crest\n        CrestFrame\n", reopened);
 			Assert.Contains("          CrestForm(Clone)\n", reopened);
 			Assert.Contains("_attackPower \"333\"", reopened);
@@ -81,8 +81,8 @@ namespace HiddenHeart.Tests
 			string withdrawn = printed.Substring(printed.IndexOf("API/UnEquipItem"));
 			Assert.Contains("              1004\n", withdrawn.Substring(0, withdrawn.IndexOf("API/SellOwnedCrestItem")));
 			string sold = printed.Substring(printed.IndexOf("API/SellOwnedCrestItem"));
-			Assert.Contains(" for 100 gold?\"", printed);
-			Assert.Contains(" sold for 100 gold\"", sold);
+			Assert.Contains(" 100 골드에 파시겠습니까?\"", printed);
+			Assert.Contains(" 100 골드에 팔았습니다\"", sold);
 			Assert.Contains("lblGold \"5,100\"", sold);
 			Assert.DoesNotContain("              1005\n", sold);
 			Assert.DoesNotContain("Exception", printed);
@@ -109,7 +109,7 @@ namespace HiddenHeart.Tests
 			string promoted = printed.Substring(printed.IndexOf("API/UpgradeOwnedCharacter"));
 			Assert.Contains("lblGold \"3,000\"", promoted);
 			Assert.Contains("lblSoulStoneCurrent \"0\"", promoted);
-			Assert.Contains("lblMessage \"Not enough soul stones\"", promoted);
+			Assert.Contains("lblMessage \"영혼석이 부족합니다\"", promoted);
 			Assert.Equal(3, printed.Split("API/UpgradeOwnedCharacter").Length - 1);
 			string second = promoted.Substring(promoted.IndexOf("lblAfterATK"));
 			Assert.Contains("          lblName \"유나의 영혼석\"\n          lblCount \"20/20\"\n", second);
@@ -172,7 +172,7 @@ namespace HiddenHeart.Tests
 			Assert.Contains("        IID0020\n", printed);
 			Assert.Equal(1, printed.Split("API/ShopItemPurchase").Length - 1);
 			string bought = printed.Substring(printed.IndexOf("API/ShopItemPurchase"));
-			Assert.Contains("lblMessage \"Not enough crystals\"", bought);
+			Assert.Contains("lblMessage \"크리스탈이 부족합니다\"", bought);
 			Assert.Contains("lblGold \"15,000\"", bought);
 			Assert.Contains("lblCrystal \"0\"", bought);
 			Assert.Contains("API/MailBox", bought);
@@ -213,7 +213,7 @@ namespace HiddenHeart.Tests
 
 			Assert.Contains("\n  HHArenaScene\n", printed);
 
-			Assert.Contains("              Desc \"시나리오 1-2 (Easy)\"\n              Frame\n            Place(Clone)\n", printed);
+			Assert.Contains("              Desc \"시나리오 1-2 (쉬움)\"\n              Frame\n            Place(Clone)\n", printed);
 			string shop = printed.Substring(printed.IndexOf("API/LimitedShopItemInfo"));
 			Assert.Contains("    btnGachaShop [button]\n      Label \"GachaShop\"\n      Active\n", shop);
 			Assert.Contains("\n  HHWorldMapScene\n", shop);
@@ -268,7 +268,7 @@ namespace HiddenHeart.Tests
 			Assert.Equal("1005 1012 1013 1004 1014", CrestOrder(shown[1]));
 			Assert.Contains("Label \"등급▲\"", shown[2]);
 			Assert.Equal("1012 1013 1004 1005 1014", CrestOrder(shown[2]));
-			Assert.Contains("Label \"DEX first\"", shown[3]);
+			Assert.Contains("Label \"민첩 우선\"", shown[3]);
 			Assert.Equal("1014 1012 1013 1004 1005", CrestOrder(shown[3]));
 			Assert.DoesNotContain("Exception", printed);
 		}

@@ -12,7 +12,7 @@ namespace HiddenHeart.Tests
 			string printed = Player.RunStart(Player.ToLobby + "click SHOP\nwait 2\nclick IID0030/btnBuy\nwait 1\nshow\nclick btnOK\nwait 4\nshow\n" +
 				"click GachaPopup(Clone)/btnOK\nclick btnBack\nwait 1\nclick INVENTORY\nwait 1\nclick TabEtc\nwait 1\nclick Line0/3\nshow\nquit\n");
 
-			Assert.Contains("lblMessage \"Buy Speed Scroll for 500 gold?\"", printed);
+			Assert.Contains("lblMessage \"신속의 주문서를 500 골드에 구매하시겠습니까?\"", printed);
 			string bought = printed.Substring(printed.IndexOf("API/ShopItemPurchase"));
 			Assert.Contains("    GachaPopup(Clone)\n", bought);
 			Assert.Contains("      lblName \"신속의 주문서\"\n", bought);
@@ -31,7 +31,7 @@ namespace HiddenHeart.Tests
 			string printed = Player.RunStart(Player.ToLobby + "click SHOP\nwait 2\nclick IID0031/btnBuy\nwait 1\nshow\nclick btnOK\nwait 1\nshow\nquit\n");
 
 			Assert.Contains("lblPrice \"10,000\"", printed);
-			Assert.Contains("lblMessage \"Not enough gold\"", printed);
+			Assert.Contains("lblMessage \"골드가 부족합니다\"", printed);
 			Assert.DoesNotContain("API/ShopItemPurchase", printed);
 			Assert.Contains("lblGold \"5,000\"", printed.Substring(printed.LastIndexOf("WealthInfo")));
 			Assert.DoesNotContain("Exception", printed);
@@ -45,9 +45,9 @@ namespace HiddenHeart.Tests
 		{
 			string printed = Player.RunStart(Player.ToLobby + "click btnCrystalCharge\nwait 1\nclick IID0010/btnBuy\nwait 1\nshow\nclick btnOK\nwait 3\nshow\nclick btnOK\nwait 1\nshow\nquit\n");
 
-			Assert.Contains("lblMessage \"Buy 크리스탈 100개 for $0.99?\"", printed);
+			Assert.Contains("lblMessage \"크리스탈 100개를 $0.99에 구매하시겠습니까?\"", printed);
 			string started = printed.Substring(printed.IndexOf("API/ShopIAPItemPurchase"));
-			Assert.Contains("lblMessage \"The purchase failed\"", started);
+			Assert.Contains("lblMessage \"구매에 실패했습니다\"", started);
 			Assert.DoesNotContain("API/ShopIAPItemVerify", printed);
 			Assert.Contains("lblCrystal \"100\"", printed.Substring(printed.LastIndexOf("WealthInfo")));
 			Assert.DoesNotContain("Exception", printed);
@@ -105,13 +105,13 @@ namespace HiddenHeart.Tests
 
 			Assert.Contains("lblSelectCount \"2\"\n      lblMaxCount \"/5\"\n      lblSellPrice \"10\"\n", printed);
 			string sold = printed.Substring(printed.IndexOf("API/SellOwnedItem"));
-			Assert.Contains("lblMessage \"물약 sold for 10 gold\"", sold);
+			Assert.Contains("lblMessage \"물약을(를) 10 골드에 팔았습니다\"", sold);
 			Assert.Contains("lblGold \"5,010\"", sold);
 			Assert.Contains("    lblCount \"3\"\n", sold.Substring(sold.IndexOf("HHInventoryScene", sold.IndexOf("btnPopupClose"))));
 			string crest = sold.Substring(sold.LastIndexOf("API/SellOwnedItem"));
 			Assert.Contains("      sprCrestBack [sprite CrestFrame02]\n", crest);
 			Assert.Contains("      lblSellPrice \"100\"\n", crest);
-			Assert.Contains("lblMessage \"거인의 문장 sold for 100 gold\"", crest);
+			Assert.Contains("lblMessage \"거인의 문장을(를) 100 골드에 팔았습니다\"", crest);
 			string stones = crest.Substring(crest.IndexOf("  HHInventoryScene\n", crest.IndexOf("btnPopupClose")));
 			Assert.Contains("    lblItemCount \"영혼석 1\"\n", stones);
 			Assert.Contains("    lblName \"레온의 영혼석\"\n", stones);

@@ -24,6 +24,7 @@ namespace HiddenHeart.Tests
 			Assert.Contains("API/LeaveScenarioGame", over);
 			Assert.Contains("\nHHAIBossPawn [hp 0/", over);
 			Assert.Contains("\n  BackendResult\n    Result_Success\n", over);
+			Assert.Contains("lblAddGold \"+100\"", over);
 			Assert.Contains("\nHHWaveGame [state MatchOver]\n", over);
 			Assert.Contains("\n  HHWorldMapScene\n", level.Substring(level.IndexOf("scene 2 Frontend")));
 			Assert.DoesNotContain("Exception", printed);

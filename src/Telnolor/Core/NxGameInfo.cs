@@ -861,7 +861,8 @@ namespace Telnolor.Core
 
 		/// <summary>
 		/// Ends the game when the scorer has reached the goal score, on a team with the rest of its
-		/// team (a squad's kills together); true when it did.
+		/// team (a squad's kills together); true when it did. The goal is kills, so its reason is
+		/// KillThemAll, which the game's match ends report as MRT_Killed_All_Enemy.
 		/// </summary>
 		protected virtual bool CheckScore(NxPlayerReplicationInfo Scorer)
 		{
@@ -876,7 +877,7 @@ namespace Telnolor.Core
 							score += PRI.Score;
 			if (score >= GoalScore)
 			{
-				EndGame(Scorer, "GoalScore");
+				EndGame(Scorer, "KillThemAll");
 				return true;
 			}
 			return false;

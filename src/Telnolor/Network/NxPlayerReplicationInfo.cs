@@ -62,7 +62,11 @@ namespace Telnolor.Network
 			Owner = owner;
 			var controller = owner as NxController;
 			if (controller != null)
+			{
+				// The record is its controller's from now on.
+				controller.PlayerReplicationInfo = this;
 				bBot = controller is NxAIController;
+			}
 		}
 
 		public virtual void SetName(string newName)

@@ -262,6 +262,7 @@ namespace Telnolor.Engine.Controller
 			if (priClass == null || !typeof(NxPlayerReplicationInfo).IsAssignableFrom(priClass))
 				priClass = typeof(NxPlayerReplicationInfo);
 			PlayerReplicationInfo = ScriptableObject.CreateInstance(priClass) as NxPlayerReplicationInfo;
+			PlayerReplicationInfo.SetOwner(this);
 			// A player's record is one of the match's active records, which the game walks (the squad's HP, scores).
 			NxPlayerReplicationInfo.AddActivePRI(PlayerReplicationInfo);
 			return PlayerReplicationInfo;
