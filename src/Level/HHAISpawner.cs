@@ -381,8 +381,7 @@ namespace Telnolor.HiddenHeart.Level
 				return false;
 			}
 
-			// The spawner outlives its level (DontDestroyOnLoad): the factory takes the world info of the level that plays now.
-			HHActorFactoryAIActor aInfo		= new HHActorFactoryAIActor(NxWorldInfo.instance, LevelManager);
+			HHActorFactoryAIActor aInfo		= new HHActorFactoryAIActor(WorldInfo, LevelManager);
 
 			aInfo.ZonePrefab				= CurrentBattleZoneInfo.ZonePrefab;
 			aInfo.GamePawnGUID				= WaveGamePawns.GamePawnGUID;

@@ -76,8 +76,16 @@ namespace Telnolor.Core
 		/// <summary>The game's replication info (the match's shared state: time, match begun/over).</summary>
 		public NxGameReplicationInfo GRI;
 
-		/// <summary>True while a match runs: set when it starts, cleared when the game ends.</summary>
-		public bool bStartup;
+		/// <summary>
+		/// True while a match runs: set when it starts, cleared when the game ends. It is the game's,
+		/// not one level's: a world info kept from an earlier level (the wave spawner's) tells it too.
+		/// </summary>
+		public bool bStartup
+		{
+			get { return s_bStartup; }
+			set { s_bStartup = value; }
+		}
+		static bool s_bStartup;
 
 		/// <summary>
 		/// The options for the game of the next level ("?Key=Value?Key2=Value2", see
@@ -99,6 +107,7 @@ namespace Telnolor.Core
 				Destroy(s_current.gameObject);
 			}
 			s_current = this;
+			bStartup = false;
 			// The game's code asks NxSingleton<NxWorldInfo> too: it is this one from now on, not the one giving way.
 			NxSingleton<NxWorldInfo>.SetInstance(this);
 			SpawnGameInfo();
