@@ -559,14 +559,18 @@ namespace HiddenHeart.Start
 			if (ScreenObjects.TryGetValue(type, out Action<GameObject> objects)) objects(go);
 		}
 
-		// The shop: the tabs (item, arena and gacha shop, each with its Active mark), the info panel
+		// The shop: the tabs (item, arena and gacha shop, each captioned with its title and with its Active mark), the info panel
 		// of each, the item slots of the two lists (icon, name, price, currency icons, buy) and the
 		// gacha popup that shows what a purchase gave.
 		static void ShopScene(GameObject go)
 		{
 			go.GetComponent<HHShopScene>().GachaPopupPrefab = Prefab("GachaPopup", GachaPopup);
 			foreach (string tab in new[] { "btnItemShop", "btnArenaShop", "btnGachaShop" })
-				Child(Button(go, tab, tab.Substring(3)).gameObject, "Active");
+			{
+				GameObject button = Button(go, tab, "").gameObject;
+				((HHUILabel)Label<HHUILabel>(button, "Label", "")).LocalizedTextKey = tab.Substring(3, tab.Length - 7).ToUpperInvariant() + "_SHOP";
+				Child(button, "Active");
+			}
 			GameObject info = Child(go, "ShopInfo");
 			Label(Child(info, "ArenaShop"), "lblArenaPoint", "");
 			Label(Child(info, "GachaShop"), "lblFriendshipPoint", "");

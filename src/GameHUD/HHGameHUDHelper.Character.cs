@@ -217,8 +217,9 @@ namespace Telnolor.HiddenHeart.GameHUD
 
 		#region Character slot
 		/// <summary>
-		/// Fills a character slot: portrait, name, "Lv. n" (unless hidden), grade stars, class and
-		/// main stat (attribute) sprites ("Class_{class}", "Attribute_{main stat}").
+		/// Fills a character slot: portrait, name, "Lv. n" (unless hidden, or not a level: the squad
+		/// screen sorts the heroes not owned with 0, int.MinValue or int.MaxValue as theirs), grade
+		/// stars, class and main stat (attribute) sprites ("Class_{class}", "Attribute_{main stat}").
 		/// </summary>
 		public static void SetCharacterObject(int CID, int level, int grade, ref CharacterObject obj, bool bHideLevel)
 		{
@@ -234,7 +235,7 @@ namespace Telnolor.HiddenHeart.GameHUD
 
 			if (obj.Level != null)
 			{
-				obj.Level.gameObject.SetActive(!bHideLevel);
+				obj.Level.gameObject.SetActive(!bHideLevel && level > 0 && level < int.MaxValue);
 				obj.Level.text = string.Format(CultureInfo.InvariantCulture, "Lv. {0}", level);
 			}
 

@@ -106,6 +106,8 @@ namespace HiddenHeart.Tests
 			Assert.Contains("            lblPrice \"2,000\"\n", printed);
 			Assert.Contains("              0 [button]\n                Label \"MOVE\"\n", printed);
 			Assert.Contains("lblCount \"20/20\"", printed);
+			// A hero not owned has no level to show (the squad screen sorts by it).
+			Assert.DoesNotContain("Level \"Lv. -", printed);
 			string promoted = printed.Substring(printed.IndexOf("API/UpgradeOwnedCharacter"));
 			Assert.Contains("lblGold \"3,000\"", promoted);
 			Assert.Contains("lblSoulStoneCurrent \"0\"", promoted);
@@ -215,7 +217,7 @@ namespace HiddenHeart.Tests
 
 			Assert.Contains("              Desc \"시나리오 1-2 (쉬움)\"\n              Frame\n            Place(Clone)\n", printed);
 			string shop = printed.Substring(printed.IndexOf("API/LimitedShopItemInfo"));
-			Assert.Contains("    btnGachaShop [button]\n      Label \"GachaShop\"\n      Active\n", shop);
+			Assert.Contains("    btnGachaShop [button]\n      Label \"뽑기 상점\"\n      Active\n", shop);
 			Assert.Contains("\n  HHWorldMapScene\n", shop);
 			Assert.Contains("    ScenarioReadyPopup(Clone)\n", shop);
 			Assert.DoesNotContain("Exception", printed);
