@@ -52,7 +52,7 @@ namespace HiddenHeart.Tests
 			Assert.Contains("\n  HHArenaScene\n", back);
 			Assert.Contains("lblArenaPoint \"5\"\n", back);
 			Assert.Contains("lblLeague \"브론즈\"\n", back);
-			Assert.Contains("\n    btnArenaShop [button]\n      Label \"ArenaShop\"\n      Active\n", back.Substring(back.LastIndexOf("HHShopScene")));
+			Assert.Contains("\n    btnArenaShop [button]\n      Label \"투기장 상점\"\n      Active\n", back.Substring(back.LastIndexOf("HHShopScene")));
 		}
 
 		// The fighters cast their skills: Ari's mage cures its hurt gunner (SK_0302 heals the squad in view by
