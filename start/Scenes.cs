@@ -140,8 +140,7 @@ namespace HiddenHeart.Start
 			{
 				go.AddComponent<Shown>();
 				var revival = go.AddComponent<HHRevivalPopup>();
-				revival.RevivalMsg = (HHUILabel)Label<HHUILabel>(go, "RevivalMsg", "");
-				revival.RevivalMsg.LocalizedTextKey = "REVIVAL_MSG";
+				revival.RevivalMsg = LocalizedLabel(go, "RevivalMsg", "REVIVAL_MSG");
 				Button(go, "btnRevival", "REVIVE", revival, "onClickedRevival");
 				Button(go, "btnEnd", "END", revival, "onClickedEnd");
 			});
@@ -525,7 +524,7 @@ namespace HiddenHeart.Start
 		{
 			var lobby = go.AddComponent<HHLobbyScene>();
 			foreach (GAMEHUD_SCENE scene in MainScreens.Keys)
-				((HHUILabel)Label<HHUILabel>(Button(go, scene.ToString(), "").gameObject, "Label", "")).LocalizedTextKey = "SCENE_TITLE_" + scene;
+				LocalizedLabel(Button(go, scene.ToString(), "").gameObject, "Label", "SCENE_TITLE_" + scene);
 			lobby.CharacterAlertObj = Child(go.transform.Find(GAMEHUD_SCENE.SQUAD_MANAGEMENT.ToString()).gameObject, "Alert");
 			lobby.MailAlertObj = Child(go.transform.Find(GAMEHUD_SCENE.MESSAGE_BOX.ToString()).gameObject, "Alert");
 			lobby.RefineryAlertObj = Child(go.transform.Find(GAMEHUD_SCENE.REFINERY.ToString()).gameObject, "Alert");
@@ -568,7 +567,7 @@ namespace HiddenHeart.Start
 			foreach (string tab in new[] { "btnItemShop", "btnArenaShop", "btnGachaShop" })
 			{
 				GameObject button = Button(go, tab, "").gameObject;
-				((HHUILabel)Label<HHUILabel>(button, "Label", "")).LocalizedTextKey = tab.Substring(3, tab.Length - 7).ToUpperInvariant() + "_SHOP";
+				LocalizedLabel(button, "Label", tab.Substring(3, tab.Length - 7).ToUpperInvariant() + "_SHOP");
 				Child(button, "Active");
 			}
 			GameObject info = Child(go, "ShopInfo");
@@ -869,7 +868,7 @@ namespace HiddenHeart.Start
 			for (int i = 0; i < modes.Length; ++i)
 			{
 				UIButton button = Button(go, modes[i].Name, "");
-				((HHUILabel)Label<HHUILabel>(button.gameObject, "Label", "")).LocalizedTextKey = "SCENE_TITLE_" + modes[i].Scene;
+				LocalizedLabel(button.gameObject, "Label", "SCENE_TITLE_" + modes[i].Scene);
 				var click = new EventDelegate(adventure, "OnClicked");
 				click.parameters[0].obj = button;
 				button.onClick.Add(click);
@@ -900,7 +899,7 @@ namespace HiddenHeart.Start
 			GameObject follow = Child(go, "FollowFriends");
 			follow.AddComponent<HHFriendMgr_InviteList>();
 			follow.AddComponent<HHFriendMgr_RecommendList>();
-			((HHUILabel)Label<HHUILabel>(follow, "lblAcceptCount", "")).LocalizedTextKey = "FRIEND_ACCEPT_WAIT_COUNT";
+			LocalizedLabel(follow, "lblAcceptCount", "FRIEND_ACCEPT_WAIT_COUNT");
 			FriendRows(follow, "InviteFriendsList", "btnAccept", "btnReject");
 			FriendRows(follow, "RecommendFriendsList", "btnInvite");
 			var friends = go.GetComponent<HHFriendManagementScene>();
@@ -1486,7 +1485,7 @@ namespace HiddenHeart.Start
 				UIToggle toggle = Toggle(tabs, "Tab" + tab, popup, "onChangedTab");
 				toggle.group = 1;
 				toggle.startsActive = tab == "GameSetting";
-				((HHUILabel)Label<HHUILabel>(toggle.gameObject, "Label", "")).LocalizedTextKey = "OPTION_TAB_" + tab.ToUpperInvariant();
+				LocalizedLabel(toggle.gameObject, "Label", "OPTION_TAB_" + tab.ToUpperInvariant());
 			}
 			popup.GameSetting = Child(go, "GameSetting");
 			int group = 2;
@@ -1515,7 +1514,7 @@ namespace HiddenHeart.Start
 				toggle.group = 5;
 				Label(toggle.gameObject, "Label", language == SystemLanguage.Korean ? "한국어" : language.ToString());
 			}
-			((HHUILabel)Label<HHUILabel>(Button(go, "btnExit", "", popup, "onClickedExit").gameObject, "Label", "")).LocalizedTextKey = "CLOSE";
+			LocalizedLabel(Button(go, "btnExit", "", popup, "onClickedExit").gameObject, "Label", "CLOSE");
 		}
 
 		// --- prefabs that the game loads by name ---
@@ -1748,6 +1747,14 @@ namespace HiddenHeart.Start
 		{
 			T label = Child(parent, name).AddComponent<T>();
 			label.text = text;
+			return label;
+		}
+
+		// A label that shows the localized text of the key.
+		static HHUILabel LocalizedLabel(GameObject parent, string name, string key)
+		{
+			var label = (HHUILabel)Label<HHUILabel>(parent, name, "");
+			label.LocalizedTextKey = key;
 			return label;
 		}
 
