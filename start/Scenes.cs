@@ -433,7 +433,7 @@ namespace HiddenHeart.Start
 			Child(root, "Camera").AddComponent<Camera>().orthographicSize = 1f;
 			Child(root, "PopupRoot");
 			var hud = root.AddComponent<T>();
-			hud._popupMessagePrefab = Prefab("PopupMessage", go => go.AddComponent<HHPopupMessage>());
+			hud._popupMessagePrefab = Prefab("PopupMessage", go => { go.AddComponent<UIPanel>().depth = 2; go.AddComponent<HHPopupMessage>(); });
 			// What the HUD makes as it starts: the localized texts, loaded before a screen asks for one.
 			hud._essentialObjects = new[] { new HHGameHUDControllerBase.EssentialObject { _objectName = "", _className = typeof(Telnolor.HiddenHeart.Archetype.HHLocalizedTextDataManager).Name } };
 			return hud;
@@ -782,6 +782,7 @@ namespace HiddenHeart.Start
 			}
 			Button(popup.StageInfoRoot, "btnSetSquad", "SQUAD", popup, "OnClicked_MyPawnList");
 			Button(popup.StageInfoRoot, "btnHelpVideo", "HELP", popup, "OnClicked_WatchHelpVideo");
+			popup.btnEnter.transform.SetParent(popup.StageInfoRoot.transform, false);
 			popup.btnEnter.onClick.Add(new EventDelegate(popup, "OnClicked_EnterGame"));
 			Label(popup.btnEnter.gameObject, "Label", "START");
 			Button(go, "btnExit", "CLOSE", popup, "OnClicked_Exit");
@@ -854,7 +855,7 @@ namespace HiddenHeart.Start
 				toggle.optionCanBeNone = true;
 				toggle.onChange.Add(new EventDelegate(popup, "OnChanged_Tap"));
 			}
-			Button(go, "btnEnter", "START", popup, "OnClicked_EnterGame");
+			Button(popup.StageInfoRoot, "btnEnter", "START", popup, "OnClicked_EnterGame");
 			Button(go, "btnExit", "CLOSE", popup, "OnClicked_Exit");
 		}
 
@@ -994,6 +995,8 @@ namespace HiddenHeart.Start
 		// and close button, and the close button.
 		static void CharacterInfoPopup(GameObject go)
 		{
+			go.AddComponent<UIPanel>().depth = 1;
+			go.AddComponent<BoxCollider>().size = new Vector3(1280f, 720f, 0f);
 			var popup = go.AddComponent<HHCharacterInfoPopup>();
 			Child(go, "Crest");
 			popup.PopupRoot = Child(go, "PopupRoot");
@@ -1079,6 +1082,8 @@ namespace HiddenHeart.Start
 		// button; the first row is the template the others copy) and the close button.
 		static void SoulStonePopup(GameObject go)
 		{
+			go.AddComponent<UIPanel>().depth = 1;
+			go.AddComponent<BoxCollider>().size = new Vector3(1280f, 720f, 0f);
 			var popup = go.AddComponent<HHSoulStonePopup>();
 			GameObject price = Child(go, "Price");
 			popup.lblPrice = Label(price, "lblPrice", "");

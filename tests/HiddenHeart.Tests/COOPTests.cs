@@ -6,24 +6,25 @@ namespace HiddenHeart.Tests
 	{
 		// From the lobby (open from level 5): the co-op list shows the co-op stages by name, the first
 		// one's ready popup its description and two of the server's players as partners; the friends'
-		// tab takes the third one offered in place of the first, its close button goes back to the stage,
-		// and Start enters the co-op skirmish (EScene.LoadParticle) with that partner, the three squads
-		// and the raid boss of the server's stageBossInfo. The squads fight the boss by themselves and
-		// kill it: End/LeaveCOOPSkirmishGame go to the server, the result screen shows the reward, and
-		// Exit goes back to the co-op list.
+		// tab hides the stage view with its Start, takes the third one offered in place of the first, its
+		// close button goes back to the stage, and Start enters the co-op skirmish (EScene.LoadParticle)
+		// with that partner (its one Enter), the three squads and the raid boss of the server's
+		// stageBossInfo. The squads fight the boss by themselves and kill it: End/LeaveCOOPSkirmishGame go
+		// to the server, the result screen shows the reward, and Exit goes back to the co-op list.
 		[Fact]
 		public void ACOOPSkirmishIsWonByKillingTheRaidBoss()
 		{
 			string printed = Player.RunStart(
 				Player.ToLobby +
-				"click COOP_LIST\nwait 1\nclick 0\nwait 1\nshow\nclick FriendsList\nwait 1\nclick Friend_2/btnSelect\nclick btnCloseList\nwait 1\n" +
+				"click COOP_LIST\nwait 1\nclick 0\nwait 1\nshow\nclick FriendsList\nwait 1\nclick Friend_2/btnSelect\nclick btnEnter\nclick btnCloseList\nwait 1\n" +
 				"click btnEnter\nwait 1\nshow\nwait 17\nshow\nwait 25\nshow\nclick btnExit\nwait 5\nshow\nquit\n", level: 5);
 
 			Assert.Contains("    1 [button]\n", printed);
 			Assert.Contains("      Title \"오우거 토벌\"\n", printed);
 			Assert.Contains("      lblStageDescription \"두 동료와 함께 오우거 족장을 토벌하세요\"\n", printed);
 			Assert.Contains("          lblName \"Chan\"\n", printed);
-			Assert.Contains("API/EnterCOOPSkirmishGame", printed);
+			Assert.Contains("nothing active is named btnEnter\n", printed);
+			Assert.Equal(2, printed.Split("API/EnterCOOPSkirmishGame").Length);
 			string level = printed.Substring(printed.IndexOf("scene 5 COOP"));
 			Assert.Contains("    labelUserID \"Ari\"\n", level);
 			Assert.DoesNotContain("\"Chan\"", level);

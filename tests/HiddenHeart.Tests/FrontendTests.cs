@@ -92,7 +92,7 @@ namespace HiddenHeart.Tests
 		// the price, the promotion goes to the server (UpgradeOwnedCharacter) and takes its gold;
 		// with the stones spent, the next promotion is refused. A second hero is promoted with its own
 		// stones and a hero not owned is acquired with its stones (both of the daily ads' rewards), whose
-		// info then opens.
+		// info then opens; its soul stone popup covers the squad screen (a tap on a hero opens nothing).
 		[Fact]
 		public void AHeroIsPromotedWithItsSoulStonesOnceAndThenRefused()
 		{
@@ -101,7 +101,7 @@ namespace HiddenHeart.Tests
 				"click btnPromotion\nwait 1\nshow\nclick btnSoulStone\nwait 1\nclick btnPromotion\nwait 1\nshow\n" +
 				"click btnOK\nclick SoulStonePopup(Clone)/btnExit\nwait 1\nclick CrestFrame/0\nwait 1\nclick 1004/btnEquip\nwait 1\nshow\n" +
 				"click EquipCrestPopup(Clone)/btnExit\nwait 1\nclick CharacterInfoPopup(Clone)/btnExit\nwait 1\nclick CharInfo_1003\nwait 1\nclick btnSoulStone\nwait 1\nshow\n" +
-				"click btnPromotion\nwait 1\nclick btnOK\nclick SoulStonePopup(Clone)/btnExit\nwait 1\nclick CharacterInfoPopup(Clone)/btnExit\nwait 1\nclick CharInfo_1004\nwait 1\nclick btnPromotion\nwait 2\nshow\nquit\n");
+				"click btnPromotion\nwait 1\nclick btnOK\nclick SoulStonePopup(Clone)/btnExit\nwait 1\nclick CharacterInfoPopup(Clone)/btnExit\nwait 1\nclick CharInfo_1004\nwait 1\nclick CharInfo_1003\nclick btnPromotion\nwait 2\nshow\nquit\n");
 
 			Assert.Contains("            lblPrice \"2,000\"\n", printed);
 			Assert.Contains("              0 [button]\n                Label \"MOVE\"\n", printed);
@@ -116,6 +116,7 @@ namespace HiddenHeart.Tests
 			string second = promoted.Substring(promoted.IndexOf("lblAfterATK"));
 			Assert.Contains("          lblName \"유나의 영혼석\"\n          lblCount \"20/20\"\n", second);
 			string acquired = second.Substring(second.LastIndexOf("API/UpgradeOwnedCharacter"));
+			Assert.Contains("CharInfo_1003 is covered by SoulStonePopup(Clone)\n", second);
 			Assert.Contains("lblMessage \"영웅 획득: 카이\"", acquired);
 			Assert.Contains("lblGold \"0\"", acquired);
 			Assert.Contains("      _nameLabel \"레인저, 카이\"\n", acquired);
@@ -204,8 +205,8 @@ namespace HiddenHeart.Tests
 		}
 
 		// The soul stone popup's Move buttons: the gacha shop's leads to the shop on its gacha tab, the
-		// open stage's to the world map with that stage's ready popup; the locked stage's row has none,
-		// and the arena's row after it leads to the arena.
+		// open stage's to the world map with that stage's ready popup, whose rewards list the stones; the
+		// locked stage's row has none, and the arena's row after it leads to the arena.
 		[Fact]
 		public void TheSoulStonesMoveButtonsLeadToTheShopAndTheStage()
 		{
@@ -220,6 +221,7 @@ namespace HiddenHeart.Tests
 			Assert.Contains("    btnGachaShop [button]\n      Label \"뽑기 상점\"\n      Active\n", shop);
 			Assert.Contains("\n  HHWorldMapScene\n", shop);
 			Assert.Contains("    ScenarioReadyPopup(Clone)\n", shop);
+			Assert.Contains("      RewardScrollView\n        Exp\n        Gold\n        EID0001\n", shop);
 			Assert.DoesNotContain("Exception", printed);
 		}
 

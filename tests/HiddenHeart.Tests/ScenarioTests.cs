@@ -35,7 +35,7 @@ namespace HiddenHeart.Tests
 		// squad picks up the felled carriers' boxes, clears the first zone, moves on, kills the boss of the
 		// last one, whose name shows as it roars, and wins: End/LeaveScenarioGame go to the server with the
 		// boxes, the result screen shows the gold and exp it granted, each hero's exp and the opened boxes,
-		// and Exit goes back to the world map with the gold added (the stage's and its boxes').
+		// and Exit goes back to the world map with the stage's gold added.
 		[Fact]
 		public void AScenarioStageIsPlayedToItsResult()
 		{
@@ -81,20 +81,21 @@ namespace HiddenHeart.Tests
 			Assert.Contains("\n  BackendResult\n", over);
 			Assert.Contains("    lblAddGold \"+100\"\n", over);
 			Assert.Contains("    lblAddExp \"+20\"\n", over);
-			// Each hero's card with the exp it gained, and the slots of the two boxes opened: gold and the revival stone.
+			// Each hero's card with the exp it gained, and the slots of the two boxes opened: Leon's stone, the revival stone.
 			Assert.Contains("\n      Char0(Clone)\n        lblLevel \"Lv.1\"\n        CharExp\n          lblExp \"EXP\"\n          lblExpValue \"+30\"\n", over);
-			Assert.Matches("\n    trRewardRoot\n      \\d+\n        Gold\n      \\d+\n", over);
+			Assert.Matches("\n    trRewardRoot\n      \\d+\n      \\d+\n", over);
 			Assert.Contains(" Treasure: 2 ", over);
 			Assert.DoesNotContain("Exception", level);
 
 			string back = over.Substring(over.IndexOf("scene 2 Frontend"));
 			Assert.Contains("        1 [button]\n", back);
-			Assert.Contains("lblGold \"5,150\"\n", back);
+			Assert.Contains("lblGold \"5,100\"\n", back);
 		}
 
 		// Three won plays of stage 1-1 (30 exp each for the squad's heroes, 80 to the next level) level the
 		// squad up: the result copies what the server reflects into the owned heroes, so the squad's
-		// screen and a hero's card show the new level and stats.
+		// screen and a hero's card show the new level and stats; each win's first box pays Leon's soul
+		// stone (where his soul stone popup's stage 1-1 leads).
 		[Fact]
 		public void WonStagesLevelTheSquadUp()
 		{
@@ -108,6 +109,7 @@ namespace HiddenHeart.Tests
 			Assert.Equal(3, squad.Split("            Level \"Lv. 2\"\n").Length - 1);
 			Assert.Contains("      _level \"Lv.2\"\n", squad);
 			Assert.DoesNotContain("      _healthPower \"1,200\"\n", squad);
+			Assert.Contains("      lblSoulStoneCurrent \"23\"\n", squad);
 			Assert.DoesNotContain("Exception", printed);
 		}
 

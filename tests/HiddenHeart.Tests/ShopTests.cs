@@ -37,6 +37,21 @@ namespace HiddenHeart.Tests
 			Assert.DoesNotContain("Exception", printed);
 		}
 
+		// The crest slot pack (no item: the server grants it as the fixed data's crest slot item) is bought
+		// for its crystals, and the refinery counts ten more crest slots.
+		[Fact]
+		public void TheCrestSlotPackIsBoughtForItsCrystals()
+		{
+			string printed = Player.RunStart(Player.ToLobby + "click SHOP\nwait 2\nclick IID0025/btnBuy\nwait 1\nshow\nclick btnOK\nwait 2\nshow\nclick btnOK\nclick btnBack\nwait 1\nclick REFINERY\nwait 2\nshow\nquit\n");
+
+			Assert.Contains("lblMessage \"문장 슬롯 +10을 크리스탈 50개에 구매하시겠습니까?\"", printed);
+			string bought = printed.Substring(printed.IndexOf("API/ShopItemPurchase"));
+			Assert.Contains("lblMessage \"문장 슬롯 +10 구매 완료\"", bought);
+			Assert.Contains("lblCrystal \"50\"", bought);
+			Assert.Contains("lblOwnedMaxCount \"/50\"", bought);
+			Assert.DoesNotContain("Exception", printed);
+		}
+
 		// A real-money item (the header's crystal button opens the shop popup): the server starts the
 		// purchase (ShopIAPItemPurchase), the store stand-in answers unpaid, the purchase fails as a failed
 		// store purchase does, nothing is verified and the crystals stay.
