@@ -223,6 +223,14 @@ namespace HiddenHeart.Start
 			return null;
 		}
 
+		// Whether t is a part of the HUD (a UI helper under its camera) that lies beyond the camera's view: it slid off the screen.
+		static bool OffScreen(Transform t)
+		{
+			Camera camera = t.parent != null ? t.parent.GetComponent<Camera>() : null;
+			return camera != null && t.GetComponent<Telnolor.HiddenHeart.HUD.HHUIHelperBase>() != null
+				&& (Mathf.Abs(t.localPosition.x) > camera.orthographicSize * camera.aspect + 1f || Mathf.Abs(t.localPosition.y) > camera.orthographicSize + 1f);
+		}
+
 		static int PanelDepth(GameObject go)
 		{
 			UIPanel panel = go.GetComponentInParent<UIPanel>();
@@ -259,7 +267,7 @@ namespace HiddenHeart.Start
 		/// <summary>
 		/// What the screen shows: the active objects, indented by depth, each with what its widgets
 		/// show: a label's text, a button (and whether it can be clicked), a toggle's state, a sprite's
-		/// name (a blank sprite's colour when it is not white), a faded widget's alpha, an input's value, a named sprite that a sprite renderer draws (the hit digits, lowest first, and their marks), a pawn's health (its hit reaction or knockback while it plays, and its speed when an effect changed it), the match's state, the HUD's messages, a healing
+		/// name (a blank sprite's colour when it is not white), a faded widget's alpha, an input's value, a named sprite that a sprite renderer draws (the hit digits, lowest first, and their marks), a pawn's health (its hit reaction or knockback while it plays, and its speed when an effect changed it), the match's state, the HUD's messages, a HUD part slid off the screen, a healing
 		/// shrine's pool, the shaken camera's offset, where it views and how wide (what the player controller frames), the camera's effects (grayscale, flash, warning), the world's tint, flash and grayscale (a zone's sprite materials) and what each audio source plays.
 		/// </summary>
 		public static string Show()
@@ -309,6 +317,7 @@ namespace HiddenHeart.Start
 					foreach (var message in hud.LocalMessages)
 						if (message != null && message.IsShown) sb.Append(" [message \"").Append(message.StringMessage).Append("\"]");
 			}
+			if (OffScreen(t)) sb.Append(" [off screen]");
 			sb.Append('\n');
 			foreach (Transform child in t)
 				if (child.gameObject.activeSelf) Show(child, depth + 1, sb);

@@ -208,6 +208,9 @@ namespace HiddenHeart.Start
 		static void TeamHudPart(GameObject go, Type type)
 		{
 			Fill((MonoBehaviour)go.AddComponent(type));
+			// A part that the HUD slides out leaves the screen downwards.
+			if (go.GetComponent(type) is Telnolor.HiddenHeart.HUD.HHUIHelperBase sliding)
+				typeof(Telnolor.HiddenHeart.HUD.HHUIHelperBase).GetField("slideOffset", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sliding, new Vector3(0f, 30f, 0f));
 			foreach (var gauge in go.GetComponentsInChildren<Telnolor.HiddenHeart.HUD.HHGaugeHelper>(true))
 			{
 				gauge.trForeground = Child(gauge.gameObject, "Foreground").transform;

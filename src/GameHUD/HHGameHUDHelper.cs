@@ -163,13 +163,30 @@ namespace Telnolor.HiddenHeart.GameHUD
 		#endregion
 
 		#region In-game HUD
-		/// <summary>Shows or hides the in-game HUD on screen.</summary>
+		/// <summary>The local player's team HUD, which slides its parts and hands on to the backend HUD; null when none.</summary>
+		static HHTeamHUD TeamHUD
+		{
+			get { return Networks.HHNetworkPlayer.LocalPC != null ? Networks.HHNetworkPlayer.LocalPC.MyHUD as HHTeamHUD : null; }
+		}
+
+		/// <summary>Shows or hides the in-game HUD on screen: the team HUD's parts (portraits, buttons, minimap, game time) and the backend HUD.</summary>
 		public static void HUDEnabled(bool isEnabled)
 		{
-			if (HHBackendHudBase.instance != null)
+			HHTeamHUD teamHUD = TeamHUD;
+			if (teamHUD == null)
 			{
-				HHBackendHudBase.instance.HUDEnabled(isEnabled);
+				if (HHBackendHudBase.instance != null)
+				{
+					HHBackendHudBase.instance.HUDEnabled(isEnabled);
+				}
+				return;
 			}
+			teamHUD.HUDEnabled(isEnabled);
+			teamHUD.HUDEnabled_MyPawn(isEnabled);
+			teamHUD.HUDEnabled_AliancePawn(isEnabled);
+			teamHUD.HUDEnabled_AutoButton(isEnabled);
+			teamHUD.HUDEnabled_PauseButton(isEnabled);
+			HUDEnabled_Minimap(isEnabled);
 		}
 
 		static void HUDEnabled_Part(string partName, bool isEnabled)
@@ -180,10 +197,30 @@ namespace Telnolor.HiddenHeart.GameHUD
 			}
 		}
 
-		public static void HUDEnabled_MyPawn(bool isEnabled) { HUDEnabled_Part("MyPawn", isEnabled); }
-		public static void HUDEnabled_AliancePawn(bool isEnabled) { HUDEnabled_Part("AliancePawn", isEnabled); }
-		public static void HUDEnabled_Minimap(bool isEnabled) { HUDEnabled_Part("Minimap", isEnabled); }
-		public static void HUDEnabled_PauseButton(bool isEnabled) { HUDEnabled_Part("PauseButton", isEnabled); }
+		public static void HUDEnabled_MyPawn(bool isEnabled)
+		{
+			if (TeamHUD != null) TeamHUD.HUDEnabled_MyPawn(isEnabled);
+			HUDEnabled_Part("MyPawn", isEnabled);
+		}
+
+		public static void HUDEnabled_AliancePawn(bool isEnabled)
+		{
+			if (TeamHUD != null) TeamHUD.HUDEnabled_AliancePawn(isEnabled);
+			HUDEnabled_Part("AliancePawn", isEnabled);
+		}
+
+		public static void HUDEnabled_Minimap(bool isEnabled)
+		{
+			if (TeamHUD != null && isEnabled) TeamHUD.ShowMinimap();
+			else if (TeamHUD != null) TeamHUD.HideMinimap();
+			HUDEnabled_Part("Minimap", isEnabled);
+		}
+
+		public static void HUDEnabled_PauseButton(bool isEnabled)
+		{
+			if (TeamHUD != null) TeamHUD.HUDEnabled_PauseButton(isEnabled);
+			HUDEnabled_Part("PauseButton", isEnabled);
+		}
 
 		/// <summary>The boss is dead: its name and gauge leave the HUD.</summary>
 		public static void HideHUDBossDead()

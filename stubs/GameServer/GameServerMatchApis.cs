@@ -490,14 +490,14 @@ namespace HiddenHeartServer
 			s.GameMoney += gold;
 			GivePlayerExp(playerExp);
 
-			// The opened treasure boxes of this match pay the stage's RewardList in turn.
+			// The opened treasure boxes of a won match pay the stage's RewardList in turn (a lost match's are lost).
 			JArray boxes = new JArray();
 			JObject acquired = new JObject();
 			string[] rewards = GameServerData.Str(stage, "RewardList").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 			int n = 0;
 			foreach (long uid in Longs(request, "TreasureBoxUIDData").Distinct())
 			{
-				if (!match.TreasureBoxes.Remove(uid))
+				if (!win || !match.TreasureBoxes.Remove(uid))
 				{
 					continue;
 				}
@@ -610,7 +610,12 @@ namespace HiddenHeartServer
 				s.RuinProgressSeq = 0;
 			}
 			s.RuinPlayDay = DateTime.UtcNow.Date;
-			if (!string.IsNullOrEmpty(gamePlayStateJson))
+			// A lost play ends the crew's run: the next one starts with the crew's full HP.
+			if (!win)
+			{
+				s.RuinStateJson = string.Empty;
+			}
+			else if (!string.IsNullOrEmpty(gamePlayStateJson))
 			{
 				try
 				{

@@ -37,6 +37,7 @@ namespace HiddenHeart.Tests
 			Assert.Contains("\n    EnterTimerRoot\n      EnterTimer1 [sprite Num_Type0_", level);
 			Assert.Contains("\n      OpponentPortrait1\n", level);
 			Assert.Contains("\n      BlueTeamScore [sprite Num_Type5_1]\n", level);
+			Assert.Contains("\nHHArenaHUD [message \"3분 남았습니다\"]\n", level);
 			Assert.Contains("Everyplay: recording started\n", level);
 
 			string over = level.Substring(level.IndexOf("API/EndArenaMatch"));

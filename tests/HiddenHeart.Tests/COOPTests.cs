@@ -30,7 +30,7 @@ namespace HiddenHeart.Tests
 			Assert.DoesNotContain("\"Chan\"", level);
 			Assert.Contains("API/StartCOOPSkirmishMatch", printed);
 			Assert.Contains("\nHHCOOPSkirmishGame [state MatchInProgress]\n", level);
-			Assert.Contains("    Portrait2P_BoxPrefab(Clone)\n", level);
+			Assert.Contains("    Portrait2P_BoxPrefab(Clone)", level);
 			Assert.Contains("\nHHAIRaidBossPawn [hp 7500/7500]\n", level);
 
 			string over = level.Substring(level.IndexOf("API/EndCOOPSkirmishMatch"));

@@ -32,5 +32,21 @@ namespace HiddenHeart.Tests
 			Assert.Contains("HHAIPlayerPawn [hp " + hurt + "/", level.Substring(level.LastIndexOf("scene 6 Ruin")));
 			Assert.DoesNotContain("Exception", printed);
 		}
+
+		// A lost ruin ends the crew's run: the next play starts with the squad's full HP, not the
+		// wipe's.
+		[Fact]
+		public void TheRuinAfterALostOneStartsWithALivingSquad()
+		{
+			string printed = Player.RunStart(
+				Player.PastTheTutorial +
+				"click 1\nwait 1\nclick btnEnter\nwait 6\nconsole KillSquad\nwait 1\nconsole KillSquad\nwait 8\nclick btnExit\nwait 4\n" +
+				"click 1\nwait 1\nclick btnEnter\nwait 7\nshow\nquit\n",
+				scene: "Ruin");
+
+			string next = printed.Substring(printed.LastIndexOf("scene 6 Ruin"));
+			Assert.Contains("\nHHAIPlayerPawn [hp 1200/1200]\n", next);
+			Assert.DoesNotContain("\nHHAIPlayerPawn [hp 0/", next);
+		}
 	}
 }

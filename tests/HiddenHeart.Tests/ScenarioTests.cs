@@ -145,16 +145,25 @@ namespace HiddenHeart.Tests
 
 		// A console command typed at the start acts on the running match: ToggleBlobShadow hides the
 		// shadow of the local player's pawn (the knight); KillEnemy, while the squad still walks in, kills
-		// the enemies of the zone, and the zone ends; the squad then moves on, the boss enters, the squad
-		// fights it (not held in its first walk) and the match is won.
+		// the enemies of the zone, and the zone ends; HUDEnabled slides the team HUD's parts (portraits,
+		// buttons, minimap, game time) off the screen and back, as the game itself hides the pause button
+		// in its scripted scene; the squad then moves on, the boss enters, the squad fights it (not held in
+		// its first walk) and the match is won.
 		[Fact]
 		public void AConsoleCommandActsOnTheMatch()
 		{
 			string printed = Player.RunStart(Player.PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 4\nshow\nconsole ToggleBlobShadow false\nconsole KillEnemy\nwait 1\nshow\n" +
-				"click AutoSkillButtonPrefab(Clone)\nwait 60\nshow\nquit\n");
+				"console HUDEnabled false\nwait 2\nshow\nconsole HUDEnabled true\nwait 2\nshow\nclick AutoSkillButtonPrefab(Clone)\nwait 60\nshow\nquit\n");
 
 			string level = printed.Substring(printed.IndexOf("scene 4 Scenario"));
 			Assert.Contains("\nHHScenarioGame [state InPlayMakerScene]\n", level);
+			string[] huds = level.Split("\nHHUIRoot\n");
+			Assert.Contains("\n    PauseButtonPrefab(Clone) [off screen]\n", huds[1]);
+			foreach (string part in new[] { "PortraitPrefab", "AutoSkillButtonPrefab", "PauseButtonPrefab", "MiniMap_BkgndPrefab", "GameTimePrefab" })
+			{
+				Assert.Contains("\n    " + part + "(Clone) [off screen]\n", huds[3]);
+				Assert.Contains("\n    " + part + "(Clone)\n", huds[4]);
+			}
 			Assert.Contains("\nHHAIPawn [hp 300/300]\n", level);
 			const string knight = "\nHHAIPlayerPawn [hp 1200/1200]\n  Spine_C1001\n    Skeleton\n    Pelvis\n    Hit\n    Firing\n";
 			string after = level.Substring(level.IndexOf("\nHHScenarioGame [state BattlezoneEnd]\n"));
@@ -164,6 +173,26 @@ namespace HiddenHeart.Tests
 			Assert.Contains("API/EndScenarioMatch", after);
 			Assert.Contains("\nHHAIBossPawn [hp 0/", after);
 			Assert.DoesNotContain("Exception", level);
+		}
+
+		// A lost match pays no treasure box: the box that the squad picked up before it fell (stage 1-1's
+		// first reward, Leon's soul stone) is sent with the leave, and the server pays boxes for a win only,
+		// as the result shows none.
+		[Fact]
+		public void ALostMatchPaysNoTreasureBox()
+		{
+			var host = Player.Boot(null, new System.IO.StringWriter());
+			foreach (string line in (Player.PastTheTutorial + "click 1\nwait 1\nclick btnEnter\nwait 6\nclick AutoSkillButtonPrefab(Clone)\nwait 20").Split('\n'))
+				host.Execute(line);
+			Assert.Contains("sprEarnedTreasureBoxCount [sprite 1]", HiddenHeart.Start.Host.Show());
+			var server = (HiddenHeartServer.GameServer)typeof(HiddenHeart.Start.Host).GetField("s_server", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+			System.Func<int> stones = () => System.Linq.Enumerable.Sum(server.State.Items, item => item.ItemCode == "EID0001" ? item.Left : 0);
+			int before = stones();
+
+			host.Execute("console KillSquad");
+			host.Execute("wait 5");
+			Assert.Contains("\n    Result_Fail\n", HiddenHeart.Start.Host.Show());
+			Assert.Equal(before, stones());
 		}
 
 		// A tap on a squad member's portrait orders its manual skill (the skill of group 1, SkillType 3):

@@ -29,5 +29,23 @@ namespace HiddenHeart.Tests
 			Assert.Contains("\n  HHWorldMapScene\n", level.Substring(level.IndexOf("scene 2 Frontend")));
 			Assert.DoesNotContain("Exception", printed);
 		}
+
+		// The goal is every enemy of the map beaten, by the squad's hand or their own: enemies felled by
+		// the console's KillEnemy and, once the squad beats the boss, by the boss's fall (suicides, which
+		// score no kill) reach it too, and the match is won.
+		[Fact]
+		public void AWaveMatchIsWonWhenItsEnemiesFallByTheirOwnHand()
+		{
+			string printed = Player.RunStart(
+				Player.ToLobby + "click WORLD_MAP\nwait 1\nclick 1\nwait 1\nclick btnEnter\nwait 8\nclick AutoSkillButtonPrefab(Clone)\n" +
+				"click PauseButtonPrefab(Clone)\nclick btnSurrender\nwait 3\nclick btnExit\nwait 3\nclick 1\nwait 1\nclick btnEnter\nwait 6\n" +
+				string.Concat(System.Linq.Enumerable.Repeat("console KillEnemy\nwait 5\n", 4)) + "wait 20\nshow\nquit\n",
+				scene: "WaveDefense");
+
+			string over = printed.Substring(printed.IndexOf("scene 9 WaveDefense\n"));
+			Assert.Contains("MRT_Killed_All_Enemy", over);
+			Assert.Contains("\n  BackendResult\n    Result_Success\n", over);
+			Assert.DoesNotContain("Exception", printed);
+		}
 	}
 }

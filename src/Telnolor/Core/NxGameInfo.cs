@@ -120,6 +120,8 @@ namespace Telnolor.Core
 		public static UnityRandom Random { get { return NxWorldInfo.Random; } }
 
 		NxSinglyLinkedList<NxTeamInfo> m_Teams;
+		// The deaths on each team (by another's hand or their own), by team index: the goal score's count.
+		readonly Dictionary<byte, int> m_TeamDeaths = new Dictionary<byte, int>();
 		StateMachineBehaviourEx m_StateMachine;
 		float m_GameSpeed = 1f;
 
@@ -853,32 +855,50 @@ namespace Telnolor.Core
 				CheckScore(Killer != null ? Killer.PlayerReplicationInfo : null);
 		}
 
+		/// <summary>The death is counted on the killed's team (for the goal score) and the mutators hear of the kill.</summary>
 		protected virtual void ModifyScoreKill(NxController Killer, NxController Other)
 		{
+			if (Other != null)
+			{
+				int deaths;
+				m_TeamDeaths.TryGetValue(Other.GetTeamNum(), out deaths);
+				m_TeamDeaths[Other.GetTeamNum()] = deaths + 1;
+			}
 			if (BaseMutator != null)
 				BaseMutator.ScoreKill(Killer, Other);
 		}
 
 		/// <summary>
-		/// Ends the game when the scorer has reached the goal score, on a team with the rest of its
-		/// team (a squad's kills together); true when it did. The goal is kills, so its reason is
-		/// KillThemAll, which the game's match ends report as MRT_Killed_All_Enemy.
+		/// Ends the game when a team has beaten the goal score of its enemies (every enemy of the map: the
+		/// deaths on the teams not on its side, by its hand or their own), or a scorer with no team has
+		/// killed that many; true when it did. The goal is kills, so its reason is KillThemAll, which the
+		/// game's match ends report as MRT_Killed_All_Enemy.
 		/// </summary>
 		protected virtual bool CheckScore(NxPlayerReplicationInfo Scorer)
 		{
 			if (Scorer == null || GoalScore <= 0)
 				return false;
-			NxTeamInfo team = Scorer.GetTeam();
-			float score = team == null ? Scorer.Score : 0f;
-			if (team != null)
-				foreach (NxPlayerReplicationInfo first in new[] { NxPlayerReplicationInfo.ActivePlayerReplicationInfos, NxPlayerReplicationInfo.InactivePlayerReplicationInfos })
-					for (NxPlayerReplicationInfo PRI = first; PRI != null; PRI = PRI.NextPRI)
-						if (PRI.GetTeam() == team)
-							score += PRI.Score;
-			if (score >= GoalScore)
+			if (Scorer.GetTeam() == null && Scorer.Kills >= GoalScore)
 			{
 				EndGame(Scorer, "KillThemAll");
 				return true;
+			}
+			for (var it = m_Teams; it != null; it = it.Next)
+			{
+				NxTeamInfo team = it.Node;
+				int beaten = 0;
+				foreach (KeyValuePair<byte, int> deaths in m_TeamDeaths)
+					if (!OnSameTeam(team, new TeamNumber(deaths.Key)))
+						beaten += deaths.Value;
+				if (team != null && beaten >= GoalScore)
+				{
+					// The winner is the scorer, or a player of the team when its enemy's own death beat the goal.
+					NxPlayerReplicationInfo winner = Scorer;
+					for (NxPlayerReplicationInfo PRI = NxPlayerReplicationInfo.ActivePlayerReplicationInfos; winner.GetTeam() != team && PRI != null; PRI = PRI.NextPRI)
+						winner = PRI.GetTeam() == team ? PRI : winner;
+					EndGame(winner, "KillThemAll");
+					return true;
+				}
 			}
 			return false;
 		}
