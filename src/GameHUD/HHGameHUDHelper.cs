@@ -155,10 +155,11 @@ namespace Telnolor.HiddenHeart.GameHUD
 			SetTexture(string.IsNullOrEmpty(thumbOrUID) ? null : UserPortraitPath + thumbOrUID, widget);
 		}
 
-		/// <summary>Forgets the textures looked up.</summary>
+		/// <summary>Forgets the textures looked up and the parts that the game hid.</summary>
 		public override void Reset()
 		{
 			_Textures.Clear();
+			s_HiddenParts.Clear();
 		}
 		#endregion
 
@@ -186,7 +187,22 @@ namespace Telnolor.HiddenHeart.GameHUD
 			teamHUD.HUDEnabled_AliancePawn(isEnabled);
 			teamHUD.HUDEnabled_AutoButton(isEnabled);
 			teamHUD.HUDEnabled_PauseButton(isEnabled);
-			HUDEnabled_Minimap(isEnabled);
+			if (isEnabled) teamHUD.ShowMinimap();
+			else teamHUD.HideMinimap();
+		}
+
+		// How many times each part is hidden: the game's states hide a part as they are entered and show it
+		// as they are left, and they nest (the boss's scene over the walk to its zone), so a part shows
+		// again when every state that hid it has been left.
+		static readonly Dictionary<string, int> s_HiddenParts = new Dictionary<string, int>();
+
+		/// <summary>Counts a hide or a show of the part; true when the part is to change (its first hide, its last show).</summary>
+		static bool Toggles(string partName, bool isEnabled)
+		{
+			int hidden;
+			s_HiddenParts.TryGetValue(partName, out hidden);
+			s_HiddenParts[partName] = Mathf.Max(0, hidden + (isEnabled ? -1 : 1));
+			return isEnabled ? hidden <= 1 : hidden == 0;
 		}
 
 		static void HUDEnabled_Part(string partName, bool isEnabled)
@@ -199,18 +215,21 @@ namespace Telnolor.HiddenHeart.GameHUD
 
 		public static void HUDEnabled_MyPawn(bool isEnabled)
 		{
+			if (!Toggles("MyPawn", isEnabled)) return;
 			if (TeamHUD != null) TeamHUD.HUDEnabled_MyPawn(isEnabled);
 			HUDEnabled_Part("MyPawn", isEnabled);
 		}
 
 		public static void HUDEnabled_AliancePawn(bool isEnabled)
 		{
+			if (!Toggles("AliancePawn", isEnabled)) return;
 			if (TeamHUD != null) TeamHUD.HUDEnabled_AliancePawn(isEnabled);
 			HUDEnabled_Part("AliancePawn", isEnabled);
 		}
 
 		public static void HUDEnabled_Minimap(bool isEnabled)
 		{
+			if (!Toggles("Minimap", isEnabled)) return;
 			if (TeamHUD != null && isEnabled) TeamHUD.ShowMinimap();
 			else if (TeamHUD != null) TeamHUD.HideMinimap();
 			HUDEnabled_Part("Minimap", isEnabled);
@@ -218,6 +237,7 @@ namespace Telnolor.HiddenHeart.GameHUD
 
 		public static void HUDEnabled_PauseButton(bool isEnabled)
 		{
+			if (!Toggles("PauseButton", isEnabled)) return;
 			if (TeamHUD != null) TeamHUD.HUDEnabled_PauseButton(isEnabled);
 			HUDEnabled_Part("PauseButton", isEnabled);
 		}

@@ -62,6 +62,11 @@ namespace HiddenHeart.Tests
 			Assert.Contains("\nHHMouseTrapActor\n", fighting.Substring(0, fighting.IndexOf("API/EndScenarioMatch")));
 			// The boss's name shows on the HUD as it roars; the zones play their ambient sound and the match its music.
 			Assert.Matches("\n  ScenarioHUD\n    BossName \"[^\"]+\"\n", fighting);
+			// The pause button stays off the screen through the boss's scene, which the game enters during the
+			// walk to the boss's zone (both hide it; the walk's end shows it only after the scene's).
+			foreach (string shown in fighting.Split("\nHHUIRoot\n"))
+				if (shown.Contains("\nHHScenarioGame [state BossSpawnScene]\n"))
+					Assert.Contains("\n    PauseButtonPrefab(Clone) [off screen]\n", shown);
 			Assert.Contains("\nHHZoneAmbientSoundPlayer [plays Sounds.Sounds.AMB_BattleZone_1_2]\n", fighting);
 			Assert.Matches("\nWorldInfo \\[plays BGM_Battle_0[12]\\]\n", fighting);
 			// The sword's hit, lowered by the goblin's defense (350 x 7.5 / 25: 105), plays its hit reaction;
