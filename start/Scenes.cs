@@ -207,9 +207,10 @@ namespace HiddenHeart.Start
 		// A part of the team HUD: its class with its fields filled, and the foreground of each gauge.
 		static void TeamHudPart(GameObject go, Type type)
 		{
-			Fill((MonoBehaviour)go.AddComponent(type));
+			var part = (MonoBehaviour)go.AddComponent(type);
+			Fill(part);
 			// A part that the HUD slides out leaves the screen downwards.
-			if (go.GetComponent(type) is Telnolor.HiddenHeart.HUD.HHUIHelperBase sliding)
+			if (part is Telnolor.HiddenHeart.HUD.HHUIHelperBase sliding)
 				typeof(Telnolor.HiddenHeart.HUD.HHUIHelperBase).GetField("slideOffset", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sliding, new Vector3(0f, 30f, 0f));
 			foreach (var gauge in go.GetComponentsInChildren<Telnolor.HiddenHeart.HUD.HHGaugeHelper>(true))
 			{

@@ -187,8 +187,7 @@ namespace Telnolor.HiddenHeart.GameHUD
 			teamHUD.HUDEnabled_AliancePawn(isEnabled);
 			teamHUD.HUDEnabled_AutoButton(isEnabled);
 			teamHUD.HUDEnabled_PauseButton(isEnabled);
-			if (isEnabled) teamHUD.ShowMinimap();
-			else teamHUD.HideMinimap();
+			SlideMinimap(teamHUD, isEnabled);
 		}
 
 		// How many times each part is hidden: the game's states hide a part as they are entered and show it
@@ -196,51 +195,40 @@ namespace Telnolor.HiddenHeart.GameHUD
 		// again when every state that hid it has been left.
 		static readonly Dictionary<string, int> s_HiddenParts = new Dictionary<string, int>();
 
-		/// <summary>Counts a hide or a show of the part; true when the part is to change (its first hide, its last show).</summary>
-		static bool Toggles(string partName, bool isEnabled)
+		/// <summary>
+		/// Counts a hide or a show of the part; on its first hide or its last show the team HUD slides it
+		/// (teamPart) and the backend HUD's part of that name follows.
+		/// </summary>
+		static void HUDEnabled_Part(string partName, bool isEnabled, System.Action<HHTeamHUD, bool> teamPart)
 		{
 			int hidden;
 			s_HiddenParts.TryGetValue(partName, out hidden);
 			s_HiddenParts[partName] = Mathf.Max(0, hidden + (isEnabled ? -1 : 1));
-			return isEnabled ? hidden <= 1 : hidden == 0;
-		}
-
-		static void HUDEnabled_Part(string partName, bool isEnabled)
-		{
+			if (isEnabled ? hidden > 1 : hidden > 0)
+			{
+				return;
+			}
+			HHTeamHUD teamHUD = TeamHUD;
+			if (teamHUD != null)
+			{
+				teamPart(teamHUD, isEnabled);
+			}
 			if (HHBackendHudBase.instance != null)
 			{
 				HHBackendHudBase.instance.HUDEnabled_Part(partName, isEnabled);
 			}
 		}
 
-		public static void HUDEnabled_MyPawn(bool isEnabled)
+		static void SlideMinimap(HHTeamHUD teamHUD, bool isEnabled)
 		{
-			if (!Toggles("MyPawn", isEnabled)) return;
-			if (TeamHUD != null) TeamHUD.HUDEnabled_MyPawn(isEnabled);
-			HUDEnabled_Part("MyPawn", isEnabled);
+			if (isEnabled) teamHUD.ShowMinimap();
+			else teamHUD.HideMinimap();
 		}
 
-		public static void HUDEnabled_AliancePawn(bool isEnabled)
-		{
-			if (!Toggles("AliancePawn", isEnabled)) return;
-			if (TeamHUD != null) TeamHUD.HUDEnabled_AliancePawn(isEnabled);
-			HUDEnabled_Part("AliancePawn", isEnabled);
-		}
-
-		public static void HUDEnabled_Minimap(bool isEnabled)
-		{
-			if (!Toggles("Minimap", isEnabled)) return;
-			if (TeamHUD != null && isEnabled) TeamHUD.ShowMinimap();
-			else if (TeamHUD != null) TeamHUD.HideMinimap();
-			HUDEnabled_Part("Minimap", isEnabled);
-		}
-
-		public static void HUDEnabled_PauseButton(bool isEnabled)
-		{
-			if (!Toggles("PauseButton", isEnabled)) return;
-			if (TeamHUD != null) TeamHUD.HUDEnabled_PauseButton(isEnabled);
-			HUDEnabled_Part("PauseButton", isEnabled);
-		}
+		public static void HUDEnabled_MyPawn(bool isEnabled) { HUDEnabled_Part("MyPawn", isEnabled, (hud, on) => hud.HUDEnabled_MyPawn(on)); }
+		public static void HUDEnabled_AliancePawn(bool isEnabled) { HUDEnabled_Part("AliancePawn", isEnabled, (hud, on) => hud.HUDEnabled_AliancePawn(on)); }
+		public static void HUDEnabled_Minimap(bool isEnabled) { HUDEnabled_Part("Minimap", isEnabled, SlideMinimap); }
+		public static void HUDEnabled_PauseButton(bool isEnabled) { HUDEnabled_Part("PauseButton", isEnabled, (hud, on) => hud.HUDEnabled_PauseButton(on)); }
 
 		/// <summary>The boss is dead: its name and gauge leave the HUD.</summary>
 		public static void HideHUDBossDead()
