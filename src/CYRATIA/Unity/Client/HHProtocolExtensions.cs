@@ -416,7 +416,7 @@ Last_Modify_Date		 */
 
 			OwnedCrestItemInfoData ownedCrestItemInfo = new OwnedCrestItemInfoData()
 			{
-				OwnedCrestItemInfoIdx = thisJson.ToLong("OwnedCrestItemInfoIdx"),
+				OwnedCrestItemInfoIdx = thisJson.ToLong("OwnedCrestItemInfoIdx", thisJson.ToLong("OwnedInfoIdx")),
 				ItemCode = thisJson.ToString("ItemCode"),
 				LevelLimit = thisJson.ToInt("LevelLimit"),
 				EnchantLv = thisJson.ToInt("EnchantLv"),
