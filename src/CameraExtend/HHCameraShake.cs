@@ -101,11 +101,7 @@ namespace Telnolor.HiddenHeart.CameraExtend
 					}
 					else
 					{
-						SetDefaultShakeValues
-						(DefaultShakeAmount,
-						 DefaultShakeDistance,
-						 DefaultShakeSpeed,
-						 DefaultShakeDecay);
+						Reset();
 							startShakeTime   = Time.time;
 					}
 				}
