@@ -54,6 +54,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Backend
 					// 1080x1920 (aspect 0.5625) gives 3413.
 					int height = Mathf.RoundToInt(r.shrinkPortraitUI && activeScreen.y > activeScreen.x ? (activeScreen.y / pixelSizeAdjustment) : activeScreen.y);
 					activeScreen.y = r.adjustByDPI ? NGUIMath.AdjustByDPI(height) : height;
+					activeScreen.x = activeScreen.y * pixelSizeAdjustment;
 					break;
 
 				default:
