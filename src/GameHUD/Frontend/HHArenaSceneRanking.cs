@@ -75,7 +75,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
         /// </summary>
         private void OnEnable()
         {
-            if (isInitialized)
+            if (isInitialized && PlayerRanking != null)
             {
                 ResetScrollItem();
                 SetArenaInfo();
