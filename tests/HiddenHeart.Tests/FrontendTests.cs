@@ -206,13 +206,15 @@ namespace HiddenHeart.Tests
 
 		// The soul stone popup's Move buttons: the gacha shop's leads to the shop on its gacha tab, the
 		// open stage's to the world map with that stage's ready popup, whose rewards list the stones; the
-		// locked stage's row has none, and the arena's row after it leads to the arena.
+		// locked stage's row has none, the arena's row after it leads to the arena, and the co-op stage's
+		// to the co-op list with that stage's ready popup.
 		[Fact]
 		public void TheSoulStonesMoveButtonsLeadToTheShopAndTheStage()
 		{
 			string toStones = "click SQUAD_MANAGEMENT\nwait 1\nclick CharInfo_1001\nwait 1\nclick btnSoulStone\nwait 1\n";
 			string printed = Player.RunStart(Player.ToLobby + toStones + "click Place(Clone)/4\nwait 1\nshow\nclick btnBack\nwait 1\n" + toStones +
-				"show\nclick Place/0\nwait 1\nshow\nclick btnBack\nwait 1\n" + toStones + "click Place(Clone)/2\nwait 1\nshow\nquit\n");
+				"show\nclick Place/0\nwait 1\nshow\nclick btnBack\nwait 1\n" + toStones + "click Place(Clone)/2\nwait 1\nshow\n" +
+				"click btnBack\nwait 1\n" + toStones + "click Place(Clone)/5\nwait 2\nshow\nquit\n");
 
 			Assert.Contains("\n  HHArenaScene\n", printed);
 
@@ -222,6 +224,7 @@ namespace HiddenHeart.Tests
 			Assert.Contains("\n  HHWorldMapScene\n", shop);
 			Assert.Contains("    ScenarioReadyPopup(Clone)\n", shop);
 			Assert.Contains("      RewardScrollView\n        Exp\n        Gold\n        EID0001\n", shop);
+			Assert.Contains("\n    COOPReadyPopup(Clone)\n", printed.Substring(printed.LastIndexOf("\n  HHCOOPListScene\n")));
 			Assert.DoesNotContain("Exception", printed);
 		}
 

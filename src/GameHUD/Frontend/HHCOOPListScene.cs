@@ -51,6 +51,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
         void Start()
         {
+            cgt_StageInfo CurrentStage = (NetworkPlayer != null && NetworkPlayer.CurrentStage != null) ? NetworkPlayer.CurrentStage.StageInfo : null;
             if (NetworkPlayer != null)
             {
                 NetworkPlayer.SetCurrentStage(null);
@@ -69,7 +70,6 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
             InitInfoObject();
             DisabledLoadingObject();
 
-            cgt_StageInfo CurrentStage = (NetworkPlayer.CurrentStage != null) ? NetworkPlayer.CurrentStage.StageInfo : null;
             if (CurrentStage != null)
             {
                 NGUITools.AddChild(gameObject, COOPReadyPopupPrefab);
