@@ -271,7 +271,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
             if (FriendEnableObject.Count == 0)
             {
-                for (int index = wholeIndexMin; index <= wholeIndexMax; ++index)
+                for (int index = wisibleIndexMin; index <= wisibleIndexMax; ++index)
                 {
                     SetFriendScrollObject(index);
                 }
