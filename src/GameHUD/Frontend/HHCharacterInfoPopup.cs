@@ -28,6 +28,8 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 				// Assigning the index re-runs the whole setup, including the model load and the
 				// crest load.
 				_OwnedIndex = value;
+				_CharInfo = null;
+				_CharInfoArchetype = null;
 
 				Init();
 			}
@@ -181,12 +183,14 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 			// touched.
 			if (OwnedIndex == 0)
 			{
+				FBLoadingIndicator.instance.Stop();
 				Destroy(gameObject);
 				return;
 			}
 
 			if (CharInfo == null)
 			{
+				FBLoadingIndicator.instance.Stop();
 				Destroy(gameObject);
 				return;
 			}
@@ -289,7 +293,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
 		protected void OnDestroy()
 		{
-			if (ClosedCharacterInfoPopupDelegate != null)
+			if (_instance == this && ClosedCharacterInfoPopupDelegate != null)
 				ClosedCharacterInfoPopupDelegate();
 
 			if (HudCtrl as HHFrontendController != null)
@@ -303,8 +307,11 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
 			// The static close callback is cleared, so a later popup does not call a handler from
 			// this one.
-			ClosedCharacterInfoPopupDelegate = null;
-			_instance = null;
+			if (_instance == this)
+			{
+				ClosedCharacterInfoPopupDelegate = null;
+				_instance = null;
+			}
 		}
 
 		private void LoadAssetDelegate(UnityEngine.Object loadedObject, string assetName)
@@ -434,6 +441,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
 		private void InitCrest()
 		{
+			CrestItemInfos.Clear();
 			CrestRoot = NxActorBase.FindObjectByNameBFS(transform, "Crest");
 			if (CrestRoot == null || CharInfo.CrestFrameType <= 0 || CharInfo.CrestFrameType > 5)
 			{
@@ -562,11 +570,11 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 					NxSingleton<HHGameHUDHelper>.instance.GetCrestForm(CrestFrameObj.transform, CharInfo.CrestItem3SlotIdx, CrestItemInfo.ItemGrade, CrestItemInfo.StatType, (CrestFormType)CrestItemInfo.CrestFormType, CrestFormLoadCompleted);
 				}
 			}
-			LoadCrestFormIdx++;
 
 			while (!isLoadForm)
 				yield return null;
 
+			LoadCrestFormIdx++;
 			if (CharInfo.CrestItem4 != 0)
 			{
 				HHCrestItemInfo CrestItemInfo = NetworkPlayer.EquippedCrestItem.FindByOwnedCrestItemInfo(CharInfo.CrestItem4);
