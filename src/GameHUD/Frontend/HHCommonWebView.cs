@@ -265,7 +265,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
                     // On macOS and iOS the page is read from the bundled webview template folder,
                     // and a Unity.call bridge is added that signals through an iframe with a
                     // unity: src.
-                    WebviewObj.LoadURL("files:/" + Application.dataPath + "/WebPlayerTemplates/unity-webview/" + strOpenUrl);
+                    WebviewObj.LoadURL("file://" + Application.dataPath + "/WebPlayerTemplates/unity-webview/" + strOpenUrl);
                     string js =
                         "window.addEventListener('load', function() {" +
                         "\twindow.Unity = {" +
