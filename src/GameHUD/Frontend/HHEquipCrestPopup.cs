@@ -341,7 +341,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 		
 		/// <summary>
 		/// Writes the edited character and owned list back to NetworkPlayer on every close,
-		/// including a close caused by failed Init.
+		/// except a close caused by failed Init.
 		/// </summary>
 		protected void OnDestroy()
 		{
@@ -350,7 +350,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 				(HudCtrl as HHFrontendController).OpenedPopupList.Closed(this.gameObject);
 			
 			//보유중인 크레스트 갱신
-			if (null != NetworkPlayer)
+			if (null != NetworkPlayer && null != OwnedCharInfo)
 			{
 				NetworkPlayer.UpdateOwnedCharInfo(OwnedCharInfo);
 				NetworkPlayer.OwnedCrestItem = OwnedCrestItemInfoList;
