@@ -441,13 +441,15 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
                 }
 
                 // The expedition is looked up before the request so the invite can carry the
-                // player's current normal-match stage; with no expedition or no matching
-                // recommended friend the invite still goes out, with zero stage values and no
+                // player's current normal-match stage; with no expedition the invite still goes
+                // out with zero stage values, and with no matching recommended friend it carries no
                 // target info.
                 ClientExpeditionInfo CurStageExpedition = NetworkPlayer.GetExpedition(MatchType.normal, 1);
 
                 HttpClient.ResponseDelegate = ResInviteFriend;
-                if(CurStageExpedition == null || TargetFriendInfo == null)
+                if(CurStageExpedition == null)
+                    HttpClient.ReqInviteFriend(NetworkPlayer.PlayerName, 0, 0, TargetFriendInfo);
+                else if(TargetFriendInfo == null)
                     HttpClient.ReqInviteFriend(NetworkPlayer.PlayerName, 0, 0, null);
                 else
                     HttpClient.ReqInviteFriend(NetworkPlayer.PlayerName, CurStageExpedition.CID, CurStageExpedition.Level, TargetFriendInfo);
