@@ -227,7 +227,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
         /// </summary>
         protected void SetScrollObject( int index)
         {
-            if( NetworkPlayer.PlatformAppFriendsinfo.Count <= index)
+            if( NetworkPlayer.PlatformAppFriendsinfo == null || NetworkPlayer.PlatformAppFriendsinfo.Count <= index)
                 return;
 
             foreach( var obj in EnableObject) {
