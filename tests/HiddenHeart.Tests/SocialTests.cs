@@ -213,17 +213,20 @@ namespace HiddenHeart.Tests
 		}
 
 		// The guild screen (no lobby button; a scene holds it): the join tab shows first, the make
-		// tab's name check refuses a name of one letter (its check mark stays gray) and takes one of two.
+		// tab's name check refuses a name of one letter (its check mark stays gray) and takes one of two;
+		// the spaces of a name are left out.
 		[Fact]
 		public void TheGuildNameCheckRefusesAOneLetterName()
 		{
 			string printed = Player.RunStart(Player.ToLobby + "spawn HHGuildScene\nshow\nclick TabMake\ntype InputName a\nclick InputName/btnCheck\nshow\n" +
-				"type InputName ab\nclick InputName/btnCheck\nshow\nquit\n");
+				"type InputName ab\nclick InputName/btnCheck\nshow\ntype InputName a b\nshow\nquit\n");
 
 			string[] shows = printed.Split("\nHHUIRoot\n");
 			Assert.Contains("\nHHGuildScene\n  JoinTab\n    Tab\n      TabJoin [toggle on]\n      TabMake [toggle off]\n    Join\n", shows[1]);
 			Assert.Contains("      InputName [input \"a\"]\n        Label \"a\"\n        btnCheck [button]\n          Label \"CHECK\"\n          Icon [color 0.20 0.20 0.20]\n", shows[2]);
 			Assert.Contains("      InputName [input \"ab\"]\n        Label \"ab\"\n        btnCheck [button]\n          Label \"CHECK\"\n          Icon\n", shows[3]);
+			// A name with a space is checked without it.
+			Assert.Contains("      InputName [input \"a b\"]\n        Label \"ab\"\n", shows[4]);
 			Assert.DoesNotContain("Exception", printed);
 		}
 

@@ -62,7 +62,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
         UIInput info_inputChange;
         HHUILabel info_lblChangePopup;
 
-        GuildInfoChangeType guildInfoChangeType = GuildInfoChangeType.Name;
+        GuildInfoChangeType guildInfoChangeType = GuildInfoChangeType.None;
 
         void Start()
         {
@@ -302,9 +302,10 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
             make_GuildName = make_inputName.label.text;
             // Spaces are stripped and the text is cut to its first 8 characters. For example
-            // "abcdefghij" becomes "abcdefgh". The length limit is taken from the text before the
+            // "abcdefghij" becomes "abcdefgh". The length limit is taken from the text after the
             // spaces are removed.
-            make_GuildName = make_GuildName.Replace(" ", string.Empty).Substring(0, Mathf.Min(8, make_GuildName.Length));
+            make_GuildName = make_GuildName.Replace(" ", string.Empty);
+            make_GuildName = make_GuildName.Substring(0, Mathf.Min(8, make_GuildName.Length));
 
             make_inputName.label.text = make_GuildName;
 
@@ -327,7 +328,8 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
             make_GuildTag = make_inputTag.label.text;
             // Same rules as the name, but capped at 3 characters. For example "ABCD" becomes
             // "ABC".
-            make_GuildTag = make_GuildTag.Replace(" ", string.Empty).Substring(0, Mathf.Min(3, make_GuildTag.Length));
+            make_GuildTag = make_GuildTag.Replace(" ", string.Empty);
+            make_GuildTag = make_GuildTag.Substring(0, Mathf.Min(3, make_GuildTag.Length));
 
             make_inputTag.label.text = make_GuildTag;
 
