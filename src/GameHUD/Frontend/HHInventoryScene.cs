@@ -676,11 +676,10 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
 			int firstLine = int.MaxValue;
 			int lastLine = int.MinValue;
-			// When no lines are active, this loop runs from int.MaxValue to int.MinValue and so
-			// never executes; only the else branch refills lines.
+			// When no lines are active, every line in the visible range from..to is filled.
 			if (EnableObject.Count == 0)
 			{
-				for (int i = firstLine; i <= lastLine; ++i)
+				for (int i = from; i <= to; ++i)
 					SetScrollObject(i);
 			}
 			else
