@@ -83,9 +83,9 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
                     DoNotShowAgainNoticeList = string.Format("{0} // {1}", DoNotShowAgainNoticeList, currentNotice);
             }
             
-            // The list is written back on every close, including on a day change with no hide
-            // chosen, so the stored date moves on to today.
-            if (HHPlayerSetting.instance != null)
+            // The list is written back on every close after InitNotice has set it, including on a
+            // day change with no hide chosen, so the stored date moves on to today.
+            if (HHPlayerSetting.instance != null && !string.IsNullOrEmpty(DoNotShowAgainNoticeList))
             {
                 HHPlayerSetting.instance.ToggleNotice = DoNotShowAgainNoticeList;
             }
