@@ -422,6 +422,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 			// 다음 날짜에 로그인 하였을 경우, 타이머 돌리지 않고 UTCTime만 변경
 			else if (LoginDate.Day != DateTime.UtcNow.Day)
 			{
+				LoginDate = DateTime.UtcNow;
 				OnRefreshPlayTicketTimer = true;
 				PlayTicketChargeTimer = 0;
 			}
