@@ -100,6 +100,18 @@ namespace HiddenHeart.Tests
 			Assert.DoesNotContain("Exception", printed);
 		}
 
+		// A crest sold from the combine tab (SellOwnedCrestItem) leaves every tab's list.
+		[Fact]
+		public void ACrestSoldFromTheCombineTabLeavesEveryList()
+		{
+			string printed = Player.RunStart(ToRefinery + "click TabCombine\nwait 1\nclick 1012/btnSell\nwait 1\nclick btnOK\nwait 2\nclick btnOK\n" +
+				"click TabReinforce\nwait 1\nshow\nclick TabCombine\nwait 1\nshow\nquit\n");
+
+			string sold = printed.Substring(printed.IndexOf("API/SellOwnedCrestItem"));
+			Assert.Contains("\n              1013\n", sold);
+			Assert.DoesNotContain("\n              1012\n", sold);
+		}
+
 		// Each panel refuses to work with nothing chosen: reinforce, combine and form change each say
 		// what to choose and send nothing.
 		[Fact]

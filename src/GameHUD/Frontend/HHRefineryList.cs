@@ -1439,8 +1439,8 @@ public class HHRefineryList : HHFrontendBase
 		cgt_CrestEnchantMiscInfo EnchantMiscInfo = ArchetypeDataMgr.GetCrestEnchantMiscInfo(itemInfo.ItemGrade, itemInfo.EnchantLv);
 		if (EnchantMiscInfo != null)
 			price = EnchantMiscInfo.SellPrice;
-        // This writes the formatted text back into the localized archetype, so its placeholders
-        // are used up after the first use.
+        // GetLocalizedText hands out a copy of a text with placeholders, so formatting it here
+        // leaves the stored template as it is.
         SellText.TextValue = string.Format(SellText.TextValue, HHGameHUDHelper.GetCrestFormName(itemInfo), price);
 
 		HHPopupMessage msgPopup = HudCtrl.NewMessageBox();
@@ -1541,7 +1541,9 @@ public class HHRefineryList : HHFrontendBase
 		// If the sold crest was selected, the parent is notified so it can drop that pick.
 		if (SelectCrestInfoList.Contains(SellCrestInfo) && OnClickedListCrestItem != null)
 			OnClickedListCrestItem(SellCrestInfo);
-		CrestItemInfoList.Remove(SellCrestInfo);
+		OwnedCrestItemInfoList.Remove(SellCrestInfo);
+		EquipCrestItemInfoList.Remove(SellCrestInfo);
+		CombineCrestItemInfoList.Remove(SellCrestInfo);
 		SelectCrestInfoList.Remove(SellCrestInfo);
 		RefreshItemScroll();
 
