@@ -230,6 +230,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
             if (StageInfo.PlayLimit == 0 || PossiblePlayCount == int.MaxValue)
             {
                 lblTryCount.SetLocalizedText("UNLIMIT_TRY_COUNT");
+                btnEnter.isEnabled = true;
             }
             else
             {
@@ -239,7 +240,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
                     lblTryCount.text = string.Format("{0} : {1} / {2}", LocalText.TextValue, PossiblePlayCount == int.MinValue ? StageInfo.PlayLimit : PossiblePlayCount, StageInfo.PlayLimit);
 
                 // Entry is blocked only when the count is 0 or below; int.MinValue still allows
-                // it. With unlimited tries the button state is left as it was.
+                // it. With unlimited tries the button is always enabled.
                 if (PossiblePlayCount <= 0 && PossiblePlayCount != int.MinValue)
                     btnEnter.isEnabled = false;
                 else
