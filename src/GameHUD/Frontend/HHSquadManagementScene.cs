@@ -487,7 +487,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
 		    if (CharEnableObject.Count == 0)
 		    {
-		        for (int ii = start; ii <= end; ++ii)
+		        for (int ii = min; ii <= max; ++ii)
 		        {
 		            SetCharScrollObject(ii);
 		        }
