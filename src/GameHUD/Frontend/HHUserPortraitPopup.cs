@@ -300,7 +300,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
             if(EnableObject.Count == 0)
             {
-                for(int num = enableMin; num <= enableMax; ++num)
+                for(int num = NewMinLine; num <= NewMaxLine; ++num)
                 {
                     SetScrollObject(num);
                 }
