@@ -144,11 +144,10 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
             yield return null;
             
-            // The first map plays its enter tweeners here rather than through isEnabled, so
-            // _isEnabled stays false.
+            // The first map is enabled here, which plays its enter tweeners.
             if (isStartScene)
             {
-                ActiveMap();
+                isEnabled = true;
             }
 
             HHWorldMapScene.instance.ThemeInitComplete();
