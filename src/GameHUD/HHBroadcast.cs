@@ -525,8 +525,8 @@ namespace Telnolor.HiddenHeart.GameHUD
             DisableObject.Remove(temp);
             EnableObject.Add(temp);
             
-            // Row index maps to y = index * gap; with gap 40, row 3 sits at y 120.
-            temp.Location = (Vector3.up) * (index * ScrollItemGap);
+            // Row index maps to y = -index * gap; with gap 40, row 3 sits at y -120.
+            temp.Location = (Vector3.down) * (index * ScrollItemGap);
             temp.index = index;
 
             SetBroadcastObject(temp, BroadcastAllInfos[index]);
