@@ -371,8 +371,15 @@ namespace Telnolor.HiddenHeart.GameHUD
                         if (outAssetbunle == null)
                         {
                             // A null value in the package table means the download is still
-                            // pending; the loop checks again next frame.
-                            yield return null;
+                            // pending or has failed; the loop checks again next frame until all
+                            // package requests are done, then reports the item as failed.
+                            if (!IsLoadGameHudPackageCompleted)
+                            {
+                                yield return null;
+                                continue;
+                            }
+                            TrySequencialloadedAssets.Dequeue();
+                            GameHudPrefabLoadedHandler(null, AssetInfo.assetName);
                             continue;
                         }
                     }
