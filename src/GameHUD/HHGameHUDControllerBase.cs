@@ -112,7 +112,7 @@ namespace Telnolor.HiddenHeart.GameHUD
             // cache is empty or has no default.
             if (FontList.Count == 0 || DefaultFont == null)
             {
-                UnityEngine.Object font = Resources.Load("Fonts/GodoM") as UnityEngine.Font;
+                UnityEngine.Object font = Resources.Load("Fonts/GodoM");
                 if (font != null)
                 {
                     if ((font as UnityEngine.Font) != null)
@@ -347,7 +347,11 @@ namespace Telnolor.HiddenHeart.GameHUD
             isAssetBundleLoad = true;
             Dictionary<string, string> SceneAssetInfos = Singleton<HHGameHUDInfo>.instance.GetSceneAssetList(NextScene);
             if (SceneAssetInfos == null)
-            { yield break; }
+            {
+                isAssetBundleLoad = false;
+                NextScene = GAMEHUD_SCENE.NONE;
+                yield break;
+            }
             var loadAssets = new List<string>();
             foreach (var SceneAssetList in SceneAssetInfos.Values)
             {
