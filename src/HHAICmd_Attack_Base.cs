@@ -60,8 +60,8 @@ namespace Telnolor.HiddenHeart
             //Push it on the stack
             if (NewCommand != null)
             {
-                // Stores the system flag; the player flag is not used.
-                NewCommand.bOrderByPlayer = InOrderBySystem;
+                // Stores the player flag; the system flag is passed to Order.
+                NewCommand.bOrderByPlayer = InOrderByPlayer;
                 NewCommand.AttackTarget = InTarget;
 
                 return AI.Order(NewCommand, InOrderBySystem);
@@ -108,6 +108,9 @@ namespace Telnolor.HiddenHeart
                         }
 
                         AIOwner.BotFire(true);
+
+                        // bDoingAttack may not be set in the same frame as the fire call.
+                        yield return null;
 
                         while (bDoingAttack)
                         {
