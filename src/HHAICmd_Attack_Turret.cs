@@ -110,8 +110,8 @@ namespace Telnolor.HiddenHeart
             //Push it on the stack
             if (NewCommand != null)
             {
-                // Stores the system flag; the player flag is not used.
-                NewCommand.bOrderByPlayer = InOrderBySystem;
+                // Stores the player flag.
+                NewCommand.bOrderByPlayer = InOrderByPlayer;
                 NewCommand.AttackTarget = InTarget;
 
                 return AI.Order(NewCommand, InOrderBySystem);
