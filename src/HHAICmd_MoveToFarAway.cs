@@ -239,7 +239,7 @@ retryL:
 					{
 						if (AIOwner.HasValidEnemy())
 							GoalLocation = AIOwner.FindSpotFarAwayFromEnemy(AIOwner.Enemy);
-						if (GoalLocation != NxHelper.outOfTheWay)
+						if (!AIOwner.HasValidEnemy() || GoalLocation == NxHelper.outOfTheWay)
 							GoalLocation = AIOwner.FindEmptySpot();
 						if (GoalLocation != NxHelper.outOfTheWay)
 						{
