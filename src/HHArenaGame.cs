@@ -134,7 +134,7 @@ public class HHArenaGame : HHTeamGame
         {
             // With no killer and MaxLives <= 0, CheckScore is skipped. A null scorer never adds to
             // a team score or ends the game.
-            CheckScore(!bAIController && Killer != null ? Killer.PlayerReplicationInfo : null);
+            CheckScore(!bAIController && Killer != null && Killer != Other ? Killer.PlayerReplicationInfo : null);
         }
 
         // CheckScore may have ended the game just above. In that case no kill message is
