@@ -14,7 +14,7 @@ namespace Telnolor.HiddenHeart
         NxLinkedList<HHAIArenaPlayerController> participateMembers;
 
         public int ParticipateMemberCount()
-        { return participateMembers.Count; }
+        { return participateMembers == null ? 0 : participateMembers.Count; }
 
         public void Participate(HHAIArenaPlayerController Controller)
         {
