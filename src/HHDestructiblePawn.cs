@@ -210,8 +210,8 @@ namespace Telnolor.HiddenHeart
             else if (bAttackMagical || bAttackPhysical)
             {
                 // Scales by damageCoefficient and divides by defence. Example: 100 × 1.5 / 50
-                // gives 3. A zero DamageDefense divides by zero.
-                DamageAmount = (int)(DamageAmount * damageCoefficient / DamageDefense);
+                // gives 3. A zero DamageDefense is treated as 1.
+                DamageAmount = (int)(DamageAmount * damageCoefficient / (DamageDefense != 0 ? DamageDefense : 1));
             }
 
             if (HitLocation == Vector3.zero)
