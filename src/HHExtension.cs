@@ -839,12 +839,12 @@ namespace Telnolor.HiddenHeart
                 if (findIndex > 0)
                 {
                     string targetWord = src.Substring(currentIndex, findIndex - currentIndex);
-                    if (!pTargetWords.Contains(targetWord))
+                    if (targetWord.Length > 0 && !pTargetWords.Contains(targetWord))
                     {
                         pTargetWords.Add(targetWord);
                     }
-                    // The next scan starts 8 characters past the start of the marker just found.
-                    currentIndex = findIndex + 8;
+                    // The next scan starts right after the marker just found.
+                    currentIndex = findIndex + 3;
                 }
                 else
                 {
