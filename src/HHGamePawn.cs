@@ -345,6 +345,7 @@ namespace Telnolor.HiddenHeart{
 			{
 				var velocity = LocalAvoidanceAgent.velocity;
 				velocity.Set(Velocity.x, 0f, Velocity.z);
+				LocalAvoidanceAgent.velocity = velocity;
 			}
 		}
 		
@@ -1392,8 +1393,9 @@ namespace Telnolor.HiddenHeart{
 					{
 						// Avoidance radius in pixel units: half the collider width, times mesh
 						// scale, times 100, times MakePixelPerfectUnit.
-						LocalAvoidanceAgent.SetAvdoidRadius(
-							Mathf.Abs(cachedBoxCollider2D.size.x * DefaultMeshScale.x * 0.5f * 100 * HHGame.MakePixelPerfectUnit));
+						if (null != cachedBoxCollider2D)
+							LocalAvoidanceAgent.SetAvdoidRadius(
+								Mathf.Abs(cachedBoxCollider2D.size.x * DefaultMeshScale.x * 0.5f * 100 * HHGame.MakePixelPerfectUnit));
 						// Avoidance starts switched off, so bIgnoreLocaclAvoidance reads true.
 						LocalAvoidanceAgent.bDeleteMe = true;
 						LocalAvoidanceAgent.Owner = this;
@@ -2920,8 +2922,9 @@ namespace Telnolor.HiddenHeart{
 			object OptionObject)
 		{
 			float damageScale = 0f;
-			Vector3 momentunDir = (Location - HurtOrigin).normalized;
+			Vector3 momentunDir = (Location - HurtOrigin);
 			float distance = MathHelperInternal.Size2D(momentunDir);
+			momentunDir = momentunDir.normalized;
 			// A pawn exactly at the origin has no direction. It is pushed along the instigator's
 			// facing, or against its own facing when there is no instigator.
 			if (MathHelperInternal.IsZero(momentunDir)) {
@@ -3005,7 +3008,7 @@ namespace Telnolor.HiddenHeart{
 			}
 			// Invincibility
 			if (bIsInvulnerable) {DamageAmount = 0;}
-			else if (bIsPhysical || bIsMagical) {DamageAmount = (int)(DamageAmount * damageCoefficient / defensePower);}
+			else if (bIsPhysical || bIsMagical) {DamageAmount = (int)(DamageAmount * damageCoefficient / (defensePower != 0 ? defensePower : 1));}
 			
 			// Mark damage amount, not limited below zero
 			finalDamageAmount = Mathf.Max(0, DamageAmount);
@@ -3281,7 +3284,7 @@ namespace Telnolor.HiddenHeart{
 				var WeaponArchetype = thisCharacterInfoArchetype != null ? thisCharacterInfoArchetype.GameWeaponArchetype : null;
 				
 				// The archetype's weapon wins. Otherwise the weapon is looked up by index.
-				if (WeaponArchetype == null) {
+				if (WeaponArchetype == null && thisCharacterInfoArchetype != null) {
 					WeaponArchetype = NxSingleton<HHArchetypeDataManager>.instance.GetGameWeaponInfo(thisCharacterInfoArchetype.WeaponIndex);
 				}
 

@@ -70,8 +70,8 @@ namespace HiddenHeart.Tests
 			Assert.Contains("\nHHArenaPawn [hp 835/850]", shown[2]);
 			Assert.Contains("\nHHArenaPawn [hp 1000/1000]", shown[2]);
 			Assert.Equal(2, Regex.Matches(shown[3], "(?<=\n)HHDamageActor\n  P_Proj_Meteor_SkeletonData\n").Count);
-			Assert.Contains("\nHHArenaPawn [hp 752/1000]", shown[3]);
-			Assert.Contains("\nHHArenaPawn [hp 520/1000]", shown[4]);
+			Assert.Contains("\nHHArenaPawn [hp 421/1200]", shown[3]);
+			Assert.Contains("\nHHArenaPawn [hp 770/1000]", shown[4]);
 		}
 
 		// The time limit ends an arena match in a draw (the game's EndGame turns it into Draw, result
