@@ -245,17 +245,19 @@ namespace Telnolor.HiddenHeart
         }
 
         /// <summary>
-        /// Runs once per second. At zero the timer stops for good, so if the server reply has not
-        /// yet succeeded, StartMatch is not called from here.
+        /// Runs once per second. From zero on, the timer keeps running until the server reply (if
+        /// any) has succeeded, then stops and calls StartMatch.
         /// </summary>
         protected override void PendingMatch_StartMatchCountDown()
         {
             --GameInfo.CountDown;
             if (GameInfo.CountDown <= 0)
             {
-                ClearTimer("StartMatchCountDown");
 				if (!IsRequestGame || IsRequestGameSuccess)
+				{
+					ClearTimer("StartMatchCountDown");
 					GameInfo.StartMatch();
+				}
 			}
         }
 
