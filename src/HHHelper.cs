@@ -951,7 +951,7 @@ public static class HHHelper
         // their values and later fields stay at their defaults.
         try
         {
-            AndroidJavaObject telephonyManager = new AndroidJavaObject("android.telephony.TelephonyManager");
+            AndroidJavaObject telephonyManager = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity").Call<AndroidJavaObject>("getSystemService", "phone");
             DeviceInfoData.Carrier = telephonyManager.Call<String>("getNetworkOperatorName");
             DeviceInfoData.SimSN = telephonyManager.Call<String>("getSimSerialNumber");
             DeviceInfoData.IMEI = telephonyManager.Call<String>("getDeviceId");
