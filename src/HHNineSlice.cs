@@ -57,8 +57,8 @@ public class HHNineSlice : MonoBehaviour
 
     private void OnEnable()
     {
-        // The block is only created here, so turning bUseMaterialPropertyBlock on after enable
-        // leaves pBlock null until the next OnEnable.
+        // The block is created here, and also in CreateMesh when bUseMaterialPropertyBlock is
+        // turned on after enable.
         if (bUseMaterialPropertyBlock && pBlock == null)
         {
             pBlock = new MaterialPropertyBlock();
@@ -80,6 +80,10 @@ public class HHNineSlice : MonoBehaviour
         // Replace Material Main Texture
         if (bUseMaterialPropertyBlock)
         {
+            if (pBlock == null)
+            {
+                pBlock = new MaterialPropertyBlock();
+            }
             pBlock.SetTexture("_MainTex", useSprite.texture);
             thisRenderer.SetPropertyBlock(pBlock);
         }
