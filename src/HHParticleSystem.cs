@@ -93,6 +93,7 @@ namespace Telnolor.HiddenHeart
             {
                 // Simulating from time zero with a restart makes a reused instance start fresh.
                 cachedParticleSystem.Simulate(0, true, true);
+                cachedParticleSystem.Play(true);
                 // The liveness check coroutine starts only for non-looping effects at runtime, and
                 // only when one is not already running.
                 if (Application.isPlaying && !loop && !bCheckIfAlive)
