@@ -80,10 +80,9 @@ namespace Telnolor.HiddenHeart
 
                 if (adabRect.Overlaps(WalkingNxActor.GetCollision2DRect()))
                 {
-                    // This check stops one slot short, so at most results.Length - 1 actors are
-                    // written. With an array of 8, the scan stops after 7 hits, and the last slot
-                    // keeps whatever it held before.
-                    if (resultLen > resultIdx + 1)
+                    // This check stops once the array is full, so at most results.Length actors are
+                    // written. With an array of 8, the scan stops after 8 hits.
+                    if (resultLen > resultIdx)
                     {
                         results[resultIdx] = WalkingNxActor;
                         resultIdx++;
