@@ -371,7 +371,11 @@ namespace Telnolor.HiddenHeart
             int InSpecialMoveFlags)
         {
             // Repeating the move already running with the same interaction pawn bypasses the
-            // CanDoSpecialMove check. This throws if myGamePawn is null.
+            // CanDoSpecialMove check. Nothing happens if myGamePawn is null.
+            if (myGamePawn == null)
+            {
+                return;
+            }
             bool bSameMove = myGamePawn.SpecialMove == NewMove && myGamePawn.InteractionPawn == InInteractionPawn;
             if (bForceMove == true || bSameMove == true || CanDoSpecialMove(NewMove, false) == true)
             {
