@@ -108,7 +108,7 @@ namespace Telnolor.HiddenHeart
 
 				OldLocation = Location;
 				Vector3 VelocityOld = Velocity;
-				Velocity = VelocityOld + Acceleration;
+				Velocity = VelocityOld + Acceleration * SubTimeTick;
 				_Velocity.y += GetGravityY() * SubTimeTick;
 
 				Vector3 actorMove = Velocity * SubTimeTick;
