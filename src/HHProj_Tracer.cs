@@ -69,10 +69,10 @@ namespace Telnolor.HiddenHeart {
 				num -= num2;
 				location = base.Location;
 				Vector3 vector = base.Velocity * num2;
-				// The box's upper-right corner is pushed ahead by this substep's movement so fast
+				// The box's corners are pushed ahead by this substep's movement so fast
 				// shots cannot skip past a target.
-				Vector3 vector2 = base.Location + Vector3.right * CheckSize.x + Vector3.up * CheckSize.y * 0.5f + vector;
-				Vector3 vector3 = base.Location + Vector3.left * CheckSize.x + Vector3.down * CheckSize.y * 0.5f;
+				Vector3 vector2 = base.Location + Vector3.right * CheckSize.x + Vector3.up * CheckSize.y * 0.5f + Vector3.Max(vector, Vector3.zero);
+				Vector3 vector3 = base.Location + Vector3.left * CheckSize.x + Vector3.down * CheckSize.y * 0.5f + Vector3.Min(vector, Vector3.zero);
 				base.transform.Translate(vector);
 				int num3 = HHPhysics.OverlapAreaNonAlloc(vector3, vector2, HHHelper.preallocatedActors);
 				for (int i = 0; i < num3; i++) {

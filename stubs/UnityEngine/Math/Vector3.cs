@@ -79,6 +79,16 @@ namespace UnityEngine
 				lhs.x * rhs.y - lhs.y * rhs.x);
 		}
 
+		public static Vector3 Max(Vector3 lhs, Vector3 rhs)
+		{
+			return new Vector3(Mathf.Max(lhs.x, rhs.x), Mathf.Max(lhs.y, rhs.y), Mathf.Max(lhs.z, rhs.z));
+		}
+
+		public static Vector3 Min(Vector3 lhs, Vector3 rhs)
+		{
+			return new Vector3(Mathf.Min(lhs.x, rhs.x), Mathf.Min(lhs.y, rhs.y), Mathf.Min(lhs.z, rhs.z));
+		}
+
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
 		{
 			return LerpUnclamped(a, b, Mathf.Clamp01(t));
