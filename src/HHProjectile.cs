@@ -311,6 +311,8 @@ namespace Telnolor.HiddenHeart
 						if (!WorldInfo.GameInfo.OnSameTeam(hotActor, Instigator))
 							processTouch(hotActor, hotActor.Location, Velocity.normalized);
 					}
+					if (bDeleteMe || bShuttingDown)
+						break;
 				}
 				
 				// It is possible for Touch() to destroy this object, so we need to check to ensure it isn't.
