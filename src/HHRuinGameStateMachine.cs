@@ -244,7 +244,7 @@ namespace Telnolor.HiddenHeart
 			HHNetworkPlayer NetworkPlayerData = NxSingleton<HHNetworkPlayer>.instance;
 
 			// 중도포기가 아닌 경우,
-			if (!myTeamGame.EndGameReason.Equals(MatchResultType.MRT_Surrender.ToString()))
+			if (!myTeamGame.EndGameReason.Contains("Surrender"))
 			{
 				Dictionary<long, int> healthPointMap = new Dictionary<long, int>();
 				for (NxPlayerReplicationInfo PRI = NxPlayerReplicationInfo.ActivePlayerReplicationInfos; PRI != null; PRI = PRI.NextPRI)
@@ -301,8 +301,11 @@ namespace Telnolor.HiddenHeart
 			myGame.ResetGameSpeed();
 			
 			HHBackendController backend = HHGameHUDControllerBase.instance as HHBackendController;
-			// This cast is not null-checked, unlike in the other places that use the backend.
-			backend.StageClearReward = HHProtocolExtensions.DeserializeLeaveGameResponse(jsonMatchResult);
+			// This cast is null-checked, like in the other places that use the backend.
+			if (backend != null)
+			{
+				backend.StageClearReward = HHProtocolExtensions.DeserializeLeaveGameResponse(jsonMatchResult);
+			}
 		}
 	}
 }
