@@ -154,9 +154,8 @@ namespace Telnolor.HiddenHeart {
 	        if (BestEnemy != null)
 	        {
 	            // The current enemy is dropped if it is dead, has no controller or is out of line
-	            // of sight. Health of exactly 0 passes this check but is filtered in the loop
-	            // below.
-	            if (BestEnemy.Health < 0 || BestEnemy.Controller == null || !HHAIController.CheckLOS(HB.Location, BestEnemy.Location))
+	            // of sight. Health of exactly 0 counts as dead here, as in the loop below.
+	            if (BestEnemy.Health <= 0 || BestEnemy.Controller == null || !HHAIController.CheckLOS(HB.Location, BestEnemy.Location))
 	            {
 	                B.Enemy = null;
 	                BestEnemy = null;
