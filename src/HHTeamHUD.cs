@@ -321,6 +321,7 @@ namespace Telnolor.HiddenHeart
         public virtual void CreatePlayerPortrait()
         {
             int index = 0;
+            List<int> filledIndices = new List<int>();
             HHGameHUDHelper itemInforHelper = NxSingleton<HHGameHUDHelper>.instance;
             HHGameHUDAssetManager mgr = NxMonoSingleton<HHGameHUDAssetManager>.instance;
             HHSpriteAssets GradeSpriteAssets = mgr.asset<HHSpriteAssets>("GameHUD.TeamHUD.GradeSpriteAssets");
@@ -342,46 +343,49 @@ namespace Telnolor.HiddenHeart
                     , GradeSpriteAssets
                     );
                 // index counts the squad members and chooses the layout below.
+                filledIndices.Add(localIndex);
                 ++index;
                 Squad = Squad.NextSquadMember;
             }
+            // Squad members are met newest first, so the slots are put back in slot order.
+            filledIndices.Sort();
 
             // All portraits share a bottom anchor raised by 1.2. Only the horizontal offset
             // changes with squad size.
             Vector2 posAdjust=Vector2.zero;
             posAdjust.y = 1.2f;
-            // The layout targets array positions 0 to count-1, not the slot indices filled above.
+            // The layout targets the portraits filled above, in slot order.
             // With 0 or more than 3 members, nothing is aligned or slid in.
             if (index == 1)
             {
-                PortraitPlayers[0].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, posAdjust);
-                PortraitPlayers[0].SlideIn();
+                PortraitPlayers[filledIndices[0]].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, posAdjust);
+                PortraitPlayers[filledIndices[0]].SlideIn();
             }
             else if (index == 2)
             {
                 // Two members sit symmetrically at -0.585 and +0.585.
                 posAdjust.x = -0.585f;
-                PortraitPlayers[0].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, posAdjust);
-                PortraitPlayers[0].SlideIn();
+                PortraitPlayers[filledIndices[0]].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, posAdjust);
+                PortraitPlayers[filledIndices[0]].SlideIn();
 
                 posAdjust.x = 0.585f;
-                PortraitPlayers[1].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, posAdjust);
-                PortraitPlayers[1].SlideIn();
+                PortraitPlayers[filledIndices[1]].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, posAdjust);
+                PortraitPlayers[filledIndices[1]].SlideIn();
             }
             else if (index == 3)
             {
                 // Three members sit evenly spaced at -1.65, 0 and +1.65, a step of 1.65.
                 posAdjust.x = -1.65f;
-                PortraitPlayers[0].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, posAdjust);
-                PortraitPlayers[0].SlideIn();
+                PortraitPlayers[filledIndices[0]].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, posAdjust);
+                PortraitPlayers[filledIndices[0]].SlideIn();
 
                 posAdjust.x = 0f;
-                PortraitPlayers[1].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, posAdjust);
-                PortraitPlayers[1].SlideIn();
+                PortraitPlayers[filledIndices[1]].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, posAdjust);
+                PortraitPlayers[filledIndices[1]].SlideIn();
 
                 posAdjust.x = 1.65f;
-                PortraitPlayers[2].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, posAdjust);
-                PortraitPlayers[2].SlideIn();
+                PortraitPlayers[filledIndices[2]].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, posAdjust);
+                PortraitPlayers[filledIndices[2]].SlideIn();
             }
         }
 
