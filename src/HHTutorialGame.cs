@@ -191,7 +191,10 @@ namespace Telnolor.HiddenHeart
             myGame.ResetGameSpeed();
             
             var HUD = GameHUD.HHGameHUDControllerBase.instance as GameHUD.Backend.HHBackendController;
-            HUD.StageClearReward = ResponseJSON.DeserializeLeaveGameResponse();
+            if (HUD != null)
+            {
+                HUD.StageClearReward = ResponseJSON.DeserializeLeaveGameResponse();
+            }
         }
 
         protected override void MatchOver_ShowRewardScene()
