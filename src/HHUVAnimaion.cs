@@ -198,7 +198,7 @@ public class HHUVAnimaion : NxEmitterBase
     {
         if (uvAnimationRate.x != 0f)
         {
-            if (accum >= uvAnimationXDuration)
+            if (Mathf.Abs(mainTextureOffset.x - uvStart.x) >= Mathf.Abs(uvEnd.x - uvStart.x))
             {
                 mainTextureOffset.x = uvStart.x;
 				
@@ -216,7 +216,7 @@ public class HHUVAnimaion : NxEmitterBase
 
         if (uvAnimationRate.y != 0f)
         {
-            if (accum >= uvAnimationYDuration)
+            if (Mathf.Abs(mainTextureOffset.y - uvStart.y) >= Mathf.Abs(uvEnd.y - uvStart.y))
             {
                 mainTextureOffset.y = uvStart.y;
 
