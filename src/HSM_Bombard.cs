@@ -222,9 +222,8 @@ namespace Telnolor.HiddenHeart
 
             DamageType                                              = GetDamageType(0);
 
-            // Half of orthographicSize times aspect; orthographic half-height times aspect would
-            // give the full half-width, so this value is half of that.
-            ScreenHalfWidth                                         = 0.5f * HHNetworkPlayer.LocalPC.PlayerCamera.orthographicSize * HHNetworkPlayer.LocalPC.PlayerCamera.aspect;
+            // orthographicSize is the half-height, so times aspect gives the full half-width.
+            ScreenHalfWidth                                         = HHNetworkPlayer.LocalPC.PlayerCamera.orthographicSize * HHNetworkPlayer.LocalPC.PlayerCamera.aspect;
 
             Vector3 cameraBoundsCenter                              = HHLevelManager.GetBoundsCenter();
             Vector3 cameraBoundsSize                                = HHLevelManager.GetBoundsSize();
