@@ -224,9 +224,9 @@ namespace Telnolor.HiddenHeart
 					continue;
 				}
 
-				// SizeSquared2D is compared with the radius itself, not the radius squared; for
-				// example, radius 10 admits pawns up to about 3.16 units away.
-				if (checkDistance > 0 && MathHelperInternal.SizeSquared2D(selfLocation - ((NxActorBase)enemy).Location) > checkDistance)
+				// SizeSquared2D is compared with the radius squared, so pawns up to the radius
+				// away are admitted.
+				if (checkDistance > 0 && MathHelperInternal.SizeSquared2D(selfLocation - ((NxActorBase)enemy).Location) > checkDistance * checkDistance)
 				{
 					// NOP
 					continue;
