@@ -103,7 +103,7 @@ namespace Telnolor.HiddenHeart
 					SeqIntervalIndex++;
 					// The line starts one collision radius in front of the caster, so the first
 					// point is hitbox + moveUnit away.
-					tmpVec.x += hitbox + (moveUnit * SeqIntervalIndex);
+					tmpVec.x += (Mathf.Sign(moveUnit) * hitbox) + (moveUnit * SeqIntervalIndex);
 					tmpVec.z = tmpVec.y;
 				}
 				SpawnLocations.Add(tmpVec);
