@@ -12,6 +12,8 @@ namespace Telnolor.HiddenHeart
 	{
 		private float LifeSpan;
 
+		private float remainingLifeSpan;
+
 		private HHGamePawn InteractionPawn
 		{
 			get;
@@ -74,6 +76,7 @@ namespace Telnolor.HiddenHeart
 			lastCurrentEventIndex = -1;
 			bDoingSkillAttack = true;
 			bulletTimeDuration = -1f;
+			remainingLifeSpan = LifeSpan;
 
 			// play its animation
 			if (HHPawnOwner != null)
@@ -84,10 +87,9 @@ namespace Telnolor.HiddenHeart
 
 		public override void Tick(float DeltaTime)
 		{
-			// LifeSpan is counted down in place and reloaded only when the skill inventory
-			// updates.
-			LifeSpan -= DeltaTime;
-			if (LifeSpan <= 0.0f)
+			// The remaining time is reset from LifeSpan at each start and counted down here.
+			remainingLifeSpan -= DeltaTime;
+			if (remainingLifeSpan <= 0.0f)
 			{
 				HHPawnOwner.EndSpecialMove();
 			}
