@@ -72,6 +72,15 @@ namespace Telnolor.HiddenHeart {
 		{
 			ResurrectionDelay = 0;
 			bPlayRecoverFromKnockdown = false;
+			if (InvulnerableInventory != null)
+			{
+				InvulnerableInventory.Dispose();
+				InvulnerableInventory = null;
+				if (HHPawnOwner != null && HHPawnOwner.spineAnimation != null)
+				{
+					HHPawnOwner.spineAnimation.SetGrayscaledColor(false);
+				}
+			}
 			base.SpecialMoveEnded(PrevMove, NextMove);
 		}
 		
@@ -97,12 +106,17 @@ namespace Telnolor.HiddenHeart {
 			Momentum.z = 0;
 			// The body faces back toward the source of the hit.
 			HHPawnOwner.SetDirection(-HitLoc);
-			// With zero momentum the start and destination keep their old values, since
+			// With zero momentum the start and destination are both the current location, since
 			// XYMoveLength still drives FixedTick.
 			if(!MathHelperInternal.IsZero(Momentum))
 			{
 				StartLocation = HHPawnOwner.Location;
 				DestinationLocation = StartLocation + Momentum;
+			}
+			else
+			{
+				StartLocation = HHPawnOwner.Location;
+				DestinationLocation = StartLocation;
 			}
 			bPlayRecoverFromKnockdown = false;
 			this.ResurrectionDelay = ResurrectionDelay;
