@@ -85,11 +85,11 @@ namespace Telnolor.HiddenHeart
 				Velocity.x = TraceLeftBottom.x;
 			} else {
 				TraceLeftBottom.x = Mathf.Lerp( Velocity.x, Velocity.y, accumEventTimer/TotalDuration );
-				// The vertical growth is added on each call rather than set, so the box height
-				// keeps accumulating from its previous value.
-				TraceLeftBottom.y -= (CheckHeight-InitialCheckHeight)*0.5f;
+				// The vertical growth is set from the launch box edges kept in z, so the box
+				// height follows CheckHeight instead of accumulating.
+				TraceLeftBottom.y = TraceLeftBottom.z - (CheckHeight-InitialCheckHeight)*0.5f;
 		    	TraceRightTop.x = TraceLeftBottom.x + InitialCheckRadius*2f;
-				TraceRightTop.y += (CheckHeight-InitialCheckHeight)*0.5f;
+				TraceRightTop.y = TraceRightTop.z + (CheckHeight-InitialCheckHeight)*0.5f;
 			}
 
             if ((HHPawnOwner == null) || (HHPawnOwner.myWeapon == null))
@@ -137,9 +137,9 @@ namespace Telnolor.HiddenHeart
 				accumEventTimer += deltaTime;
 				
 				TraceLeftBottom.x = Mathf.Lerp( Velocity.x, Velocity.y, accumEventTimer/TotalDuration );
-				TraceLeftBottom.y -= (CheckHeight-InitialCheckHeight)*0.5f;
+				TraceLeftBottom.y = TraceLeftBottom.z - (CheckHeight-InitialCheckHeight)*0.5f;
 		    	TraceRightTop.x = TraceLeftBottom.x + InitialCheckRadius*2f;
-				TraceRightTop.y += (CheckHeight-InitialCheckHeight)*0.5f;
+				TraceRightTop.y = TraceRightTop.z + (CheckHeight-InitialCheckHeight)*0.5f;
 			}
 
             if ((HHPawnOwner == null) || (HHPawnOwner.myWeapon == null))
