@@ -305,7 +305,16 @@ namespace Telnolor.HiddenHeart
                 }
                 if ((this.bulletTimeDuration > 0f) && this.SkillInventory.ManualActive)
                 {
+                    if (HHCamera.instance != null)
+                    {
+                        HHCamera.instance.DeactivateGlowSystem();
+                    }
+                    this.bulletTimeDuration = -1f;
                     HHBulletTimeManager.DeactivateBulletTime(base.HHPawnOwner);
+                    if (((NxController) HHNetworkPlayer.LocalPC).Focus == base.HHPawnOwner)
+                    {
+                        ((NxController) HHNetworkPlayer.LocalPC).Focus = null;
+                    }
                 }
             }
             base.SpecialMoveEnded(PrevMove, NextMove);
