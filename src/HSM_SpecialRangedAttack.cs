@@ -126,8 +126,8 @@ namespace Telnolor.HiddenHeart
 
             HHPawnOwner.ChangeDirection();
             // Captured after turning to face the enemy; it is the fallback aim point when no
-            // target in front is found. Enemy must be non-null here.
-            LastEnemyLocation = HHPawnOwner.Enemy.Location;
+            // target in front is found. With no enemy set, the owner's own location is used.
+            LastEnemyLocation = null != HHPawnOwner.Enemy ? HHPawnOwner.Enemy.Location : HHPawnOwner.Location;
                 
             base.SpecialMoveStarted(bForced, PrevMove);
 
