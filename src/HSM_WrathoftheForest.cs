@@ -102,7 +102,7 @@ namespace Telnolor.HiddenHeart
 
 					// Spots start past the pawn's body and step outwards. With radius 0.5 and step
 					// 2, the first two x offsets are 2.5 and 4.5.
-					SLoc.x += PawnRadius + SeqInter * SeqIntervalIndex;
+					SLoc.x += PawnRadius * Mathf.Sign(SeqInter) + SeqInter * SeqIntervalIndex;
 					SLoc.z = SLoc.y;
 				}
 
