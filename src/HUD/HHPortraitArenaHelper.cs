@@ -129,7 +129,7 @@ namespace Telnolor.HiddenHeart.HUD
                     int index = IndexOf(PortraitIndex, PortraitIndex[i]);
                     // A portrait already sliding is skipped; its running SlideIn reads its list
                     // position each frame and follows the new spot anyway.
-                    if (index == -1 || Portraits[index].bSliding  )
+                    if (index == -1 || Portraits[PortraitIndex[i] - 1].bSliding  )
                         continue;
 
                     if(NxSingleton<HHPlayTakeHitEffectHelper>.instance != null)
@@ -164,7 +164,7 @@ namespace Telnolor.HiddenHeart.HUD
                     }
 
                     int index = IndexOf(OpponentPortraitIndex, OpponentPortraitIndex[i]);
-                    if (index == -1 || OpponentPortraits[index].bSliding               )
+                    if (index == -1 || OpponentPortraits[OpponentPortraitIndex[i] - 1].bSliding               )
                         continue;
 
                     if (NxSingleton<HHPlayTakeHitEffectHelper>.instance != null)
