@@ -354,7 +354,7 @@ namespace Telnolor.HiddenHeart.Level
 			LevelManager		= NxSingleton<HHLevelManager>.instance;
 		}
 		
-		private void OnDisbale()
+		private void OnDestroy()
 		{
 			DeactivateActor();
 
