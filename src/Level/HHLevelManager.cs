@@ -1328,7 +1328,7 @@ namespace Telnolor.HiddenHeart.Level
 		/// <summary>
 		/// Destroys zone instances and clears the list, but the cached prefab assets stay loaded
 		/// until the stage type changes. Running coroutines are cancelled, which can leave the
-		/// bComplete flags and bSummonMinions as they were.
+		/// bComplete flags as they were.
 		/// </summary>
 		public override void Reset()
 		{
@@ -1355,6 +1355,7 @@ namespace Telnolor.HiddenHeart.Level
 
 			if (null != WorkerCoroutinePools)
 				WorkerCoroutinePools.CancelAllCoroutine();
+			bSummonMinions = false;
 
 			if (null != DroppedTreasureBoxPools)
 			{
