@@ -76,6 +76,8 @@ namespace Telnolor.HiddenHeart.Level
 
 		private NxEmitterBase P_SpineEffectAnimation = null;
 
+		private NxEmitterBase P_PowerupEmitter = null;
+
 		private int Damage
 		{
 			get;
@@ -239,6 +241,15 @@ namespace Telnolor.HiddenHeart.Level
 						P_SpineEffectAnimation = null;
 					}
 
+					if (P_PowerupEmitter != null)
+					{
+						if (NxEmitterPool.instance)
+						{
+							NxEmitterPool.instance.ReleaseEmitter(P_PowerupEmitter);
+						}
+						P_PowerupEmitter = null;
+					}
+
 					if (cachedTransform != null)
 					{
 						Destroy(cachedTransform.gameObject);
@@ -276,6 +287,7 @@ namespace Telnolor.HiddenHeart.Level
 					// show powerup on
 					NewEmitter.SetAnimName("Powerup");
 					NewEmitter.ActivateSystem();
+					P_PowerupEmitter = NewEmitter;
 				}
 			}
 			else
