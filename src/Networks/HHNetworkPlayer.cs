@@ -1223,7 +1223,7 @@ namespace Telnolor.HiddenHeart.Networks
                         foreach (var Pair in ruin.fields)
                         {
                             long OwnedCharInfoIdx = Pair.Key.ToInt64Ex();
-                            int PlayHealthPoint = (int)Pair.Value;
+                            int PlayHealthPoint = (int)(Int64)Pair.Value;
                             GamePlayInfo.RuinPlayCharStatus.Add(OwnedCharInfoIdx, PlayHealthPoint);
                         }
                     }
@@ -1745,9 +1745,9 @@ namespace Telnolor.HiddenHeart.Networks
         public void Clear()
         {
 
-            // CurrentStage is private-set to null here. After Clear, SetCurrentStage returns early
-            // and IsAlreadyPlayedStage reads through null until a new stage object is assigned.
-            CurrentStage = null;
+            // CurrentStage is reset to a fresh stage object here, so SetCurrentStage and
+            // IsAlreadyPlayedStage keep working for the next login.
+            CurrentStage = new HHStageInfo();
 
             UserInfo = null;
             PlayerInfo = new PlayerInfoData();
