@@ -38,12 +38,13 @@ namespace Telnolor.HiddenHeart.PlayMaker.Actions
 			currentStateFullName = null;
 			sendEvent = null;
 			everyFrame = false;
-			// The world singleton is captured in Reset. OnEnter and OnUpdate use this cached
+			// The world singleton is captured in Reset and again in OnEnter. OnEnter and OnUpdate use this cached
 			// reference.
 			WorldInfo = NxSingleton<NxWorldInfo>.instance;
 		}
 		public override void OnEnter()
 		{
+			WorldInfo = NxSingleton<NxWorldInfo>.instance;
 			if( !everyFrame )
 			{
 				Finish();
