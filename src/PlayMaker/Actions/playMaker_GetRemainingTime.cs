@@ -29,12 +29,13 @@ namespace Telnolor.HiddenHeart.PlayMaker.Actions
 			sendEvent = null;
 			storeRemainingTime = 0;
 			everyFrame = false;
-			// The world singleton is cached in Reset, not looked up on entry.
+			// The world singleton is cached in Reset and looked up again on entry.
 			WorldInfo = NxSingleton<NxWorldInfo>.instance;
 		}
 		
 		public override void OnEnter()
 		{
+			WorldInfo = NxSingleton<NxWorldInfo>.instance;
 			if( !everyFrame )
 			{
 				Finish();
