@@ -31,6 +31,7 @@ namespace Telnolor.HiddenHeart.PlayMaker.Actions
 		
 		public override void OnEnter()
 		{
+			WorldInfo = NxSingleton<NxWorldInfo>.instance;
 			Finish();
 			if( WorldInfo != null && WorldInfo.GameInfo != null)
 			{
