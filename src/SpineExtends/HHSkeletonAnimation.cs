@@ -770,7 +770,7 @@ namespace Telnolor.HiddenHeart.SpineExtends
 							timeScale = DefaultAnimSpeed;
 							duration = entry.EndTime;
 						}
-						return entry.EndTime - (entry.Time % (entry.EndTime / timeScale));
+						return (entry.EndTime - (entry.Time % entry.EndTime)) / timeScale;
 					}
 				}
 				catch { }
@@ -868,7 +868,7 @@ namespace Telnolor.HiddenHeart.SpineExtends
 			{
 				TrackEntry er = GetCurrentAnimationTrack();
 				if (er != null)
-				{ return (er.EndTime - (er.Time % (er.EndTime / timeScale))); }
+				{ return (er.EndTime - (er.Time % er.EndTime)) / timeScale; }
 				return 0;
 			}
 		}
