@@ -142,8 +142,8 @@ namespace Telnolor.HiddenHeart.SpineExtends
 				{
 					//failed to get location and rotation
 					NxSingleton<NxEmitterPool>.instance.ReleaseEmitter(P_EffectAsset);
-					// P_EffectAsset still holds the released emitter here, so a later notify end
-					// releases it again.
+					// Clearing the reference keeps a later notify end from releasing it again.
+					P_EffectAsset = null;
 					return;
 				}
 				// An empty animation name falls back to "Effect", which is also the field default.
@@ -160,6 +160,7 @@ namespace Telnolor.HiddenHeart.SpineExtends
 				{
 					//failed to get location and rotation
 					NxSingleton<NxEmitterPool>.instance.ReleaseEmitter(P_EffectAsset);
+					P_EffectAsset = null;
 					return;
 				}
 			}
