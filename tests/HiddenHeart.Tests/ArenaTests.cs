@@ -11,8 +11,8 @@ namespace HiddenHeart.Tests
 		// The arena screen: a squad emptied in the squad view is refused at Start ("부대원을 선택하세요").
 		// Slots 1001 and 1002 set again (OrganizePunitiveExpedition) and the short squad confirmed, the match
 		// is entered (NotifyEnterGame, EnterArenaGame, the rumble level with the loading screen of both
-		// players), the fighters enter by the bell, the score board counts the kills, and the goal score
-		// wins it: End/LeaveArenaGame, the result with the rank and arena points that the server granted,
+		// players), the fighters enter by the bell, the score board counts the kills, and Ari's squad fells
+		// the short one: End/LeaveArenaGame, the result with the rank and arena points that the server granted,
 		// and Exit goes back to the arena screen with the points added. With its replay toggle on, the
 		// match is recorded through Everyplay and the result's share button opens the sharing modal; the
 		// screen shows the league, and its shop button opens the shop's arena tab.
@@ -41,17 +41,17 @@ namespace HiddenHeart.Tests
 			Assert.Contains("Everyplay: recording started\n", level);
 
 			string over = level.Substring(level.IndexOf("API/EndArenaMatch"));
-			Assert.Contains("MRT_Killed_All_Enemy", over);
+			Assert.Contains("MRT_KilledBySquadKill", over);
 			Assert.Contains("API/LeaveArenaGame", over);
-			Assert.Contains("\n    Result_Success\n", over);
-			Assert.Contains("    lblArenaScore \"+10\"\n", over);
-			Assert.Contains("    lblArenaPoint \"+5\"\n", over);
-			Assert.Contains("Everyplay: sharing modal of the last recording (game_mode=Arena, Win_or_lose=victorious", over);
+			Assert.Contains("\n    Result_Fail\n", over);
+			Assert.Contains("    lblArenaScore \"-5\"\n", over);
+			Assert.Contains("    lblArenaPoint \"+1\"\n", over);
+			Assert.Contains("Everyplay: sharing modal of the last recording (game_mode=Arena, Win_or_lose=defeated", over);
 			Assert.DoesNotContain("Exception", printed);
 
 			string back = over.Substring(over.IndexOf("scene 2 Frontend"));
 			Assert.Contains("\n  HHArenaScene\n", back);
-			Assert.Contains("lblArenaPoint \"5\"\n", back);
+			Assert.Contains("lblArenaPoint \"1\"\n", back);
 			Assert.Contains("lblLeague \"브론즈\"\n", back);
 			Assert.Contains("\n    btnArenaShop [button]\n      Label \"투기장 상점\"\n      Active\n", back.Substring(back.LastIndexOf("HHShopScene")));
 		}

@@ -105,6 +105,7 @@ namespace Telnolor.QuariTra
         protected override void InternalPushed()
         {
             MoveTriesRemaining = MoveRetryCount;
+            bWasFiring = false;
         }
 
         protected override void InternalPopped()
