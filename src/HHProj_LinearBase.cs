@@ -102,8 +102,8 @@ namespace Telnolor.HiddenHeart
 				Vector3 actorMove = Velocity * SubTimeTick;
 
 				// Check hit
-				Vector3 areaOffsetMax = Location + Vector3.right * CheckSize.x + Vector3.up * CheckSize.y * 0.5f + actorMove;
-				Vector3 areaOffsetMin = Location + Vector3.left * CheckSize.x + Vector3.down * CheckSize.y * 0.5f;
+				Vector3 areaOffsetMax = Location + Vector3.right * CheckSize.x + Vector3.up * CheckSize.y * 0.5f + Vector3.Max(actorMove, Vector3.zero);
+				Vector3 areaOffsetMin = Location + Vector3.left * CheckSize.x + Vector3.down * CheckSize.y * 0.5f + Vector3.Min(actorMove, Vector3.zero);
 
 				transform.position = Location + actorMove;
 

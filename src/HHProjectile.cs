@@ -290,11 +290,11 @@ namespace Telnolor.HiddenHeart
 				timeUsed -= timeStep;
 	
 				Vector3 dirMove				= Velocity * timeStep;
-				// The probe box is as wide as CheckSize.x on each side and only the upper-right
-				// corner is pushed ahead by this step's movement, so the box stretches toward the
+				// The probe box is as wide as CheckSize.x on each side and the corner on the side of
+				// the motion is pushed ahead by this step's movement, so the box stretches toward the
 				// motion before the transform is moved.
-				Vector3 rightUpperLocation	= Location + Vector3.right * CheckSize.x + Vector3.up * CheckSize.y * 0.5f + dirMove;
-				Vector3 leftLowerLocation	= Location + Vector3.left * CheckSize.x + Vector3.down * CheckSize.y * 0.5f;
+				Vector3 rightUpperLocation	= Location + Vector3.right * CheckSize.x + Vector3.up * CheckSize.y * 0.5f + Vector3.Max(dirMove, Vector3.zero);
+				Vector3 leftLowerLocation	= Location + Vector3.left * CheckSize.x + Vector3.down * CheckSize.y * 0.5f + Vector3.Min(dirMove, Vector3.zero);
 				transform.Translate(dirMove);
 
 				// Results go into the shared HHHelper.preallocatedActors buffer, so they must be
