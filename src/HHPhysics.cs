@@ -147,7 +147,7 @@ namespace Telnolor.HiddenHeart
 
                 if (adabRect.Overlaps(WalkingNxActor.GetCollision2DRect()))
                 {
-                    if (resultLen > resultIdx + 1)
+                    if (resultLen > resultIdx)
                     {
                         results[resultIdx] = WalkingNxActor;
                         resultIdx++;
@@ -202,7 +202,7 @@ namespace Telnolor.HiddenHeart
                 // lie within 1.5 on x pass.
                 if (Mathf.Abs(center.x - CollCenter.x) < WalkingNxActor.GetCollisionRadius() + halfWidth && Mathf.Abs(center.y - CollCenter.y) < WalkingNxActor.GetCollisionHeight() * 0.5f + halfHeight)
                 {
-                    if (resultLen > resultIdx + 1)
+                    if (resultLen > resultIdx)
                     {
                         results[resultIdx] = WalkingNxActor;
                         resultIdx++;
@@ -262,7 +262,7 @@ namespace Telnolor.HiddenHeart
 
                 if (adabRect.Overlaps(WalkingNxActor.GetCollision2DRect()))
                 {
-                    if (resultLen > resultIdx + 1)
+                    if (resultLen > resultIdx)
                     {
                         results[resultIdx] = WalkingNxActor;
                         resultIdx++;
@@ -330,7 +330,7 @@ namespace Telnolor.HiddenHeart
                     continue;
                 }
                 
-                if (resultLen > resultIdx + 1)
+                if (resultLen > resultIdx)
                 {
                     results[resultIdx] = WalkingNxActor;
                     resultIdx++;
@@ -469,7 +469,7 @@ namespace Telnolor.HiddenHeart
 
                 if (Mathf.Abs(point.x - CollCenter.x) < radius + WalkingNxActor.GetCollisionRadius() && Mathf.Abs(point.y - CollCenter.y) < VerticalScanRange)
                 {
-                    if (resultLen > resultIdx + 1)
+                    if (resultLen > resultIdx)
                     {
                         results[resultIdx] = WalkingNxActor;
                         resultIdx++;
