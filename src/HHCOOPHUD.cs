@@ -103,6 +103,7 @@ namespace Telnolor.HiddenHeart
     override public void CreatePlayerPortrait()
     {
       Int32 PartnerIndex = 0;
+      var filledIndices = new System.Collections.Generic.List<int>();
       var TGameHUDHelper = NxSingleton<HHGameHUDHelper>.instance;
       var GameHUDAssetManagerHelper = HHGameHUDAssetManager.instance;
       var PartnerScaleSpriteAssets = GameHUDAssetManagerHelper.asset<HHSpriteAssets>("GameHUD.TeamHUD.GradeSpriteAssets");
@@ -118,52 +119,54 @@ namespace Telnolor.HiddenHeart
         PortraitPlayers[_SquadIndex].SetActive(true);
         PortraitPlayers[_SquadIndex].Init(GRI, HHCamera.instance.UICamera, TGameHUDHelper.GetTexture(HHGameHUDHelper.GetPortraitPath(TPC.GetCID())), TPC, PartnerScaleSpriteAssets);
 
+        filledIndices.Add(_SquadIndex);
         PartnerIndex++;
       }
+      // Squad members are met newest first, so the slots are put back in slot order.
+      filledIndices.Sort();
 
       Vector2 offset = Vector2.zero;
       offset.y = 1.2f;
 
-      // The layout assumes slots are filled from 1 upward, since it positions entries
-      // 0..PartnerIndex-1 whatever slots were actually used.
+      // The layout positions the portraits filled above, in slot order.
       if (PartnerIndex == 1)
       {
-        PortraitPlayers[0].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, offset);
-        PortraitPlayers[0].SlideIn();
-        PortraitPlayers[0].bDisable = true;
+        PortraitPlayers[filledIndices[0]].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, offset);
+        PortraitPlayers[filledIndices[0]].SlideIn();
+        PortraitPlayers[filledIndices[0]].bDisable = true;
 
       }
       else if (PartnerIndex == 2)
       {
         // Two portraits sit symmetrically at x = -0.585 and +0.585 around the centre.
         offset.x = -0.585f;
-        PortraitPlayers[0].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, offset);
-        PortraitPlayers[0].SlideIn();
-        PortraitPlayers[0].bDisable = true;
+        PortraitPlayers[filledIndices[0]].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, offset);
+        PortraitPlayers[filledIndices[0]].SlideIn();
+        PortraitPlayers[filledIndices[0]].bDisable = true;
 
         offset.x = 0.585f;
-        PortraitPlayers[1].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, offset);
-        PortraitPlayers[1].SlideIn();
-        PortraitPlayers[1].bDisable = true;
+        PortraitPlayers[filledIndices[1]].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, offset);
+        PortraitPlayers[filledIndices[1]].SlideIn();
+        PortraitPlayers[filledIndices[1]].bDisable = true;
 
       }
       else if (PartnerIndex == 3)
       {
         // Three portraits are spaced 1.65 apart: -1.65, 0, +1.65.
         offset.x = -1.65f;
-        PortraitPlayers[0].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, offset);
-        PortraitPlayers[0].SlideIn();
-        PortraitPlayers[0].bDisable = true;
+        PortraitPlayers[filledIndices[0]].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, offset);
+        PortraitPlayers[filledIndices[0]].SlideIn();
+        PortraitPlayers[filledIndices[0]].bDisable = true;
 
         offset.x = 0.0f;
-        PortraitPlayers[1].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, offset);
-        PortraitPlayers[1].SlideIn();
-        PortraitPlayers[1].bDisable = true;
+        PortraitPlayers[filledIndices[1]].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, offset);
+        PortraitPlayers[filledIndices[1]].SlideIn();
+        PortraitPlayers[filledIndices[1]].bDisable = true;
 
         offset.x = 1.65f;
-        PortraitPlayers[2].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, offset);
-        PortraitPlayers[2].SlideIn();
-        PortraitPlayers[2].bDisable = true;
+        PortraitPlayers[filledIndices[2]].SetAlign(EAlignVertical.Bottom, EAlignHorizontal.Custom, offset);
+        PortraitPlayers[filledIndices[2]].SlideIn();
+        PortraitPlayers[filledIndices[2]].bDisable = true;
 
       }
 
