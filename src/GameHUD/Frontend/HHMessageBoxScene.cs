@@ -547,11 +547,10 @@ public class HHMessageBoxScene : HHFrontendBase
             // and the maximum.
             int num3 = int.MaxValue;
             int num4 = int.MinValue;
-            // With no rows shown, this loop runs from int.MaxValue down to int.MinValue and so
-            // never calls SetScrollObject.
+            // With no rows shown, every row in the visible range num..num2 is filled.
             if (EnableObject.Count == 0)
             {
-                for (int i = num3; i <= num4; i++)
+                for (int i = num; i <= num2; i++)
                 {
                     SetScrollObject(i);
                 }
