@@ -163,7 +163,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
         /// </summary>
         protected void SetFriendObject( int index)
         {
-            if( NetworkPlayer.PlatformFriendsInfo.Count <= index)
+            if( NetworkPlayer.PlatformFriendsInfo == null || NetworkPlayer.PlatformFriendsInfo.Count <= index)
                 return;
 
             foreach( var friend in EnableObject) {
