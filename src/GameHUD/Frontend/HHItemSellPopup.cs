@@ -75,8 +75,10 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
         protected void OnDestroy()
         {
             if (HudCtrl as HHFrontendController != null) { ((HHFrontendController)HudCtrl).OpenedPopupList.Closed(gameObject); }
-            // Clearing the instance lets the next sell popup open.
-            _instance = null;
+            // Clearing the instance lets the next sell popup open; a second copy that destroyed
+            // itself in Awake leaves the open popup's instance alone.
+            if (_instance == this)
+                _instance = null;
         }
 
         private void Start()

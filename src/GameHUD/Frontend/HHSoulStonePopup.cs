@@ -76,6 +76,10 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
                 (HudCtrl as HHFrontendController).OpenedPopupList.Closed(gameObject);
             }
 
+            // A second copy that destroyed itself in Awake leaves the open popup's instance and
+            // listener alone.
+            if (_instance != this)
+                return;
             _instance = null;
 
             // This delegate also runs after a successful upgrade response. So on that path
