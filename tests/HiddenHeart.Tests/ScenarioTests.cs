@@ -118,7 +118,7 @@ namespace HiddenHeart.Tests
 			Assert.DoesNotContain("Exception", printed);
 		}
 
-		// The pause button opens the pause popup and its Surrender ends the match: the failed result,
+		// The pause button opens the pause popup and its Surrender ends the match: the failed result with its reason,
 		// and Exit goes back to the world map. Thirty such plays spend the thirty play tickets, and the
 		// ready popup then refuses the next play with its ticket warning, without asking the server.
 		[Fact]
@@ -136,6 +136,7 @@ namespace HiddenHeart.Tests
 			Assert.Contains("MRT_Surrender", over);
 			Assert.Contains("\nHHScenarioGame [state MatchOver]\n", over);
 			Assert.Contains("\n  BackendResult\n    Result_Fail\n      Label \"무승부\"\n", over);
+			Assert.Contains("\n    lblRewardFailed \"항복했습니다\"\n", over);
 			Assert.Contains("scene 2 Frontend", over);
 			Assert.DoesNotContain("Exception", printed);
 

@@ -1181,10 +1181,11 @@ namespace Telnolor.HiddenHeart.GameHUD.Backend
 			{
 				string LocalizedTextToken = string.Empty;
 
-				// Surrender and time-limit failures need an exact match. The remaining reasons
+				// Surrender (in any case: the pause popup ends the game with "Surrender") and
+				// time-limit failures need an exact match. The remaining reasons
 				// only need to be contained in the text. With no match, the token stays empty and
 				// the label text is kept.
-				if (BackendHUDCtrl.EndGameReason.Equals(MatchResultType.SURRENDER.ToString()))
+				if (BackendHUDCtrl.EndGameReason.Equals(MatchResultType.SURRENDER.ToString(), StringComparison.OrdinalIgnoreCase))
 				{
 					LocalizedTextToken = "GAME_END_REASON_SURRENDER";
 				}
