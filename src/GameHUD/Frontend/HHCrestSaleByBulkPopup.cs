@@ -273,8 +273,8 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 			else {
 				HHLocalizedTextArchetype localizedData = ArchetypeDataMgr.GetLocalizedText("CREST_SALE_BY_BULK_SUCCESSED");
 				if(localizedData == null) return;
-				// The format is written back into the shared localized text entry, so the
-				// placeholder is gone on any later use.
+				// GetLocalizedText hands out a copy of a text with a placeholder, so formatting it
+				// here leaves the stored template as it is.
 				localizedData.TextValue = string.Format(localizedData.TextValue, SellCount);
 				HHPopupMessage temp = HudCtrl.NewMessageBox();
 				if(temp != null) {
