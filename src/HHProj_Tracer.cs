@@ -28,15 +28,14 @@ namespace Telnolor.HiddenHeart {
 			if (thisProjectileArchetype != null) {
 				SpawnProjFlight();
 			}
-			Vector3 origScale3D = originScale3D;
 			// Flip the sprite to face the horizontal acceleration; zero x acceleration keeps the
 			// current facing.
 			if (Acceleration.x > 0f) {
-				originScale3D.x = Mathf.Abs(origScale3D.x);
+				originScale3D.x = Mathf.Abs(originScale3D.x);
 			}
 			else {
 				if (Acceleration.x < 0f) {
-					originScale3D.x = (0f - Mathf.Abs(origScale3D.x));
+					originScale3D.x = (0f - Mathf.Abs(originScale3D.x));
 				}
 			}
 			SetScale(originScale3D * NxSingleton<HHLevelManager>.instance.AdjustProjectileScale(Location));
@@ -52,30 +51,30 @@ namespace Telnolor.HiddenHeart {
 				Shutdown();
 				return;
 			}
-			float num = deltaTime;
-			float num2 = 0.1f;
-			Vector3 location = base.Location;
+			float remainingTime = deltaTime;
+			float substepTime = 0.1f;
+			Vector3 substepStart = base.Location;
 			Vector3 velocity = base.Velocity;
 			// Substeps of at most 0.05s, capped at 8 iterations in total, including any passed in;
 			// a 0.12s frame runs 0.05, 0.035, 0.035.
-			while (num > 0f && Iterations < 8) {
+			while (remainingTime > 0f && Iterations < 8) {
 				Iterations++;
-				if (num > 0.05f) {
-					num2 = Mathf.Min(0.05f, num * 0.5f);
+				if (remainingTime > 0.05f) {
+					substepTime = Mathf.Min(0.05f, remainingTime * 0.5f);
 				}
 				else {
-					num2 = num;
+					substepTime = remainingTime;
 				}
-				num -= num2;
-				location = base.Location;
-				Vector3 vector = base.Velocity * num2;
+				remainingTime -= substepTime;
+				substepStart = base.Location;
+				Vector3 substepMove = base.Velocity * substepTime;
 				// The box's corners are pushed ahead by this substep's movement so fast
 				// shots cannot skip past a target.
-				Vector3 vector2 = base.Location + Vector3.right * CheckSize.x + Vector3.up * CheckSize.y * 0.5f + Vector3.Max(vector, Vector3.zero);
-				Vector3 vector3 = base.Location + Vector3.left * CheckSize.x + Vector3.down * CheckSize.y * 0.5f + Vector3.Min(vector, Vector3.zero);
-				base.transform.Translate(vector);
-				int num3 = HHPhysics.OverlapAreaNonAlloc(vector3, vector2, HHHelper.preallocatedActors);
-				for (int i = 0; i < num3; i++) {
+				Vector3 topRightCorner = base.Location + Vector3.right * CheckSize.x + Vector3.up * CheckSize.y * 0.5f + Vector3.Max(substepMove, Vector3.zero);
+				Vector3 bottomLeftCorner = base.Location + Vector3.left * CheckSize.x + Vector3.down * CheckSize.y * 0.5f + Vector3.Min(substepMove, Vector3.zero);
+				base.transform.Translate(substepMove);
+				int hitCount = HHPhysics.OverlapAreaNonAlloc(bottomLeftCorner, topRightCorner, HHHelper.preallocatedActors);
+				for (int i = 0; i < hitCount; i++) {
 					NxActor nxActor = HHHelper.preallocatedActors[i];
 					if (nxActor != null && !base.WorldInfo.GameInfo.OnSameTeam(nxActor, Instigator)) {
 						// Only the first qualifying actor in the overlap results is hit per
@@ -91,9 +90,9 @@ namespace Telnolor.HiddenHeart {
 				}
 			}
 		
-			// Velocity is rebuilt from the last substep's displacement; num2 is that substep's
+			// Velocity is rebuilt from the last substep's displacement; substepTime is that substep's
 			// length, never zero because the loop ran at least once when deltaTime > 0.
-			Velocity = (Location-location)*1f/num2;
+			Velocity = (Location-substepStart)*1f/substepTime;
 			if (Velocity.y < velocity.y || velocity.y >= 0f) {
 				// Extrapolate by doubling the change from the start-of-frame velocity, unless
 				// falling velocity is rising.
