@@ -171,19 +171,19 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
         private void SetScrollObject()
         {
-            for(int num = 0; num < EnableObject.Count; ++num)
+            for(int rowIndex = 0; rowIndex < EnableObject.Count; ++rowIndex)
             {
-                LineObject line = EnableObject[num];
+                LineObject line = EnableObject[rowIndex];
 
-                for(int num2 = 0; num2 < line.Objects.Length; num2++)
+                for(int cellIndex = 0; cellIndex < line.Objects.Length; cellIndex++)
                 {
-                    ItemListObject obj = line.Objects[num2];
+                    ItemListObject obj = line.Objects[cellIndex];
 
                     if(obj.root.activeSelf)
                     {
-                        int num3 = obj.name.ToIntegerEx();
+                        int shownUID = obj.name.ToIntegerEx();
 
-                        if(SelectedPortraitUID == num3 || SelectedPortraitBorderUID == num3)
+                        if(SelectedPortraitUID == shownUID || SelectedPortraitBorderUID == shownUID)
                         {
                             obj.isSelected = true;
                         }
@@ -200,9 +200,9 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
         {
             // Index of the first item on this row. For example, with 4 cells per row, line 2
             // starts at item 8.
-            int num = line * ChildCount;
+            int firstItemIndex = line * ChildCount;
 
-            if(ActiveList.Count <= num)
+            if(ActiveList.Count <= firstItemIndex)
             {
                 return;
             }
@@ -238,14 +238,14 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
             {
                 ItemListObject sobj = obj.Objects[j];
 
-                int index = num + j;
+                int index = firstItemIndex + j;
                 if(ActiveList.Count > index)
                 {
                     sobj.root.SetActive(true);
 
                     // Type 0 items are character portraits keyed by UID. Other items use ThumbImg,
                     // or the UID as text when ThumbImg is empty.
-                    if(ActiveList[index].UserPortraitType == 0)
+                    if(ActiveList[index].UserPortraitType == (int)UserPortraitType.Portrait)
                     {
                         NxSingleton<HHGameHUDHelper>.instance.SetPortrait(ActiveList[index].UID, ref sobj.Icon);
                     }
@@ -300,9 +300,9 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
             if(EnableObject.Count == 0)
             {
-                for(int num = NewMinLine; num <= NewMaxLine; ++num)
+                for(int line = NewMinLine; line <= NewMaxLine; ++line)
                 {
-                    SetScrollObject(num);
+                    SetScrollObject(line);
                 }
             }
             else
@@ -336,9 +336,9 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
                 // shown are skipped inside SetScrollObject.
                 if(NewMinLine != enableMin || enableMax != NewMaxLine)
                 {
-                    for(int num = NewMinLine; num <= NewMaxLine; ++num)
+                    for(int line = NewMinLine; line <= NewMaxLine; ++line)
                     {
-                        SetScrollObject(num);
+                        SetScrollObject(line);
                     }
                 }
             }
@@ -373,9 +373,9 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
             int NewMinLine = Mathf.Max(0, (int)(OldScrollRectTop / ScrollItemGap));
             int NewMaxLine = (int)(ScrollRectBottom / ScrollItemGap);
 
-            for(int num = NewMinLine; num <= NewMaxLine; ++num)
+            for(int line = NewMinLine; line <= NewMaxLine; ++line)
             {
-                SetScrollObject(num);
+                SetScrollObject(line);
             }
         }
 
@@ -401,9 +401,9 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
             int NewMinLine = Mathf.Max(0, (int)(ScrollRectTop / ScrollItemGap));
             int NewMaxLine = (int)(ScrollRectBottom / ScrollItemGap);
 
-            for(int num = NewMinLine; num <= NewMaxLine; ++num)
+            for(int line = NewMinLine; line <= NewMaxLine; ++line)
             {
-                SetScrollObject(num);
+                SetScrollObject(line);
             }
         }
 
