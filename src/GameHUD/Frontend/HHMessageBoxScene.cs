@@ -11,7 +11,6 @@ using Telnolor.HiddenHeart.Archetype;
 using Telnolor.HiddenHeart.CustomUI;
 using Telnolor.HiddenHeart.Networks;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 namespace Telnolor.HiddenHeart.GameHUD.Frontend
 {
@@ -353,15 +352,15 @@ public class HHMessageBoxScene : HHFrontendBase
             return;
         }
         MailCategory mailCategory = MailCategory.MAIL_CATEGORY_ALL;
-        if (((Object)tgl).name.Contains(MailCategory.MAIL_CATEGORY_WEALTH.ToString()))
+        if (tgl.name.Contains(MailCategory.MAIL_CATEGORY_WEALTH.ToString()))
         {
             mailCategory = MailCategory.MAIL_CATEGORY_WEALTH;
         }
-        else if (((Object)tgl).name.Contains(MailCategory.MAIL_CATEGORY_PLAY_TICKET.ToString()))
+        else if (tgl.name.Contains(MailCategory.MAIL_CATEGORY_PLAY_TICKET.ToString()))
         {
             mailCategory = MailCategory.MAIL_CATEGORY_PLAY_TICKET;
         }
-        else if (((Object)tgl).name.Contains(MailCategory.MAIL_CATEGORY_ITEM.ToString()))
+        else if (tgl.name.Contains(MailCategory.MAIL_CATEGORY_ITEM.ToString()))
         {
             mailCategory = MailCategory.MAIL_CATEGORY_ITEM;
         }
@@ -387,7 +386,7 @@ public class HHMessageBoxScene : HHFrontendBase
             InitScrollItem(ScrollRoot.transform.GetChild(0));
             // The row gap is the height of the first child widget, read here before any list
             // resize changes that height.
-            ScrollItemGap = ((Component)ScrollRoot.transform.GetChild(0)).GetComponent<UIWidget>().height;
+            ScrollItemGap = ScrollRoot.transform.GetChild(0).GetComponent<UIWidget>().height;
         }
     }
 
@@ -418,52 +417,52 @@ public class HHMessageBoxScene : HHFrontendBase
         {
             Transform child = root.GetChild(i);
             MsgObject msgObject = new MsgObject();
-            msgObject.root = ((Component)child).gameObject;
-            msgObject.texIcon = ((Component)child).GetComponentInChildren<UITexture>();
-            Transform val = NxActorBase.FindObjectByNameBFS(child, "lblCount");
-            if ((Object)(object)val != (Object)null)
+            msgObject.root = child.gameObject;
+            msgObject.texIcon = child.GetComponentInChildren<UITexture>();
+            Transform part = NxActorBase.FindObjectByNameBFS(child, "lblCount");
+            if (part != null)
             {
-                msgObject.lblCount = ((Component)val).GetComponent<UILabel>();
+                msgObject.lblCount = part.GetComponent<UILabel>();
             }
-            val = NxActorBase.FindObjectByNameBFS(child, "Rank");
-            if ((Object)(object)val != (Object)null)
+            part = NxActorBase.FindObjectByNameBFS(child, "Rank");
+            if (part != null)
             {
-                msgObject.sprRank = ((Component)val).GetComponent<UISprite>();
-                ((Component)msgObject.sprRank).gameObject.SetActive(false);
+                msgObject.sprRank = part.GetComponent<UISprite>();
+                msgObject.sprRank.gameObject.SetActive(false);
             }
-            val = NxActorBase.FindObjectByNameBFS(child, "System");
-            if ((Object)(object)val != (Object)null)
+            part = NxActorBase.FindObjectByNameBFS(child, "System");
+            if (part != null)
             {
-                msgObject.SystemMsgIcon = ((Component)val).gameObject;
+                msgObject.SystemMsgIcon = part.gameObject;
             }
-            HHUILabel[] componentsInChildren = ((Component)child).GetComponentsInChildren<HHUILabel>();
-            for (int j = 0; j < componentsInChildren.Length; j++)
+            HHUILabel[] labels = child.GetComponentsInChildren<HHUILabel>();
+            for (int j = 0; j < labels.Length; j++)
             {
                 // The checks are name substrings tested in order, so a label whose name holds
                 // "Name" is never taken as Description or RetainPeriod.
-                if (((Object)componentsInChildren[j]).name.Contains("Name"))
+                if (labels[j].name.Contains("Name"))
                 {
-                    msgObject.lblName = componentsInChildren[j];
+                    msgObject.lblName = labels[j];
                 }
-                else if (((Object)componentsInChildren[j]).name.Contains("Description"))
+                else if (labels[j].name.Contains("Description"))
                 {
-                    msgObject.lblDescription = componentsInChildren[j];
+                    msgObject.lblDescription = labels[j];
                 }
-                else if (((Object)componentsInChildren[j]).name.Contains("RetainPeriod"))
+                else if (labels[j].name.Contains("RetainPeriod"))
                 {
-                    msgObject.lblRetainPeriod = componentsInChildren[j];
+                    msgObject.lblRetainPeriod = labels[j];
                 }
             }
-            UIButton[] componentsInChildren2 = ((Component)child).GetComponentsInChildren<UIButton>();
-            for (int j = 0; j < componentsInChildren2.Length; j++)
+            UIButton[] buttons = child.GetComponentsInChildren<UIButton>();
+            for (int j = 0; j < buttons.Length; j++)
             {
-                if (((Object)componentsInChildren2[j]).name.Contains("Delete"))
+                if (buttons[j].name.Contains("Delete"))
                 {
-                    msgObject.DeleteButtonObj = ((Component)componentsInChildren2[j]).gameObject;
+                    msgObject.DeleteButtonObj = buttons[j].gameObject;
                 }
-                else if (((Object)componentsInChildren2[j]).name.Contains("Pickup"))
+                else if (buttons[j].name.Contains("Pickup"))
                 {
-                    msgObject.PickupButtonObj = ((Component)componentsInChildren2[j]).gameObject;
+                    msgObject.PickupButtonObj = buttons[j].gameObject;
                 }
             }
             msgObject.isActive = false;
@@ -500,7 +499,7 @@ public class HHMessageBoxScene : HHFrontendBase
         EnableObject.Add(msgObject);
         // Each row sits one gap further down per index: index 3 with a gap of 100 goes to y =
         // -300.
-        msgObject.Location = Vector3.down * ((float)index * ScrollItemGap);
+        msgObject.Location = Vector3.down * (index * ScrollItemGap);
         // The row's name is set to its list index, and the click handlers read that name back as
         // the index into ActiveList.
         msgObject.name = index.ToString();
@@ -539,18 +538,19 @@ public class HHMessageBoxScene : HHFrontendBase
             OldScrollRectTop = scrollRectTop;
             // Index of the first row at or below the current scroll offset, clamped so an offset
             // above the list start gives row 0. With a gap of 100 and a top of 250 this is row 2.
-            int num = Mathf.Max(0, (int)(scrollRectTop / ScrollItemGap));
+            int firstVisibleRow = Mathf.Max(0, (int)(scrollRectTop / ScrollItemGap));
             // Index of the last row the view reaches; the bottom is the top plus the panel's view
             // height, so a top of 250 and a height of 400 with a gap of 100 gives row 6.
-            int num2 = (int)(ScrollRectBottom / ScrollItemGap);
+            int lastVisibleRow = (int)(ScrollRectBottom / ScrollItemGap);
             // Start as an empty range so the first visible index found becomes both the minimum
             // and the maximum.
-            int num3 = int.MaxValue;
-            int num4 = int.MinValue;
-            // With no rows shown, every row in the visible range num..num2 is filled.
+            int lowestBoundRow = int.MaxValue;
+            int highestBoundRow = int.MinValue;
+            // With no rows shown, every row in the visible range firstVisibleRow..lastVisibleRow is
+            // filled.
             if (EnableObject.Count == 0)
             {
-                for (int i = num; i <= num2; i++)
+                for (int i = firstVisibleRow; i <= lastVisibleRow; i++)
                 {
                     SetScrollObject(i);
                 }
@@ -559,32 +559,32 @@ public class HHMessageBoxScene : HHFrontendBase
             int j = 0;
             while (j < EnableObject.Count)
             {
-                int num5 = EnableObject[j].index;
+                int rowIndex = EnableObject[j].index;
                 // Rows outside the visible range go back to the pool. DisableScrollObject removes
                 // entry j, so j is stepped back to revisit the item that shifts into that slot.
-                if (num > num5 || num5 > num2)
+                if (firstVisibleRow > rowIndex || rowIndex > lastVisibleRow)
                 {
                     DisableScrollObject(j);
                     j--;
                 }
                 else
                 {
-                    if (num3 > num5)
+                    if (lowestBoundRow > rowIndex)
                     {
-                        num3 = num5;
+                        lowestBoundRow = rowIndex;
                     }
-                    if (num4 < num5)
+                    if (highestBoundRow < rowIndex)
                     {
-                        num4 = num5;
+                        highestBoundRow = rowIndex;
                     }
                 }
                 j++;
             }
             // New rows are placed only when the range of rows already shown differs from the
             // visible range. SetScrollObject skips any index that already has a row.
-            if (num != num3 || num4 != num2)
+            if (firstVisibleRow != lowestBoundRow || highestBoundRow != lastVisibleRow)
             {
-                for (int k = num; k <= num2; k++)
+                for (int k = firstVisibleRow; k <= lastVisibleRow; k++)
                 {
                     SetScrollObject(k);
                 }
@@ -600,23 +600,23 @@ public class HHMessageBoxScene : HHFrontendBase
     {
         ClearScrollObject();
         int count = ActiveList.Count;
-        UIWidget val = ((Component)ScrollRoot.GetChild(0)).GetComponent<UIWidget>();
-        if ((Object)val != (Object)null)
+        UIWidget scrollWidget = ScrollRoot.GetChild(0).GetComponent<UIWidget>();
+        if (scrollWidget != null)
         {
             // The first child widget is resized to the full list height, less half a gap. With 10
             // items and a gap of 100 the height is 950. It never falls below the view height.
-            val.height = (int)(ScrollItemGap * (float)count - ScrollItemGap * 0.5f);
+            scrollWidget.height = (int)(ScrollItemGap * count - ScrollItemGap * 0.5f);
         }
-        if (val.height < ScrollSizeHeight)
+        if (scrollWidget.height < ScrollSizeHeight)
         {
-            val.height = (int)ScrollSizeHeight;
+            scrollWidget.height = (int)ScrollSizeHeight;
         }
         // The current offset is recorded so the next Update does not treat this refresh as a
         // scroll.
         OldScrollRectTop = ScrollRectTop;
-        int num = Mathf.Max(0, (int)(OldScrollRectTop / ScrollItemGap));
-        int num2 = (int)(ScrollRectBottom / ScrollItemGap);
-        for (int i = num; i <= num2; i++)
+        int firstVisibleRow = Mathf.Max(0, (int)(OldScrollRectTop / ScrollItemGap));
+        int lastVisibleRow = (int)(ScrollRectBottom / ScrollItemGap);
+        for (int i = firstVisibleRow; i <= lastVisibleRow; i++)
         {
             SetScrollObject(i);
         }
@@ -630,18 +630,18 @@ public class HHMessageBoxScene : HHFrontendBase
         ClearScrollObject();
         ResetScrollPosition();
         int count = ActiveList.Count;
-        UIWidget val = ((Component)ScrollRoot.GetChild(0)).GetComponent<UIWidget>();
-        if ((Object)val != (Object)null)
+        UIWidget scrollWidget = ScrollRoot.GetChild(0).GetComponent<UIWidget>();
+        if (scrollWidget != null)
         {
-            val.height = (int)(ScrollItemGap * (float)count - ScrollItemGap * 0.5f);
+            scrollWidget.height = (int)(ScrollItemGap * count - ScrollItemGap * 0.5f);
         }
-        if (val.height < ScrollSizeHeight)
+        if (scrollWidget.height < ScrollSizeHeight)
         {
-            val.height = (int)ScrollSizeHeight;
+            scrollWidget.height = (int)ScrollSizeHeight;
         }
-        int num = Mathf.Max(0, (int)(ScrollRectTop / ScrollItemGap));
-        int num2 = (int)(ScrollRectBottom / ScrollItemGap);
-        for (int i = num; i <= num2; i++)
+        int firstVisibleRow = Mathf.Max(0, (int)(ScrollRectTop / ScrollItemGap));
+        int lastVisibleRow = (int)(ScrollRectBottom / ScrollItemGap);
+        for (int i = firstVisibleRow; i <= lastVisibleRow; i++)
         {
             SetScrollObject(i);
         }
@@ -659,24 +659,24 @@ public class HHMessageBoxScene : HHFrontendBase
 
     protected void ResetScrollPosition()
     {
-        if ((Object)(object)scrollView == (Object)null)
+        if (scrollView == null)
         {
-            scrollView = ((Component)this).GetComponentInChildren<UIScrollView>();
+            scrollView = GetComponentInChildren<UIScrollView>();
         }
-        if ((Object)(object)scrollView != (Object)null)
+        if (scrollView != null)
         {
             scrollView.SetDragAmount(0f, 0f, updateScrollbars: false);
         }
-        if ((Object)(object)scrollPanel == (Object)null)
+        if (scrollPanel == null)
         {
             scrollPanel = ScrollRoot.GetComponent<UIPanel>();
         }
         // The panel's vertical clip offset is moved into the root's position and then cleared, so
         // the content is scrolled back to the top.
         Vector3 scrollRootLocation = ScrollRootLocation;
-        float y = scrollPanel.clipOffset.y;
-        scrollRootLocation.y += y;
-        scrollPanel.clipOffset -= Vector2.up * y;
+        float clipOffsetY = scrollPanel.clipOffset.y;
+        scrollRootLocation.y += clipOffsetY;
+        scrollPanel.clipOffset -= Vector2.up * clipOffsetY;
         ScrollRootLocation = scrollRootLocation;
     }
 
@@ -702,10 +702,10 @@ public class HHMessageBoxScene : HHFrontendBase
         {
             MessagePopupRoot.SetActive(value: false);
         }
-        int num = name.ToIntegerEx();
-        if (ActiveList.Count > num)
+        int rowIndex = name.ToIntegerEx();
+        if (ActiveList.Count > rowIndex)
         {
-            RequestDelete(ActiveList[num]);
+            RequestDelete(ActiveList[rowIndex]);
         }
     }
 
@@ -715,10 +715,10 @@ public class HHMessageBoxScene : HHFrontendBase
         {
             MessagePopupRoot.SetActive(value: false);
         }
-        int num = name.ToIntegerEx();
-        if (ActiveList.Count > num)
+        int rowIndex = name.ToIntegerEx();
+        if (ActiveList.Count > rowIndex)
         {
-            RequestPickup(ActiveList[num]);
+            RequestPickup(ActiveList[rowIndex]);
         }
     }
 
@@ -733,11 +733,11 @@ public class HHMessageBoxScene : HHFrontendBase
     /// </summary>
     public void OnClicked_MsgItem(string name)
     {
-        int num = name.ToIntegerEx();
-        if (ActiveList.Count > num)
+        int rowIndex = name.ToIntegerEx();
+        if (ActiveList.Count > rowIndex)
         {
-            OpenDetailView(ActiveList[num]);
-            ((Object)MessagePopupRoot).name = num.ToString();
+            OpenDetailView(ActiveList[rowIndex]);
+            MessagePopupRoot.name = rowIndex.ToString();
         }
     }
 
@@ -755,7 +755,7 @@ public class HHMessageBoxScene : HHFrontendBase
         if (Data != null)
         {
             NxSingleton<HHGameHUDHelper>.instance.SetItemIcon(Data.ThumbnailImg, ref texIcon);
-            ((Behaviour)Rank).enabled = false;
+            Rank.enabled = false;
             lblSenderName.text = Data.SenderNickName;
             lblTitle.text = Data.Title;
             if (Data.MailBoxIdx == 0)
@@ -777,7 +777,7 @@ public class HHMessageBoxScene : HHFrontendBase
                 btnPopup_Delete.isEnabled = true;
                 btnPopup_Pickup.isEnabled = true;
             }
-            ((Object)MessagePopupRoot).name = Data.MailBoxIdx.ToString();
+            MessagePopupRoot.name = Data.MailBoxIdx.ToString();
             MessagePopupRoot.SetActive(value: true);
         }
     }
@@ -793,31 +793,31 @@ public class HHMessageBoxScene : HHFrontendBase
     private void ResponseMailBox(StringBuilder IncomingData)
     {
         HttpClient.ResponseDelegate = null;
-        JSON jSON = new JSON(IncomingData.ToString());
+        JSON response = new JSON(IncomingData.ToString());
         // Nothing is changed when the server reports a fault.
-        if (!HudCtrl.HttpResponseErrorCheck(jSON["Fault"] as JSON))
+        if (!HudCtrl.HttpResponseErrorCheck(response["Fault"] as JSON))
         {
             return;
         }
         // Each message goes into the All list and at most one category list. Categories other than
         // 1, 2 and 3 appear only under All.
-        List<object> list = jSON["MailMessages"] as List<object>;
-        if (list != null)
+        List<object> mailMessages = response["MailMessages"] as List<object>;
+        if (mailMessages != null)
         {
             int i = 0;
-            for (int count = list.Count; i < count; i++)
+            for (int count = mailMessages.Count; i < count; i++)
             {
-                PostData postData = new PostData(list[i] as JSON);
+                PostData postData = new PostData(mailMessages[i] as JSON);
                 PostData_All.Add(postData);
-                if (postData.MailCategory == 1)
+                if (postData.MailCategory == (int)MailCategory.MAIL_CATEGORY_WEALTH)
                 {
                     PostData_Wealth.Add(postData);
                 }
-                else if (postData.MailCategory == 2)
+                else if (postData.MailCategory == (int)MailCategory.MAIL_CATEGORY_PLAY_TICKET)
                 {
                     PostData_PlayTicket.Add(postData);
                 }
-                else if (postData.MailCategory == 3)
+                else if (postData.MailCategory == (int)MailCategory.MAIL_CATEGORY_ITEM)
                 {
                     PostData_Item.Add(postData);
                 }
@@ -843,21 +843,20 @@ public class HHMessageBoxScene : HHFrontendBase
     private void ResponsePickup(StringBuilder IncomingData)
     {
         HttpClient.ResponseDelegate = null;
-        JSON jSON = new JSON(IncomingData.ToString());
-        if (!HudCtrl.HttpResponseErrorCheck(jSON["Fault"] as JSON))
+        JSON response = new JSON(IncomingData.ToString());
+        if (!HudCtrl.HttpResponseErrorCheck(response["Fault"] as JSON))
         {
             return;
         }
-        bool flag = jSON.ToBoolean("ReceiveStatus");
-        if (flag)
+        if (response.ToBoolean("ReceiveStatus"))
         {
-            JSON jSON2 = jSON["ReceiveMailItem"] as JSON;
-            if (string.IsNullOrEmpty(jSON2.ToString("ItemCode")))
+            JSON receivedItem = response["ReceiveMailItem"] as JSON;
+            if (string.IsNullOrEmpty(receivedItem.ToString("ItemCode")))
             {
                 HHGameAnalyticsHelper.LogEvent("PostOffice", "ReceiveMailBoxItem", $"Mail info - IDX : {TargetData.MailBoxIdx}, Title : {TargetData.Title}, ItemCode : {TargetData.ItemCode}, Response Data : ");
             }
             bool OpenedResultPopup = false;
-            PickupItem(jSON2, isOpenResultPopup: true, out OpenedResultPopup);
+            PickupItem(receivedItem, isOpenResultPopup: true, out OpenedResultPopup);
             // The picked-up entry is removed from the local lists before the rows are rebuilt, so
             // its row disappears while the view stays in place.
             DeleteList(TargetData);
@@ -865,19 +864,19 @@ public class HHMessageBoxScene : HHFrontendBase
             // A generic success message is shown only when no item result popup was opened.
             if (!OpenedResultPopup)
             {
-                HHPopupMessage hHPopupMessage = HudCtrl.NewMessageBox();
-                if ((Object)(object)hHPopupMessage != (Object)null)
+                HHPopupMessage messageBox = HudCtrl.NewMessageBox();
+                if (messageBox != null)
                 {
-                    hHPopupMessage.InitLocalizedText("POST_PICKUP_SUCCESS");
+                    messageBox.InitLocalizedText("POST_PICKUP_SUCCESS");
                 }
             }
         }
         else
         {
-            HHPopupMessage hHPopupMessage2 = HudCtrl.NewMessageBox();
-            if ((Object)(object)hHPopupMessage2 != (Object)null)
+            HHPopupMessage messageBox = HudCtrl.NewMessageBox();
+            if (messageBox != null)
             {
-                hHPopupMessage2.InitLocalizedText("POST_PICKUP_FAIL");
+                messageBox.InitLocalizedText("POST_PICKUP_FAIL");
             }
         }
         TargetData = null;
@@ -888,7 +887,7 @@ public class HHMessageBoxScene : HHFrontendBase
     /// </summary>
     private void RequestPickupAll()
     {
-        List<ReceiveMailBoxItemInfo> list = new List<ReceiveMailBoxItemInfo>();
+        List<ReceiveMailBoxItemInfo> mailBoxItems = new List<ReceiveMailBoxItemInfo>();
         List<PostData> activeList = ActiveList;
         int i = 0;
         for (int count = activeList.Count; i < count; i++)
@@ -897,49 +896,49 @@ public class HHMessageBoxScene : HHFrontendBase
             {
                 MailBoxIdx = activeList[i].MailBoxIdx
             };
-            list.Add(item);
+            mailBoxItems.Add(item);
         }
         HttpClient.ResponseDelegate = ResponsePickupAll;
-        HttpClient.ReqReceiveAllMailBoxItem(list);
+        HttpClient.ReqReceiveAllMailBoxItem(mailBoxItems);
     }
 
     private void ResponsePickupAll(StringBuilder IncomingData)
     {
         HttpClient.ResponseDelegate = null;
-        JSON jSON = new JSON(IncomingData.ToString());
-        if (HudCtrl.HttpResponseErrorCheck(jSON["Fault"] as JSON))
+        JSON response = new JSON(IncomingData.ToString());
+        if (HudCtrl.HttpResponseErrorCheck(response["Fault"] as JSON))
         {
-            int num = 0;
-            int num2 = 0;
+            int pickedUpCount = 0;
+            int resultCount = 0;
             // The per-message results are counted so the popup can tell none, all or some apart.
-            if (jSON["ReceiveMailBoxItem"] is List<object> list)
+            if (response["ReceiveMailBoxItem"] is List<object> results)
             {
-                num2 = list.Count;
-                for (int i = 0; i < num2; i++)
+                resultCount = results.Count;
+                for (int i = 0; i < resultCount; i++)
                 {
-                    JSON jSON2 = list[i] as JSON;
-                    if (jSON2.ToBoolean("ReceiveStatus"))
+                    JSON result = results[i] as JSON;
+                    if (result.ToBoolean("ReceiveStatus"))
                     {
-                        PickupItem(jSON2["ReceiveMailItem"] as JSON);
-                        DeleteList(jSON2.ToLong("MailBoxIdx"));
-                        num++;
+                        PickupItem(result["ReceiveMailItem"] as JSON);
+                        DeleteList(result.ToLong("MailBoxIdx"));
+                        pickedUpCount++;
                     }
                 }
             }
-            HHPopupMessage hHPopupMessage = HudCtrl.NewMessageBox();
-            if ((Object)(object)hHPopupMessage != (Object)null)
+            HHPopupMessage messageBox = HudCtrl.NewMessageBox();
+            if (messageBox != null)
             {
-                if (num == 0)
+                if (pickedUpCount == 0)
                 {
-                    hHPopupMessage.InitLocalizedText("POST_ALL_PICKUP_FAIL");
+                    messageBox.InitLocalizedText("POST_ALL_PICKUP_FAIL");
                 }
-                else if (num2 == num)
+                else if (resultCount == pickedUpCount)
                 {
-                    hHPopupMessage.InitLocalizedText("POST_ALL_PICKUP_SUCCESS");
+                    messageBox.InitLocalizedText("POST_ALL_PICKUP_SUCCESS");
                 }
                 else
                 {
-                    hHPopupMessage.InitLocalizedText("POST_ALL_PICKUP_PORTION_SUCCESS");
+                    messageBox.InitLocalizedText("POST_ALL_PICKUP_PORTION_SUCCESS");
                 }
             }
             // A full reset is done because several entries may have gone.
@@ -957,22 +956,22 @@ public class HHMessageBoxScene : HHFrontendBase
     private void ResponseDelete(StringBuilder IncomingData)
     {
         HttpClient.ResponseDelegate = null;
-        JSON jSON = new JSON(IncomingData.ToString());
-        if (!HudCtrl.HttpResponseErrorCheck(jSON["Fault"] as JSON))
+        JSON response = new JSON(IncomingData.ToString());
+        if (!HudCtrl.HttpResponseErrorCheck(response["Fault"] as JSON))
         {
             return;
         }
-        bool flag = jSON.ToBoolean("DeleteStatus");
-        HHPopupMessage hHPopupMessage = HudCtrl.NewMessageBox();
-        if (flag)
+        bool deleted = response.ToBoolean("DeleteStatus");
+        HHPopupMessage messageBox = HudCtrl.NewMessageBox();
+        if (deleted)
         {
             DeleteList(TargetData);
             RefreshScrollItem();
-            hHPopupMessage.InitLocalizedText("POST_DELETE_SUCCESS");
+            messageBox.InitLocalizedText("POST_DELETE_SUCCESS");
         }
         else
         {
-            hHPopupMessage.InitLocalizedText("POST_DELETE_FAIL");
+            messageBox.InitLocalizedText("POST_DELETE_FAIL");
         }
         TargetData = null;
     }
@@ -991,47 +990,47 @@ public class HHMessageBoxScene : HHFrontendBase
     private void PickupItem(JSON Data, bool isOpenResultPopup, out bool OpenedResultPopup)
     {
         OpenedResultPopup = false;
-        int num = Data.ToInt("ItemType");
-        if (num == 4)
+        int itemType = Data.ToInt("ItemType");
+        if (itemType == 4)
         {
             NetworkPlayer.PlayerInfo.GameMoney += Data.ToInt("Count");
         }
-        else if (num == 3)
+        else if (itemType == 3)
         {
             NetworkPlayer.PlayerInfo.GameCash += Data.ToInt("Count");
         }
-        else if (num == 5)
+        else if (itemType == 5)
         {
             NetworkPlayer.PlayerInfo.ShoesPlayTicket += Data.ToInt("Count");
         }
-        else if (num == 6)
+        else if (itemType == 6)
         {
             NetworkPlayer.PlayerInfo.MedalPlayTicket += Data.ToInt("Count");
         }
-        else if (num == 7)
+        else if (itemType == 7)
         {
             NetworkPlayer.PlayerInfo.CrestItemInventorySlots += Data.ToInt("Count");
         }
-        else if (num == 14)
+        else if (itemType == 14)
         {
             Pickup_CrestItem(Data["OwnedCrestItemInfo"] as JSON, isOpenResultPopup);
             OpenedResultPopup = isOpenResultPopup;
         }
-        else if (num == 13 || num == 12 || num == 15 || num == 16 || num == 17)
+        else if (itemType == 13 || itemType == 12 || itemType == 15 || itemType == 16 || itemType == 17)
         {
-            Pickup_Item(num, Data, isOpenResultPopup);
+            Pickup_Item(itemType, Data, isOpenResultPopup);
             OpenedResultPopup = isOpenResultPopup;
         }
-        else if (num == 10 || num == 11)
+        else if (itemType == 10 || itemType == 11)
         {
             if (!Pickup_CrestItem(Data["OwnedCrestItemInfo"] as JSON, isOpenResultPopup))
             {
-                Pickup_Item(num, Data, isOpenResultPopup);
+                Pickup_Item(itemType, Data, isOpenResultPopup);
             }
             OpenedResultPopup = isOpenResultPopup;
         }
         // The wealth display is refreshed for every type, so currency changes show at once.
-        if ((Object)(object)HHWealthInfo.instance != (Object)null)
+        if (HHWealthInfo.instance != null)
         {
             HHWealthInfo.instance.SetWealthInfo();
         }
@@ -1047,7 +1046,7 @@ public class HHMessageBoxScene : HHFrontendBase
         {
             return false;
         }
-        HHCrestItemInfo hHCrestItemInfo = new HHCrestItemInfo(new OwnedCrestItemInfoData
+        HHCrestItemInfo crestItemInfo = new HHCrestItemInfo(new OwnedCrestItemInfoData
         {
             OwnedCrestItemInfoIdx = Data.ToLong("OwnedCrestItemInfoIdx"),
             ItemCode = Data.ToString("ItemCode"),
@@ -1058,15 +1057,15 @@ public class HHMessageBoxScene : HHFrontendBase
             SubStatTypeValue = Data.ToFloat("SubStatTypeValue"),
             ExceptOwnedItemState = Data.ToInt("ExceptOwnedItemState")
         });
-        NetworkPlayer.OwnedCrestItem.Add(hHCrestItemInfo);
-        if (isOpenResult && !((Object)(object)ItemPopupPrefab == (Object)null))
+        NetworkPlayer.OwnedCrestItem.Add(crestItemInfo);
+        if (isOpenResult && !(ItemPopupPrefab == null))
         {
-            NGUITools.AddChild(((Component)this).gameObject, ItemPopupPrefab);
-            if ((Object)(object)HHItemPopup.instance != (Object)null)
+            NGUITools.AddChild(gameObject, ItemPopupPrefab);
+            if (HHItemPopup.instance != null)
             {
                 HHItemPopup.instance.ShopItemName = NxSingleton<HHLocalizedTextDataManager>.instance.GetGameDataLocalizedText("SCENE_TITLE_MESSAGE_BOX");
-                HHItemPopup.instance.ItemCode = hHCrestItemInfo.ItemCode;
-                HHItemPopup.instance.CrestItemInfo = hHCrestItemInfo;
+                HHItemPopup.instance.ItemCode = crestItemInfo.ItemCode;
+                HHItemPopup.instance.CrestItemInfo = crestItemInfo;
             }
         }
         return true;
@@ -1076,16 +1075,16 @@ public class HHMessageBoxScene : HHFrontendBase
     {
         if (Data != null)
         {
-            string text = Data.ToString("ItemCode");
-            long num = Data.ToLong("ItemIdx");
-            int num2 = Data.ToInt("Count");
-            NetworkPlayer.UpdateOwnedInventoryItem(text, num, itemType, num2);
-            if (isOpenResult && !((Object)(object)ItemPopupPrefab == (Object)null))
+            string itemCode = Data.ToString("ItemCode");
+            long itemIdx = Data.ToLong("ItemIdx");
+            int itemCount = Data.ToInt("Count");
+            NetworkPlayer.UpdateOwnedInventoryItem(itemCode, itemIdx, itemType, itemCount);
+            if (isOpenResult && !(ItemPopupPrefab == null))
             {
-                NGUITools.AddChild(((Component)this).gameObject, ItemPopupPrefab);
+                NGUITools.AddChild(gameObject, ItemPopupPrefab);
                 HHItemPopup.instance.ShopItemName = NxSingleton<HHLocalizedTextDataManager>.instance.GetGameDataLocalizedText("SCENE_TITLE_MESSAGE_BOX");
-                HHItemPopup.instance.ItemCode = text;
-                HHItemPopup.instance.ItemCount = num2;
+                HHItemPopup.instance.ItemCode = itemCode;
+                HHItemPopup.instance.ItemCount = itemCount;
             }
         }
     }
