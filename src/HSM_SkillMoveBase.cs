@@ -305,16 +305,7 @@ namespace Telnolor.HiddenHeart
                 }
                 if ((this.bulletTimeDuration > 0f) && this.SkillInventory.ManualActive)
                 {
-                    if (HHCamera.instance != null)
-                    {
-                        HHCamera.instance.DeactivateGlowSystem();
-                    }
-                    this.bulletTimeDuration = -1f;
-                    HHBulletTimeManager.DeactivateBulletTime(base.HHPawnOwner);
-                    if (((NxController) HHNetworkPlayer.LocalPC).Focus == base.HHPawnOwner)
-                    {
-                        ((NxController) HHNetworkPlayer.LocalPC).Focus = null;
-                    }
+                    EndBulletTime();
                 }
             }
             base.SpecialMoveEnded(PrevMove, NextMove);
@@ -376,6 +367,24 @@ namespace Telnolor.HiddenHeart
         }
 
         /// <summary>
+        /// Ends the manual skill's focus effect: the glow, the bullet time and the camera's focus on
+        /// the caster. bulletTimeDuration is set to -1 so this runs only once.
+        /// </summary>
+        private void EndBulletTime()
+        {
+            if (HHCamera.instance != null)
+            {
+                HHCamera.instance.DeactivateGlowSystem();
+            }
+            this.bulletTimeDuration = -1f;
+            HHBulletTimeManager.DeactivateBulletTime(base.HHPawnOwner);
+            if (((NxController) HHNetworkPlayer.LocalPC).Focus == base.HHPawnOwner)
+            {
+                ((NxController) HHNetworkPlayer.LocalPC).Focus = null;
+            }
+        }
+
+        /// <summary>
         /// Notify handling follows the animation cursor rather than the frame delta, which is
         /// overwritten below.
         /// </summary>
@@ -392,16 +401,7 @@ namespace Telnolor.HiddenHeart
                 // to -1 so this runs only once.
                 if ((this.bulletTimeDuration > 0f) && (this.bulletTimeDuration <= nowCursor))
                 {
-                    if (HHCamera.instance != null)
-                    {
-                        HHCamera.instance.DeactivateGlowSystem();
-                    }
-                    this.bulletTimeDuration = -1f;
-                    HHBulletTimeManager.DeactivateBulletTime(base.HHPawnOwner);
-                    if (((NxController) HHNetworkPlayer.LocalPC).Focus == base.HHPawnOwner)
-                    {
-                        ((NxController) HHNetworkPlayer.LocalPC).Focus = null;
-                    }
+                    EndBulletTime();
                 }
                 // The real step is the cursor advance since the last tick. A zero or negative
                 // step, as after a loop or rewind, fires nothing.
