@@ -3241,10 +3241,9 @@ namespace Telnolor.HiddenHeart{
 				
 				// critical hit
 				if (attacker.TotalCriticalChanceRate >= NxWorldInfo.Random.value) {
-					// The chance roll uses the attacker's total rate. The bonus is InDamage *
-					// CriticalDamageMultiplier as read on this pawn: 100 with a stored 50 becomes
-					// 150.
-					InDamage = InDamage + (int)(InDamage * CriticalDamageMultiplier);
+					// The chance roll uses the attacker's total rate. The bonus is InDamage * the
+					// attacker's CriticalDamageMultiplier: 100 with a stored 50 becomes 150.
+					InDamage = InDamage + (int)(InDamage * attacker.CriticalDamageMultiplier);
 					bTakenCriticalHit = true;
 				}
 				
