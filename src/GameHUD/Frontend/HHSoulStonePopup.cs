@@ -445,10 +445,10 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
             }
 
             isReqUpgrade = true;
-            // The handler is added once for each request sent. ItemNavigationInfo must not be null
-            // here, because its CID is the request argument.
+            // The handler is added once for each request sent. The promotion row's CID is the
+            // request argument.
             HttpClient.ResponseDelegate += ResUpgradeOwnedCharacter;
-            HttpClient.ReqUpgradeOwnedCharacter(ItemNavigationInfo.CID);
+            HttpClient.ReqUpgradeOwnedCharacter(PromotionInfo.CID);
         }
 
         private void ResUpgradeOwnedCharacter(System.Text.StringBuilder IncomingData)
