@@ -375,8 +375,6 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
         {
             bool isTouramentAccessAvailable = false;
 
-            HHHttpClient.SessionID = 0;
-
             if (string.IsNullOrEmpty(PlayerSetting.ExternalID))
             {
                 CYRATIA.Unity.Client.HHProtocol.UnsuspendAccountInternalResponse response = Newtonsoft.Json.JsonConvert.DeserializeObject<CYRATIA.Unity.Client.HHProtocol.UnsuspendAccountInternalResponse>(IncomingData.ToString());
@@ -396,6 +394,7 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
             if (isTouramentAccessAvailable)
             {
+                HHHttpClient.SessionID = 0;
                 HHPlayerSetting.instance.Reset();
                 
                 (NxSingleton<NxWorldInfo>.instance.GameInfo as HHGame).ChangeSceneToLogin();
