@@ -183,13 +183,13 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 			yield return new WaitForSeconds(0.25f);
 			if( NxAssetLoader.instance.RequireDownload() )
 			{
+				// Reset to the waiting state before the AssetInquire notification, which sets YES
+				// at once on LAN.
+				AnswerDownloadResult = EMBResult.EMB_MAX;
 				currentStep = EPatchStep.AssetInquire;
 				NotifyPatchStep(currentStep);
 
 				yield return null;
-				// Reset to the waiting state before polling, because the AssetInquire notification
-				// above may already have set YES on LAN.
-				AnswerDownloadResult = EMBResult.EMB_MAX;
 
 				// Blocks until a popup button is pressed or the LAN path answers.
 				while(EMBResult.EMB_MAX == AnswerDownloadResult){
