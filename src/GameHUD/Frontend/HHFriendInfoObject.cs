@@ -23,8 +23,8 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
 
         public UIButton SendButton;
 
-        private int _nFriendID = 0;
-        public int FriendID
+        private long _nFriendID = 0;
+        public long FriendID
         {
             get
             {
@@ -44,8 +44,8 @@ namespace Telnolor.HiddenHeart.GameHUD.Frontend
                 return;
 
             ExpeditionChar MainCharacterInfo = friendInfo.ExpeditionChars[0];
-            // The stored friend ID is the main character's CID.
-            _nFriendID = MainCharacterInfo.CID;
+            // The stored friend ID is the user's.
+            _nFriendID = friendInfo.UserInfoIdx;
             UserName.text = friendInfo.NickName;
             CharLevel.text = string.Format("Lv.{0}", MainCharacterInfo.Level);
             CharName.text = NxSingleton<HHLocalizedTextDataManager>.instance.GetGameDataLocalizedTextCharacterName(MainCharacterInfo.CID);
