@@ -546,7 +546,7 @@ namespace Telnolor.HiddenHeart.SpineExtends
 				if (BoneFollowers[i] != null && BoneFollowers[i].boneName == InBoneName)
 				{ return BoneFollowers[i]; }
 			}
-			throw new NullReferenceException(string.Format("{0} - FindorAddBoneFollower() bone - {1}", this, InBoneName));
+			return null;
 		}
 		#endregion
 		
