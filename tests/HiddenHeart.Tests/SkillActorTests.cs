@@ -142,6 +142,26 @@ namespace HiddenHeart.Tests
 			Assert.False(factory.IsActivate);
 		}
 
+		// A level script's playMaker_SpawnGamePawn brings in a pawn of the CID that it names, with the
+		// default inventory that its designer set (here a skill by its SID).
+		[Fact]
+		public void ALevelScriptSpawnsAPawnWithItsDefaultInventory()
+		{
+			ZoneInfos zone = NxSingleton<HHLevelManager>.instance.CurrentBattleZoneInfo;
+			HHLevelZoneNavigationPoint point = zone.ZonePrefab.RootZoneNavigationPoints.GetComponentsInChildren<HHLevelZoneNavigationPoint>()[0];
+			var script = new GameObject("LevelScript").AddComponent<PlayMakerFSM>();
+			var spawn = (playMaker_SpawnGamePawn)script.Fsm.AddState("Spawn").AddAction(typeof(playMaker_SpawnGamePawn));
+			spawn.CID = zone.GamePawns[0].CID;
+			spawn.DefaultInventory = "SID=SK_0102";
+			spawn.SpawnLocation = point.position;
+			spawn.SpawnedGamePawn = new FsmObject();
+			script.Fsm.StartState = "Spawn";
+			PlayerLoop.RunSeconds(1f);
+
+			var spawned = (HHGamePawn)spawn.SpawnedGamePawn.Value;
+			Assert.NotNull(spawned.myInvManager.HasSkillInventoryOfClass("SK_0102"));
+		}
+
 		// The zone's world (its sprite materials): the timed tint that the game gives it (the bullet
 		// time's dark gray) and the flash of a skill (the dragon's breath's black) show and then wear off.
 		[Fact]

@@ -159,6 +159,7 @@ namespace Telnolor.HiddenHeart.PlayMaker.Actions
 			gamePawn.LastStartTime 		= Time.time;
 			
 			game.AddDefaultInventory(gamePawn);
+			gamePawn.AddDefaultInventory(DefaultInventory.Value);
 			game.SetPlayerDefaults(gamePawn);
 			gamePawn.PlayTeleportEffect( true, true );
 			
